@@ -1,0 +1,135 @@
+using System;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
+using NetCore;
+
+namespace IxtaVel
+{
+    /// <summary>
+    /// フレンド申請情報
+    /// </summary>
+	public class FriendEntryData
+    {
+		public UInt32 uid;							// UID
+		public string user_name;					// ユーザー名
+	}
+
+	public class FriendEntryList
+	{
+		public uint total_num;
+		public FriendEntryData[] list;
+	}
+
+public class ReqGetFriendEntryList : HttpRequest
+{
+	public delegate void CompCbFunc(uint error, FriendEntryList res);
+
+	private CompCbFunc m_comp_cb_func = null;
+	private FriendEntryList m_data = new FriendEntryList();
+	
+	/// <summary>
+	/// Returns false if a request is already in progress.
+	/// </summary>
+	public bool StartGetFriendEntryListAsync(Byte[] loginkey, bool crypt = false, CompCbFunc cb_func = null)
+	{
+		var isSucess = false;
+
+		if (!IsRun())
+		{
+			var query = new HttpQuery(1024);
+			query.Start(true);
+			
+			query.AddQueryParam("loginkey", loginkey, 20);
+
+			if (query.End())
+			{
+				m_comp_cb_func = cb_func;
+
+				if(SetupPostRequest(ReqUrlTable.Ref(ReqUrlTable.URL_ID.GET_FRIEND_ENTRY_LIST), query, crypt, CompCallback, 300000) && Run())
+				{
+					m_comp_cb_func = cb_func;
+					
+					isSucess = true;
+				}
+			}
+		}
+
+		return isSucess;
+	}
+
+	public FriendEntryList GetData()
+	{
+		return m_data;
+	}
+
+	void CompCallback()
+	{
+		try
+		{
+			if (m_nStatusCode == (int) System.Net.HttpStatusCode.OK)
+			{
+				if (m_pResponce != null && m_pResponce.Length > 0)
+				{
+					int p = 0;
+
+					char[] del = new char[] {'\0'};
+
+					m_nErrorCode = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
+					p += sizeof(int);
+
+					if (m_nErrorCode == 0)
+					{
+						m_data.total_num = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
+						p += Marshal.SizeOf(m_data.total_num);
+
+						// More than 100 entries is rejected, and the early return means the
+						// callback is never invoked.
+						if (m_data.total_num > 100)
+						{
+							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
+							return;
+						}
+
+						// With no entries, list keeps its previous contents.
+						if (m_data.total_num > 0)
+						{
+							m_data.list = new FriendEntryData[m_data.total_num];
+
+							// Each request record is 36 bytes: a 4-byte big-endian uid and a
+							// 32-byte NUL-padded UTF-8 name; a short buffer throws and becomes
+							// INVALID_DATA_RECVED.
+							for (int i = 0; i < m_data.total_num; ++i)
+							{
+								m_data.list[i] = new FriendEntryData();
+
+								m_data.list[i].uid = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
+								p += Marshal.SizeOf(m_data.list[i].uid);
+
+								m_data.list[i].user_name = Encoding.UTF8.GetString(m_pResponce, p, 32);
+								m_data.list[i].user_name = m_data.list[i].user_name.TrimEnd(del);
+								p += 32;
+							}
+						}
+					}
+				}
+				else
+				{
+					DebugUtil.LogError("response is 0!!");
+					m_nErrorCode = (uint)SERVER_ERR.DIRECT_STRING_COUNT_SHORT;
+				}
+			}
+		}
+		catch (Exception e)
+		{
+			DebugUtil.LogError("error:" + e.Message);
+			m_nErrorCode = (uint)SERVER_ERR.INVALID_DATA_RECVED;
+		}
+
+		if (m_comp_cb_func != null)
+		{
+			m_comp_cb_func(m_nErrorCode, m_data);
+		}
+	}
+}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using NetCore;
+using Network;
+
+namespace IxtaVel
+{
+	/// <summary>
+	/// Holds a count and stage quest entries.
+	/// </summary>
+	public class ResStageQuestList
+	{
+		public	int	nums;
+		public Stage.StageQuestInfo[] data;
+	}
+}

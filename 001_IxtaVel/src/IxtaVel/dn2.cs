@@ -1,0 +1,168 @@
+namespace IxtaVel
+{
+	/// <summary>
+	/// One requested entry: a furniture ID and a count, each 16 bits on the wire.
+	/// </summary>
+	public class ReqExchangeFromFurnitureData
+	{
+		protected ushort			_furniture_id;
+		protected ushort			_num;
+
+        public				ReqExchangeFromFurnitureData( ushort furniture_id, ushort num )
+        { 
+			 _furniture_id = furniture_id;
+			 _num = num;
+        }
+		public ushort		getFurnitureId()										{ return _furniture_id; }					
+        public ushort		getNum()												{ return _num; }					
+
+	};
+	
+	/// <summary>
+	/// One line of the server's reply. On the wire it takes 2 + 2 + 4 + 1 = 9 bytes.
+	/// </summary>
+	public class ResExchangeFromFurnitureData
+	{
+		public ushort		furniture_id;			// 家具のID
+		public ushort		num;					// 個数
+		public uint 		point;					// ポイント
+		public SHOP_SALE_TYPE 		type;			// 金額・ポイントの別
+	};
+	/// <summary>
+	/// Totals and per-item lines of a furniture exchange reservation. The layout_remove fields are
+	/// not filled by this request.
+	/// </summary>
+	public class ExchangeFromFurnitureReserve
+	{
+		public uint			total_rich;				// 費用
+		public uint			total_point;			// 費用（ポイント）
+		public uint			layout_remove_furniture_num;
+		public ushort[]			layout_remove_furniture_id_list;
+		public uint			total_num;												// 個数
+		public ResExchangeFromFurnitureData[] list;
+	};
+	
+	public class ReqExchangeFromFurnitureReserve : NetCore.HttpRequest
+	{
+		public delegate void CompCbFunc(uint error, ExchangeFromFurnitureReserve res );
+
+		private CompCbFunc		m_comp_cb_func;
+		private ExchangeFromFurnitureReserve m_data;
+
+				
+	// Public Methods.
+		
+		public				ReqExchangeFromFurnitureReserve()						{ m_data = new ExchangeFromFurnitureReserve(); }
+
+		/// <summary>
+		/// ex_list must not be null. Its Count is sent as "total" and must match the packed
+		/// entries.
+		/// </summary>
+		public bool			StartExchangeFromFurnitureReserveAsync(  byte[] loginkey, System.Collections.Generic.List<ReqExchangeFromFurnitureData> ex_list, bool crypt=false, CompCbFunc cb_func=null )
+		{
+			bool ret = false;
+			if (!this.IsRun())
+			{
+				var	id_cp = ReqUrlTable.URL_ID.EXCHANGE_FROM_FURNITURE_RESERVE; 
+				var	query = new NetCore.HttpQuery((uint)(1*1024));
+
+				query.Start(true);
+				query.AddQueryParam( "loginkey", loginkey, (uint)20 );
+				query.AddQueryParam( "total", (uint)(ex_list.Count) );
+
+				// Each entry packs into 4 bytes. For example, 3 entries give 12 bytes.
+				uint ex_data_size = (uint)(ex_list.Count*sizeof(ushort)*2);
+				byte[] ex_data_array = new byte[ex_data_size];
+				int idx = 0;
+				byte[] num2byte = new byte[sizeof(ushort)];
+				foreach(ReqExchangeFromFurnitureData val in ex_list) {
+					// IDs are cast to short so they can be swapped to big-endian. Values above
+					// 32767 keep their bit pattern.
+					num2byte = System.BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder((short)(val.getFurnitureId())));
+					ex_data_array[idx] = num2byte[0];
+					ex_data_array[idx+1] = num2byte[1];
+					idx += sizeof(ushort);
+					
+					num2byte = System.BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder((short)(val.getNum())));
+					ex_data_array[idx] = num2byte[0];
+					ex_data_array[idx+1] = num2byte[1];
+					idx += sizeof(ushort);
+				}
+				
+				// The packed array is sent as one binary parameter named ex_data.
+				query.AddQueryParam( "ex_data", ex_data_array, (uint)ex_data_size);
+				if (query.End())
+				{
+					m_comp_cb_func = cb_func;
+
+					if (this.SetupPostRequest( ReqUrlTable.Ref(id_cp), query, crypt, CompCallback, (int)(5*60*1000) ) && 
+						this.Run(null)
+					)
+					{
+						m_comp_cb_func = cb_func;
+						ret = true;
+					}
+				}
+			}
+			
+			return ret;
+		}
+		public ExchangeFromFurnitureReserve GetData()							{ return m_data; }
+		
+		private void		CompCallback()
+		{
+		    try 
+		    {
+				if (m_nStatusCode == 200)
+				{
+					if (m_pResponce != null && m_pResponce.Length > 0)
+					{
+						int	pt = 0;
+						
+						m_nErrorCode = (uint)System.Net.IPAddress.NetworkToHostOrder((int)System.BitConverter.ToInt32( m_pResponce, pt ));											pt += sizeof(int);
+
+						if (m_nErrorCode == 0)
+						{
+							m_data.total_rich = (uint)System.Net.IPAddress.NetworkToHostOrder((int)System.BitConverter.ToInt32( m_pResponce, pt ));												pt += sizeof(int);
+							m_data.total_point = (uint)System.Net.IPAddress.NetworkToHostOrder((int)System.BitConverter.ToInt32( m_pResponce, pt ));												pt += sizeof(int);
+							// total_num gives how many 9-byte item records follow the three
+							// totals.
+							m_data.total_num = (uint)System.Net.IPAddress.NetworkToHostOrder((int)System.BitConverter.ToInt32( m_pResponce, pt ));													pt += sizeof(int);
+							if(m_data.total_num > 0)
+							{
+								// The list is allocated only when total_num is above zero. With
+								// zero it keeps its previous value, which may be null.
+								m_data.list = new ResExchangeFromFurnitureData[m_data.total_num];
+								for (int i = 0; i < m_data.total_num; i++)
+								{
+									m_data.list[i] = new ResExchangeFromFurnitureData();
+									m_data.list[i].furniture_id = (ushort)System.Net.IPAddress.NetworkToHostOrder((short)System.BitConverter.ToInt16( m_pResponce, pt ));
+									pt += sizeof(ushort);
+									m_data.list[i].num = (ushort)System.Net.IPAddress.NetworkToHostOrder((short)System.BitConverter.ToInt16( m_pResponce, pt ));
+									pt += sizeof(ushort);
+									m_data.list[i].point = (uint)System.Net.IPAddress.NetworkToHostOrder((int)System.BitConverter.ToInt32( m_pResponce, pt ));
+									pt += sizeof(uint);
+									// The sale type is a single byte, not a 4-byte integer.
+									m_data.list[i].type		 = (SHOP_SALE_TYPE)m_pResponce[pt];																					pt += sizeof(byte);
+								}
+							}
+						}
+					}
+					else
+					{
+						DebugUtil.LogError("response is 0!!");
+						m_nErrorCode = 57344u;
+					}
+				}
+		    }
+		    catch (System.Exception e)
+		    {
+		        DebugUtil.LogError("error:" + e.Message);
+		        m_nErrorCode = 20u;
+		    }
+			
+			// The callback runs even after a parse failure, with whatever fields were filled.
+			if (m_comp_cb_func != null) m_comp_cb_func( m_nErrorCode, m_data );
+		}
+	};
+}

@@ -1,0 +1,75 @@
+namespace TextRes0C
+{
+	/// <summary>
+	/// Numbering starts at 1, and TEXT_ID builds each sheet's block from these values, so they must
+	/// match.
+	/// </summary>
+	public enum SHEET : uint
+	{
+		IDOL_TEXT_01 = 1u,
+		IDOL_TEXT_02,
+		IDOL_TEXT_03,
+		IDOL_TEXT_04,
+		IDOL_TEXT_05,
+		IDOL_TEXT_06,
+	}
+
+	/// <summary>
+	/// Each ID is (0x180 + SHEET) &lt;&lt; 21 plus a line number, so sheet 2, line 3 gives
+	/// 809500672 + 3 = 809500675. Sheets are 2097152 apart, so line numbers must stay below that.
+	/// </summary>
+	public enum TEXT_ID : uint
+	{
+		/// <summary>
+		/// Line 0 of each sheet is the _NULL entry; real lines start at 1.
+		/// </summary>
+		IDOL_TEXT_01_NULL = 807403520u,
+		IDOL_TEXT_01_1 = 807403521u,
+		IDOL_TEXT_01_2 = 807403522u,
+		IDOL_TEXT_01_3 = 807403523u,
+		IDOL_TEXT_01_4 = 807403524u,
+		IDOL_TEXT_01_5 = 807403525u,
+		IDOL_TEXT_01_6 = 807403526u,
+
+		IDOL_TEXT_02_NULL = 809500672u,
+		IDOL_TEXT_02_1 = 809500673u,
+		IDOL_TEXT_02_2 = 809500674u,
+		IDOL_TEXT_02_3 = 809500675u,
+		IDOL_TEXT_02_4 = 809500676u,
+		IDOL_TEXT_02_5 = 809500677u,
+		IDOL_TEXT_02_6 = 809500678u,
+
+		IDOL_TEXT_03_NULL = 811597824u,
+		IDOL_TEXT_03_1 = 811597825u,
+		IDOL_TEXT_03_2 = 811597826u,
+		IDOL_TEXT_03_3 = 811597827u,
+		IDOL_TEXT_03_4 = 811597828u,
+		IDOL_TEXT_03_5 = 811597829u,
+		IDOL_TEXT_03_6 = 811597830u,
+
+		IDOL_TEXT_04_NULL = 813694976u,
+		IDOL_TEXT_04_1 = 813694977u,
+		IDOL_TEXT_04_2 = 813694978u,
+		IDOL_TEXT_04_3 = 813694979u,
+		IDOL_TEXT_04_4 = 813694980u,
+		IDOL_TEXT_04_5 = 813694981u,
+		IDOL_TEXT_04_6 = 813694982u,
+
+		IDOL_TEXT_05_NULL = 815792128u,
+		IDOL_TEXT_05_1 = 815792129u,
+		IDOL_TEXT_05_2 = 815792130u,
+		IDOL_TEXT_05_3 = 815792131u,
+		IDOL_TEXT_05_4 = 815792132u,
+		IDOL_TEXT_05_5 = 815792133u,
+		IDOL_TEXT_05_6 = 815792134u,
+
+		IDOL_TEXT_06_NULL = 817889280u,
+		IDOL_TEXT_06_1 = 817889281u,
+		IDOL_TEXT_06_2 = 817889282u,
+		IDOL_TEXT_06_3 = 817889283u,
+		IDOL_TEXT_06_4 = 817889284u,
+		IDOL_TEXT_06_5 = 817889285u,
+		IDOL_TEXT_06_6 = 817889286u,
+	}
+
+}

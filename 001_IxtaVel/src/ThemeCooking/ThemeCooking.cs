@@ -1,0 +1,31 @@
+namespace ThemeCooking
+{
+	/// <summary>
+	/// Event point values are clamped to 0 through 999999999, which fits in uint.
+	/// </summary>
+	public enum DEFAULT_EVENT_POINT : uint
+	{
+		EVENT_POINT_MIN,
+		EVENT_POINT_MAX = 999999999u
+	}
+
+	/// <summary>
+	/// NONE is 0, so an unset reward field reads as no reward.
+	/// </summary>
+	public enum THEME_COOKING_REWARD_TYPE
+	{
+		THEME_COOKING_REWARD_NONE,
+		THEME_COOKING_REWARD_ITEM,
+		THEME_COOKING_REWARD_FURNITURE_OPEN,
+		THEME_COOKING_REWARD_FURNITURE_GET,
+		THEME_COOKING_REWARD_RICH,
+		THEME_COOKING_REWARD_JEWEL,
+		THEME_COOKING_REWARD_RECORD,
+		THEME_COOKING_REWARD_BGM,
+		THEME_COOKING_REWARD_RECIPE,
+		THEME_COOKING_REWARD_EVENT,
+		THEME_COOKING_REWARD_YELL,
+		THEME_COOKING_REWARD_EVENT_POINT
+	}
+
+}
