@@ -24,7 +24,7 @@ public partial class CommunicateManager {
 				{
 					object obj_value=null;
 
-					if( res.tbl.TryGetValue( (uint)CommunicateConst.NOTIFY_STAGE_QUEST_END, out obj_value ) ){
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.NOTIFY_STAGE_QUEST_END, out obj_value ) ){
 
 						// Any conversion or indexing exception in this block is turned into
 						// NETWORK_ERROR_FAILED_JSON_DECODE. The callback still runs with whatever
@@ -354,7 +354,7 @@ public partial class CommunicateManager {
 				{
 					object obj_value=null;
 
-					if( res.tbl.TryGetValue( (uint)CommunicateConst.RESERVE_STAGE_QUEST_START, out obj_value ) ){
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.RESERVE_STAGE_QUEST_START, out obj_value ) ){
 
 						try{
 							Dictionary<object, object> dic_value2 = obj_value as Dictionary<object, object>;
@@ -430,7 +430,7 @@ public partial class CommunicateManager {
 				{
 					object obj_value=null;
 
-					if( res.tbl.TryGetValue( (uint)CommunicateConst.GET_SYSTEM_DATA, out obj_value ) ){
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_SYSTEM_DATA, out obj_value ) ){
 
 						try{
 							Dictionary<object, object> dic_value2 = obj_value as Dictionary<object, object>;

@@ -18,7 +18,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.GET_THEME_COOKING_SETTING_DATA, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_THEME_COOKING_SETTING_DATA, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -274,7 +274,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.GET_THEME_COOKING_EVENT_INFO, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_THEME_COOKING_EVENT_INFO, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -327,7 +327,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.NOTIFY_THEME_COOKING_BOSS_DEFEAT, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.NOTIFY_THEME_COOKING_BOSS_DEFEAT, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -399,7 +399,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.NOTIFY_THEME_COOKING_BOSS_ENTER, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.NOTIFY_THEME_COOKING_BOSS_ENTER, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -446,7 +446,7 @@ public partial class CommunicateManager {
             if(error == (uint)Defines.ErrorCode.SUCCESS) {
                 if(res.tbl != null) {
                     object o;
-                    if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.GET_SIMPLE_USER_DATA, out o)) {
+                    if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_SIMPLE_USER_DATA, out o)) {
                         try {
                             Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -665,7 +665,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.GET_FRIEND_LIST, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_FRIEND_LIST, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {
@@ -776,7 +776,7 @@ public partial class CommunicateManager {
 			if(error == (uint)Defines.ErrorCode.SUCCESS) {
 				if(res.tbl != null) {
 					object o;
-					if(res.tbl.TryGetValue((uint)TClientJson.ProtocolID.GET_BLACK_LIST, out o)) {
+					if(res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_BLACK_LIST, out o)) {
 						try {
 							Dictionary<object, object> t = o as Dictionary<object, object>;
 							if(t == null) {

@@ -36,7 +36,7 @@ public partial class CommunicateManager
 					object objFootprintList = null;
 					// If the footprint table key is absent, nothing is parsed and the callback
 					// still receives Success with total_num left at its default.
-					if( res.tbl.TryGetValue( (uint)TablesEnum.GET_FOOTPRINT_LIST, out objFootprintList ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_FOOTPRINT_LIST, out objFootprintList ) )
 					{
 						// Conversion failures inside this block are caught below. They replace the
 						// error with EC_COMMUNICATE_ERROR, and the callback still fires with
@@ -223,7 +223,7 @@ public partial class CommunicateManager
 					object objActiveUserList = null;
 					
 					// A missing active-user table yields Success with an empty result.
-					if( res.tbl.TryGetValue( (uint)TablesEnum.GET_ACTIVE_USER_LIST, out objActiveUserList ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_ACTIVE_USER_LIST, out objActiveUserList ) )
 					{
 						try
 						{
@@ -385,7 +385,7 @@ public partial class CommunicateManager
 					
 					// If the finite-item table is absent, the callback gets Success with an empty
 					// result.
-					if (res.tbl.TryGetValue((uint)TablesEnum.GET_FINITE_ITEM_LIST, out objPossessionFiniteItemList))
+					if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_FINITE_ITEM_LIST, out objPossessionFiniteItemList))
 					{
 						try
 						{
@@ -505,7 +505,7 @@ public partial class CommunicateManager
 					// 他人のユーザ情報を取得.
 					object objOthersUserData = null;
 					// A missing profile table yields Success with a default profile.
-					if( res.tbl.TryGetValue( (uint)TablesEnum.GET_OTHERS_USER_DATA, out objOthersUserData ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_OTHERS_USER_DATA, out objOthersUserData ) )
 					{
 						try
 						{
@@ -711,7 +711,7 @@ public partial class CommunicateManager
 					// 友達の友達データを取得.
 					object objFriendOfFriendList = null;
 					// A missing table yields Success with an empty result.
-					if( res.tbl.TryGetValue( (uint)TablesEnum.GET_FRIEND_OF_FRIEND_LIST, out objFriendOfFriendList ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_FRIEND_OF_FRIEND_LIST, out objFriendOfFriendList ) )
 					{
 						try
 						{
@@ -853,7 +853,7 @@ public partial class CommunicateManager
 					// 通信結果の食事回数を取得.
 					object objNotifyEatFood = null;
 					// A missing NOTIFY_EAT_FOOD table yields Success with all counters at 0.
-					if( res.tbl.TryGetValue( (uint)TablesEnum.NOTIFY_EAT_FOOD, out objNotifyEatFood ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.NOTIFY_EAT_FOOD, out objNotifyEatFood ) )
 					{
 						try
 						{
@@ -1059,7 +1059,7 @@ public partial class CommunicateManager
 		{
 			// The callback always receives this object. m_SystemValidFlags is assigned only when a
 			// table exists, so on failure paths it stays at its default.
-			UserData cUserData = new UserData();
+			IxtaVel.UserData cUserData = new IxtaVel.UserData();
 						
 			if( error == (uint)NetworkManager.Error.Success )
 			{
@@ -1076,7 +1076,7 @@ public partial class CommunicateManager
 					// A missing GET_USER_DATA table gives Success with default fields, and the
 					// defaults for the rate, theme-cooking and speed settings below are not
 					// applied.
-					if( res.tbl.TryGetValue((uint)TablesEnum.GET_USER_DATA, out objUserData) )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_USER_DATA, out objUserData) )
 					{
 						try
 						{

@@ -283,7 +283,7 @@ public partial class CommunicateManager {
                     object retObj = null;
                     // When the table lacks this function's entry, no error is set and the callback
                     // gets NO_ERROR with an empty result.
-                    if (res.tbl.TryGetValue((uint)JalratraPacketInterface.COMMUNICATE_FUNCTION.GET_COMPOSITION_INFO, out retObj))
+                    if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_COMPOSITION_INFO, out retObj))
                     {
                         try
                         {
@@ -483,7 +483,7 @@ public partial class CommunicateManager {
                 if (null != res.tbl)
                 {
                     object retObj = null;
-                    if (res.tbl.TryGetValue((uint)JalratraPacketInterface.COMMUNICATE_FUNCTION.ACT_RECIPE_POWER_UP, out retObj))
+                    if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.ACT_RECIPE_POWER_UP, out retObj))
                     {
                         try
                         {
@@ -653,7 +653,7 @@ public partial class CommunicateManager {
                 if (null != res.tbl)
                 {
                     object retObj = null;
-                    if (res.tbl.TryGetValue((uint)JalratraPacketInterface.COMMUNICATE_FUNCTION.GET_DOWNLOAD_DATA_TYPE, out retObj))
+                    if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_DOWNLOAD_DATA_TYPE, out retObj))
                     {
                         try
                         {

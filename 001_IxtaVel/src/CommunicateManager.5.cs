@@ -20,7 +20,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object getGachaList = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_GACHA_LIST, out getGachaList ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_GACHA_LIST, out getGachaList ) )
 					{
 						try
 						{
@@ -422,7 +422,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object getGachaLog = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_GACHA_LOG, out getGachaLog ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_GACHA_LOG, out getGachaLog ) )
 					{
 						try
 						{
@@ -620,7 +620,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object drawGachaReserve = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_DRAW_GACHA_RESERVE, out drawGachaReserve ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.DRAW_GACHA_RESERVE, out drawGachaReserve ) )
 					{
 						try
 						{
@@ -763,7 +763,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object obj = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_IDOL_LIST, out obj ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_IDOL_LIST, out obj ) )
 					{
 						try
 						{
@@ -906,7 +906,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object obj = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_IDOL_SUPPORT_POINT_DEFS, out obj ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_IDOL_SUPPORT_POINT_DEFS, out obj ) )
 					{
 						try
 						{
@@ -994,7 +994,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object obj = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_IDOL_TEXT_SETTING_BY_SUPPORT_POINT, out obj ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_IDOL_TEXT_SETTING_BY_SUPPORT_POINT, out obj ) )
 					{
 						try
 						{
@@ -1079,7 +1079,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object obj = null;
-					if( res.tbl.TryGetValue( (uint)Definition.RecvTag.RECV_GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT, out obj ) )
+					if( res.tbl.TryGetValue( (uint)IxtaVel.Communicate.GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT, out obj ) )
 					{
 						try
 						{

@@ -23,7 +23,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_RECOMMEND_ITEM_LIST, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_RECOMMEND_ITEM_LIST, out data) == true )
 					{
 						try
 						{
@@ -126,7 +126,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_TELOP_LIST, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_TELOP_LIST, out data) == true )
 					{
 						try
 						{
@@ -375,7 +375,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_FINITE_ITEM_LIST, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_FINITE_ITEM_LIST, out data) == true )
 					{
 						try
 						{
@@ -522,7 +522,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_ITEM_SHOP_PRODUCT_LIST, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_ITEM_SHOP_PRODUCT_LIST, out data) == true )
 					{
 						try
 						{
@@ -631,7 +631,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, out data) == true )
 					{
 						try
 						{
@@ -689,7 +689,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, out data) == true )
 					{
 						try
 						{
@@ -747,7 +747,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_CHECK_SPECIFIED_EXPANSION_LEVEL, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_CHECK_SPECIFIED_EXPANSION_LEVEL, out data) == true )
 					{
 						try
 						{
@@ -805,7 +805,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_PURCHASE_SPECIFIED_EXPANSION_LEVEL, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_PURCHASE_SPECIFIED_EXPANSION_LEVEL, out data) == true )
 					{
 						try
 						{
@@ -863,7 +863,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_EXCHANGE_FURNITURE_CONFIRM, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_FURNITURE_CONFIRM, out data) == true )
 					{
 						try
 						{
@@ -921,7 +921,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)COM_TAG.GET_EXCHANGE_FURNITURE_RESERVE, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_FURNITURE_RESERVE, out data) == true )
 					{
 						try
 						{

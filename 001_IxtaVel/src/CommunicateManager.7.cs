@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
-using MessagePack;
-using LibNpSnsJP;
 
 /// <summary>
 /// 通信を行います

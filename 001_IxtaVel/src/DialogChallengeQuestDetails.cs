@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using MenuStage;
 
 /// <summary>
 /// Hosts one child view at a time, either details or conditions, and swaps between them with two

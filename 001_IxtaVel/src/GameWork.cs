@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Kiwi;
 
 /// <summary>
 /// ゲーム全体で使われる、永続的なデータを保持するクラス

@@ -123,7 +123,7 @@ public class IdolTVMain : MonoBehaviour
 				bEnd = true;
 			}
 		}
-		else if (Application.platform == RuntimePlatform.Android)
+		else
 		{
 			if (response == "SuccessfulLogin" || response == "FailedLogin")
 			{

@@ -835,7 +835,7 @@ public class IsometricMap : MonoBehaviour
 	}
 
 	public MapSystem.IItemToPlace BeginMovingFurniture(
-	    MapSystem.Furniture furniture, Vector2 screenPoint , bool IsNotCorrect)
+	    MapSystem.Furniture furniture, Vector2 screenPoint , bool IsNotCorrect = false)
 	{
 		if( state != State.MovingFurnitures )
 		{
@@ -1118,7 +1118,7 @@ public class IsometricMap : MonoBehaviour
 		m_isNeedRecalcWallSupportPoint = true;
 
 		if( itemToPlacePublic.State
-		    == MapSystem.IItemToPlace.ItemState.NotDroped )
+		    == MapSystem.ItemToPlaceState.Dragging )
 		{
 			MapSystem.DebugUtility.LogError( "drop first." );
 			return;

@@ -151,7 +151,7 @@ public class JewelPurchase : MonoBehaviour
         // A product missing from the local shop data sends a null description rather than failing.
         PaymentManager.Instance.ItemExp = (prodData == null) ? null : prodData.exp;
         PaymentManager.Instance.CallbackURL = IxtaVel.ReqUrlTable.Ref(IxtaVel.ReqUrlTable.URL_ID.KIWI_CALLBACK);
-        int err = PaymentManager.Instance.StartPayments(PRODUCT_ID_PREFIX + id, (int)m_reserveKiwiStore.price);
+        int err = PaymentManager.Instance.StartPayments(PRODUCT_ID_PREFIX + id, (int)m_reserveKiwiStore.price, m_reserveKiwiStore.reserve_ticket_id);
         if (err == 0)
         {
             // Only a zero result moves on to polling; any other code is shown at once and never
@@ -946,7 +946,7 @@ public class JewelPurchase : MonoBehaviour
         int index = CommunicateManager.StartCreateRequest();
         CommunicateManager.AddRequest(index, Communicate.GET_SIMPLE_USER_DATA);
         CommunicateManager.SetCallback(index, ReceiveSimplerUserDataHandler);
-        IxtaVel.RequestData request = CommunicateManager.FinishCreateRequest(index, false);
+        RequestData request = CommunicateManager.FinishCreateRequest(index, false);
         // Unlike the other requests, adding this one is retried each frame until the manager
         // accepts it.
         while (!HttpRequestManager.AddRequest(request))

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// 強化ビュー.

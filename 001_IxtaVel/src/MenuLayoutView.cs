@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 
 using Restaurant;
-using Text;
 using Quest;
 using Stage;
 

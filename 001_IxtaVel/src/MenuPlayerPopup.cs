@@ -85,7 +85,7 @@ public class MenuPlayerPopup : MenuBase
 		// The popup is marked destroyable before CLOSE is sent, so the owner may dispose of it
 		// while handling the event.
 		IsDestroyable = true;
-		NotifyMenuEvent( EVENT.CLOSE );
+		NotifyMenuEvent( Menu.EVENT.CLOSE );
 	}
 
 	/// <summary>
@@ -126,7 +126,7 @@ public class MenuPlayerPopup : MenuBase
 	/// <summary>
 	/// プロフィールメニューイベントハンドラを設定
 	/// </summary>
-	private void ProfileMenuHandler( MenuBase sender, EVENT menu_event, object arg )
+	private void ProfileMenuHandler( MenuBase sender, Menu.EVENT menu_event, object arg )
 	{
 		switch ( menu_event ) {
 		// When the profile closes, the child is destroyed and the reference cleared, so Back no
@@ -134,7 +134,7 @@ public class MenuPlayerPopup : MenuBase
 		case Menu.EVENT.CLOSE:
 			 DestroyChildMenu( m_profile_menu );
 			 m_profile_menu = null;
-			 NotifyMenuEvent( EVENT.POPUP_PROFILE_MENU_HIDE );
+			 NotifyMenuEvent( Menu.EVENT.POPUP_PROFILE_MENU_HIDE );
 
 			 // もどる
 			 ShowDialog();
@@ -235,7 +235,7 @@ public class MenuPlayerPopup : MenuBase
 			m_profile_menu = CreateChildMenu<MenuProfile>( ProfileMenuHandler );
 			m_profile_menu.Show( param );
 
-			NotifyMenuEvent( EVENT.POPUP_PROFILE_MENU_SHOW );
+			NotifyMenuEvent( Menu.EVENT.POPUP_PROFILE_MENU_SHOW );
 			break;
 		case UI_EVENT.TAP_FRIEND_REMOVE:
 			// The tapped event is passed as the Yes/No argument, so OnYesNoDialogHandler knows
@@ -565,7 +565,7 @@ public class MenuPlayerPopup : MenuBase
 		switch ( ui_event ) {
 		case UI_EVENT.TAP_OK:
 			// 通信完了を通知
-			NotifyMenuEvent( EVENT.POPUP_REQUEST_COMPLETED );
+			NotifyMenuEvent( Menu.EVENT.POPUP_REQUEST_COMPLETED );
 
 			// 自分を閉じる
 			Hide();

@@ -34,6 +34,6 @@ public class MenuRecommend : MenuBase
 		}
 
 		IsDestroyable = true;
-		NotifyMenuEvent( EVENT.CLOSE );
+		NotifyMenuEvent( Menu.EVENT.CLOSE );
 	}
 }

@@ -945,7 +945,7 @@ public class RequestData
 	/// The array is stored as given, not copied. Later changes by the caller are visible through
 	/// GetParam.
 	/// </summary>
-	public void SetParam(object[] parameters)
+	public void SetParam(params object[] parameters)
 	{
 		m_params = parameters;
 	}
@@ -2530,7 +2530,7 @@ public class RequestData
 		m_isComp = true;
 	}
 
-	public void GetUserDataCallback(uint error, UserData data)
+	public void GetUserDataCallback(uint error, IxtaVel.UserData data)
 	{
 		if(HttpRequestManager.SetError(error, m_eType, m_isCanceled)) return;
 		

@@ -10,8 +10,6 @@ using IxtaVel;
 
 
 using Restaurant;
-using Connect;
-using Restaurant.WorkData;
 
 [Serializable]
 public class RestaurantLocalSaveData

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Network;
-using Global;
 using System;
 using System.Linq;
 using Restaurant;
@@ -206,7 +204,7 @@ public class RestaurantWork
         set;
     }
 
-    public BGMInfo[] BGMInfos
+    public Restaurant.BGMInfo[] BGMInfos
     {
         get;
         set;
@@ -2157,7 +2155,7 @@ public class RestaurantWork
     public void SetBGMList(IxtaVel.ResGetBGMList list)
     {
         // The array is sized from nums but filled from infos.Length, so the two must agree.
-        BGMInfos = new BGMInfo[list.nums];
+        BGMInfos = new Restaurant.BGMInfo[list.nums];
 
         if (list.nums == 0)
         {
@@ -2167,7 +2165,7 @@ public class RestaurantWork
         // idで昇順に
         for (int i = 0; i < list.infos.Length; ++i)
         {
-            BGMInfo info = new BGMInfo();
+            Restaurant.BGMInfo info = new Restaurant.BGMInfo();
             info.id = list.infos[i].id;
             info.label = list.infos[i].label;
             info.group_id = list.infos[i].group_id;

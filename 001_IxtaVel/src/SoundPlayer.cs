@@ -5,7 +5,6 @@ using System.IO;
 using System.Text;
 using System.Collections.Generic;
 
-using FromTextPack;
 
 
 /// <summary>

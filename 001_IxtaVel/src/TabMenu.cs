@@ -19,15 +19,15 @@ public class TabMenu : MonoBehaviour {
 
 	private readonly Vector3 TAB_MARK_POS = new Vector3(28f, 36f, -0.01f);
 
-	[SerializeField] private Object m_prefabTab = null;
-	[SerializeField] private Object m_prefabButlerMsg = null;
+	[SerializeField] private UnityEngine.Object m_prefabTab = null;
+	[SerializeField] private UnityEngine.Object m_prefabButlerMsg = null;
 	[SerializeField] private UIBaseWindow m_baseWindow = null;
 	[SerializeField] private UIPanelManager m_tabRoot = null;
 	[SerializeField] private PackedSprite m_spTitle = null;
 	[SerializeField] private PackedSprite m_spTabShadow = null;
 	[SerializeField] protected UIScrollList m_scrollList = null;
 
-	[SerializeField] private Object m_prefabNotificationMark = null;
+	[SerializeField] private UnityEngine.Object m_prefabNotificationMark = null;
 
 	private Dictionary<Menu.CATEGORY, UIPanelTab> m_tabs = null;
 	private GameObject m_butlerMsg = null;

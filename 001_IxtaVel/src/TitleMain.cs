@@ -5,7 +5,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using Dialog;
 
 // タイトル画面用メイン.
 public class TitleMain : UnitPlaneController

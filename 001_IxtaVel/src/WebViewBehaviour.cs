@@ -12,6 +12,15 @@ public class WebViewBehaviour : MonoBehaviour
 		ENTER_INVITECODE_AND_CLOSE = (CLOSE_FROM_HTML | ENTER_INVITECODE),
 	}
 	
+	/// <summary>
+	/// Compared with the close callback's return code by UserAuth.
+	/// </summary>
+	public enum RETURN_TYPE
+	{
+		SWIPE_RIGHT,
+		CLOSE_BUTTON,
+	}
+	
 	private CloseCallback m_Callback = null;	
 	private SoundPlayer m_Sound = null;
 	
@@ -343,7 +352,7 @@ public class WebViewBehaviour : MonoBehaviour
 		bool isClosed = false;
 		
 		// Each platform reports closing in its own format: Android sends a numeric status code
-		// that int.Parse reads, and iOS sends a word.
+		// that int.Parse reads, and iOS (and any other player) sends a word.
 		if ( Application.platform == RuntimePlatform.Android )
 		{
 			int status = int.Parse( response );
@@ -356,7 +365,7 @@ public class WebViewBehaviour : MonoBehaviour
 				isClosed = true;
 			}
 		}
-		else if ( Application.platform == RuntimePlatform.IPhonePlayer )
+		else
 		{
 			if ( response == "SuccessfulLogin" || response == "FailedLogin" )
 			{

@@ -16,6 +16,8 @@ public class ApplilinkNetwork : MonoBehaviour
 		START_BTN = 9,
 		BACK_BTN  = 10,
 		OTHER     = 11,
+		// Named by the game's files but not in this version's list: sent as "ADL_TOP".
+		AL_LINK, CENTER, MYSHOP_POPUP, REC_LOCATION_5, Story,
 	}
 	/// <summary>
 	/// Indexed by AdLocation value, so the order here must match the enum; a new location needs an
@@ -39,6 +41,8 @@ public class ApplilinkNetwork : MonoBehaviour
 		AREA_RECTANGLE = 2,
 		AREA_SQUARE    = 3,
 		INTERSTITIAL   = 4,
+		// Named by the game's files but not in this version's list.
+		APPLILINK, INSTALL_OPEN,
 	}
 	/// <summary>
 	/// Each value is a bit position in BusyFlgs and ValidFlgs, e.g. OPEN_INTERSTITIAL (10) is mask
@@ -58,6 +62,8 @@ public class ApplilinkNetwork : MonoBehaviour
 		OPEN_INTERSTITIAL        = 10,
 		UNREADCOUNT              = 11,
 		INTERSTITIAL_STATUS      = 12,
+		// Named by the game's files; no callback of this version sets them.
+		AD_STATUS, CompletedLogin, RECOMMEND,
 	}
 	/// <summary>
 	/// Set while a native request is outstanding; entry points drop repeat calls until the callback
@@ -391,6 +397,7 @@ public class ApplilinkNetwork : MonoBehaviour
 		MIDDLE = 0,
 		TOP    = 1,
 		BOTTOM = 2,
+		DEFAULT = MIDDLE,	// named by the game's files
 	}
 	
 	public static void OpenRecommendAdArea(

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Net;
 using NetCore;
-using Network;
 
 namespace IxtaVel
 {

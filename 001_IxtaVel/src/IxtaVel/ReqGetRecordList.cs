@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using System.Net;
 using NetCore;
-using Network;
 
 /*
  * 周辺プレイヤーからの挑戦状リスト取得リクエスト

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Net;
 using NetCore;
-using Network;
 
 namespace IxtaVel
 {

@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using System.Net;
 using NetCore;
-using Network;
 
 namespace IxtaVel
 {

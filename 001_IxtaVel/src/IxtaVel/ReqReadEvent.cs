@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Net;
 using System.Text;
-using MiniJSON;
 
 namespace IxtaVel
 {

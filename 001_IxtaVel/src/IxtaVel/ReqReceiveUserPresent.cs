@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Net;
-using MiniJSON;				
 
 namespace IxtaVel
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using NetCore;
-using Network;
 
 namespace IxtaVel
 {

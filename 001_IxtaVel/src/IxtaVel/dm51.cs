@@ -39,9 +39,11 @@ namespace IxtaVel
 			bool ret = false;
 			if (!this.IsRun())
 			{
-				// The entry URL is fixed, because the URL table it fills is not loaded until this
-				// reply arrives.
-				string	url = "https://login.service.example/app/https/entry.php";
+				// The entry URL cannot come from the URL table, which this reply fills. The setting
+				// IXTAVEL_ENTRY_URL points it elsewhere (the server stand-in); it defaults to the
+				// built-in URL.
+				string	url = System.Environment.GetEnvironmentVariable("IXTAVEL_ENTRY_URL");
+				if (string.IsNullOrEmpty(url))	url = "https://login.service.example/app/https/entry.php";
 				var	query = new NetCore.HttpQuery((uint)(1*1024));
 
 				// Unlike the other requests, this query is started with false and sends no login

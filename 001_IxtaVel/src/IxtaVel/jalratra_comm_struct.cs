@@ -1003,7 +1003,7 @@ namespace IxtaVel
 		/// A reference-type member: copying this struct shares the list, and it is null until
 		/// assigned.
 		/// </summary>
-		public System.Collections.Generic.List<IxtaVel.Idol.SupportPointDef> m_listIdolSupportPointDefs;
+		public System.Collections.Generic.List<Idol.SupportPointDef> m_listIdolSupportPointDefs;
 	}
 
 	public struct IdolNicknameList

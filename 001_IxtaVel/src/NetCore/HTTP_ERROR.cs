@@ -247,5 +247,25 @@ namespace NetCore
 		/// body is empty.
 		/// </summary>
 		ERROR_NULL_RESPONSE = 0xE000,				// Empty response from the server
+
+		// Names the request classes and screens use
+		OK = ERROR_NONE,
+		NONE = ERROR_NONE,
+		EXCEPTION_ERROR = ERROR_PARSE_FAILED,		// The reply could not be parsed
+		INTERNAL_RESPONSE_IS_ZERO = ERROR_NULL_RESPONSE,
+		INVALID_REQUEST = ERROR_NG_WORD,			// 4128: name changed or not allowed
+		USER_DATA_NOT_FOUND = ERROR_USER_NO_DATA,
+		NOT_POSSESSION = ERROR_COMP_ITEM_NOT_FOUND,	// Composition with a recipe not owned
+		REFUSE = 0x2101,							// Sign-in refused: the flow ends without a dialog
+		PLUS_PASS_NOT_FOUND = 0x2131,				// Unknown plus pass or security code
+		PROFILE_ERROR = 0x2140,						// Profile information invalid
+		STUDIO_INFO_ERROR = 0x2141,					// Studio information invalid
+		ERROR_CERTIFICATE_REGISTERED_CODE = 0x3110,	// Registration code already used
+		ERROR_CERTIFICATE_BEFOREHAND_CODE = 0x3111,
+		ERROR_CERTIFICATE_NEXT_CODE = 0x3112,
+		ERROR_CERTIFICATE_BEFORE_CODE = 0x3113,		// Before its period
+		ERROR_CERTIFICATE_END_CODE = 0x3114,		// After its period
+		ERROR_CERTIFICATE_WRONG_CODE = 0x3115,		// Unknown code
+		ERROR_CERTIFICATE_WRONG_COUNT = 0x3116,		// Too many wrong codes
 	}
 }

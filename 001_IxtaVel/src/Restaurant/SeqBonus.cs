@@ -2,7 +2,6 @@ using NetCore;
 using Quest;
 using System;
 using IxtaVel;
-using UI;
 
 namespace Restaurant
 {
@@ -298,7 +297,7 @@ namespace Restaurant
             DebugUtil.Log ("Get Item " + notifyRestaurantEvent.bonus_param);
             message = TextResource.GetText (2097182u);
             // An unknown item id still shows the message, with an empty name.
-            Item.ItemInfo itemInfo = ItemWork.GetItemInfo ((uint)notifyRestaurantEvent.bonus_param);
+            global::Item.ItemInfo itemInfo = ItemWork.GetItemInfo ((uint)notifyRestaurantEvent.bonus_param);
             string empty = string.Empty;
             if (itemInfo != null)
               empty = itemInfo.name;

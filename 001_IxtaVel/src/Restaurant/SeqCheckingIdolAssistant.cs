@@ -1,5 +1,4 @@
 using IxtaVel;
-using IxtaVel.Devices;
 
 namespace Restaurant
 {

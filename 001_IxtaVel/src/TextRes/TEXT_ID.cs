@@ -79,6 +79,8 @@ namespace TextRes
         TXT_UI_QUEST_SUCCESS_COMMNENT = 131073,//UI/ UI/ resutant.txt
         TXT_UI_QUEST_FAILED_COMMENT = 131074,//UI/ UI/ resutant.txt
         TXT_UI_LEVELUP = 131075,//UI/ UI/ resutant.txt
+        BUTLER_NO_ITEM = 131076,
+        BUTLER_SURVIVAL_NO_ITEM_AND_RICH = 131077,
 
         /// <summary>
         // UI/ UI/ idol.txt
@@ -291,6 +293,17 @@ namespace TextRes
         TXT_UI_CONFIG_NOTIFICATION_HPRECOVER = 524319,//UI/ UI/ notification.txt
         TXT_UI_CONFIG_NOTIFICATION_CAUTION = 524320,//UI/ UI/ notification.txt
         TXT_UI_CONFIG_NOTIFICATION_CAUTION_ANDROID = 524321,//UI/ UI/ notification.txt
+        OPTION_BGM = 524322,
+        OPTION_MESSAGE_SPEED = 524323,
+        OPTION_NOTIFICATION_CAUTION = 524324,
+        OPTION_VIBRATION = 524325,
+        TXT_FRIENDCODE_INPUT_1 = 524326,
+        TXT_FRIENDCODE_MESSAGE_REGISTERYES = 524327,
+        TXT_FRIENDCODE_WINDOW_1 = 524328,
+        TXT_FRIENDCODE_WINDOW_2 = 524329,
+        TXT_FRIENDCODE_WINDOW_3 = 524330,
+        TXT_FRIENDCODE_WINDOW_4 = 524331,
+        TXT_MAIN_USERINFO_1 = 524332,
 
         /// <summary>
         // UI/ UI/ odekake.txt
@@ -566,6 +579,8 @@ namespace TextRes
 		/// </summary>
 		TXT_DLG_LAYOUT_SAVE_FINISH_V2					= 2097271, // SAVE実行＝「レイアウト『XXXX』を更新しました。」
 		TXT_DLG_LAYOUT_LOAD_FINISH_V2					= 2097272, // LOAD実行＝「レイアウト『XXXX』を読み込みました。」
+		SYSTEM_JEWEL_PRODUCT_NONE = 2097273,
+		SYSTEM_JEWEL_PRODUCT_E_NONE = 2097274,
 
         /// <summary>
         // DialogText/ oldmanTalk.txt

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Xml.XPath;
 using System.Xml.Xsl;
-using Excel;
 using TextRes;
 #endif
 

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// The banner shown when a challenge starts (prefab UI/Prefabs/ChallengeTelop); each label is a
+/// clip of its Animation.
+/// </summary>
+public class ChallengeTelop : MonoBehaviour
+{
+	public enum LABEL
+	{
+		ENTER,
+	}
+
+	/// <summary>
+	/// Plays the label's clip and gives the Animation playing it (null without one).
+	/// </summary>
+	public Animation Play(LABEL label)
+	{
+		Animation anim = GetComponent<Animation>();
+		if (anim == null)
+		{
+			DebugUtil.LogError("ChallengeTelop: no Animation");
+			return null;
+		}
+		anim.Play(label.ToString());
+		return anim;
+	}
+}

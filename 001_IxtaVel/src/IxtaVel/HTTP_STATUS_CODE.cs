@@ -1,0 +1,10 @@
+namespace IxtaVel
+{
+	/// <summary>
+	/// HTTP status of a reply.
+	/// </summary>
+	public enum HTTP_STATUS_CODE
+	{
+		OK = 200,
+	}
+}

@@ -1,0 +1,10 @@
+namespace MapSystem
+{
+	public enum FurnitureRenderType
+	{
+		None,
+		// billboard
+		Texture,
+		Model,
+	}
+}

@@ -1,0 +1,9 @@
+namespace MapSystem
+{
+	/// <summary>
+	/// Marks a catalogue record that the map can read (FurnitureInfo).
+	/// </summary>
+	public interface IFurnitureData
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace MapSystem
+{
+	public interface ILoadResult
+	{
+		bool IsCompleted { get; }
+	}
+}

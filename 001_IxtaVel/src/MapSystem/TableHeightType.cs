@@ -1,0 +1,10 @@
+namespace MapSystem
+{
+	public enum TableHeightType
+	{
+		None,
+		Low,
+		Middle,
+		High,
+	}
+}

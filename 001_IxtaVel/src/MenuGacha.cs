@@ -1,0 +1,205 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// ガチャメニュー。選択画面でガチャを選ぶと予約して確認のダイアログを出し、「はい」で引く。
+/// 引いたら演出、結果（1件／複数件）を見せて選択画面に戻る。
+/// </summary>
+public class MenuGacha : MenuBase
+{
+	private MenuGachaSelectView m_select;
+	private MenuGachaAnimationView m_anim;
+	private ViewBase m_result;
+	private SoundEffectPlayer m_player;
+	private bool m_busy;	// 予約・抽選の通信中
+
+	/// <summary>
+	/// このメニューでガチャを引いたか
+	/// </summary>
+	public bool GachaDrawn { get; private set; }
+
+	public override void Show(object param)
+	{
+		base.Show(param);
+		GachaDrawn = false;
+		StartCoroutine(ShowSelect(true));
+	}
+
+	public override void Hide()
+	{
+		if (m_select != null) {
+			m_select.Hide();
+		}
+	}
+
+	public override void OnPushBack()
+	{
+		if (m_select != null && m_select.gameObject.activeInHierarchy && !m_busy) {
+			m_select.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
+		}
+	}
+
+	private IEnumerator ShowSelect(bool reset_pos)
+	{
+		yield return StartCoroutine(GachaWork.RequestLoadInfos());
+		if (HttpRequestManager.IsError()) {
+			ShowRequestError();
+			yield break;
+		}
+		if (m_select == null) {
+			m_select = Controller.CreateMenuView<MenuGachaSelectView>(Menu.TYPE.GACHA_SELECT, SelectEventHandler, null);
+		}
+		if (m_select != null) {
+			m_select.Show(reset_pos);
+		}
+	}
+
+	private void SelectEventHandler(object sender, UI_EVENT ui_event, object arg)
+	{
+		switch (ui_event) {
+		case UI_EVENT.TAP_GACHA_MODE:
+			if (!m_busy) {
+				StartCoroutine(Reserve(m_select.LastSelectedID));
+			}
+			break;
+
+		case UI_EVENT.TAP_CLOSE:
+			if (!m_busy) {
+				m_select.Hide();
+			}
+			break;
+
+		case UI_EVENT.CLOSE:
+			Object.Destroy(m_select.gameObject);
+			m_select = null;
+			// 結果を見せている間の選択画面の非表示では閉じない
+			if (m_anim == null && m_result == null && !m_busy) {
+				IsDestroyable = true;
+				NotifyMenuEvent(Menu.EVENT.CLOSE);
+			}
+			break;
+		}
+	}
+
+	/// <summary>
+	/// 予約して確認ダイアログを出す
+	/// </summary>
+	private IEnumerator Reserve(int gacha_id)
+	{
+		m_busy = true;
+		yield return StartCoroutine(GachaWork.RequestReserveGacha(gacha_id));
+		if (HttpRequestManager.IsError()) {
+			m_busy = false;
+			ShowRequestError();
+			yield break;
+		}
+		Controller.ShowDialog(GachaWork.ReserveDialog, (object sender, UI_EVENT ui_event, object arg) => {
+			switch (ui_event) {
+			case UI_EVENT.TAP_YES:
+			case UI_EVENT.TAP_OK:
+				StartCoroutine(Draw(gacha_id));
+				break;
+			case UI_EVENT.TAP_NO:
+			case UI_EVENT.TAP_CLOSE:
+				m_busy = false;
+				break;
+			}
+		}, null);
+	}
+
+	/// <summary>
+	/// 引いて演出を始める
+	/// </summary>
+	private IEnumerator Draw(int gacha_id)
+	{
+		yield return StartCoroutine(GachaWork.RequestDrawGacha(gacha_id));
+		if (HttpRequestManager.IsError()) {
+			m_busy = false;
+			ShowRequestError();
+			yield break;
+		}
+		GachaDrawn = true;
+		GachaWork.UpdateGameWorkByResult();
+		Gacha.Result result = GachaWork.Result;
+
+		m_player = SoundEffectPlayer.Create(gameObject, GameWork.GetSETableNameCrc(result.se_tbl_id));
+		if (m_select != null) {
+			m_select.gameObject.SetActive(false);
+		}
+		m_anim = Controller.CreateMenuView<MenuGachaAnimationView>(Menu.TYPE.GACHA_ANIMATION, AnimEventHandler, null);
+		m_anim.Show(m_player, Controller, result.eft_base_id, result.eft_add_ids);
+	}
+
+	private void AnimEventHandler(object sender, UI_EVENT ui_event, object arg)
+	{
+		if (ui_event != UI_EVENT.CLOSE) {
+			return;
+		}
+		Object.Destroy(m_anim.gameObject);
+		m_anim = null;
+
+		Gacha.Result result = GachaWork.Result;
+		Gacha.Reward[] rewards = result.recipe_ids ?? new Gacha.Reward[0];
+		if (rewards.Length == 1) {
+			MenuGachaResultSingleView view = Controller.CreateMenuView<MenuGachaResultSingleView>(Menu.TYPE.GACHA_RESULT_SINGLE, ResultEventHandler, null);
+			view.Show(m_player, Controller, rewards[0], result.eft_last_id, false);
+			m_result = view;
+		} else {
+			MenuGachaResultManyView view = Controller.CreateMenuView<MenuGachaResultManyView>(Menu.TYPE.GACHA_RESULT_MANY, ResultEventHandler, null);
+			view.Show(m_player, Controller, rewards, result.eft_last_id, false, result.eft_heroine_id);
+			m_result = view;
+		}
+	}
+
+	private void ResultEventHandler(object sender, UI_EVENT ui_event, object arg)
+	{
+		switch (ui_event) {
+		case UI_EVENT.TAP_CLOSE:
+			MenuGachaResultSingleView single = m_result as MenuGachaResultSingleView;
+			if (single != null) {
+				single.Hide();
+			} else {
+				(m_result as MenuGachaResultManyView).Hide();
+			}
+			break;
+
+		case UI_EVENT.CLOSE:
+			// 結果を閉じたら選択画面へ戻る
+			Object.Destroy(m_result.gameObject);
+			m_result = null;
+			if (m_player != null) {
+				Object.Destroy(m_player.gameObject);
+				m_player = null;
+			}
+			m_busy = false;
+			if (m_select != null) {
+				m_select.gameObject.SetActive(true);
+				m_select.Show(false);
+			} else {
+				StartCoroutine(ShowSelect(false));
+			}
+			break;
+		}
+	}
+
+	/// <summary>
+	/// 通信エラーのダイアログ。致命的なら再起動、そうでなければそのまま
+	/// </summary>
+	private void ShowRequestError()
+	{
+		uint error = HttpRequestManager.GetErrorCode();
+		HttpRequestManager.ClearError();
+		bool fatal = NetworkManager.IsFatalError(error);
+		Controller.ShowErrorDialog((NetCore.HTTP_ERROR)error, fatal, (object sender, UI_EVENT ui_event, object arg) => {
+			if (ui_event != UI_EVENT.CLOSE) {
+				return;
+			}
+			if (fatal) {
+				RestaurantManager.Instance.Reboot();
+			} else if (m_select == null) {
+				IsDestroyable = true;
+				NotifyMenuEvent(Menu.EVENT.CLOSE);
+			}
+		}, null);
+	}
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// 店・BGM 画面のテキスト ID (TextRes.TEXT_ID の UI_RESTAURANT シートの続き)
+/// </summary>
+public enum TEXT : uint
+{
+	BUY_FURNITURE_TEXT_1 = 131078,
+	BUY_FURNITURE_TEXT_2,
+	BUY_RESTAURANT_TEXT_1,
+	BUY_RESTAURANT_TEXT_2,
+	BUY_RESTAURANT_LEVEL_TEXT,
+	EVENT_SAE_1,
+	EVENT_SAE_3,
+}

@@ -1,0 +1,23 @@
+// Stand-in for EZ GUI's UIPanelTab: a radio button that brings in its panel through its panel
+// manager when it is turned on.
+using UnityEngine;
+
+public class UIPanelTab : UIRadioBtn
+{
+	public UIPanelManager panelManager;
+	public UIPanelBase panel;
+	public bool panelShowingAtStart = true;
+
+	public override bool Value
+	{
+		get { return m_value; }
+		set
+		{
+			bool was = m_value;
+			base.Value = value;
+			if (value && !was && panelManager != null && panel != null) {
+				panelManager.BringIn(panel);
+			}
+		}
+	}
+}

@@ -1,0 +1,52 @@
+// Stand-in for EZ GUI's UIRadioBtn: a button that is on or off; turning one on turns off the
+// others of its group under the same parent.
+using UnityEngine;
+
+public class UIRadioBtn : AutoSpriteControlBase
+{
+	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
+	public int radioGroup;
+
+	protected bool m_value;
+
+	public virtual bool Value
+	{
+		get { return m_value; }
+		set
+		{
+			bool changed = m_value != value;
+			m_value = value;
+			if (value) {
+				PopOthers();
+			}
+			if (changed && changeDelegate != null) {
+				changeDelegate(this);
+			}
+		}
+	}
+
+	void PopOthers()
+	{
+		if (transform.parent == null) {
+			return;
+		}
+		foreach (UIRadioBtn other in transform.parent.GetComponentsInChildren<UIRadioBtn>(true)) {
+			if (other != this && other.radioGroup == radioGroup && other.m_value) {
+				other.m_value = false;
+			}
+		}
+	}
+
+	public override void OnInput(ref POINTER_INFO ptr)
+	{
+		if (!m_controlIsEnabled || IsHidden()) {
+			return;
+		}
+		if (inputDelegate != null) {
+			inputDelegate(ref ptr);
+		}
+		if (ptr.evt == whenToInvoke) {
+			Value = true;
+		}
+	}
+}

@@ -1,0 +1,524 @@
+// Part of the stand-in for the game's server (see Program.cs): the batched COMMUNICATE request
+// (IxtaVel/Req_Communicate.cs). Fields: loginkey (20 bytes) and data, a MessagePack map of
+// request code -> params. Reply: big-endian int32 error, int32 length, MessagePack map of
+// code -> reply, each reply in the string-keyed shape its handler in CommunicateManager*.cs reads.
+// An error that a step answers (no user data, no layout, not enough money...) is the error of the
+// whole batch, as the client reads it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace IxtaVelServer
+{
+	public class Ctx
+	{
+		public State State;
+		public User User;
+		public Dictionary<object, object> Params;	// string keys
+		public uint Error;
+
+		public long Long(string key)
+		{
+			object v;
+			if (Params == null || !Params.TryGetValue(key, out v) || v == null) return 0;
+			if (v is bool) return (bool)v ? 1 : 0;
+			return Convert.ToInt64(v);
+		}
+
+		public string Str(string key)
+		{
+			object v;
+			if (Params == null || !Params.TryGetValue(key, out v)) return null;
+			return v is byte[] ? System.Text.Encoding.UTF8.GetString((byte[])v) : v as string;
+		}
+
+		/// <summary>The client's packer sends a byte[] as an array of small integers.</summary>
+		public byte[] Bytes(string key)
+		{
+			object v;
+			if (Params == null || !Params.TryGetValue(key, out v)) return null;
+			if (v is byte[]) return (byte[])v;
+			var a = v as object[];
+			return a == null ? null : a.Select(x => (byte)Convert.ToInt64(x)).ToArray();
+		}
+
+		public object Fail(uint error)
+		{
+			Error = error;
+			return new Dictionary<object, object>();
+		}
+	}
+
+	public static class Communicate
+	{
+		// Request codes (IxtaVel.Communicate, jalratra_comm_struct.cs).
+		const uint INFO_LIST = 0x0700, INFO_GET = 0x0701;
+		const uint GET_USER_DATA = 0x1000, GET_SIMPLE_USER_DATA = 0x1001, GET_FRIEND_LIST = 0x1002,
+			GET_BLACK_LIST = 0x1003, GET_FOOTPRINT_LIST = 0x1004, GET_ACTIVE_USER_LIST = 0x1005,
+			GET_POSSESSION_FINITE_ITEM_LIST = 0x1006, GET_OTHERS_USER_DATA = 0x1007, GET_FRIEND_OF_FRIEND_LIST = 0x1008,
+			RELEASE_FRIEND_LIST = 0x1009, APPROVAL_FRIEND_PENDING = 0x1010, REJECTION_FRIEND_PENDING = 0x1011,
+			CANCEL_FRIEND_ENTRY = 0x1012, PETITION_FRIEND_ENTRY = 0x1013, ADD_BLACK_LIST = 0x1014,
+			RELEASE_BLACK_LIST = 0x1015, CREATE_USER_DATA = 0x1016, CHANGE_PROFILE_DATA = 0x1017,
+			GET_FRIEND_ENTRY_LIST = 0x1018, GET_FRIEND_PENDING_LIST = 0x1019,
+			USE_FINITE_ITEM_CONFIRM = 0x1023, USE_FINITE_ITEM_RESERVE = 0x1024, GET_POSSESSION_FURNITURE_LIST = 0x1025,
+			GET_QUEST_LIST = 0x1100, GET_QUEST_PROGRESS = 0x1101, GET_TEXTURE_TBL = 0x1200, GET_BGM_LIST = 0x1201,
+			GET_NPC_PARAMS = 0x1300, GET_RECIPE_LIST = 0x1301, GET_FURNITURE_LIST = 0x1302, GET_LAYOUT_DATA = 0x1303,
+			PUT_LAYOUT_DATA = 0x1304, GET_LAYOUT_DATA_SAVE_LOAD = 0x1306, PUT_LAYOUT_DATA_SAVE_LOAD = 0x1307,
+			RESERVE_UNLOCK_LAYOUT_SAVE_SLOT = 0x1308, CONFIRM_UNLOCK_LAYOUT_SAVE_SLOT = 0x1309,
+			GET_EVENT_LIST = 0x1401, READ_EVENT = 0x1402, GET_EVENT_LIST_V2 = 0x1407,
+			GET_RECOMMEND_ITEM_LIST = 0x1500, GET_DOWNLOAD_DATA_TYPE = 0x1600,
+			GET_IDOL_LIST = 0x1800, GET_IDOL_SUPPORT_POINT_DEFS = 0x1801, GET_IDOL_TEXT_SETTING_BY_SUPPORT_POINT = 0x1802,
+			GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT = 0x1803, GET_RANKING_FOR_OUTING_LIST = 0x1900,
+			GET_FINITE_ITEM_LIST = 0x2000, GET_ITEM_SHOP_PRODUCT_LIST = 0x2001,
+			EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM = 0x2002, EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE = 0x2003,
+			CHECK_SPECIFIED_EXPANSION_LEVEL = 0x2004, PURCHASE_SPECIFIED_EXPANSION_LEVEL = 0x2005,
+			EXCHANGE_FURNITURE_CONFIRM = 0x2006, EXCHANGE_FURNITURE_RESERVE = 0x2007,
+			GET_STAGE_QUEST_LIST = 0x2100, GET_STAGE_DATA = 0x2101, GET_SYSTEM_DATA = 0x1700, ACT_RECIPE_POWER_UP = 0x2401,
+			SET_PUSH_NOTIFICATION_FLAGS = 0x2502;
+
+		// Codes whose handler reads a list (object[]) rather than a map; all others get a map.
+		static readonly HashSet<uint> ListReplies = new HashSet<uint> {
+			INFO_LIST, GET_QUEST_LIST, GET_QUEST_PROGRESS, GET_BGM_LIST, GET_FURNITURE_LIST, GET_EVENT_LIST,
+			GET_EVENT_LIST_V2, GET_RECOMMEND_ITEM_LIST, GET_IDOL_LIST, GET_IDOL_SUPPORT_POINT_DEFS,
+			GET_IDOL_TEXT_SETTING_BY_SUPPORT_POINT, GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT,
+		};
+
+		// NetCore.HTTP_ERROR values.
+		const uint ERROR_ILLEGAL_PARAM = 0x1000, ERROR_NO_LOGINKEY = 0x1010, ERROR_USER_NO_DATA = 0x2020,
+			ERROR_USER_NO_STOCK = 0x2050, ERROR_USER_NO_RESERVE = 0x2051, ERROR_SHOP_NO_ID = 0x2066,
+			ERROR_SHOP_NOT_ENOUGH_RICH = 0x2067, ERROR_SHOP_EX_LEVEL_OVER = 0x2071,
+			ERROR_FRIEND_ONESELF = 0x2300, ERROR_FRIEND_NO_PEER = 0x2301, ERROR_FRIEND_REGISTERED_USER = 0x2303,
+			ERROR_LAYOUT_NOT_FOUND = 0x4020;
+
+		static readonly Dictionary<uint, Func<Ctx, object>> Handlers = new Dictionary<uint, Func<Ctx, object>> {
+			{ CREATE_USER_DATA, CreateUserData },
+			{ CHANGE_PROFILE_DATA, CreateUserData },
+			{ GET_USER_DATA, c => c.User.Created ? UserMap(c.User, true) : c.Fail(ERROR_USER_NO_DATA) },
+			{ GET_SIMPLE_USER_DATA, c => UserMap(c.User, false) },
+			{ GET_OTHERS_USER_DATA, OthersUserData },
+			{ GET_SYSTEM_DATA, c => SystemData() },
+			{ GET_RECIPE_LIST, RecipeList },
+			{ GET_FURNITURE_LIST, c => FurnitureList() },
+			{ GET_TEXTURE_TBL, c => M("texture_list", new object[0], "model_list", new object[0], "effect_list", new object[0], "se_list", new object[0], "motion_list", new object[0]) },
+			{ GET_IDOL_LIST, c => State.IdolIds.Select(id => (object)M("cid", id, "gid", 1, "status", 0, "friendship", 0)).ToArray() },
+			{ GET_DOWNLOAD_DATA_TYPE, c => Pack.Write(new Dictionary<object, object>()) },	// nothing to download
+			{ GET_LAYOUT_DATA, GetLayout },
+			{ PUT_LAYOUT_DATA, PutLayout },
+			{ GET_LAYOUT_DATA_SAVE_LOAD, GetSlots },
+			{ PUT_LAYOUT_DATA_SAVE_LOAD, PutSlot },
+			{ RESERVE_UNLOCK_LAYOUT_SAVE_SLOT, c => M("status", c.User.SlotsUnlocked < State.SlotMax ? 0 : 2) },
+			{ CONFIRM_UNLOCK_LAYOUT_SAVE_SLOT, UnlockSlot },
+			{ GET_FRIEND_LIST, c => M("max_num", 30, "total_num", c.User.Friends.Count, "list", Users(c, c.User.Friends)) },
+			{ GET_BLACK_LIST, c => M("max_num", 30, "total_num", c.User.BlackList.Count, "list", Users(c, c.User.BlackList)) },
+			{ GET_FRIEND_ENTRY_LIST, c => M("total_num", c.User.Entries.Count, "list", Users(c, c.User.Entries)) },
+			{ GET_FRIEND_PENDING_LIST, c => Pending(c) },
+			{ GET_FOOTPRINT_LIST, c => M("total_num", c.User.Footprints.Count, "list", Users(c, c.User.Footprints)) },
+			{ GET_ACTIVE_USER_LIST, c => Others(c) },
+			{ GET_FRIEND_OF_FRIEND_LIST, c => Others(c) },
+			{ GET_RANKING_FOR_OUTING_LIST, c => Others(c) },
+			{ PETITION_FRIEND_ENTRY, c => Friend(c, 0) },
+			{ APPROVAL_FRIEND_PENDING, c => Friend(c, 1) },
+			{ REJECTION_FRIEND_PENDING, c => Friend(c, 2) },
+			{ CANCEL_FRIEND_ENTRY, c => Friend(c, 3) },
+			{ RELEASE_FRIEND_LIST, c => Friend(c, 4) },
+			{ ADD_BLACK_LIST, c => Friend(c, 5) },
+			{ RELEASE_BLACK_LIST, c => Friend(c, 6) },
+			{ GET_FINITE_ITEM_LIST, c => M("total_num", State.ItemList.Length, "list", State.ItemList.Select(i => (object)M("item_id", i[0], "tex_id", i[0], "tab", 0, "category", 0, "zero_disp_flag", 1, "use_flag", 1)).ToArray()) },
+			{ GET_POSSESSION_FINITE_ITEM_LIST, c => Stacks(c.User.Items, false) },
+			{ GET_ITEM_SHOP_PRODUCT_LIST, c => M("total_num", State.ItemList.Length, "list", State.ItemList.Select(i => (object)M("id", i[0], "tex_id", i[0], "tab", 0, "type", 0, "money", i[1], "stats", 0)).ToArray()) },
+			{ EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, ItemShopReserve },
+			{ EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, ItemShopConfirm },
+			{ USE_FINITE_ITEM_RESERVE, UseItemReserve },
+			{ USE_FINITE_ITEM_CONFIRM, UseItemConfirm },
+			{ GET_POSSESSION_FURNITURE_LIST, c => Stacks(c.User.Furniture, true) },
+			{ EXCHANGE_FURNITURE_RESERVE, FurnitureReserve },
+			{ EXCHANGE_FURNITURE_CONFIRM, FurnitureConfirm },
+			{ CHECK_SPECIFIED_EXPANSION_LEVEL, c => Expansion(c, false) },
+			{ PURCHASE_SPECIFIED_EXPANSION_LEVEL, c => Expansion(c, true) },
+			{ GET_STAGE_QUEST_LIST, c => M("nums", 0, "data", new object[0]) },
+			{ GET_STAGE_DATA, c => StageData() },
+			{ ACT_RECIPE_POWER_UP, RecipePowerUp },
+			{ SET_PUSH_NOTIFICATION_FLAGS, c => { c.User.PushFlags = (int)c.Long("flags"); return M(); } },
+		};
+
+		// Expansion level -> price in rich (also sent as GET_SYSTEM_DATA shop_level_data).
+		static readonly int[] ExpansionPrice = { 0, 500, 1000 };
+		static readonly int[] ExpansionArea = { 0, 1, 2 };
+
+		public static byte[] Answer(State state, Request req)
+		{
+			var user = state.ByKey(req.Bytes("loginkey"));
+			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
+			var data = req.Bytes("data");
+			var batch = data == null ? null : Pack.Read(data) as Dictionary<object, object>;
+			if (batch == null) return new Bin().U(ERROR_ILLEGAL_PARAM).ToArray();
+
+			var replies = new Dictionary<object, object>();
+			foreach (var kv in batch)
+			{
+				uint code = (uint)Convert.ToInt64(kv.Key);
+				var ctx = new Ctx { State = state, User = user, Params = kv.Value as Dictionary<object, object> };
+				Func<Ctx, object> handler;
+				object reply = Handlers.TryGetValue(code, out handler) ? handler(ctx)
+					: ListReplies.Contains(code) ? (object)new object[0] : new Dictionary<object, object>();
+				Console.WriteLine("server: communicate 0x" + code.ToString("x4") + (ctx.Error != 0 ? " error 0x" + ctx.Error.ToString("x4") : ""));
+				if (ctx.Error != 0) return new Bin().U(ctx.Error).ToArray();
+				replies[code] = reply;
+			}
+			var body = Pack.Write(replies);
+			var b = new Bin().U(0).I(body.Length);
+			var head = b.ToArray();
+			var all = new byte[head.Length + body.Length];
+			Array.Copy(head, all, head.Length);
+			Array.Copy(body, 0, all, head.Length, body.Length);
+			return all;
+		}
+
+		/// <summary>A string-keyed map from key, value pairs.</summary>
+		static Dictionary<object, object> M(params object[] kv)
+		{
+			var d = new Dictionary<object, object>();
+			for (int i = 0; i + 1 < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
+			return d;
+		}
+
+		static object CreateUserData(Ctx c)
+		{
+			var name = c.Str("name");
+			if (name != null)
+			{
+				if (name.Length == 0) return c.Fail(0x1020);	// ERROR_NG_WORD: the client's INVALID_REQUEST
+				c.User.Name = name;
+			}
+			if (c.Params != null && c.Params.ContainsKey("birthday_m"))
+			{
+				c.User.BirthMonth = (int)c.Long("birthday_m");
+				c.User.BirthDay = (int)c.Long("birthday_d");
+			}
+			c.User.Created = true;
+			return M();
+		}
+
+		static Dictionary<object, object> UserMap(User u, bool full)
+		{
+			var d = M(
+				"uid", u.Uid, "level", u.Level, "exp", u.Exp, "next_level_exp", u.Level * 100,
+				"hp_max", 100, "hp_now", 100, "rich_now", u.Rich, "jewel_now", u.Jewel, "jewel_free_now", u.JewelFree,
+				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", 0,
+				"friend_now", u.Friends.Count, "friend_max", 30, "expansion_level", u.ExpansionLevel,
+				"fever_count", 0, "employee_idol_id", 0, "employee_timer", 0,
+				"hp_auto_recovery_point", 1, "next_auto_recovery_sec", 60, "auto_recovery_interval_sec", 60,
+				"last_eat_count", 0, "favorite_recipe_id", 0, "total_recipe_num", State.Recipes.Length,
+				"chara_hair_id", 0, "chara_head_id", 0, "chara_body_id", 0,
+				"trans_timer", 0, "trans_hair_id", 0, "trans_head_id", 0, "trans_body_id", 0, "dl_level", 0,
+				"is_entry_theme_cooking", false, "is_bonus_time_on_theme_cooking", false,
+				"default_cook_speed_ratio", 1, "trans_cook_speed_ratio", 1, "idol_come_as_boss_rate", 0);
+			if (full)
+			{
+				d["user_name"] = u.Name;
+				d["shop_name"] = "";
+				d["birthday_month"] = u.BirthMonth;
+				d["birthday_day"] = u.BirthDay;
+				d["open_date"] = u.OpenDate;
+				d["title"] = 0;
+				d["last_recipe_id"] = 0;
+				d["last_furniture_id"] = 0;
+				d["last_idol_id"] = 0;
+				d["push_notification_flags"] = u.PushFlags;
+				d["system_valid_flags"] = M("layout_save_load_flag", 1, "quest_web_link_flag", 0);
+			}
+			return d;
+		}
+
+		static object OthersUserData(Ctx c)
+		{
+			var o = c.State.ByUid((uint)c.Long("uid"));
+			if (o == null) return c.Fail(ERROR_FRIEND_NO_PEER);
+			return M("uid", o.Uid, "user_name", o.Name, "shop_name", "", "open_date", o.OpenDate, "level", o.Level,
+				"friend_now", o.Friends.Count, "friend_max", 30, "last_eat_count", 0, "favorite_recipe_id", 0,
+				"last_idol_id", 0, "last_recipe_id", 0, "hair_id", 0, "head_id", 0, "body_id", 0);
+		}
+
+		static object SystemData()
+		{
+			return M(
+				"ex_level_limit", ExpansionPrice.Length - 1,
+				"shop_level_data", M("num", ExpansionPrice.Length, "price", ExpansionPrice.Cast<object>().ToArray(), "area", ExpansionArea.Cast<object>().ToArray()),
+				"recipe_num_max", State.Recipes.Length,
+				"retry_ticket_cost", 1, "rapid_order_ticket_cost", 1, "retry_jewel_cost", 1, "rapid_order_jewel_cost", 1,
+				"master_tap_interval", 1, "door_movable_flag", 0, "enable_invite", 0, "update_date_interval", 60,
+				"remitting_permission_flag", 0,
+				"idol_meal_normal_point", 1, "idol_meal_like_point", 2, "idol_meal_favorite_point", 3, "idol_meal_recommend_point", 1);
+		}
+
+		static object RecipeList(Ctx c)
+		{
+			var info = State.Recipes.Select(r => (object)M(
+				"id", r.Id, "genre", r.Genre, "sub_genre", 0, "level", c.User.RecipeLevel(r.Id),
+				"cookware", 0, "cookaction", 0, "price", r.Price, "cost", r.Cost, "revive", 60, "unit", 1,
+				"eat_rate", 100, "limit_level", 1, "limit_quest", 0, "limit_rich", 0, "like_flg", 0, "dislike_flg", 0,
+				"new_flg", 0, "tex_id", r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
+				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", 1,
+				"delicious", 1, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
+				"sp_made_flg", 0)).ToArray();
+			return M("info", info, "level", new object[0], "rare", new object[0]);
+		}
+
+		static object FurnitureList()
+		{
+			return State.FurnitureList.Select(f => (object)M(
+				"id", f[0], "genre", 0, "sub_genre", 0, "genre_param", 0, "category", 0, "sub_category", 0,
+				"category_param", 0, "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
+				"rotate", 1, "overlap", 0, "lug", 0, "height_type", 0, "display_type", 0, "shadow", 0, "data_id", f[0],
+				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
+		}
+
+		static object StageData()
+		{
+			return M("stage_id", 1, "genre", 0, "level", 1, "icon_id", 0, "wall_id", 0, "flame_id", 0,
+				"genre_rate", M("japanese", 1, "european", 1, "china", 1, "other", 1, "drink", 1, "material", 1),
+				"satisfy_max", 100, "satisfy_low", 30, "satisfy_hight", 70, "power_rate", 1, "power_start", 0, "power_num", 0,
+				"npc_num", 1, "npc_rate", 100, "boss_info_num", 0, "boss_info", new object[0],
+				"npc_male_rate", 50, "npc_data_num", 0, "npc_data", new object[0], "taste_data", new object[0]);
+		}
+
+		/// <summary>Composition: each added recipe costs RecipePowerUpCost rich and raises the base
+		/// recipe one level, up to its level_cap (10).</summary>
+		static object RecipePowerUp(Ctx c)
+		{
+			int id = (int)c.Long("base_recipe");
+			if (State.Recipe(id) == null) return c.Fail(0x4100);	// ERROR_COMP_UNKNOWN_RECIPE
+			int added = new[] { "add_recipe00", "add_recipe01", "add_recipe02", "add_recipe03" }.Count(k => c.Long(k) > 0);
+			if (added == 0) return c.Fail(0x4105);	// ERROR_COMP_INVALID_COMBINATION
+			int pre = c.User.RecipeLevel(id);
+			if (pre >= 10) return c.Fail(0x4104);	// ERROR_COMP_MAX_LEVEL
+			long cost = (long)RecipePowerUpCost * added;
+			if (c.User.Rich < cost) return c.Fail(0x4103);	// ERROR_COMP_SHORTAGE_COST
+			long preRich = c.User.Rich;
+			c.User.Rich -= cost;
+			c.User.RecipeLevels[id] = Math.Min(10, pre + added);
+			return M("result", 1, "pre_rich", preRich, "now_rich", c.User.Rich, "recipe_id", id, "pre_level", pre,
+				"now_level", c.User.RecipeLevel(id), "now_exp", 0, "next_exp", 10, "add_num", 0);
+		}
+
+		const int RecipePowerUpCost = 100;
+
+		// --- layout and its save slots
+
+		static object GetLayout(Ctx c)
+		{
+			long uid = c.Long("uid");
+			var owner = uid == 0 || uid == c.User.Uid ? c.User : c.State.ByUid((uint)uid);
+			if (owner == null || owner.Layout == null) return c.Fail(ERROR_LAYOUT_NOT_FOUND);
+			return M("size", owner.Layout.Length, "layout", owner.Layout, "stage_id", owner.StageId);
+		}
+
+		static object PutLayout(Ctx c)
+		{
+			var layout = c.Bytes("layout");
+			if (layout == null) return c.Fail(ERROR_ILLEGAL_PARAM);
+			int size = c.Params.ContainsKey("size") ? (int)c.Long("size") : layout.Length;
+			c.User.Layout = layout.Take(Math.Min(size, layout.Length)).ToArray();
+			return M();
+		}
+
+		static object GetSlots(Ctx c)
+		{
+			long uid = c.Long("uid");
+			var owner = uid == 0 || uid == c.User.Uid ? c.User : c.State.ByUid((uint)uid);
+			if (owner == null) return c.Fail(ERROR_FRIEND_NO_PEER);
+			var list = new object[State.SlotMax];
+			for (int i = 0; i < list.Length; i++)
+			{
+				Slot s;
+				list[i] = owner.Slots.TryGetValue(i, out s)
+					? M("is_layout_data", 1, "layout_name", s.Name, "size", s.Layout.Length, "layout", s.Layout, "stage_id", s.StageId)
+					: M("is_layout_data", 0);
+			}
+			return M("layout_user_use_num", owner.SlotsUnlocked, "layout_data_list", list);
+		}
+
+		static object PutSlot(Ctx c)
+		{
+			int id = (int)c.Long("layout_id");
+			var layout = c.Bytes("layout");
+			if (layout == null || id < 0 || id >= c.User.SlotsUnlocked) return c.Fail(ERROR_ILLEGAL_PARAM);
+			c.User.Slots[id] = new Slot { Name = c.Str("layout_name") ?? "", Layout = layout, StageId = c.User.StageId };
+			return M();
+		}
+
+		static object UnlockSlot(Ctx c)
+		{
+			if (c.User.SlotsUnlocked >= State.SlotMax) return M("status", 2);
+			c.User.SlotsUnlocked++;
+			return M("status", 0);
+		}
+
+		// --- friends
+
+		// The client's list handlers take at most 100 entries.
+		static object[] Users(Ctx c, IEnumerable<uint> uids)
+		{
+			return uids.Select(id => c.State.ByUid(id)).Where(u => u != null).Take(100).Select(u => (object)M(
+				"uid", u.Uid, "user_name", u.Name, "hair_id", 0, "head_id", 0, "body_id", 0, "ate_num", 0,
+				"footprint_time", 0, "time", 0)).ToArray();
+		}
+
+		static object Pending(Ctx c)
+		{
+			var uids = c.State.Users.Where(u => u.Entries.Contains(c.User.Uid)).Select(u => u.Uid).Take(100).ToList();
+			return M("total_num", uids.Count, "list", Users(c, uids));
+		}
+
+		static object Others(Ctx c)
+		{
+			var uids = c.State.Users.Where(u => u != c.User && u.Created).Select(u => u.Uid).Take(100).ToList();
+			return M("total_num", uids.Count, "list", Users(c, uids));
+		}
+
+		/// <summary>op: 0 petition, 1 approve, 2 reject, 3 cancel, 4 release, 5 block, 6 unblock.</summary>
+		static object Friend(Ctx c, int op)
+		{
+			var me = c.User;
+			uint uid = (uint)c.Long("peer_uid");
+			if (uid == me.Uid) return c.Fail(ERROR_FRIEND_ONESELF);
+			var peer = c.State.ByUid(uid);
+			if (peer == null) return c.Fail(ERROR_FRIEND_NO_PEER);
+			switch (op)
+			{
+				case 0:
+					if (me.Friends.Contains(uid)) return c.Fail(ERROR_FRIEND_REGISTERED_USER);
+					if (!me.Entries.Contains(uid)) me.Entries.Add(uid);
+					break;
+				case 1:
+					if (!peer.Entries.Remove(me.Uid)) return c.Fail(ERROR_FRIEND_NO_PEER);
+					if (!me.Friends.Contains(uid)) me.Friends.Add(uid);
+					if (!peer.Friends.Contains(me.Uid)) peer.Friends.Add(me.Uid);
+					break;
+				case 2: peer.Entries.Remove(me.Uid); break;
+				case 3: me.Entries.Remove(uid); break;
+				case 4: me.Friends.Remove(uid); peer.Friends.Remove(me.Uid); break;
+				case 5:
+					me.Friends.Remove(uid); peer.Friends.Remove(me.Uid);
+					if (!me.BlackList.Contains(uid)) me.BlackList.Add(uid);
+					break;
+				case 6: me.BlackList.Remove(uid); break;
+			}
+			return M();
+		}
+
+		// --- items, furniture, expansion: reserve checks and holds, confirm pays and gives
+
+		static object Stacks(Dictionary<int, int> stacks, bool furniture)
+		{
+			var list = stacks.Where(kv => kv.Value > 0).Select(kv => (object)(furniture
+				? M("item_id", kv.Key, "stack", kv.Value, "buy_flag", 1, "get_time", 0)
+				: M("item_id", kv.Key, "stack", kv.Value))).ToArray();
+			return M("total_num", list.Length, "list", list);
+		}
+
+		static object ItemShopReserve(Ctx c)
+		{
+			int id = (int)c.Long("sku_id");
+			var item = State.ItemList.FirstOrDefault(i => i[0] == id);
+			if (item == null) return c.Fail(ERROR_SHOP_NO_ID);
+			if (c.User.Rich < item[1]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			c.User.Reserve = new[] { (int)EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, id, 1, item[1] };
+			return M();
+		}
+
+		static object ItemShopConfirm(Ctx c)
+		{
+			var r = Take(c, EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE);
+			if (r == null) return c.Fail(ERROR_USER_NO_RESERVE);
+			if (c.User.Rich < r[3]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			c.User.Rich -= r[3];
+			Add(c.User.Items, r[1], r[2]);
+			return M();
+		}
+
+		static object UseItemReserve(Ctx c)
+		{
+			int id = (int)c.Long("item_id");
+			int have;
+			if (!c.User.Items.TryGetValue(id, out have) || have <= 0) return c.Fail(ERROR_USER_NO_STOCK);
+			c.User.Reserve = new[] { (int)USE_FINITE_ITEM_RESERVE, id, 1, 0 };
+			return M();
+		}
+
+		static object UseItemConfirm(Ctx c)
+		{
+			var r = Take(c, USE_FINITE_ITEM_RESERVE);
+			if (r == null) return c.Fail(ERROR_USER_NO_RESERVE);
+			Add(c.User.Items, r[1], -1);
+			// The master items have no effect entries.
+			return M("total_num", 0, "list", new object[0]);
+		}
+
+		static object FurnitureReserve(Ctx c)
+		{
+			object v;
+			var ex = c.Params != null && c.Params.TryGetValue("ex_data", out v) ? v as object[] : null;
+			if (ex == null || ex.Length == 0) return c.Fail(ERROR_ILLEGAL_PARAM);
+			long total = 0;
+			int count = 0;
+			var list = new List<object>();
+			var hold = new List<int> { (int)EXCHANGE_FURNITURE_RESERVE, 0, 0, 0 };
+			foreach (Dictionary<object, object> e in ex.OfType<Dictionary<object, object>>())
+			{
+				int id = (int)Convert.ToInt64(e["id"]), num = (int)Convert.ToInt64(e["num"]);
+				var f = State.FurnitureList.FirstOrDefault(x => x[0] == id);
+				if (f == null || num <= 0) return c.Fail(ERROR_SHOP_NO_ID);
+				total += (long)f[1] * num;
+				count += num;
+				hold.Add(id);
+				hold.Add(num);
+				list.Add(M("furniture_id", id, "num", num, "price", f[1], "type", 0));
+			}
+			if (c.User.Rich < total) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			hold[3] = (int)total;
+			c.User.Reserve = hold.ToArray();
+			return M("total_rich", total, "total_jewel", 0, "total_num", count, "list", list.ToArray());
+		}
+
+		static object FurnitureConfirm(Ctx c)
+		{
+			var r = Take(c, EXCHANGE_FURNITURE_RESERVE);
+			if (r == null) return c.Fail(ERROR_USER_NO_RESERVE);
+			if (c.User.Rich < r[3]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			c.User.Rich -= r[3];
+			for (int i = 4; i + 1 < r.Length; i += 2) Add(c.User.Furniture, r[i], r[i + 1]);
+			return M();
+		}
+
+		static object Expansion(Ctx c, bool buy)
+		{
+			int level = (int)c.Long("ex_level");
+			if (level <= c.User.ExpansionLevel || level >= ExpansionPrice.Length) return c.Fail(ERROR_SHOP_EX_LEVEL_OVER);
+			if (c.User.Rich < ExpansionPrice[level]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			if (buy)
+			{
+				c.User.Rich -= ExpansionPrice[level];
+				c.User.ExpansionLevel = level;
+			}
+			return M();
+		}
+
+		static int[] Take(Ctx c, uint reserveCode)
+		{
+			var r = c.User.Reserve;
+			if (r == null || r[0] != (int)reserveCode) return null;
+			c.User.Reserve = null;
+			return r;
+		}
+
+		static void Add(Dictionary<int, int> stacks, int id, int n)
+		{
+			int have;
+			stacks.TryGetValue(id, out have);
+			stacks[id] = have + n;
+			if (stacks[id] <= 0) stacks.Remove(id);
+		}
+	}
+}

@@ -1,0 +1,201 @@
+// Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
+// and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
+// ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its CompCallback reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace IxtaVelServer
+{
+	public static class Router
+	{
+		/// <summary>The client's ReqUrlTable.URL_ID names by their number (0 is NONE): the ENTRY reply
+		/// sends record (number, BaseUrl + name) for each, so every later request names itself by path.</summary>
+		public static readonly string[] UrlIds = {
+			null,
+			"ADD_EVENT", "APPOROVAL_FRIEND_PENDING", "AUTH", "CANCEL_FRIEND_ENTRY", "CERT_REGISTRY_CODE",
+			"CHANGE_OTHER_WALLET", "CHANGE_PP_SECURITY_CODE", "CHANGE_PROFILE_DATA", "CHECK_QUEST_6",
+			"CHECK_SPECIFIED_EXPANSION_LEVEL", "CMP_DOWNLOAD_DATA", "COMMUNICATE", "CREATE_USER_DATA",
+			"DAILYNOTE_WEB", "DELETE_NOTIFY_INFO_DATA", "DRAW_GACHA", "DRAW_GACHA_RESERVE", "END_SKINSHIP",
+			"EXCHANGE_FROM_FURNITURE_CONFIRM", "EXCHANGE_FROM_FURNITURE_RESERVE", "EXCHANGE_FURNITURE_CONFIRM",
+			"EXCHANGE_FURNITURE_RESERVE", "EXCHANGE_ITEM_SHOP_PRODUCT", "GET_ACTIVE_USER_LIST", "GET_BGM_LIST",
+			"GET_BLACK_LIST", "GET_COMPOSITION_INFO", "GET_DL_DATA_INFO", "GET_DL_LIST", "GET_EVENT_LIST",
+			"GET_FINITE_ITEM_LIST", "GET_FOOTPRINT_LIST", "GET_FRIEND_ENTRY_LIST", "GET_FRIEND_LIST",
+			"GET_FRIEND_OF_FRIEND_LIST", "GET_FRIEND_PENDING_LIST", "GET_FURNITURE_LIST", "GET_GACHA_LIST",
+			"GET_GACHA_LOG", "GET_IDOL_EVENT", "GET_IDOL_EVENT_ALL", "GET_IDOL_LIST", "GET_IDOL_NICKNAME",
+			"GET_ITEM_SHOP_PRODUCT_LIST", "GET_JEWEL_SHOP_PRODUCT_LIST", "GET_LAYOUT", "GET_LAYOUT_SAVE_LOAD",
+			"GET_NEW_RECIPE_LIST", "GET_NOTIFY_INFO_DATA", "GET_NOTIFY_INFO_LIST", "GET_NPC_PARAM",
+			"GET_OTHERS_USER_DATA", "GET_POSSESSION_FINITE_ITEM_LIST", "GET_POSSESSION_FURNITURE_LIST",
+			"GET_QUEST_LIST_6", "GET_QUEST_PROGRESS_6", "GET_RANKING_FOR_OUTING_LIST", "GET_RECOMMEND_ITEM",
+			"GET_RECORD_LIST", "GET_SIMPLE_USER_DATA", "GET_STAGE_DATA", "GET_STAGE_QUEST_LIST", "GET_SYSTEM_DATA",
+			"GET_SYSTEM_VERSION", "GET_TELOP_LIST", "GET_TEXTURE_TBL", "GET_USER_DATA", "GET_USER_PRESENT_LIST",
+			"GET_WEB_IDOLTV", "GET_WEB_INVITE", "GET_WEB_LINK", "KIWI_CALLBACK", "NOTIFY_EAT_FOOD",
+			"NOTIFY_RESTAURANT_EVENT", "NOTIFY_STAGE_QUEST_END", "NOTIFY_STAGE_QUEST_START", "OPEN_WEBVIEW",
+			"PETITION_FRIEND_ENTRY", "PURCHASE_APP_STORE_CONFIRM", "PURCHASE_APP_STORE_RESERVE",
+			"PURCHASE_GOOGLE_STORE_CONFIRM", "PURCHASE_GOOGLE_STORE_RESERVE", "PURCHASE_KIWI_STORE_CONFIRM",
+			"PURCHASE_KIWI_STORE_RESERVE", "PURCHASE_SPECIFIED_EXPANSION_LEVEL", "PUT_LAYOUT",
+			"PUT_LAYOUT_SAVE_LOAD", "READ_EVENT", "RECEIVE_USER_PRESENT",
+		};
+
+		// Sizes of the fixed-width strings of the AUTH reply (the client's IxtaVel/NCCONSTANTS.cs).
+		public const int PLUS_PASS_RECEPT_NSIZE = 16;
+		public const int URL_F_CODE_SIZE = 16;
+		public const int LOGIN_KEY_SIZE = 20;
+
+		// NetCore.HTTP_ERROR values the stand-in answers with.
+		public const uint OK = 0;
+		public const uint ERROR_AUTH_LPP_ID = 0x2130;
+		public const uint ERROR_NO_LOGINKEY = 0x1010;
+		public const uint ERROR_CODE_INVALID = 0x3100;
+		public const uint ERROR_STORE_ITUNES_ERROR = 0x208A;
+		public const uint ERROR_STORE_KIWI_NO_RECEIPT_DATA = 0x208B;
+		public const uint ERROR_STORE_GOOGLE_INVALID_RECEIPT = 0x208C;
+
+		public static byte[] Answer(Program server, Request req)
+		{
+			string name = req.Path.TrimStart('/');
+			Console.WriteLine("server: " + name);
+			if (name == "entry.php") return Entry(server);
+			if (name == "COMMUNICATE") return Communicate.Answer(server.State, req);
+			if (name == "AUTH") return Auth(server.State, req);
+			var user = server.State.ByKey(req.Bytes("loginkey"));
+			switch (name)
+			{
+				case "CERT_REGISTRY_CODE":
+					// No registration code is known to the stand-in.
+					return new Bin().U(ERROR_CODE_INVALID).ToArray();
+				case "NOTIFY_RESTAURANT_EVENT":
+					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
+				case "PURCHASE_GOOGLE_STORE_RESERVE":
+				case "PURCHASE_APP_STORE_RESERVE":
+				case "PURCHASE_KIWI_STORE_RESERVE":
+					{
+						if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
+						var b = new Bin().U(OK).Raw(server.State.NewTicket(), 20).Str(req.Str("sku_id") ?? "", 64);
+						if (name == "PURCHASE_KIWI_STORE_RESERVE") b.Str("", 48).U(0);
+						return b.ToArray();
+					}
+				// The stand-in store took no payment, so no receipt verifies.
+				case "PURCHASE_GOOGLE_STORE_CONFIRM":
+					return new Bin().U(ERROR_STORE_GOOGLE_INVALID_RECEIPT).ToArray();
+				case "PURCHASE_KIWI_STORE_CONFIRM":
+					return new Bin().U(ERROR_STORE_KIWI_NO_RECEIPT_DATA).ToArray();
+				case "PURCHASE_APP_STORE_CONFIRM":
+					return new Bin().U(ERROR_STORE_ITUNES_ERROR).ToArray();
+			}
+			return null;
+		}
+
+		/// <summary>dm51.cs: error, record count, records (id, 128-byte URL), agreement_version,
+		/// enable_invite, flags, openurl_version.</summary>
+		static byte[] Entry(Program server)
+		{
+			var b = new Bin().U(OK).U((uint)UrlIds.Length - 1);
+			for (int i = 1; i < UrlIds.Length; i++)
+			{
+				b.U((uint)i).Str(server.BaseUrl + UrlIds[i], 128);
+			}
+			return b.U(0).U(0).U(0).U(0).ToArray();
+		}
+
+		/// <summary>ReqAuth.cs: error, plus_pass, fcode, login key, friend count (0), no reward id.
+		/// mode 1 creates an account; 2 and 3 find it by plus pass and security code.</summary>
+		static byte[] Auth(State state, Request req)
+		{
+			User user;
+			if (req.UInt("mode") == 1)
+			{
+				user = state.CreateUser();
+			}
+			else
+			{
+				user = state.ByPlusPass(req.Str("lpp_id"), req.Str("pswd"));
+				if (user == null) return new Bin().U(ERROR_AUTH_LPP_ID).ToArray();
+			}
+			return new Bin().U(OK)
+				.Str(user.PlusPass, PLUS_PASS_RECEPT_NSIZE + 1)
+				.Str(user.FCode, URL_F_CODE_SIZE + 1)
+				.Raw(user.LoginKey, LOGIN_KEY_SIZE)
+				.U(0)
+				.ToArray();
+		}
+
+		/// <summary>ReqNotifyRestaurantEvent.cs: the action block is five big-endian ints (action,
+		/// recipe, unit, nums, food); the reply is the fixed block, the 50 food counts, and the
+		/// optional tail left out.</summary>
+		static byte[] RestaurantEvent(State state, User user, Request req)
+		{
+			var a = req.Bytes("action") ?? new byte[20];
+			int action = BeInt(a, 0), recipe = BeInt(a, 4), nums = BeInt(a, 12);
+			int cost = 0, rich = 0;
+			int levelOld = user.Level;
+			int recipeLevel = 0;
+			// 0 notify, 1 create (cooking costs the recipe's cost), 2 bonus, 3 login, 4 another bonus.
+			if (action == 1)
+			{
+				var r = State.Recipe(recipe);
+				if (r != null)
+				{
+					cost = r.Cost * Math.Max(1, nums);
+					if (user.Rich < cost) return new Bin().U(0x4001).ToArray();	// ERROR_COOK_SHORTAGE_COST
+					user.Rich -= cost;
+					recipeLevel = user.RecipeLevel(recipe);
+				}
+			}
+			// Eaten food is paid for at the recipe's price.
+			var food = req.Bytes("food");
+			if (food != null)
+			{
+				for (int i = 0; i < 50 && (i + 1) * 4 <= food.Length; i++)
+				{
+					int eaten = BeInt(food, i * 4);
+					var r = State.Recipe(i + 1);
+					if (eaten > 0 && r != null) rich += r.Price * eaten;
+				}
+			}
+			user.Rich += rich;
+			var b = new Bin().I(action).I(cost).I(rich).I(0).I(recipe).I(recipeLevel).I(recipeLevel)
+				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
+			for (int i = 0; i < 50; i++) b.I(0);
+			return b.I(0).I(0).I(0).ToArray();
+		}
+
+		static int BeInt(byte[] b, int at)
+		{
+			if (at + 4 > b.Length) return 0;
+			return (b[at] << 24) | (b[at + 1] << 16) | (b[at + 2] << 8) | b[at + 3];
+		}
+	}
+
+	/// <summary>Big-endian binary reply builder.</summary>
+	public class Bin
+	{
+		readonly MemoryStream m_s = new MemoryStream();
+
+		public Bin U(uint v) { return I((int)v); }
+
+		public Bin I(int v)
+		{
+			m_s.WriteByte((byte)(v >> 24)); m_s.WriteByte((byte)(v >> 16));
+			m_s.WriteByte((byte)(v >> 8)); m_s.WriteByte((byte)v);
+			return this;
+		}
+
+		/// <summary>A NUL-padded UTF-8 field of exactly size bytes.</summary>
+		public Bin Str(string s, int size)
+		{
+			return Raw(Encoding.UTF8.GetBytes(s), size);
+		}
+
+		public Bin Raw(byte[] b, int size)
+		{
+			var f = new byte[size];
+			Array.Copy(b, f, Math.Min(b.Length, size));
+			m_s.Write(f, 0, size);
+			return this;
+		}
+
+		public byte[] ToArray() { return m_s.ToArray(); }
+	}
+}

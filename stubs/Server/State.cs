@@ -1,0 +1,146 @@
+// Part of the stand-in for the game's server (see Program.cs): what it keeps for each user, in
+// memory only, and the plainest master data (ids and numbers, no texts) that lets each job run.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+
+namespace IxtaVelServer
+{
+	public class Recipe
+	{
+		public int Id, Genre, Price, Cost;
+	}
+
+	public class Slot
+	{
+		public string Name;
+		public byte[] Layout;
+		public uint StageId;
+	}
+
+	public class User
+	{
+		public uint Uid;
+		public byte[] LoginKey;
+		public string PlusPass, SecurityCode, FCode;
+		public bool Created;	// CREATE_USER_DATA done
+		public string Name = "";
+		public int BirthMonth, BirthDay;
+		public uint OpenDate;
+		public int Level = 1;
+		public long Exp;
+		public long Rich = 1000;
+		public long Jewel, JewelFree;
+		public int ExpansionLevel;
+		public byte[] Layout;			// PUT_LAYOUT_DATA
+		public uint StageId;
+		public readonly Dictionary<int, Slot> Slots = new Dictionary<int, Slot>();
+		public int SlotsUnlocked = 1;
+		public readonly Dictionary<int, int> Items = new Dictionary<int, int>();		// finite item id -> stack
+		public readonly Dictionary<int, int> Furniture = new Dictionary<int, int>();	// furniture id -> stack
+		public readonly Dictionary<int, int> RecipeLevels = new Dictionary<int, int>();
+		public readonly List<uint> Friends = new List<uint>();
+		public readonly List<uint> BlackList = new List<uint>();
+		public readonly List<uint> Entries = new List<uint>();		// requests this user sent
+		public readonly List<uint> Footprints = new List<uint>();
+		public readonly Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
+		public readonly HashSet<int> ReadEvents = new HashSet<int>();
+		public readonly HashSet<int> ReadInfos = new HashSet<int>();
+		public int PushFlags;
+		public int[] Reserve;			// the pending reserve of a reserve/confirm pair: code, id, num, price
+
+		public int RecipeLevel(int id)
+		{
+			int lv;
+			return RecipeLevels.TryGetValue(id, out lv) ? lv : 1;
+		}
+	}
+
+	public class State
+	{
+		// Master data: the plainest few entries.
+		public static readonly Recipe[] Recipes = {
+			new Recipe { Id = 1, Genre = 0, Price = 10, Cost = 5 },
+			new Recipe { Id = 2, Genre = 1, Price = 20, Cost = 10 },
+			new Recipe { Id = 3, Genre = 2, Price = 30, Cost = 15 },
+		};
+		// furniture id, price in rich, width, depth
+		public static readonly int[][] FurnitureList = {
+			new[] { 1, 100, 1, 1 },
+			new[] { 2, 200, 1, 1 },
+			new[] { 3, 300, 2, 1 },
+		};
+		// finite item id, price in rich
+		public static readonly int[][] ItemList = {
+			new[] { 1, 100 },
+			new[] { 2, 300 },
+		};
+		public static readonly int[] IdolIds = { 1, 2, 3 };
+		public const int SlotMax = 5;
+
+		readonly Dictionary<string, User> m_byKey = new Dictionary<string, User>();
+		readonly List<User> m_users = new List<User>();
+		readonly RandomNumberGenerator m_rng = RandomNumberGenerator.Create();
+		uint m_nextUid = 100001;
+
+		public static Recipe Recipe(int id)
+		{
+			foreach (var r in Recipes) if (r.Id == id) return r;
+			return null;
+		}
+
+		public IList<User> Users { get { return m_users; } }
+
+		public User CreateUser()
+		{
+			var u = new User {
+				Uid = m_nextUid++,
+				LoginKey = NewTicket(),
+				SecurityCode = "0000",
+				OpenDate = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+			};
+			u.PlusPass = "P" + u.Uid;
+			u.FCode = "F" + u.Uid;
+			m_byKey[Hex(u.LoginKey)] = u;
+			m_users.Add(u);
+			return u;
+		}
+
+		public User ByKey(byte[] key)
+		{
+			User u;
+			return key != null && m_byKey.TryGetValue(Hex(key), out u) ? u : null;
+		}
+
+		public User ByUid(uint uid)
+		{
+			foreach (var u in m_users) if (u.Uid == uid) return u;
+			return null;
+		}
+
+		/// <summary>Carry-over and login find the account by plus pass and security code (leading
+		/// zeros aside, as UserData.ConvertSecurityCode pads it); a code is not checked when none is sent.</summary>
+		public User ByPlusPass(string plusPass, string code)
+		{
+			foreach (var u in m_users)
+			{
+				if (u.PlusPass == plusPass && (string.IsNullOrEmpty(code) || code.TrimStart('0') == u.SecurityCode.TrimStart('0'))) return u;
+			}
+			return null;
+		}
+
+		public byte[] NewTicket()
+		{
+			var b = new byte[20];
+			m_rng.GetBytes(b);
+			// Keep it printable: the client also handles login keys as ASCII text.
+			for (int i = 0; i < b.Length; i++) b[i] = (byte)('a' + b[i] % 26);
+			return b;
+		}
+
+		static string Hex(byte[] b)
+		{
+			return BitConverter.ToString(b);
+		}
+	}
+}

@@ -1,0 +1,96 @@
+// Stand-in for the Unity engine (UnityEngine): blank placeholders for the prefabs and scene objects
+// that are not here. A GameObject marked m_placeholder (Resources.Load of a path with no file,
+// Player.Placeholder, and every child, copy or field object made from one) makes a missing
+// component on GetComponent/GetComponentInChildren, a missing child on Find/FindChild, and fills
+// the null serialized fields (public or [SerializeField]) of a component added to it: a
+// GameObject/Component field gets a child placeholder named after the field, an array or List an
+// empty one, a string "", a [Serializable] class a new instance - as Unity fills a prefab's fields.
+using System;
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	static class Placeholder
+	{
+		/// Field objects are made this many levels deep at most (fields of field objects...).
+		const int MaxFillDepth = 3;
+
+		internal static Transform MakeChild(Transform parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_placeholder = true;
+			go.m_fillDepth = parent.m_gameObject.m_fillDepth;
+			go.m_transform.m_parent = parent;
+			parent.m_children.Add(go.m_transform);
+			return go.m_transform;
+		}
+
+		/// The concrete component type to add for a requested one (null when there is none).
+		internal static Type Concrete(Type t)
+		{
+			if (t == null || !typeof(Component).IsAssignableFrom(t)) return null;
+			if (t == typeof(Renderer)) return typeof(MeshRenderer);
+			if (t == typeof(Collider)) return typeof(BoxCollider);
+			if (t.IsAbstract || t.IsInterface || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(Transform)) return null;
+			return t;
+		}
+
+		internal static Component AddFor(GameObject go, Type type)
+		{
+			Type t = Concrete(type);
+			return t == null ? null : go.AddComponent(t);
+		}
+
+		internal static Type FindType(string name)
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type[] types;
+				try { types = a.GetTypes(); }
+				catch (ReflectionTypeLoadException ex) { types = ex.Types; }
+				foreach (Type t in types)
+					if (t != null && t.Name == name && typeof(Component).IsAssignableFrom(t)) return t;
+			}
+			return null;
+		}
+
+		internal static void Fill(Component c)
+		{
+			GameObject go = c.m_gameObject;
+			for (Type t = c.GetType(); t != null && t.Namespace != "UnityEngine"; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Clone.IsSerialized(f)) continue;
+					object v = f.GetValue(c);
+					Type ft = f.FieldType;
+					if (typeof(Object).IsAssignableFrom(ft))
+					{
+						if (!Object.IsNull((Object)v) || go.m_fillDepth >= MaxFillDepth) continue;
+						if (ft != typeof(GameObject) && Concrete(ft) == null && ft != typeof(Transform)) continue;
+						bool existed = (object)FindDirect(go.m_transform, f.Name) != null;
+						Transform child = go.m_transform.Find(f.Name);
+						if (!existed) child.m_gameObject.m_fillDepth = go.m_fillDepth + 1;
+						if (ft == typeof(GameObject)) f.SetValue(c, child.m_gameObject);
+						else f.SetValue(c, child.m_gameObject.GetComponent(ft));
+					}
+					else if (v != null) continue;
+					else if (ft == typeof(string)) f.SetValue(c, "");
+					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (typeof(IList).IsAssignableFrom(ft) && ft.IsGenericType && !ft.IsAbstract) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(ft))
+					{
+						try { f.SetValue(c, Activator.CreateInstance(ft, true)); }
+						catch (Exception) { }
+					}
+				}
+		}
+
+		static Transform FindDirect(Transform t, string name)
+		{
+			foreach (Transform c in t.m_children)
+				if (c.m_gameObject.name == name && !c.m_destroyed) return c;
+			return null;
+		}
+	}
+}

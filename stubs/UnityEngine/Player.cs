@@ -1,0 +1,522 @@
+// Stand-in for the Unity engine (UnityEngine): Player, the frame loop that Unity's player runs.
+// The host program, the start and the tests drive it:
+//
+//   public static class Player {
+//     public static string ResourcesRoot {get;set;}   // folder Resources.Load reads; default: found by walking up
+//                                                     // from the AppDomain base dir to 001_IxtaVel/Resources
+//     public static void RegisterScene(string name, System.Action build); // build creates the scene's root objects
+//     public static void LoadScene(string name);      // what Application.LoadLevel does: destroys the roots, runs
+//                                                     // build, Awake/OnEnable now, OnLevelWasLoaded, Start before next Update
+//     public static void Frame();                     // one frame: Start pending, FixedUpdate, Update, Invoke timers,
+//                                                     // coroutines, LateUpdate, end-of-frame coroutines, destroys,
+//                                                     // a requested LoadLevel, then Time += 1/30 s
+//     public static void Frames(int n);
+//     public static void Reset();                     // forgets all objects (they read as destroyed), scenes, time
+//     public static IEnumerable<GameObject> Roots {get;}
+//     public static System.Action<string> Log;        // where Debug.Log goes (default Console.WriteLine)
+//     public static System.Exception LastException {get;}  // the last exception a message or coroutine threw
+//                                                     // (logged through Log and swallowed, as Unity does)
+//     public static bool QuitRequested {get;}         // Application.Quit was called
+//     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
+//     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
+//     public static bool IsPlaceholder(GameObject go);
+//   }
+//
+// Input is simulated through Input.SimulateTouch / Input.SimulateTap (Input.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Player
+	{
+		internal const float TimeStep = 1f / 30f;
+
+		static readonly List<GameObject> s_all = new List<GameObject>();
+		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+		static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
+		static List<Component> s_deferred = new List<Component>();
+		static bool s_building;
+		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
+		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
+		static readonly List<string> s_sceneOrder = new List<string>();
+		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+		static string s_pendingLoad;
+		static AsyncOperation s_pendingOp;
+		static string s_resourcesRoot;
+
+		internal static string s_loadedLevelName = "";
+
+		public static Action<string> Log = Console.WriteLine;
+		public static Exception LastException { get; private set; }
+		public static bool QuitRequested { get; internal set; }
+
+		sealed class InvokeEntry
+		{
+			internal MonoBehaviour owner;
+			internal string method;
+			internal float at;
+			internal float repeat;
+		}
+
+		public static string ResourcesRoot
+		{
+			get
+			{
+				if (s_resourcesRoot == null)
+				{
+					for (DirectoryInfo d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); d != null; d = d.Parent)
+					{
+						string p = Path.Combine(Path.Combine(d.FullName, "001_IxtaVel"), "Resources");
+						if (Directory.Exists(p)) { s_resourcesRoot = p; break; }
+					}
+				}
+				return s_resourcesRoot;
+			}
+			set { s_resourcesRoot = value; }
+		}
+
+		public static IEnumerable<GameObject> Roots
+		{
+			get { return s_all.Where(g => !g.m_destroyed && (object)g.m_transform.m_parent == null && !g.m_asset).ToList(); }
+		}
+
+		public static void RegisterScene(string name, Action build)
+		{
+			if (!s_scenes.ContainsKey(name)) s_sceneOrder.Add(name);
+			s_scenes[name] = build;
+		}
+
+		public static void LoadScene(string name)
+		{
+			Action build;
+			if (name == null || !s_scenes.TryGetValue(name, out build))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			foreach (GameObject root in Roots) DestroyNow(root);
+			s_loadedLevelName = name;
+			s_building = true;
+			try
+			{
+				build();
+			}
+			finally
+			{
+				s_building = false;
+			}
+			List<Component> built = s_deferred;
+			s_deferred = new List<Component>();
+			foreach (Component c in built)
+				if (!c.m_destroyed && c.m_gameObject.activeInHierarchy) Wake(c);
+			int index = s_sceneOrder.IndexOf(name);
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (Active(mb) && mb.m_awoken) CallWithArg(mb, "OnLevelWasLoaded", index);
+		}
+
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++) Frame();
+		}
+
+		public static void Frame()
+		{
+			Input.BeginFrame();
+			RunStarts();
+			CallAll("FixedUpdate");
+			CallAll("Update");
+			RunInvokes();
+			Routine.Step(false);
+			CallAll("LateUpdate");
+			Routine.Step(true);
+			RunDestroys();
+			if (s_pendingLoad != null)
+			{
+				string name = s_pendingLoad;
+				AsyncOperation op = s_pendingOp;
+				s_pendingLoad = null;
+				s_pendingOp = null;
+				LoadScene(name);
+				if (op != null) op.m_done = true;
+			}
+			Time.s_frameCount++;
+			Time.s_time += TimeStep;
+		}
+
+		public static void Reset()
+		{
+			foreach (GameObject go in s_all)
+			{
+				go.m_destroyed = true;
+				foreach (Component c in go.m_components) c.m_destroyed = true;
+			}
+			s_all.Clear();
+			s_behaviours.Clear();
+			s_pendingStart.Clear();
+			s_deferred.Clear();
+			s_building = false;
+			s_destroyQueue.Clear();
+			s_invokes.Clear();
+			Routine.s_all.Clear();
+			s_scenes.Clear();
+			s_sceneOrder.Clear();
+			s_pendingLoad = null;
+			s_pendingOp = null;
+			s_loadedLevelName = "";
+			Time.s_time = 0f;
+			Time.s_frameCount = 0;
+			Resources.ClearCache();
+			PlayerPrefs.Forget();
+			Input.ResetState();
+			Random.Seed(0);
+			LastException = null;
+			QuitRequested = false;
+		}
+
+		public static void Pause(bool paused)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (Active(mb) && mb.m_awoken) CallWithArg(mb, "OnApplicationPause", paused);
+		}
+
+		public static GameObject Placeholder(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.m_placeholder = true;
+			return go;
+		}
+
+		public static bool IsPlaceholder(GameObject go) { return (object)go != null && go.m_placeholder; }
+
+		// ---- engine side ----
+
+		internal static int ResumeFrame { get { return Time.s_frameCount + 1; } }
+
+		internal static bool IsLoadingLevel { get { return s_pendingLoad != null; } }
+
+		internal static void RequestLoad(string name, AsyncOperation op)
+		{
+			if (!s_scenes.ContainsKey(name))
+			{
+				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+				return;
+			}
+			s_pendingLoad = name;
+			s_pendingOp = op;
+		}
+
+		internal static string SceneName(int index)
+		{
+			return index >= 0 && index < s_sceneOrder.Count ? s_sceneOrder[index] : null;
+		}
+
+		internal static int SceneIndex(string name) { return s_sceneOrder.IndexOf(name); }
+
+		internal static void Report(Exception ex)
+		{
+			LastException = ex;
+			Log?.Invoke(ex.GetType().FullName + ": " + ex.Message + "\n" + ex.StackTrace);
+		}
+
+		internal static void Quit()
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (Active(mb) && mb.m_awoken) Messages.Invoke(mb, "OnApplicationQuit");
+			PlayerPrefs.Save();
+			QuitRequested = true;
+		}
+
+		static bool Active(Behaviour b)
+		{
+			return !b.m_destroyed && b.enabled && b.m_gameObject.activeInHierarchy;
+		}
+
+		static void CallAll(string message)
+		{
+			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+				if (mb.m_started && Active(mb)) Messages.Invoke(mb, message);
+		}
+
+		static void CallWithArg(MonoBehaviour mb, string message, object arg)
+		{
+			System.Reflection.MethodInfo m = Messages.Find(mb.GetType(), message, 1);
+			if (m != null) Messages.Run(mb, m, new object[] { arg });
+			else Messages.Invoke(mb, message);
+		}
+
+		static void RunStarts()
+		{
+			for (int pass = 0; pass < 16 && s_pendingStart.Count > 0; pass++)
+			{
+				bool any = false;
+				foreach (MonoBehaviour mb in s_pendingStart.ToArray())
+				{
+					if (mb.m_destroyed || mb.m_started) { s_pendingStart.Remove(mb); continue; }
+					if (!Active(mb)) continue;
+					mb.m_started = true;
+					s_pendingStart.Remove(mb);
+					any = true;
+					Messages.Invoke(mb, "Start");
+				}
+				if (!any) break;
+			}
+		}
+
+		internal static void Register(GameObject go) { s_all.Add(go); }
+
+		/// A component joined a GameObject (AddComponent or Instantiate).
+		internal static void Attached(Component c)
+		{
+			MonoBehaviour mb = c as MonoBehaviour;
+			if ((object)mb != null) s_behaviours.Add(mb);
+		}
+
+		internal static Component AddComponent(GameObject go, Type type)
+		{
+			if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
+			{
+				Debug.LogError("AddComponent asking for invalid type " + (type == null ? "null" : type.Name));
+				return null;
+			}
+			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				{
+					if (req == null || Has(go, req)) continue;
+					Type concrete = UnityEngine.Placeholder.Concrete(req);
+					if (concrete != null) AddComponent(go, concrete);
+				}
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.m_gameObject = go;
+			go.m_components.Add(c);
+			Attached(c);
+			if (go.m_placeholder) UnityEngine.Placeholder.Fill(c);
+			if (s_building) s_deferred.Add(c);
+			else if (go.activeInHierarchy) Wake(c);
+			return c;
+		}
+
+		static bool Has(GameObject go, Type type)
+		{
+			foreach (Component c in go.m_components)
+				if (type.IsInstanceOfType(c) && !c.m_destroyed) return true;
+			return false;
+		}
+
+		/// Awake (once), OnEnable when enabled, and Start queued for the next frame.
+		static void Wake(Component c)
+		{
+			if (!c.m_awoken)
+			{
+				c.m_awoken = true;
+				if (c is MonoBehaviour) Messages.Invoke(c, "Awake");
+				ParticleSystem ps = c as ParticleSystem;
+				if ((object)ps != null && ps.playOnAwake) ps.Play();
+			}
+			Behaviour b = c as Behaviour;
+			if ((object)b != null && b is MonoBehaviour && Active(b))
+			{
+				Messages.Invoke(b, "OnEnable");
+				if (!b.m_started && !s_pendingStart.Contains((MonoBehaviour)b)) s_pendingStart.Add((MonoBehaviour)b);
+			}
+		}
+
+		/// Wakes the components of a new tree (Instantiate) that is active in the scene.
+		internal static void WakeTree(GameObject root)
+		{
+			if (s_building)
+			{
+				foreach (Component c in TreeComponents(root, false)) s_deferred.Add(c);
+				return;
+			}
+			if (!root.activeInHierarchy) return;
+			foreach (Component c in TreeComponents(root, false))
+				if (!c.m_destroyed && c.m_gameObject.activeInHierarchy) Wake(c);
+		}
+
+		/// The components of the tree; without inactive subtrees unless includeInactive.
+		static List<Component> TreeComponents(GameObject root, bool includeInactive)
+		{
+			List<Component> list = new List<Component>();
+			Collect(root, includeInactive, list);
+			return list;
+		}
+
+		static void Collect(GameObject go, bool includeInactive, List<Component> list)
+		{
+			if (!includeInactive && !go.m_activeSelf) return;
+			list.AddRange(go.m_components);
+			foreach (Transform t in go.m_transform.m_children.ToArray()) Collect(t.m_gameObject, includeInactive, list);
+		}
+
+		/// The object's activeInHierarchy may have changed (SetActive, parent set): OnEnable/OnDisable.
+		internal static void ActiveChanged(GameObject go, bool was)
+		{
+			bool now = go.activeInHierarchy;
+			if (was == now || s_building) return;
+			foreach (Component c in TreeComponents(go, false))
+			{
+				if (c.m_destroyed) continue;
+				if (now) Wake(c);
+				else if (c.m_awoken)
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if ((object)mb == null) continue;
+					if (mb.enabled) Messages.Invoke(mb, "OnDisable");
+					Routine.Stop(mb, null);
+				}
+			}
+		}
+
+		internal static void EnabledChanged(Behaviour b)
+		{
+			if (!b.m_awoken || !(b is MonoBehaviour) || !b.m_gameObject.activeInHierarchy) return;
+			if (b.enabled)
+			{
+				Messages.Invoke(b, "OnEnable");
+				if (!b.m_started && !s_pendingStart.Contains((MonoBehaviour)b)) s_pendingStart.Add((MonoBehaviour)b);
+			}
+			else Messages.Invoke(b, "OnDisable");
+		}
+
+		internal static void QueueDestroy(Object obj, float t)
+		{
+			s_destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.s_time + t));
+		}
+
+		static void RunDestroys()
+		{
+			foreach (KeyValuePair<Object, float> p in s_destroyQueue.ToArray())
+			{
+				if (p.Value > Time.s_time + TimeStep * 0.5f) continue;
+				s_destroyQueue.Remove(p);
+				if (!Object.IsNull(p.Key)) DestroyNow(p.Key);
+			}
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			GameObject go = obj as GameObject;
+			Component c = obj as Component;
+			if ((object)go != null) DestroyTree(go);
+			else if (c is Transform) DestroyTree(c.m_gameObject);
+			else if ((object)c != null) DestroyComponent(c);
+			else obj.m_destroyed = true;
+		}
+
+		static void DestroyTree(GameObject go)
+		{
+			if (go.m_destroyed) return;
+			bool active = go.activeInHierarchy;
+			foreach (Component c in go.m_components.ToArray())
+				if (!(c is Transform)) DestroyComponent(c, active);
+			foreach (Transform t in go.m_transform.m_children.ToArray()) DestroyTree(t.m_gameObject);
+			Transform parent = go.m_transform.m_parent;
+			if ((object)parent != null) parent.m_children.Remove(go.m_transform);
+			go.m_transform.m_destroyed = true;
+			go.m_destroyed = true;
+			s_all.Remove(go);
+		}
+
+		static void DestroyComponent(Component c) { DestroyComponent(c, c.m_gameObject.activeInHierarchy); }
+
+		static void DestroyComponent(Component c, bool active)
+		{
+			if (c.m_destroyed) return;
+			MonoBehaviour mb = c as MonoBehaviour;
+			if ((object)mb != null && mb.m_awoken)
+			{
+				if (active && mb.enabled) Messages.Invoke(mb, "OnDisable");
+				Messages.Invoke(mb, "OnDestroy");
+			}
+			c.m_gameObject.m_components.Remove(c);
+			c.m_destroyed = true;
+			if ((object)mb != null)
+			{
+				s_behaviours.Remove(mb);
+				s_pendingStart.Remove(mb);
+				s_invokes.RemoveAll(e => (object)e.owner == mb);
+			}
+		}
+
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		{
+			s_invokes.Add(new InvokeEntry { owner = mb, method = method, at = Time.s_time + time, repeat = repeat });
+		}
+
+		internal static void CancelInvoke(MonoBehaviour mb, string method)
+		{
+			s_invokes.RemoveAll(e => (object)e.owner == mb && (method == null || e.method == method));
+		}
+
+		internal static bool IsInvoking(MonoBehaviour mb, string method)
+		{
+			return s_invokes.Any(e => (object)e.owner == mb && e.method == method);
+		}
+
+		static void RunInvokes()
+		{
+			foreach (InvokeEntry e in s_invokes.ToArray())
+			{
+				if (!s_invokes.Contains(e)) continue;
+				if (Object.IsNull(e.owner)) { s_invokes.Remove(e); continue; }
+				if (e.at > Time.s_time + TimeStep * 0.5f) continue;
+				if (e.repeat > 0f) e.at += e.repeat;
+				else s_invokes.Remove(e);
+				Messages.Call(e.owner, e.method, null, true);
+			}
+		}
+
+		/// GameObject.Find: the first active object by name, or by path when the name has '/'.
+		internal static GameObject FindObject(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			bool rootOnly = name[0] == '/';
+			string path = name.TrimStart('/');
+			int slash = path.IndexOf('/');
+			string first = slash < 0 ? path : path.Substring(0, slash);
+			string rest = slash < 0 ? null : path.Substring(slash + 1);
+			foreach (GameObject root in Roots)
+			{
+				GameObject found = FindIn(root, first, rest, rootOnly);
+				if ((object)found != null) return found;
+			}
+			return null;
+		}
+
+		static GameObject FindIn(GameObject go, string first, string rest, bool rootOnly)
+		{
+			if (!go.m_activeSelf) return null;
+			if (go.name == first)
+			{
+				if (rest == null) return go;
+				Transform t = go.m_transform.Find(rest);
+				if ((object)t != null && t.m_gameObject.activeInHierarchy) return t.m_gameObject;
+			}
+			if (rootOnly) return null;
+			foreach (Transform c in go.m_transform.m_children.ToArray())
+			{
+				GameObject found = FindIn(c.m_gameObject, first, rest, false);
+				if ((object)found != null) return found;
+			}
+			return null;
+		}
+
+		/// Every live scene object, depth first from the roots (Camera.main and the like).
+		internal static IEnumerable<GameObject> AllActive()
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (GameObject root in Roots) AddActive(root, list);
+			return list;
+		}
+
+		static void AddActive(GameObject go, List<GameObject> list)
+		{
+			if (!go.m_activeSelf) return;
+			list.Add(go);
+			foreach (Transform t in go.m_transform.m_children) AddActive(t.m_gameObject, list);
+		}
+	}
+}

@@ -1,0 +1,288 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The jewel purchase and the receipt confirm, run by the game's JewelPurchase and JewelConfirm
+	/// in the frame loop against the billing stand-in and a listener on 127.0.0.1 that answers the
+	/// store requests in the binary layouts the Req classes read.
+	/// </summary>
+	[Collection("Player")]
+	public class PurchaseTests : IDisposable
+	{
+		const string PREFIX = "jp.garvetra.tokimekirestaurant.";
+		static readonly byte[] TICKET = Bytes(20, 1);
+
+		readonly HttpListener m_listener = new HttpListener();
+		readonly string m_base;
+		readonly Dictionary<string, int> m_hits = new Dictionary<string, int>();
+		readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "ixtavel-purchase-" + Guid.NewGuid().ToString("N"));
+
+		public PurchaseTests()
+		{
+			Directory.CreateDirectory(m_dataDir);
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_dataDir);
+			Player.Reset();
+
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			m_base = "http://127.0.0.1:" + port + "/";
+			m_listener.Prefixes.Add(m_base);
+			m_listener.Start();
+			new Thread(Serve) { IsBackground = true }.Start();
+
+			ReqUrlTable.Update(ReqUrlTable.URL_ID.PURCHASE_GOOGLE_STORE_RESERVE, m_base + "reserve");
+			ReqUrlTable.Update(ReqUrlTable.URL_ID.PURCHASE_GOOGLE_STORE_CONFIRM, m_base + "confirm");
+			ReqUrlTable.Update(ReqUrlTable.URL_ID.COMMUNICATE, m_base + "communicate");
+
+			global::UserData.Initialize();
+			global::UserData.SetLoginKey(new byte[20]);
+			global::UserData.SetSimpleUserData(new SimpleUserData { wallet_type = (uint)OTHER_WALLET_TYPE.GOOGLE });
+			CommunicateManager.Initialize();
+			Player.Placeholder("HUDCamera");
+		}
+
+		public void Dispose()
+		{
+			m_listener.Close();
+			Player.Reset();
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
+			try { Directory.Delete(m_dataDir, true); } catch (IOException) { }
+		}
+
+		[Fact]
+		public void PurchaseOfAShownProductIsReservedRefusedByTheStoreAndReported()
+		{
+			JewelWork.SetProductList(new JewelShopProductList {
+				total_num = 1,
+				list = new[] { new JewelShopProductData { id = 7, price = 120 } },
+			});
+			JewelShopProductData product = JewelWork.GetProductList()[0];
+			new GameObject("JewelConfirm").AddComponent<JewelConfirm>();
+			JewelPurchase purchase = new GameObject("JewelPurchase").AddComponent<JewelPurchase>();
+			Player.Frame();
+
+			purchase.StartPurchase((int)product.id, null);
+			Assert.True(purchase.IsBusy());
+			RunUntil(() => Step(purchase) == "WAIT_DLG");
+
+			// reserved at the server, then the store answered unpaid: the game's error dialog is up
+			Assert.Equal(1, Hits("reserve"));
+			Assert.Equal(0, Hits("confirm"));
+			Assert.Contains("StartPurchase " + PREFIX + "sku" + product.id, InAppBillingManager.Instance.GetLog());
+
+			// OK on the dialog sends the error report through the confirm request and ends the run
+			Invoke(purchase, "ErrorDialogHandler", null, UI_EVENT.TAP_OK, null);
+			RunUntil(() => !purchase.IsBusy());
+			Assert.Equal(1, Hits("confirm"));
+			Assert.Equal("IDLE", Step(purchase));
+			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
+		}
+
+		[Fact]
+		public void PaidPurchaseIsStoredConsumedThenConfirmedByTheServer()
+		{
+			JewelWork.SetProductList(new JewelShopProductList {
+				total_num = 1,
+				list = new[] { new JewelShopProductData { id = 7, price = 120 } },
+			});
+			new GameObject("JewelConfirm").AddComponent<JewelConfirm>();
+			JewelPurchase purchase = new GameObject("JewelPurchase").AddComponent<JewelPurchase>();
+			Player.Frame();
+
+			InAppBillingManager.SetPurchaseForTest("sig", "receipt");
+			purchase.StartPurchase(7, null);
+			RunUntil(() => Hits("confirm") == 1 && !JewelWork.ExistsGooglePurchaseInfo());
+
+			// the receipt was kept until the server confirmed it, and the store purchase consumed
+			Assert.Equal(0, InAppBillingManager.Instance.GetPurchaseListNum());
+			Assert.Equal(1, Hits("reserve"));
+		}
+
+		[Fact]
+		public void StoredReceiptIsFoundAndConfirmedAtTheNextStart()
+		{
+			byte[] signature = Encoding.ASCII.GetBytes("sig");
+			byte[] receipt = Encoding.ASCII.GetBytes(Convert.ToBase64String(Encoding.ASCII.GetBytes("receipt")));
+			Assert.True(JewelWork.SaveGooglePurchaseInfo(new PurchaseGoogleStoreReceiptData(Bytes(20, 50), signature, receipt), 120));
+
+			JewelConfirm confirm = new GameObject("JewelConfirm").AddComponent<JewelConfirm>();
+			Player.Frame();
+
+			// as the title does at its start
+			Assert.True(confirm.CheckReceipt());
+			Assert.True(confirm.StartConfirm(false));
+			Assert.True(confirm.IsBusy);
+
+			// OK on "an unregistered purchase is left": restore reserves a new ticket, then confirm
+			Invoke(confirm, "DefaultDialogHandler", null, UI_EVENT.TAP_OK, StepValue(confirm, "RESERVE_RESTORE"));
+			RunUntil(() => confirm.IsConfirmed && (Step(confirm) == "DLG" || confirm.IsFinished));
+
+			Assert.Equal(1, Hits("reserve"));
+			Assert.Equal(1, Hits("confirm"));
+			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
+		}
+
+		[Fact]
+		public void ReceiptIsStoredXorEncryptedAndReadBackWithItsPrice()
+		{
+			byte[] signature = Encoding.ASCII.GetBytes("signature");
+			byte[] receipt = Encoding.ASCII.GetBytes("receipt-data");
+			PurchaseGoogleStoreReceiptData data = new PurchaseGoogleStoreReceiptData(TICKET, signature, receipt);
+			Assert.True(JewelWork.SaveGooglePurchaseInfo(data, 480));
+
+			// the file holds the pack and the price XORed by StringCRC.Encrypt, which undoes itself
+			byte[] file = File.ReadAllBytes(FileUtil.GetFullPath("JewelBillingInfo"));
+			byte[] plain = JewelWork.LoadBillingInfo();
+			Assert.Equal(data.getPackData().Length + 4, plain.Length);
+			Assert.NotEqual(plain, file);
+			byte[] again = (byte[])plain.Clone();
+			StringCRC.Encrypt(ref again, "key");
+			StringCRC.Encrypt(ref again, "key");
+			Assert.Equal(plain, again);
+
+			uint price;
+			PurchaseGoogleStoreReceiptData parsed = JewelWork.ParseGooglePurchaseDataPack(plain, out price);
+			Assert.Equal(480u, price);
+			Assert.Equal(data.getPackData(), parsed.getPackData());
+
+			byte[] sig, rec;
+			JewelWork.ParseGoogleStoreRestoreDataPack(plain, out sig, out rec, out price);
+			Assert.Equal(signature, sig);
+			Assert.Equal(receipt, rec);
+			Assert.Equal(480u, price);
+
+			JewelWork.RemoveBillingInfo();
+			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
+			Assert.Null(JewelWork.LoadBillingInfo());
+		}
+
+		[Fact]
+		public void CutPackParsesToNothingAndProductListKeepsTheFirstOfAnId()
+		{
+			uint price;
+			Assert.Null(JewelWork.ParseGooglePurchaseDataPack(new byte[10], out price));
+			Assert.Equal(0u, price);
+
+			JewelWork.SetProductList(new JewelShopProductList {
+				total_num = 2,
+				list = new[] {
+					new JewelShopProductData { id = 3, price = 100 },
+					new JewelShopProductData { id = 3, price = 500 },
+				},
+			});
+			Assert.Equal(1, JewelWork.GetNum());
+			Assert.Equal(100u, JewelWork.GetProduct(3).price);
+			Assert.Null(JewelWork.GetProduct(4));
+
+			JewelWork.SetProductList(null);
+			Assert.Null(JewelWork.GetProductList());
+		}
+
+		[Fact]
+		public void WebPageClosedFromItsOwnLinkReportsCloseFromHtml()
+		{
+			Player.Placeholder("SoundPlayer");
+			WebViewBehaviour view = new GameObject("WebView").AddComponent<WebViewBehaviour>();
+			Player.Frame();
+
+			uint? code = null;
+			view.OpenURL("https://login.example/terms/top.php", ret => code = ret);
+			for (int i = 0; i < 5 && code == null; i++) {
+				Player.Frame();
+			}
+			Assert.Equal((uint)WebViewBehaviour.STATUS.CLOSE_FROM_HTML, code);
+			Assert.Contains("https://login.example/terms/top.php", WebViewKiwi.ShownUrls);
+		}
+
+		void Serve()
+		{
+			while (m_listener.IsListening) {
+				HttpListenerContext ctx;
+				try {
+					ctx = m_listener.GetContext();
+				} catch (Exception) {
+					return;
+				}
+				string path = ctx.Request.Url.AbsolutePath.Trim('/');
+				lock (m_hits) {
+					int n;
+					m_hits.TryGetValue(path, out n);
+					m_hits[path] = n + 1;
+				}
+				byte[] body;
+				if (path == "reserve") {
+					// error 0, a 20-byte ticket, a 64-byte NUL-padded store product id
+					body = new byte[4 + 20 + 64];
+					Array.Copy(TICKET, 0, body, 4, 20);
+					byte[] sku = Encoding.ASCII.GetBytes("sku7");
+					Array.Copy(sku, 0, body, 24, sku.Length);
+				} else if (path == "confirm") {
+					// error 0 and a 48-byte name
+					body = new byte[4 + 48];
+				} else {
+					ctx.Response.StatusCode = 503;
+					body = new byte[0];
+				}
+				ctx.Response.ContentLength64 = body.Length;
+				ctx.Response.OutputStream.Write(body, 0, body.Length);
+				ctx.Response.Close();
+			}
+		}
+
+		int Hits(string path)
+		{
+			lock (m_hits) {
+				int n;
+				m_hits.TryGetValue(path, out n);
+				return n;
+			}
+		}
+
+		static void RunUntil(Func<bool> done)
+		{
+			DateTime until = DateTime.UtcNow.AddSeconds(30);
+			while (!done()) {
+				Assert.True(DateTime.UtcNow < until, "timed out");
+				Player.Frame();
+				Thread.Sleep(5);
+			}
+		}
+
+		static string Step(object machine)
+		{
+			return machine.GetType().GetField("m_eStep", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(machine).ToString();
+		}
+
+		static object StepValue(object machine, string name)
+		{
+			return Enum.Parse(machine.GetType().GetNestedType("STEP", BindingFlags.NonPublic), name);
+		}
+
+		// a tap on the dialog the machine opened, delivered to the handler it gave the dialog
+		static void Invoke(object machine, string handler, params object[] args)
+		{
+			machine.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(machine, args);
+		}
+
+		static byte[] Bytes(int length, int first)
+		{
+			byte[] bytes = new byte[length];
+			for (int i = 0; i < length; i++) {
+				bytes[i] = (byte)(first + i);
+			}
+			return bytes;
+		}
+	}
+}
