@@ -229,7 +229,7 @@ internal class SkinshipHeavenSequence : SkinshipSequence
 		foreach (TouchField touchField in touchFields)
 		{
 			touchField.SetResult(SkinshipDefinition.TouchResult.Succeed);
-			touchField.SetTouchMethod(multi: false);
+			touchField.SetTouchMethod(queryFromIcon: false);
 			touchField.SetTouchable(touchable: true);
 			touchField.QueryFromIcon = false;
 		}

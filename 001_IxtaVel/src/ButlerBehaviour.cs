@@ -69,6 +69,15 @@ public class ButlerBehaviour : MonoBehaviour
         m_stateHandler = new StateHandler(Idling);
     }
 
+    // ポーズ: モーションの長さだけ待ってから待機に戻る
+    public void Pose()
+    {
+        m_character.PlayAnim(Character.Anim.Pose);
+        m_time = m_character.GetAnimationClip(Character.Anim.Pose).length;
+
+        m_stateHandler = new StateHandler(Posing);
+    }
+
     // 経由点移動
     public void WalkPath(Vector3[] path, Vector3 last_dir)
     {

@@ -912,7 +912,7 @@ public class CenterLayoutSaveLoadPanel : MonoBehaviour
     /// セーブ・ロードパネルをフェードインさせる.
     /// </summary>
     /// <param name="fSec">秒数.</param>
-    public void FadeIn(float fSec)
+    public void FadeIn(float fSec = 0.0f)
     {
         if (m_fadeObj == null)
         {

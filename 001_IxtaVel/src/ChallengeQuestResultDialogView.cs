@@ -43,8 +43,8 @@ public class ChallengeQuestResultDialogView : DialogView {
 		var build_configs = new List<ModuleFrame.BuildConfig>();
 
 		ModDialogTitle.TITLE_TYPE title_type = param.success ?
-			ModDialogTitle.TITLE_TYPE.PENDANT_SUCCESS :
-			ModDialogTitle.TITLE_TYPE.PENDANT_FAILURE;
+			ModDialogTitle.TITLE_TYPE.STAGE_SUCCESS :
+			ModDialogTitle.TITLE_TYPE.STAGE_FAILURE;
 		build_configs.Add(ModuleFrame.MakeBuildConfigTitle(title_type));
 
 		var build_config_text = new ModuleFrame.BuildConfig();
@@ -58,7 +58,7 @@ public class ChallengeQuestResultDialogView : DialogView {
 
 		var build_config_heroine = new ModuleFrame.BuildConfig();
 		var param_heroine = new ModHeroineAnim.Param();
-		param_heroine.type = param.success ? ModHeroineAnim.TYPE.QUEST_SUCCESS : ModHeroineAnim.TYPE.QUEST_FAILURE;
+		param_heroine.type = param.success ? ModHeroineAnim.TYPE.HAPPY : ModHeroineAnim.TYPE.UNHAPPY;
 		build_config_heroine.type = Module.TYPE.HEROINE_ANIM;
 		build_config_heroine.param = param_heroine;
 		build_configs.Add(build_config_heroine);

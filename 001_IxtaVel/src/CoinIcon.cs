@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 通貨アイコン。種類のアニメーションを再生して絵柄を切り替える。
 /// </summary>
-public class CoinIcon : MonoBehaviour
+public class CoinIcon : PackedSprite
 {
 	public enum KIND
 	{
@@ -14,7 +14,6 @@ public class CoinIcon : MonoBehaviour
 		KO,
 	}
 
-	private PackedSprite m_sprite;
 	private KIND m_kind = KIND.RICH;
 
 	public KIND Kind
@@ -25,11 +24,6 @@ public class CoinIcon : MonoBehaviour
 	public void SetKind(KIND kind)
 	{
 		m_kind = kind;
-		if (m_sprite == null) {
-			m_sprite = GetComponent<PackedSprite>();
-		}
-		if (m_sprite != null) {
-			m_sprite.PlayAnim(kind.ToString());
-		}
+		PlayAnim(kind.ToString());
 	}
 }

@@ -84,22 +84,22 @@ public partial class CommunicateManager {
 											resNotifyStageQuestEnd.stage.genre_rate=new uint[7];
 											//和食
 											if(dic_value_genre.TryGetValue("japanese",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.JAPANESE]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_JAPANESE]= Convert.ToUInt32(obj);
 											//洋食
 											if(dic_value_genre.TryGetValue("european",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.EUROPEAN]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_EUROPEAN]= Convert.ToUInt32(obj);
 											//中華
 											if(dic_value_genre.TryGetValue("china",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.CHINESE ]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_CHINA ]= Convert.ToUInt32(obj);
 											//その他
 											if(dic_value_genre.TryGetValue("other",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.OTHER]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_OTHER]= Convert.ToUInt32(obj);
 											//ドリンク
 											if(dic_value_genre.TryGetValue("drink",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.DRINK]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_DRINK]= Convert.ToUInt32(obj);
 											//素材
 											if(dic_value_genre.TryGetValue("material",out obj))
-												resNotifyStageQuestEnd.stage.genre_rate[(int)STAGE_GENRE.MATERIAL]= Convert.ToUInt32(obj);
+												resNotifyStageQuestEnd.stage.genre_rate[(int)RECIPE_GENRE.GENRE_MATERIAL]= Convert.ToUInt32(obj);
 										}
 									}
 									//満足度マックス

@@ -813,7 +813,7 @@ public partial class CommunicateManager
                 if(res.tbl != null)
                 {
                     object obj = null;
-                    if(res.tbl.TryGetValue((uint)Communicate.USE_FINITE_ITEM_CONFIRM_FOR_RESET_STAGEQUEST_TRYCOUNT, out obj))
+                    if(res.tbl.TryGetValue((uint)Communicate.USE_FINITE_ITEM_CONFIRM_FOR_RESET_STAGE_QUEST_TRY_COUNT, out obj))
                     {
                         try
                         {
@@ -895,7 +895,7 @@ public partial class CommunicateManager
                 if(res.tbl != null)
                 {
                     object obj = null;
-                    if(res.tbl.TryGetValue((uint)Communicate.USE_FINITE_ITEM_RESERVE_FOR_RESET_STAGEQUEST_TRYCOUNT, out obj))
+                    if(res.tbl.TryGetValue((uint)Communicate.USE_FINITE_ITEM_RESERVE_FOR_RESET_STAGE_QUEST_TRY_COUNT, out obj))
                     {
                         try
                         {

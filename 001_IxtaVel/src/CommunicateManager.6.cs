@@ -631,7 +631,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, out data) == true )
 					{
 						try
 						{
@@ -689,7 +689,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, out data) == true )
 					{
 						try
 						{
@@ -747,7 +747,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_CHECK_SPECIFIED_EXPANSION_LEVEL, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.CHECK_SPECIFIED_EXPANSION_LEVEL, out data) == true )
 					{
 						try
 						{
@@ -805,7 +805,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_PURCHASE_SPECIFIED_EXPANSION_LEVEL, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.PURCHASE_SPECIFIED_EXPANSION_LEVEL, out data) == true )
 					{
 						try
 						{
@@ -863,7 +863,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_FURNITURE_CONFIRM, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.EXCHANGE_FURNITURE_CONFIRM, out data) == true )
 					{
 						try
 						{
@@ -921,7 +921,7 @@ public partial class CommunicateManager
 				if( res.tbl != null )
 				{
 					object data = null;
-					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_EXCHANGE_FURNITURE_RESERVE, out data) == true )
+					if( res.tbl.TryGetValue((uint)IxtaVel.Communicate.EXCHANGE_FURNITURE_RESERVE, out data) == true )
 					{
 						try
 						{

@@ -34,7 +34,7 @@ public partial class CommunicateManager {
 						}
 						// Keys are converted to strings before the lookups. The TryGetValue calls
 						// below depend on string keys such as "total_num".
-						tbl_dic = CommunicateManager.convertDictionaryKeyToString(tbl_dic);
+						tbl_dic = convertDictionaryKeyToString(tbl_dic);
 						object tmp;
 
 						if(tbl_dic.TryGetValue ("total_rich", out tmp)){
@@ -157,7 +157,7 @@ public partial class CommunicateManager {
 							DebugUtil.LogError("CommunicateManager: exchangeFromFurnitureConfirmHandler EXCHANGE_FROM_FURNITURE_CONFIRM is null.");
 							return;
 						}
-						tbl_dic = CommunicateManager.convertDictionaryKeyToString(tbl_dic);
+						tbl_dic = convertDictionaryKeyToString(tbl_dic);
 						object tmp;
 
 						// result_article is decoded only when it arrives as a byte array; any
@@ -207,7 +207,7 @@ public partial class CommunicateManager {
 							DebugUtil.LogError("CommunicateManager: getTextureTblHandler GET_TEXTURE_TBL is null.");
 							return;
 						}
-						tbl_dic = CommunicateManager.convertDictionaryKeyToString(tbl_dic);
+						tbl_dic = convertDictionaryKeyToString(tbl_dic);
 						object tmp;
 
 						object texture_list;
@@ -364,7 +364,7 @@ public partial class CommunicateManager {
 						}
 						// This overload converts keys inside each array element, so the per-entry
 						// lookups below use string keys.
-						tbl_array = CommunicateManager.convertDictionaryKeyToString(tbl_array);
+						tbl_array = convertDictionaryKeyToString(tbl_array);
 						info.nums = tbl_array.Length;
 						if(info.nums > 0){
 							info.infos = new IxtaVel.BGMInfo[info.nums];
@@ -692,7 +692,7 @@ public partial class CommunicateManager {
 							DebugUtil.LogError("QuestWork: getQuestListHandler GET_QUEST_LIST is null.");
 							return;
 						}
-						tbl_array = CommunicateManager.convertDictionaryKeyToString(tbl_array);
+						tbl_array = convertDictionaryKeyToString(tbl_array);
 						info.nums = tbl_array.Length;
 						if(info.nums > 0){
 							info.infos = new IxtaVel.QuestInfo[info.nums];
@@ -859,7 +859,7 @@ public partial class CommunicateManager {
 							DebugUtil.LogError("QuestWork: getQuestListHandler GET_QUEST_LIST is null.");
 							return;
 						}
-						tbl_array = CommunicateManager.convertDictionaryKeyToString(tbl_array);
+						tbl_array = convertDictionaryKeyToString(tbl_array);
 						info.nums = tbl_array.Length;
 						if(info.nums > 0){
 							info.infos = new IxtaVel.QuestProgress[info.nums];

@@ -677,7 +677,7 @@ public class DialogManager : MonoBehaviour
     public void ShowDialogQuestResult(int quest_id, bool success, 
                                       UIHandler handler, object arg)
     {
-        var titleType = (success) ? ModDialogTitle.TITLE_TYPE.QUEST_SUCCEEDS : ModDialogTitle.TITLE_TYPE.QUEST_FAILS;
+        var titleType = (success) ? ModDialogTitle.TITLE_TYPE.QUEST_SUCCESS : ModDialogTitle.TITLE_TYPE.QUEST_FAILURE;
         string name = TextResource.GetQuestName(quest_id);
         string detail = (!success) ? TextResource.GetText(131074u) : TextResource.GetText(131073u);
         this.ShowDialogQuestResult(name, detail, success,

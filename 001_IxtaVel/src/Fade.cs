@@ -59,7 +59,11 @@ class Fade {
    *                 true：実時間で計算（再生速度に影響されない）
    *                 false：デ&mdash;レーティングタイムで計算（再生速度に影響される）
    */
-  static public void FadeOut (Color fadeColor, float fadeTime, bool realTime = false) {
+  static public void FadeOut () {
+    FadeOut(Color.black);
+  }
+
+  static public void FadeOut (Color fadeColor, float fadeTime = 0.5f, bool realTime = false) {
     if (s_Instance != null) {
       s_Instance.start(fadeColor, fadeTime, realTime);
     }
@@ -73,7 +77,7 @@ class Fade {
    *                 true：実時間で計算（再生速度に影響されない）
    *                 false：デ&mdash;レーティングタイムで計算（再生速度に影響される）
    */
-  static public void FadeIn (float fadeTime, bool realTime = false) {
+  static public void FadeIn (float fadeTime = 0.5f, bool realTime = false) {
     if (s_Instance != null) {
       // Fading in is a fade toward clear.
       s_Instance.start(Color.clear, fadeTime, realTime);

@@ -69,7 +69,7 @@ public static class FileUtil
 			DebugUtil.LogError("FileUtil.Load: " + path + ": " + e.Message);
 			return null;
 		}
-		TextAsset asset = Resources.Load(filename) as TextAsset;
+		TextAsset asset = Resources.Load(filename, typeof(TextAsset)) as TextAsset;
 		return (asset != null) ? asset.bytes : null;
 	}
 

@@ -9,7 +9,7 @@ public static class GameObjectUtil
 	/// child を parent の子にする. keepLocal が false ならローカル座標・回転・スケールを初期値に戻す.
 	/// true なら付け替え前のローカル値をそのまま親の下で使う.
 	/// </summary>
-	public static void Attatch(GameObject child, GameObject parent, bool keepLocal = false)
+	public static void Attatch(this GameObject child, GameObject parent, bool keepLocal = false)
 	{
 		if (child == null) {
 			DebugUtil.LogError("GameObjectUtil.Attatch: child is null");

@@ -17,7 +17,6 @@ public static class HttpRequestManager
 	private const bool CRYPT = true;
 	// Version sent by ENTRY and AUTH.
 	private const string CLIENT_VERSION = "1.0.0";
-	private const int LOGIN_KEY_SIZE = 20;
 
 	private static readonly object s_lock = new object();
 	private static readonly Queue<RequestData> s_queue = new Queue<RequestData>();
@@ -158,9 +157,9 @@ public static class HttpRequestManager
 	// The login key as the Req classes send it: its ASCII text in 20 zero-padded bytes.
 	private static byte[] LoginKey()
 	{
-		byte[] key = new byte[LOGIN_KEY_SIZE];
+		byte[] key = new byte[KeyData.LOGIN_KEY_SIZE];
 		byte[] text = Encoding.ASCII.GetBytes(global::UserData.GetLoginKeyString() ?? string.Empty);
-		Array.Copy(text, key, Math.Min(text.Length, LOGIN_KEY_SIZE));
+		Array.Copy(text, key, Math.Min(text.Length, KeyData.LOGIN_KEY_SIZE));
 		return key;
 	}
 

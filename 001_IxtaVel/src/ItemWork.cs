@@ -245,7 +245,7 @@ public static class ItemWork
 		Dictionary<string,object> param = new Dictionary<string,object>();
 		param.Add( "item_id", item_id );
 		CommunicateManager.AddRequest( nIndex, IxtaVel.Communicate.USE_FINITE_ITEM_RESERVE, param );
-		CommunicateManager.SetCallback( nIndex, UseFiniteItemReserveCbFunc );
+		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemReserveCallback(UseFiniteItemReserveCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
 		HttpRequestManager.AddRequest( req );
@@ -275,7 +275,7 @@ public static class ItemWork
 		Dictionary<string,object> param = new Dictionary<string,object>();
 		param.Add( "item_id", item_id );
 		CommunicateManager.AddRequest( nIndex, IxtaVel.Communicate.USE_FINITE_ITEM_RESERVE_FOR_RESET_STAGE_QUEST_TRY_COUNT, param );
-		CommunicateManager.SetCallback( nIndex, UseFiniteItemReserveForResetStageQuestTryCountCbFunc );
+		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemReserveForResetStageQuestTryCountCallback(UseFiniteItemReserveForResetStageQuestTryCountCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
 		HttpRequestManager.AddRequest( req );
@@ -307,7 +307,7 @@ public static class ItemWork
 		
 		int nIndex = CommunicateManager.StartCreateRequest();
 		CommunicateManager.AddRequest( nIndex, IxtaVel.Communicate.USE_FINITE_ITEM_CONFIRM );
-		CommunicateManager.SetCallback( nIndex, UseFiniteItemConfirmCbFunc );
+		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemConfirmCallback(UseFiniteItemConfirmCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
 		HttpRequestManager.AddRequest( req );
@@ -340,7 +340,7 @@ public static class ItemWork
 		// confirm.
 		param.Add( "quest_id", Stage.Manager.Instance.ResetClearCountQuestID );
 		CommunicateManager.AddRequest( nIndex, IxtaVel.Communicate.USE_FINITE_ITEM_CONFIRM_FOR_RESET_STAGE_QUEST_TRY_COUNT, param );
-		CommunicateManager.SetCallback( nIndex, UseFiniteItemConfirmForResetStageQuestTryCountCbFunc );
+		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemConfirmForResetStageQuestTryCountCallback(UseFiniteItemConfirmForResetStageQuestTryCountCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
 		HttpRequestManager.AddRequest( req );

@@ -45,9 +45,9 @@ public class LayoutSortMenuPopDialogView : DialogView {
 	private void ViewEventHandler(object sender, UI_EVENT uiEvent, object arg) {
 		switch(uiEvent) {
 		// The sort is saved before the tap is reported, so the opener reads the new value; types
-		// other than RECIPE and IDOL_GOODS save nothing.
+		// other than LAYOUT and IDOL_GOODS save nothing.
 		case UI_EVENT.TAP_LAYOUT_SORT_TYPE:
-			if(m_type == MenuLayoutSortSelectView.TYPE.RECIPE) {
+			if(m_type == MenuLayoutSortSelectView.TYPE.LAYOUT) {
 				UserData.SetLayoutSortType((int)(View.SelectedSortType));
 			}
 			else if(m_type == MenuLayoutSortSelectView.TYPE.IDOL_GOODS) {

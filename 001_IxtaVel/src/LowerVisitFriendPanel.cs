@@ -3,8 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// 他の人のレストランを訪問中の下部パネル。タップを登録された全てのハンドラへ送る。
-/// 　VisitFriendEntryPanel：フレンドの店の前（入店・戻る）
-/// 　VisitNonFriendPanel　：店の中（食事・退店・戻る）
+/// 　VisitFriendEntryPanel　　　：フレンドの店の前
+/// 　VisitFriendMealPanel　　　　：フレンドの店で食事中
+/// 　VisitFriendAfterMealPanel　：フレンドの店で食事のあと
+/// 　VisitNonFriendPanel　　　　：店の中
 /// </summary>
 public class LowerVisitFriendPanel : MonoBehaviour {
 
@@ -36,6 +38,20 @@ public class LowerVisitFriendPanel : MonoBehaviour {
 	/// </summary>
 	public void ShowVisitFriendEntryPanel() {
 		m_mainPanel.BringIn("VisitFriendEntryPanel");
+	}
+
+	/// <summary>
+	/// フレンドの店で食事中のパネル
+	/// </summary>
+	public void ShowVisitFriendMealPanel() {
+		m_mainPanel.BringIn("VisitFriendMealPanel");
+	}
+
+	/// <summary>
+	/// フレンドの店で食事を終えたあとのパネル
+	/// </summary>
+	public void ShowVisitFriendAfterMealPanel() {
+		m_mainPanel.BringIn("VisitFriendAfterMealPanel");
 	}
 
 	/// <summary>

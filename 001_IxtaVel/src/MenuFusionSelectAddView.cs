@@ -109,7 +109,7 @@ public class MenuFusionSelectAddView : ViewBase {
 	/// </summary>
 	public void Hide() {
 		// ブックマーク
-		if(m_recipe_genre != Restaurant.RECIPE_GENRE.GENRE_INVALID) {
+		if(m_recipe_genre != Restaurant.RECIPE_GENRE.GENRE_NONE) {
 			if(m_helper != null) {
 				m_bookmark.genre = m_recipe_genre;
 				m_bookmark.positions[m_recipe_genre] = m_helper.LastPos();
@@ -287,7 +287,7 @@ public class MenuFusionSelectAddView : ViewBase {
 		m_scrollList.StopAllCoroutines();
 		float start_pos = Mathf.Clamp01(m_scrollList.ScrollPosition);
 		m_scrollList.ScrollListTo(start_pos);
-		if(m_recipe_genre != Restaurant.RECIPE_GENRE.GENRE_INVALID) {
+		if(m_recipe_genre != Restaurant.RECIPE_GENRE.GENRE_NONE) {
 			if(m_helper != null) {
 				m_bookmark.positions[m_recipe_genre] = m_helper.LastPos();
 			}

@@ -401,7 +401,7 @@ public class MenuGiftBoxView : ViewBase {
 		IxtaVel.PresentInfo info;
 		if (PresentWork.GetPresentInfo(id, out info)) {
 			// Jewel presents always use the shared jewel icon and ignore icon_id.
-			if (info.item_type == (int)PresentWork.ItemType.JEWEL) {
+			if (info.item_type == (int)Present.TYPE.JEWEL) {
 				return UIParams.JEWEL_ICON_TEXID;
 			}
 			return info.icon_id;

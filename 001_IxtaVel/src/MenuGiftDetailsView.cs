@@ -174,7 +174,7 @@ public class MenuGiftDetailsView : ViewBase {
 		// 識別子からアイテム情報取得.
 		if (PresentWork.GetPresentInfo(m_id, out item)) {
 			// アイテム種別からパス取得.
-			if (item.item_type == (int)PresentWork.ItemType.JEWEL) {
+			if (item.item_type == (int)Present.TYPE.JEWEL) {
 				// Jewel presents use a fixed texture path, and its CRC is the resource key.
 				return (uint)StringCRC.Calc(UIParams.JEWEL_ICON_TEXPATH);
 			} else {

@@ -207,7 +207,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 	{
 		//ネットワーク依存のあるTAP音は、オンタッチ時に鳴動
 		Sound.PlaySe("SE_SYS_TOUCH", 0f);
-		NotifyUIEvent(MenuLayoutView.UI_EVENT.TAP_OPEN_LAYOUT_SORT_SELECT);
+		NotifyUIEvent(UI_EVENT.TAP_OPEN_LAYOUT_SORT_SELECT);
 	}
 
 	protected string GetSortAnimName(MenuLayoutSortSelectView.SORT_TYPE eType)
@@ -350,7 +350,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 		
 		gameObject.SetActive(false);
 
-		NotifyUIEvent(MenuLayoutView.UI_EVENT.CLOSE);
+		NotifyUIEvent(UI_EVENT.CLOSE);
 	}
 
 	private void TabMenuListener(System.Object sender, UI_EVENT ui_event, object arg)
@@ -753,7 +753,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 		var furniture_btn = baseInfo.transform.FindChild("Base").GetComponent<UIButton>();
 		// Taps are dropped for locked items, since OnSelected checks again that the item is
 		// available or owned.
-		furniture_btn.SetInputDelegate(ptr =>
+		furniture_btn.SetInputDelegate((ref POINTER_INFO ptr) =>
 		{
 			if (ptr.evt == furniture_btn.whenToInvoke)
 			{
@@ -762,7 +762,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 		});
 
 		var support_btn = supportInfo.transform.FindChild("Base").GetComponent<UIButton>();
-		support_btn.SetInputDelegate(ptr =>
+		support_btn.SetInputDelegate((ref POINTER_INFO ptr) =>
 		{
 			if (ptr.evt == furniture_btn.whenToInvoke)
 			{
@@ -804,7 +804,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 		FurnitureInfo tmp_info = info_arg;
 		if (locked)
 		{
-			btn_mask.SetInputDelegate(ptr =>
+			btn_mask.SetInputDelegate((ref POINTER_INFO ptr) =>
 			{
 				if (ptr.evt == btn_mask.whenToInvoke)
 				{

@@ -227,27 +227,27 @@ public class MenuManager : MonoBehaviour
 
 	public void ShowBgmMenu()
 	{
-		NotAvailable(Menu.TYPE.BGM);
+		Show<MenuBgm>(Menu.TYPE.BGM, null, null, null);
 	}
 
 	public void ShowPlusPassMenu()
 	{
-		NotAvailable(Menu.TYPE.PLUSPASS);
+		Show<MenuPlusPass>(Menu.TYPE.PLUSPASS, null, null, null);
 	}
 
 	public void ShowInviteMenu()
 	{
-		NotAvailable(Menu.TYPE.FRIENDCODE);
+		Show<MenuFriendCode>(Menu.TYPE.FRIENDCODE, null, null, null);
 	}
 
 	public void ShowNotificationMenu()
 	{
-		NotAvailable(Menu.TYPE.NOTIFICATIONS);
+		Show<MenuNotification>(Menu.TYPE.NOTIFICATIONS, null, null, null);
 	}
 
 	public void ShowGiftBoxMenu()
 	{
-		NotAvailable(Menu.TYPE.GIFTBOX);
+		Show<MenuGiftBox>(Menu.TYPE.GIFTBOX, null, null, null);
 	}
 
 	public void ShowEventMenu(bool from_menu)
@@ -262,7 +262,7 @@ public class MenuManager : MonoBehaviour
 
 	public void ShowThemeCookingEventInfoMenu(byte[] chunk)
 	{
-		NotAvailable(Menu.TYPE.THEME_COOKING_EVENT_INFO);
+		Show<MenuThemeCookingEventInfo>(Menu.TYPE.THEME_COOKING_EVENT_INFO, chunk, null, null);
 	}
 	#endregion
 

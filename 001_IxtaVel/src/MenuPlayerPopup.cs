@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using IxtaVel;
 
 /// <summary>
 /// プレイヤー会話ポップアップメニュー.

@@ -102,10 +102,10 @@ public class MenuQuestDetailsView : ViewBase
 		PackedSprite category = this.transform.FindChild("Category").GetComponent<PackedSprite>();
 		Transform rings = this.transform.transform.FindChild("MenuRings");
 		SimpleSprite image = null;
-		// The cook button is offered only from the menu, for a Ready quest whose recipe requires
+		// The cook button is offered only from the menu, for a started quest whose recipe requires
 		// cooking; popups never show it.
 		bool jumpToRecipe = (type == TYPE.MENU)
-						 && (this.m_quest.status == Quest.Status.Ready)
+						 && (this.m_quest.status == Quest.Status.Start)
 						 && this.m_quest.recipe_data.requireCook;
 
 		// Four prefabs cover image or no image, crossed with cook button or none. Only the image

@@ -243,10 +243,10 @@ public class MenuQuestView : ViewBase
 		System.Predicate<Quest.QuestData> predicate = null;
 		switch (category) {
 		case Menu.CATEGORY.NQ_NORMAL:
-			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Active && q.tab == Quest.TabType.Normal); };
+			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Start && q.tab == Quest.TabType.Normal); };
 			break;
 		case Menu.CATEGORY.NQ_LIMITED:
-			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Active && q.tab == Quest.TabType.Limited); };
+			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Start && q.tab == Quest.TabType.Limited); };
 			break;
 		case Menu.CATEGORY.NQ_COMPLETE:
 			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Complete); };

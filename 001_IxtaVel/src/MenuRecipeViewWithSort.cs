@@ -180,8 +180,8 @@ public class MenuRecipeViewWithSort : MenuRecipeView
             switch (m_type)
             {
                 case TYPE.MINE:
-                    if (CATEGORY.RECIPE_HISTORY == m_currentTab ||
-                        CATEGORY.RECIPE_FAVORITE == m_currentTab)
+                    if (Menu.CATEGORY.RECIPE_HISTORY == m_currentTab ||
+                        Menu.CATEGORY.RECIPE_FAVORITE == m_currentTab)
                         text_id = 7u;
                     break;
                 case TYPE.OTHERS:
@@ -260,7 +260,7 @@ public class MenuRecipeViewWithSort : MenuRecipeView
         }
 
         // タブごとにスクロールアイテムの数が違うのでスクロールヘルパーを作り直す
-        if (m_currentTab == CATEGORY.RECIPE_HISTORY)
+        if (m_currentTab == Menu.CATEGORY.RECIPE_HISTORY)
         {
             // The history tab has no pages, so its bookmark position is always read from slot 0.
             m_helper = new ScrollMenuHelper2(prefabItem, menuItemCacheKey, m_list,
@@ -317,7 +317,7 @@ public class MenuRecipeViewWithSort : MenuRecipeView
         }
 
         // 調理履歴（HISTORY）
-        if (m_currentTab == CATEGORY.RECIPE_HISTORY)
+        if (m_currentTab == Menu.CATEGORY.RECIPE_HISTORY)
         {
             // The history list is never split into pages, so the page buttons from an earlier tab
             // must be hidden here.

@@ -365,9 +365,9 @@ public class MenuStoreView : ViewBase
 			}
 		}
 
-		// Every status other than NO_SHOP gets a lock overlay whose button shows why the item
+		// Every status other than SALE gets a lock overlay whose button shows why the item
 		// cannot be bought.
-		if (info.stats != PublicInfo.STATUS.NO_SHOP) {
+		if (info.stats != PublicInfo.STATUS.SALE) {
 			GameObject sell_state = Instantiate(m_prefabLock) as GameObject;
 			GameObjectUtil.Attatch(sell_state, obj, true);
 			UIButton btn = sell_state.GetComponentInChildren<UIButton>();

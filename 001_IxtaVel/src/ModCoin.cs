@@ -23,10 +23,7 @@ public class ModCoin : ModuleBase {
 		num.SetValue(param0.val);
 
 		// アイコンの右に数字を並べた大きさ
-		SpriteRoot icon_sprite = icon.GetComponent<PackedSprite>();
-		float icon_w = (icon_sprite != null) ? icon_sprite.width : 0f;
-		float icon_h = (icon_sprite != null) ? icon_sprite.height : 0f;
-		Width = icon_w + ICON_SPACE + num.Width;
-		Height = Mathf.Max(icon_h, num.Height);
+		Width = icon.width + ICON_SPACE + num.Width;
+		Height = Mathf.Max(icon.height, num.Height);
 	}
 }

@@ -13,7 +13,7 @@ public class ModuleFrame {
     /// Stacks modules top to bottom with margin between them and returns a root sized to the widest
     /// module and the total height.
     /// </summary>
-    public static ModuleBase Build(BuildConfig[] configs, float margin, Module.Handler handler)
+    public static ModuleBase Build(BuildConfig[] configs, float margin, Module.Handler handler = null)
     {
         // フレームの元となるGameObject
         GameObject go = new GameObject("root");
@@ -59,7 +59,7 @@ public class ModuleFrame {
         return component;
     }
 
-    public static ModuleBase Build(ModuleBase[] modules, float margin)
+    public static ModuleBase Build(ModuleBase[] modules, float margin = 0f)
     {
         // フレームの元となるGameObject
         GameObject go = new GameObject("root");
@@ -121,7 +121,7 @@ public class ModuleFrame {
         return config;
     }
 
-    public static BuildConfig MakeBuildConfigButton(ModDialogBtn.BUTTON_TYPE btn_type, float width, float height)
+    public static BuildConfig MakeBuildConfigButton(ModDialogBtn.BUTTON_TYPE btn_type, float width, float height = 0f)
     {
         BuildConfig config = new BuildConfig();
         ModDialogBtn.Param p = new ModDialogBtn.Param();

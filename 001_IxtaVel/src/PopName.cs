@@ -14,6 +14,15 @@ public class PopName : PopBase
 
 	private ICON_TYPE m_iconType = ICON_TYPE.NONE;
 
+	/// <summary>
+	/// 名札を見せるか
+	/// </summary>
+	public bool Visibility
+	{
+		get { return gameObject.activeSelf; }
+		set { gameObject.SetActive(value); }
+	}
+
 	public string Name
 	{
 		get

@@ -104,10 +104,10 @@ public class QuestConditionsView : ViewBase
 		var status = QuestConditionItem.STATUS.COMPLETE;
 		switch (type) {
 		case TYPE.TRYING:
-			status = (cnd.open) ? QuestConditionItem.STATUS.OPEN : QuestConditionItem.STATUS.CLOSE;
+			status = (cnd.open) ? QuestConditionItem.STATUS.ONGOING : QuestConditionItem.STATUS.NEXT;
 			break;
 		case TYPE.RESULT:
-			status = (cnd.open) ? QuestConditionItem.STATUS.RESULT_OPEN : QuestConditionItem.STATUS.CLOSE;
+			status = (cnd.open) ? QuestConditionItem.STATUS.FAILURE : QuestConditionItem.STATUS.NEXT;
 			break;
 		}
 

@@ -327,7 +327,7 @@ public class ResourceManager : MonoBehaviour
 		return false;
 	}
 
-	public int Load(string path, bool unloadAsset)
+	public int Load(string path, bool unloadAsset = false)
 	{
 		if (string.IsNullOrEmpty(path))
 		{
@@ -363,7 +363,7 @@ public class ResourceManager : MonoBehaviour
 		return hash;
 	}
 	
-	public int Load(uint crc, bool unloadAsset)
+	public int Load(uint crc, bool unloadAsset = false)
 	{
 		// Zero is treated as "no asset" and returns key 0.
 		if (crc==0)

@@ -498,7 +498,7 @@ public class RestaurantWork
                         checkKeyList = keyList.ToArray();
                     }
                     CommunicateManager.AddRequest(reqIndex, IxtaVel.Communicate.LOCAL_QUEST_LIST, checkKeyList);
-                    CommunicateManager.SetCallback(reqIndex, CommunicateCbFunc);
+                    CommunicateManager.SetCallback(reqIndex, new CommunicateManager.LocalQuestListCallback(CommunicateCbFunc));
                 }
                 else
                 {

@@ -101,11 +101,6 @@ public class ScenarioCore : MonoBehaviour
 		get { return m_replay; }
 	}
 
-	public bool IsFinished
-	{
-		get { return m_state == State.Finish; }
-	}
-
 	private void Awake()
 	{
 		s_instance = this;
@@ -189,6 +184,7 @@ public class ScenarioCore : MonoBehaviour
 	private void OnDestroy()
 	{
 		Term();
+		m_backstage.Term();
 		if (s_instance == this) {
 			s_instance = null;
 		}
@@ -331,10 +327,6 @@ public class ScenarioCore : MonoBehaviour
 
 	private void Term()
 	{
-		if (m_workers.Count == 0 && EventHandler == null) {
-			return;
-		}
-
 		List<string> keys = new List<string>(m_workers.Keys);
 		foreach (string key in keys) {
 			UnregisterWorker(key);

@@ -216,7 +216,7 @@ class StateMachine<S, T>
 		IsInTransition = true;
 	}
 
-	public void SetTransition( S from, T cmd, S to, System.Action exec ) {
+	public void SetTransition( S from, T cmd, S to, System.Action exec = null ) {
 		State.Transition trn;
 		trn = new State.Transition{ next = to };
 		trn.Add( exec );

@@ -126,7 +126,7 @@ public class TabMenu : MonoBehaviour {
 		SetScrollBar(DEFAULT_BAR_HEIGHT, NOTAB_POS);
 	}
 
-	public void SetHandler(UIHandler handler, System.Object arg) {
+	public void SetHandler(UIHandler handler, System.Object arg = null) {
 		m_handler = handler;
 		m_arg = arg;
 	}

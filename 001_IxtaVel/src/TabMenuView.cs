@@ -268,7 +268,7 @@ public class TabMenuView : ViewBase
 		{
 			return;
 		}
-		m_handler( this, ViewBase.UI_EVENT.TAP_CLOSE, m_arg );
+		m_handler( this, UI_EVENT.TAP_CLOSE, m_arg );
 	}
 	
 	/// <summary>

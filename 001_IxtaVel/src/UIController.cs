@@ -491,7 +491,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
 	/// <param name="align">ボタン配置</param>
-	public Dialog.Handle ShowDialogYesNo(Dialog.TYPE type, string text, UIHandler handler, object arg, Dialog.ALIGN align = Dialog.ALIGN.DEFAULT){
+	public Dialog.Handle ShowDialogYesNo(Dialog.TYPE type, string text, UIHandler handler, object arg = null, Dialog.ALIGN align = Dialog.ALIGN.DEFAULT){
 		return ShowDialog(type, Dialog.BUTTON_TYPE.YESNO, align, text, handler, arg);
 	}
 
@@ -504,7 +504,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
 	/// <param name="align">ボタン配置</param>
-	public Dialog.Handle ShowDialogOK(Dialog.TYPE type, string text, UIHandler handler, object arg, Dialog.ALIGN align = Dialog.ALIGN.DEFAULT){
+	public Dialog.Handle ShowDialogOK(Dialog.TYPE type, string text, UIHandler handler = null, object arg = null, Dialog.ALIGN align = Dialog.ALIGN.DEFAULT){
 		return ShowDialog(type, Dialog.BUTTON_TYPE.OK, align, text, handler, arg);
 	}
 
@@ -554,7 +554,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="is_fatal">致命的であるか</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public Dialog.Handle ShowErrorDialog(NetCore.HTTP_ERROR error, bool is_fatal, UIHandler handler, object arg){
+	public Dialog.Handle ShowErrorDialog(NetCore.HTTP_ERROR error, bool is_fatal, UIHandler handler, object arg = null){
 		// The HTTP error is passed to the message lookup as its unsigned numeric code. The third
 		// argument is always false here.
 		string text = NetworkManager.GetErrorMessage((uint)error, is_fatal, false);
@@ -567,7 +567,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="player_level">現在のプレイヤーレベル</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public void ShowDialogPlayerLevelUp(int player_level, UIHandler handler, object arg){
+	public void ShowDialogPlayerLevelUp(int player_level, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogPlayerLevelUp(player_level, handler, arg);
 	}
 
@@ -578,7 +578,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="num">所持数</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetItem(uint item_id, int num, UIHandler handler, object arg){
+	public void ShowDialogGetItem(uint item_id, int num, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetItem(item_id, num, handler, arg);
 	}
 
@@ -588,7 +588,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="rich">通貨数</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetRich(int rich, UIHandler handler, object arg){
+	public void ShowDialogGetRich(int rich, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetRich( rich, handler, arg);
 	}
 
@@ -598,7 +598,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="jewel">通貨数</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetJewel(int jewel, UIHandler handler, object arg){
+	public void ShowDialogGetJewel(int jewel, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetJewel( jewel, handler, arg);
 	}
 
@@ -609,7 +609,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="num">獲得する数値</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetFurniture(int furniture_id, int num, UIHandler handler, object arg){
+	public void ShowDialogGetFurniture(int furniture_id, int num, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetFurniture(furniture_id, num, handler, arg);
 	}
 
@@ -620,7 +620,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="num">獲得数</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetRecipe(int recipe_id, int num, UIHandler handler, object arg){
+	public void ShowDialogGetRecipe(int recipe_id, int num, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetRecipe(recipe_id, num, handler, arg);
 	}
 
@@ -630,7 +630,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="bgm_id">BGM ID</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogGetBgm(int bgm_id, UIHandler handler, object arg){
+	public void ShowDialogGetBgm(int bgm_id, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogGetBgm(bgm_id, handler, arg);
 	}
 
@@ -642,7 +642,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="text">付与した文章</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogLoginBonus(int tex_id, int num, string text, UIHandler handler, object arg){
+	public void ShowDialogLoginBonus(int tex_id, int num, string text, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogLoginBonus(tex_id, num, text, handler, arg);
 	}
 
@@ -667,7 +667,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="recipe_id">レシピID</param>
 	/// <param name="handler">コールバック関数</param>
 	/// <param name="arg">コールバック関数の引数</param>
-	public void ShowDialogRecipeLevelUp(int recipe_id, UIHandler handler, object arg){
+	public void ShowDialogRecipeLevelUp(int recipe_id, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogRecipeLevelUp (recipe_id, handler, arg);
 	}
 
@@ -709,7 +709,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="stack_num">連続数</param> 
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param> 
-	public void ShowDialogTouchCounter(int recipe_id, int stack_num, UIHandler handler, object arg){
+	public void ShowDialogTouchCounter(int recipe_id, int stack_num, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogTouchCounter (recipe_id, stack_num, handler, arg);
 	}
 
@@ -751,7 +751,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="furniture_id">家具ID</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param> 
-	public void ShowDialogFurnitureOpen(int furniture_id, UIHandler handler, object arg){
+	public void ShowDialogFurnitureOpen(int furniture_id, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogFurnitureOpen(furniture_id, handler, arg);
 	}
 
@@ -762,7 +762,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="success">成功/失敗</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public void ShowDialogQuestResult(int quest_id, bool success, UIHandler handler, object arg){
+	public void ShowDialogQuestResult(int quest_id, bool success, UIHandler handler, object arg = null){
 		m_dlgManager.ShowDialogQuestResult (quest_id, success, handler, arg);
 	}
 
@@ -807,7 +807,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="quest_id">クエストID</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public void ShowQuestPopDialog(int quest_id, UIHandler handler, object arg){
+	public void ShowQuestPopDialog(int quest_id, UIHandler handler, object arg = null){
 		m_dlgManager.ShowQuestPopDialog(quest_id, handler, arg);
 	}
 
@@ -817,7 +817,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="questId">クエストID (共通)</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public void ShowBossDetailsDialog(MenuStageQuestDetailsView.TYPE type, uint questId, UIHandler handler, object arg){
+	public void ShowBossDetailsDialog(MenuStageQuestDetailsView.TYPE type, uint questId, UIHandler handler, object arg = null){
 		m_dlgManager.ShowStageQuestPopDialog(type, questId, handler, arg);
 	}
 
@@ -917,7 +917,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// ユーザーメニューにプラスパス継続か、新規購入を選択するメニューを表示する
 	/// </summary>
-	public void ShowUsrMenuSelectNewConitue(UIHandler handler, object arg){
+	public void ShowUsrMenuSelectNewConitue(UIHandler handler, object arg = null){
 		MultiButtonParam param0 = default(MultiButtonParam);
 		// The button order decides the event mapping: param0 sends the new-purchase event and
 		// param1 sends the continue event.
@@ -971,7 +971,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// ユーザーメニューに招待状を入力するか、スキップするかの選択肢を表示する
 	/// </summary>
-	public void ShowUsrMenuSelectInputInviteCode(UIHandler handler, object arg){
+	public void ShowUsrMenuSelectInputInviteCode(UIHandler handler, object arg = null){
 		MultiButtonParam param0 = default(MultiButtonParam);
 		param0.text = TextResource.GetText (65554);
 		param0.ui_event = UI_EVENT.TAP_USRMENU_START_GAME;
@@ -994,7 +994,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// ユーザーメニューにプロフィール入力入力を表示する
 	/// </summary>
-	public void ShowUsrMenuInputProfile(UIHandler handler, object arg){
+	public void ShowUsrMenuInputProfile(UIHandler handler, object arg = null){
 		EditorParam param = default(EditorParam);
 		param.default_text = TextResource.GetText (2097256);
 		// The profile input accepts at most 8 characters.
@@ -1007,7 +1007,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// ユーザーメニューにプラスパス入力を表示する
 	/// </summary>
-	public void ShowUsrMenuInputPlusPass(string default_pluspass, UIHandler handler, object arg){
+	public void ShowUsrMenuInputPlusPass(string default_pluspass, UIHandler handler, object arg = null){
 		EditorParam param0 = default(EditorParam);
 		param0.default_text = default_pluspass;
 		// The pass field accepts at most 12 characters. The code field uses the length from
@@ -1026,7 +1026,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// プレイヤー名プレート更新のユーザーメニューを表示する
 	/// </summary>
-	public void ShowUsrMenuNamePlate(string player_name, int player_level, UIHandler handler, object arg){
+	public void ShowUsrMenuNamePlate(string player_name, int player_level, UIHandler handler, object arg = null){
 		ShowUsrMenuNamePlate(TextResource.GetText (65549), player_name, player_level, handler, arg);
 	}
 
@@ -1579,7 +1579,7 @@ public class UIController : MonoBehaviour {
 	/// <param name="menu_type">メニュータイプ</param>
 	/// <param name="handler">コールバック</param>
 	/// <param name="arg">コールバック引数</param>
-	public Type CreateMenuView<Type>(Menu.TYPE menu_type, UIHandler handler, object arg) where Type : ViewBase{
+	public Type CreateMenuView<Type>(Menu.TYPE menu_type, UIHandler handler = null, object arg = null) where Type : ViewBase{
 		string prefab_path = MenuParams.MenuViewPrefabPath(menu_type);
 		if(prefab_path == null){
 			DebugUtil.LogError("CreateMenuView: not found path -> " + menu_type);
@@ -1652,7 +1652,7 @@ public class UIController : MonoBehaviour {
 	/// <summary>
 	/// ビュー作りそのまま、ただしフッタ位置
 	/// </summary>
-	public Type CreateViewFooter<Type>(UnityEngine.Object prefab, UIParams.LAYERS_DEPTH layer, UIHandler handler, object arg) where Type : ViewBase{
+	public Type CreateViewFooter<Type>(UnityEngine.Object prefab, UIParams.LAYERS_DEPTH layer, UIHandler handler = null, object arg = null) where Type : ViewBase{
 		GameObject footer = Footer;
 		if(footer == null){
 			DebugUtil.LogError("CreateViewFooter: not Found footer.");

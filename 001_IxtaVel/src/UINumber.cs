@@ -21,6 +21,7 @@ public class UINumber : MonoBehaviour
 	private const float CHAR_ASPECT = 0.6f;
 
 	public Anchor m_anchor = Anchor.MIDDLE_CENTER;
+	public int m_maxValue;			// 表示する最大値（桁数の目安）
 	public bool m_useTextureSize = true;
 	[SerializeField] private float m_charHeight = 32f;
 	[SerializeField] private Color m_color = Color.white;

@@ -766,7 +766,7 @@ internal class UserAuth
         param.Add("birthday_d", (byte)m_checkedDay);
 
         CommunicateManager.AddRequest(req_id, IxtaVel.Communicate.CREATE_USER_DATA, param);
-        CommunicateManager.SetCallback(req_id, UsrCreateHandler);
+        CommunicateManager.SetCallback(req_id, new CommunicateManager.CreateUserDataCallback(UsrCreateHandler));
         RequestData req = CommunicateManager.FinishCreateRequest(req_id);
         HttpRequestManager.AddRequest(req);
     }
@@ -1242,7 +1242,8 @@ internal class UserAuth
         NONE,
         RUN,
         QUIT,
-        END
+        END,
+        WAIT	// TitleMain waits on it; Exec does not return it
     }
 
     private Queue m_msgQueue;

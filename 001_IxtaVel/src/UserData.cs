@@ -633,10 +633,8 @@ public static class UserData
 		}
 		s_user.rich_now = (uint)Math.Max(0, res.rich);
 		s_user.fever_count = (uint)Math.Max(0, res.fever);
-		if (res.event_point > 0 || s_user.m_isEntryThemeCooking) {
-			SetThemeCookingEventPoint(res.event_point);
-		}
-		if (res.idol_points != null && s_user.m_isEntryThemeCooking) {
+		SetThemeCookingEventPoint(res.event_point);
+		if (res.idol_points != null) {
 			for (int i = 0; i < res.idol_points.Length; i++) {
 				SetThemeCookingIdolPoint(i + 1, res.idol_points[i]);
 			}

@@ -42,7 +42,7 @@ public class ViewBase : MonoBehaviour
 	}
 
 	//---------------------------------------------------------------
-	public virtual void SetUIHandler(UIHandler handler, object arg)
+	public virtual void SetUIHandler(UIHandler handler, object arg = null)
 	{
 		m_handler = handler;
 		m_arg = arg;

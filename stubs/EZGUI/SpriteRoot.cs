@@ -35,7 +35,8 @@ public abstract class SpriteRoot : MonoBehaviour
 	public bool persistent;
 	public bool ignoreClipping;
 	public Vector2 bleedCompensation;
-	public Camera renderCamera;
+	// Not serialized here, so that a placeholder sprite does not get a camera made for it.
+	[System.NonSerialized] public Camera renderCamera;
 
 	protected Rect m_uvs = new Rect(0f, 0f, 1f, 1f);
 	protected bool m_hidden;
@@ -51,6 +52,17 @@ public abstract class SpriteRoot : MonoBehaviour
 				m_mesh = new SpriteMesh(this);
 			}
 			return m_mesh;
+		}
+	}
+
+	/// <summary>Like EZ GUI's sprites, a sprite has a mesh filter and a mesh renderer.</summary>
+	protected virtual void Awake()
+	{
+		if (GetComponent<MeshFilter>() == null) {
+			gameObject.AddComponent<MeshFilter>();
+		}
+		if (GetComponent<Renderer>() == null) {
+			gameObject.AddComponent<MeshRenderer>();
 		}
 	}
 

@@ -40,6 +40,17 @@ public class SpriteText : MonoBehaviour
 
 	bool m_hidden;
 
+	/// <summary>Like EZ GUI's text, a label has a mesh filter and a mesh renderer.</summary>
+	protected virtual void Awake()
+	{
+		if (GetComponent<MeshFilter>() == null) {
+			gameObject.AddComponent<MeshFilter>();
+		}
+		if (GetComponent<Renderer>() == null) {
+			gameObject.AddComponent<MeshRenderer>();
+		}
+	}
+
 	public string Text
 	{
 		get { return text; }

@@ -1,21 +1,15 @@
-// Stand-in for EZ GUI's UIManager: the component that routes pointers to controls. Here it keeps
-// the drag threshold and whether the last pointer event went to a control.
+// Stand-in for EZ GUI's UIManager: the component that routes pointers to controls. Here controls
+// are pressed directly (their OnInput), so no screen pointer ever lands on a control; it keeps
+// the drag threshold.
 using UnityEngine;
 
 public class UIManager : MonoBehaviour
 {
 	public float dragThreshold = 8f;
 
-	static bool s_pointerHitUI;
-
-	/// <summary>Whether the last pointer event reached a control (set by whoever feeds pointer events in).</summary>
+	/// <summary>Whether the last screen pointer reached a control: never, nothing routes screen pointers to controls.</summary>
 	public bool DidAnyPointerHitUI()
 	{
-		return s_pointerHitUI;
-	}
-
-	public static void SetPointerHitUI(bool hit)
-	{
-		s_pointerHitUI = hit;
+		return false;
 	}
 }

@@ -26,7 +26,7 @@ public abstract class UIPanelBase : MonoBehaviour
 		get { return m_pending != null; }
 	}
 
-	public new bool active
+	public bool active
 	{
 		get { return gameObject.activeSelf; }
 		set { gameObject.SetActive(value); }

@@ -1,5 +1,5 @@
 // Stand-in for EZ GUI's UIPanelTab: a radio button that brings in its panel through its panel
-// manager when it is turned on.
+// manager when it is turned on; the one marked panelShowingAtStart is on from the start.
 using UnityEngine;
 
 public class UIPanelTab : UIRadioBtn
@@ -7,6 +7,13 @@ public class UIPanelTab : UIRadioBtn
 	public UIPanelManager panelManager;
 	public UIPanelBase panel;
 	public bool panelShowingAtStart = true;
+
+	void Start()
+	{
+		if (panelShowingAtStart) {
+			Value = true;
+		}
+	}
 
 	public override bool Value
 	{

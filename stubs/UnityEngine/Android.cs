@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the Android Java bridge, answering as on a desktop
-// player: nothing is called, every call returns the type's default.
+// player: nothing is called; a call returns the type's default, except that a Java object asked
+// for (a static field such as currentActivity, or a call result) is a blank one whose calls do
+// nothing in turn.
 using System;
 
 namespace UnityEngine
@@ -10,15 +12,21 @@ namespace UnityEngine
 
 		internal AndroidJavaObject() { }
 
+		static T Answer<T>()
+		{
+			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject();
+			return default(T);
+		}
+
 		public void Call(string methodName, params object[] args) { }
 
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(); }
 
 		public void CallStatic(string methodName, params object[] args) { }
 
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(); }
 
-		public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+		public FieldType GetStatic<FieldType>(string fieldName) { return Answer<FieldType>(); }
 
 		public void Dispose() { }
 	}

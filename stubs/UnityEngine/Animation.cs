@@ -118,10 +118,18 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (AnimationState s in m_states)
-					if (s.name == name) return s;
-				return null;
+				AnimationState s = State(name);
+				if (s != null || (object)m_gameObject == null || !m_gameObject.m_placeholder) return s;
+				AddClip(new AnimationClip { name = name }, name);
+				return State(name);
 			}
+		}
+
+		AnimationState State(string name)
+		{
+			foreach (AnimationState s in m_states)
+				if (s.name == name) return s;
+			return null;
 		}
 
 		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_states).GetEnumerator(); }
@@ -144,7 +152,7 @@ namespace UnityEngine
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
-			AnimationState s = this[newName];
+			AnimationState s = State(newName);
 			if (s == null) m_states.Add(s = new AnimationState { m_owner = this, name = newName });
 			s.clip = clip;
 		}
@@ -152,9 +160,8 @@ namespace UnityEngine
 		AnimationState DefaultState()
 		{
 			if (Object.IsNull(clip)) return null;
-			AnimationState s = this[clip.name];
-			if (s == null) AddClip(clip, clip.name);
-			return this[clip.name];
+			if (State(clip.name) == null) AddClip(clip, clip.name);
+			return State(clip.name);
 		}
 
 		public bool Play() { AnimationState s = DefaultState(); return s != null && Play(s.name); }

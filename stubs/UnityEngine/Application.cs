@@ -53,10 +53,11 @@ namespace UnityEngine
 
 	public sealed class Time
 	{
-		internal static float s_time;
 		internal static int s_frameCount;
 
-		/// Time at the start of this frame; it goes up by a fixed step a frame.
+		/// Time at the start of this frame: frames so far times the fixed step.
+		internal static float s_time { get { return (float)(s_frameCount * (double)Player.TimeStep); } }
+
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return Player.TimeStep; } }
 		/// The same stepped clock as time: a run is the same whatever the machine's speed.
@@ -76,15 +77,10 @@ namespace UnityEngine
 		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log(object message) { Player.Log?.Invoke(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Log(message); }
-		public static void LogWarning(object message, Object context) { Log(message); }
-		public static void LogError(object message) { Log(message); }
-		public static void LogError(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { Log("Warning: " + message); }
+		public static void LogError(object message) { Log("Error: " + message); }
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public sealed class Gizmos
@@ -138,7 +134,5 @@ namespace UnityEngine
 		public static int depth { get; set; }
 
 		public static void Label(Rect position, Texture image, GUIStyle style) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Label(Rect position, string text) { }
 	}
 }

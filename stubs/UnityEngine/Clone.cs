@@ -31,10 +31,9 @@ namespace UnityEngine
 			Quaternion rot = rotation ?? src.m_transform.rotation;
 			GameObject dst = c.CopyTree(src, null);
 			dst.name = src.name + "(Clone)";
+			c.CopyFields();
 			dst.m_transform.localPosition = pos;
 			dst.m_transform.localRotation = rot;
-			dst.m_transform.localScale = src.m_transform.lossyScale;
-			c.CopyFields();
 			Player.WakeTree(dst);
 			return (object)go != null ? (Object)dst : c.m_map[comp];
 		}

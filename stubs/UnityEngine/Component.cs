@@ -13,12 +13,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return (object)m_gameObject == null ? null : m_gameObject.m_transform; } }
 
-		public string tag
-		{
-			get { return m_gameObject.tag; }
-			set { m_gameObject.tag = value; }
-		}
-
 		public Renderer renderer { get { return m_gameObject.renderer; } }
 		public Animation animation { get { return m_gameObject.animation; } }
 		public Camera camera { get { return m_gameObject.camera; } }
@@ -38,6 +32,7 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
 		public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
 		public void BroadcastMessage(string methodName, object parameter) { m_gameObject.BroadcastMessage(methodName, parameter); }
@@ -46,6 +41,9 @@ namespace UnityEngine
 		/// Copies the engine-side state of a component of the same type (Instantiate); game
 		/// scripts are copied field by field instead (Clone.cs).
 		internal virtual void CopyFrom(Component src, Clone map) { }
+
+		/// Gives an engine component added to a placeholder what a prefab's would have.
+		internal virtual void FillPlaceholder() { }
 	}
 
 	public class Behaviour : Component

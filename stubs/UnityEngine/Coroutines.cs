@@ -96,6 +96,9 @@ namespace UnityEngine
 			if (!moved)
 			{
 				m_done = true;
+				// a routine waiting for this one goes on in the same frame, as in Unity
+				foreach (Routine r in s_all.ToArray())
+					if (r.m_child == this && !r.m_done && !(r.m_wait is WaitForEndOfFrame)) r.Advance();
 				return;
 			}
 			m_wait = m_enum.Current;
@@ -117,7 +120,7 @@ namespace UnityEngine
 		{
 			if (m_wait is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame) return false;
-			if (m_wait is WaitForSeconds) return Time.time >= m_resumeAt;
+			if (m_wait is WaitForSeconds) return Time.time >= m_resumeAt - 1E-04f;
 			if (m_wait is Coroutine || m_wait is IEnumerator) return m_child == null || m_child.m_done;
 			WWW www = m_wait as WWW;
 			if (www != null) return www.isDone;

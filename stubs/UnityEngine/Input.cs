@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Input (touches and the mouse). The host or a test
 // queues input with SimulateTouch / SimulateTap; each queued state is the input of one frame.
 // A touch is mirrored on mouse button 0 (Began = down, Ended/Canceled = up) and mousePosition.
+// SimulateKey queues a key (only Escape, the Android back key) for one frame's GetKeyDown.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,7 +22,6 @@ namespace UnityEngine
 
 		public Vector2 position { get { return m_position; } }
 		public TouchPhase phase { get { return m_phase; } }
-		public int fingerId { get { return 0; } }
 	}
 
 	public enum KeyCode

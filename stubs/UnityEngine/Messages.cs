@@ -11,13 +11,13 @@ namespace UnityEngine
 	static class Messages
 	{
 		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static readonly Dictionary<string, MethodInfo> s_cache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> s_cache = new Dictionary<(Type, string, int), MethodInfo>();
 
 		/// The method named so on the type or a base type (game script types only), taking no
 		/// parameter (argCount 0), one (1), or either, one preferred (-1).
 		internal static MethodInfo Find(Type type, string name, int argCount)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name + "|" + argCount;
+			var key = (type, name, argCount);
 			MethodInfo found;
 			if (s_cache.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)

@@ -25,16 +25,10 @@ namespace UnityEngine
 
 		public void StopAllCoroutines() { Routine.Stop(this, null); }
 
-		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Player.AddInvoke(this, methodName, time, repeatRate); }
+		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time); }
 
 		public void CancelInvoke() { Player.CancelInvoke(this, null); }
 
 		public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking(string methodName) { return Player.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

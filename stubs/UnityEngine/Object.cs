@@ -26,8 +26,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetInstanceID() { return m_id; }
-
 		internal static bool IsNull(Object o) { return (object)o == null || o.m_destroyed; }
 
 		public static bool operator ==(Object x, Object y)

@@ -35,6 +35,9 @@ namespace UnityEngine
 			get { return m_playing && (loop || Time.time - m_startedAt < startDelay + duration); }
 		}
 
+		/// Still emitting (no particles are made here).
+		public bool IsAlive() { return isPlaying; }
+
 		public int particleCount { get { return m_particles.Length; } }
 
 		public int GetParticles(Particle[] particles)

@@ -2,9 +2,13 @@
 // that are not here. A GameObject marked m_placeholder (Resources.Load of a path with no file,
 // Player.Placeholder, and every child, copy or field object made from one) makes a missing
 // component on GetComponent/GetComponentInChildren, a missing child on Find/FindChild, and fills
-// the null serialized fields (public or [SerializeField]) of a component added to it: a
-// GameObject/Component field gets a child placeholder named after the field, an array or List an
-// empty one, a string "", a [Serializable] class a new instance - as Unity fills a prefab's fields.
+// the null serialized fields (public or [SerializeField]) of a component added to it, as Unity
+// fills a prefab's fields: a GameObject/Component field gets a child placeholder named after the
+// field (a slot of an array the script sized itself: one named "field[i]"); a field typed
+// Object (a prefab) a placeholder prefab outside the scene; a Material,
+// Texture2D, Mesh or AnimationClip field a blank one; an array or List an empty one; a string "";
+// a [Serializable] class a new instance. A renderer gets a blank material, a mesh filter a blank
+// mesh, and an animation makes a missing state (a clip of length 0) on ask.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -58,6 +62,7 @@ namespace UnityEngine
 		internal static void Fill(Component c)
 		{
 			GameObject go = c.m_gameObject;
+			c.FillPlaceholder();
 			for (Type t = c.GetType(); t != null && t.Namespace != "UnityEngine"; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
@@ -67,12 +72,16 @@ namespace UnityEngine
 					if (typeof(Object).IsAssignableFrom(ft))
 					{
 						if (!Object.IsNull((Object)v) || go.m_fillDepth >= MaxFillDepth) continue;
-						if (ft != typeof(GameObject) && Concrete(ft) == null && ft != typeof(Transform)) continue;
-						bool existed = (object)FindDirect(go.m_transform, f.Name) != null;
-						Transform child = go.m_transform.Find(f.Name);
-						if (!existed) child.m_gameObject.m_fillDepth = go.m_fillDepth + 1;
-						if (ft == typeof(GameObject)) f.SetValue(c, child.m_gameObject);
-						else f.SetValue(c, child.m_gameObject.GetComponent(ft));
+						Object o = FieldObject(go, ft, f.Name);
+						if ((object)o != null) f.SetValue(c, o);
+					}
+					else if (v is Array && typeof(Object).IsAssignableFrom(ft.GetElementType()) && go.m_fillDepth < MaxFillDepth)
+					{
+						// an array the script sized itself (new T[8]): each empty slot gets an object
+						Array a = (Array)v;
+						for (int i = 0; i < a.Length; i++)
+							if (Object.IsNull((Object)a.GetValue(i)))
+								a.SetValue(FieldObject(go, ft.GetElementType(), f.Name + "[" + i + "]"), i);
 					}
 					else if (v != null) continue;
 					else if (ft == typeof(string)) f.SetValue(c, "");
@@ -84,6 +93,39 @@ namespace UnityEngine
 						catch (Exception) { }
 					}
 				}
+		}
+
+		/// The object for a field (or array slot) of an engine-object type: a blank asset, or the
+		/// child placeholder of that name (made when missing) or its component of the type.
+		static Object FieldObject(GameObject go, Type ft, string name)
+		{
+			Object asset = BlankAsset(ft, name, go.m_fillDepth + 1);
+			if ((object)asset != null) return asset;
+			if (ft != typeof(GameObject) && Concrete(ft) == null && ft != typeof(Transform)) return null;
+			bool existed = (object)FindDirect(go.m_transform, name) != null;
+			Transform child = go.m_transform.Find(name);
+			if (!existed) child.m_gameObject.m_fillDepth = go.m_fillDepth + 1;
+			if (ft == typeof(GameObject)) return child.m_gameObject;
+			return child.m_gameObject.GetComponent(ft);
+		}
+
+		/// A blank asset for a field of an asset type: a field typed Object holds a prefab (a
+		/// placeholder outside the scene); Material, Texture2D, Mesh and AnimationClip fields get
+		/// blank ones. Null for other types.
+		static Object BlankAsset(Type ft, string name, int depth)
+		{
+			if (ft == typeof(Object))
+			{
+				GameObject prefab = Player.Placeholder(name);
+				prefab.m_asset = true;
+				prefab.m_fillDepth = depth;
+				return prefab;
+			}
+			if (ft == typeof(Material)) return new Material((Shader)null) { name = name };
+			if (ft == typeof(Texture2D)) return new Texture2D(1, 1) { name = name };
+			if (ft == typeof(Mesh)) return new Mesh { name = name };
+			if (ft == typeof(AnimationClip)) return new AnimationClip { name = name };
+			return null;
 		}
 
 		static Transform FindDirect(Transform t, string name)

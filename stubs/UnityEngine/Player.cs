@@ -8,10 +8,12 @@
 //     public static void LoadScene(string name);      // what Application.LoadLevel does: destroys the roots, runs
 //                                                     // build, Awake/OnEnable now, OnLevelWasLoaded, Start before next Update
 //     public static void Frame();                     // one frame: Start pending, FixedUpdate, Update, Invoke timers,
-//                                                     // coroutines, LateUpdate, end-of-frame coroutines, destroys,
-//                                                     // a requested LoadLevel, then Time += 1/30 s
+//                                                     // coroutines, LateUpdate, OnGUI (once; GUI draws nothing),
+//                                                     // end-of-frame coroutines, destroys, a requested LoadLevel,
+//                                                     // then Time += 1/30 s
 //     public static void Frames(int n);
-//     public static void Reset();                     // forgets all objects (they read as destroyed), scenes, time
+//     public static void Reset();                     // forgets all objects (they read as destroyed), scenes, time,
+//                                                     // loaded assets, queued input; Random is seeded with 0
 //     public static IEnumerable<GameObject> Roots {get;}
 //     public static System.Action<string> Log;        // where Debug.Log goes (default Console.WriteLine)
 //     public static System.Exception LastException {get;}  // the last exception a message or coroutine threw
@@ -22,7 +24,7 @@
 //     public static bool IsPlaceholder(GameObject go);
 //   }
 //
-// Input is simulated through Input.SimulateTouch / Input.SimulateTap (Input.cs).
+// Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +41,8 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
 		static List<Component> s_deferred = new List<Component>();
 		static bool s_building;
+		static int s_filling;
+		static List<Component> s_fillWake = new List<Component>();
 		static readonly List<KeyValuePair<Object, float>> s_destroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly List<InvokeEntry> s_invokes = new List<InvokeEntry>();
 		static readonly List<string> s_sceneOrder = new List<string>();
@@ -58,7 +62,6 @@ namespace UnityEngine
 			internal MonoBehaviour owner;
 			internal string method;
 			internal float at;
-			internal float repeat;
 		}
 
 		public static string ResourcesRoot
@@ -131,6 +134,7 @@ namespace UnityEngine
 			RunInvokes();
 			Routine.Step(false);
 			CallAll("LateUpdate");
+			CallAll("OnGUI");
 			Routine.Step(true);
 			RunDestroys();
 			if (s_pendingLoad != null)
@@ -143,7 +147,6 @@ namespace UnityEngine
 				if (op != null) op.m_done = true;
 			}
 			Time.s_frameCount++;
-			Time.s_time += TimeStep;
 		}
 
 		public static void Reset()
@@ -158,6 +161,8 @@ namespace UnityEngine
 			s_pendingStart.Clear();
 			s_deferred.Clear();
 			s_building = false;
+			s_filling = 0;
+			s_fillWake.Clear();
 			s_destroyQueue.Clear();
 			s_invokes.Clear();
 			Routine.s_all.Clear();
@@ -166,7 +171,6 @@ namespace UnityEngine
 			s_pendingLoad = null;
 			s_pendingOp = null;
 			s_loadedLevelName = "";
-			Time.s_time = 0f;
 			Time.s_frameCount = 0;
 			Resources.ClearCache();
 			PlayerPrefs.Forget();
@@ -218,7 +222,11 @@ namespace UnityEngine
 		internal static void Report(Exception ex)
 		{
 			LastException = ex;
-			Log?.Invoke(ex.GetType().FullName + ": " + ex.Message + "\n" + ex.StackTrace);
+			string trace = ex.StackTrace ?? "";
+			int cut = trace.IndexOf("\n  at (wrapper managed-to-native) System.Reflection", StringComparison.Ordinal);
+			if (cut < 0) cut = trace.IndexOf("\n   at System.RuntimeMethodHandle", StringComparison.Ordinal);
+			if (cut >= 0) trace = trace.Substring(0, cut);
+			Log?.Invoke(ex.GetType().FullName + ": " + ex.Message + "\n" + trace);
 		}
 
 		internal static void Quit()
@@ -292,9 +300,23 @@ namespace UnityEngine
 			c.m_gameObject = go;
 			go.m_components.Add(c);
 			Attached(c);
-			if (go.m_placeholder) UnityEngine.Placeholder.Fill(c);
+			if (go.m_placeholder)
+			{
+				// field objects are woken after the whole fill, as a prefab's are after loading
+				s_filling++;
+				try { UnityEngine.Placeholder.Fill(c); }
+				finally { s_filling--; }
+			}
 			if (s_building) s_deferred.Add(c);
-			else if (go.activeInHierarchy) Wake(c);
+			else if (s_filling > 0) s_fillWake.Add(c);
+			else
+			{
+				if (go.activeInHierarchy) Wake(c);
+				List<Component> filled = s_fillWake;
+				s_fillWake = new List<Component>();
+				foreach (Component f in filled)
+					if (!f.m_destroyed && f.m_gameObject.activeInHierarchy) Wake(f);
+			}
 			return c;
 		}
 
@@ -336,11 +358,12 @@ namespace UnityEngine
 				if (!c.m_destroyed && c.m_gameObject.activeInHierarchy) Wake(c);
 		}
 
-		/// The components of the tree; without inactive subtrees unless includeInactive.
+		/// The components of the tree: the root's, and its children's without inactive subtrees unless includeInactive.
 		static List<Component> TreeComponents(GameObject root, bool includeInactive)
 		{
 			List<Component> list = new List<Component>();
-			Collect(root, includeInactive, list);
+			list.AddRange(root.m_components);
+			foreach (Transform t in root.m_transform.m_children.ToArray()) Collect(t.m_gameObject, includeInactive, list);
 			return list;
 		}
 
@@ -359,7 +382,7 @@ namespace UnityEngine
 			foreach (Component c in TreeComponents(go, false))
 			{
 				if (c.m_destroyed) continue;
-				if (now) Wake(c);
+				if (now) { if (c.m_gameObject.activeInHierarchy) Wake(c); }
 				else if (c.m_awoken)
 				{
 					MonoBehaviour mb = c as MonoBehaviour;
@@ -415,9 +438,9 @@ namespace UnityEngine
 			foreach (Transform t in go.m_transform.m_children.ToArray()) DestroyTree(t.m_gameObject);
 			Transform parent = go.m_transform.m_parent;
 			if ((object)parent != null) parent.m_children.Remove(go.m_transform);
+			s_all.Remove(go);
 			go.m_transform.m_destroyed = true;
 			go.m_destroyed = true;
-			s_all.Remove(go);
 		}
 
 		static void DestroyComponent(Component c) { DestroyComponent(c, c.m_gameObject.activeInHierarchy); }
@@ -432,28 +455,23 @@ namespace UnityEngine
 				Messages.Invoke(mb, "OnDestroy");
 			}
 			c.m_gameObject.m_components.Remove(c);
-			c.m_destroyed = true;
 			if ((object)mb != null)
 			{
 				s_behaviours.Remove(mb);
 				s_pendingStart.Remove(mb);
 				s_invokes.RemoveAll(e => (object)e.owner == mb);
 			}
+			c.m_destroyed = true;
 		}
 
-		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time)
 		{
-			s_invokes.Add(new InvokeEntry { owner = mb, method = method, at = Time.s_time + time, repeat = repeat });
+			s_invokes.Add(new InvokeEntry { owner = mb, method = method, at = Time.s_time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour mb, string method)
 		{
 			s_invokes.RemoveAll(e => (object)e.owner == mb && (method == null || e.method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string method)
-		{
-			return s_invokes.Any(e => (object)e.owner == mb && e.method == method);
 		}
 
 		static void RunInvokes()
@@ -463,8 +481,7 @@ namespace UnityEngine
 				if (!s_invokes.Contains(e)) continue;
 				if (Object.IsNull(e.owner)) { s_invokes.Remove(e); continue; }
 				if (e.at > Time.s_time + TimeStep * 0.5f) continue;
-				if (e.repeat > 0f) e.at += e.repeat;
-				else s_invokes.Remove(e);
+				s_invokes.Remove(e);
 				Messages.Call(e.owner, e.method, null, true);
 			}
 		}

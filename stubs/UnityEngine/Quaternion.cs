@@ -102,33 +102,6 @@ namespace UnityEngine
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		/// Euler angles in degrees (0..360), the inverse of Euler.
-		internal Vector3 ToEuler()
-		{
-			float sinX = 2f * (w * x - y * z);
-			float ex;
-			if (Math.Abs(sinX) >= 0.99999f) ex = (float)(Math.Sign(sinX) * Math.PI / 2);
-			else ex = (float)Math.Asin(sinX);
-			float ey, ez;
-			if (Math.Abs(sinX) < 0.99999f)
-			{
-				ey = (float)Math.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
-				ez = (float)Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
-			}
-			else
-			{
-				ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-				ez = 0f;
-			}
-			return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-		}
-
-		static float Wrap(float a)
-		{
-			a %= 360f;
-			return a < 0f ? a + 360f : a;
-		}
-
 		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 }

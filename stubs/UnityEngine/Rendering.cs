@@ -42,6 +42,11 @@ namespace UnityEngine
 			set { sharedMaterial = value; }
 		}
 
+		internal override void FillPlaceholder()
+		{
+			if (m_materials.Length == 0) sharedMaterial = new Material((Shader)null) { name = name };
+		}
+
 		internal override void CopyFrom(Component src, Clone map)
 		{
 			Renderer r = (Renderer)src;
@@ -117,12 +122,14 @@ namespace UnityEngine
 		{
 			m_width = width;
 			m_height = height;
-			m_pixels = new Color[width * height];
 		}
 
+		/// Pixels are kept only once one is set.
 		public void SetPixel(int x, int y, Color color)
 		{
-			if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color;
+			if (x < 0 || y < 0 || x >= m_width || y >= m_height) return;
+			if (m_pixels == null) m_pixels = new Color[m_width * m_height];
+			m_pixels[y * m_width + x] = color;
 		}
 
 		public void Apply() { }
@@ -148,7 +155,7 @@ namespace UnityEngine
 			}
 			m_width = w;
 			m_height = h;
-			m_pixels = new Color[w * h];
+			m_pixels = null;
 			return rects;
 		}
 	}
@@ -204,6 +211,11 @@ namespace UnityEngine
 				return m_mesh;
 			}
 			set { m_mesh = value; m_own = true; }
+		}
+
+		internal override void FillPlaceholder()
+		{
+			if (Object.IsNull(m_mesh)) m_mesh = new Mesh { name = name };
 		}
 
 		internal override void CopyFrom(Component src, Clone map)

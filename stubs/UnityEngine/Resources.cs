@@ -1,7 +1,11 @@
 // Stand-in for the Unity engine (UnityEngine): Resources and TextAsset. Load reads the file under
-// Player.ResourcesRoot whose path without extension is the asked path (a TextAsset holding its
-// bytes). A path with no file gives a blank placeholder prefab (GameObject) for GameObject/Object
-// loads and null for TextAsset loads. An asset is loaded once and then handed out again.
+// Player.ResourcesRoot whose path without extension is the asked path: an image (.png, .jpg) is a
+// Texture2D of the image's size (no pixels are read), any other file a TextAsset holding its
+// bytes. A path with no file gives a blank placeholder: a Texture2D (64x64) when the path lies in a
+// textures folder ("Textures/...", ".../texture/...") or a texture type is asked for, else a
+// placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads; TextAsset loads
+// of a missing file, and any load of a missing file in a folder that is here (a data folder such
+// as Data/ or Scenario/Bin/), give null. An asset is loaded once and then handed out again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,26 +30,69 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			string key = systemTypeInstance.FullName + "|" + path;
-			Object cached;
-			if (s_cache.TryGetValue(key, out cached) && !Object.IsNull(cached)) return cached;
-			Object o = LoadNew(path, systemTypeInstance);
-			if ((object)o != null) s_cache[key] = o;
-			return o;
+			string file = FindFile(path);
+			string key = file != null ? "file|" + file : BlankKind(path, systemTypeInstance) + "|" + path;
+			Object o;
+			if (!s_cache.TryGetValue(key, out o) || Object.IsNull(o))
+			{
+				o = file != null ? LoadFile(file) : Blank(path, systemTypeInstance);
+				if ((object)o != null) s_cache[key] = o;
+			}
+			return (object)o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
 		}
 
-		static Object LoadNew(string path, Type type)
+		static Object LoadFile(string file)
 		{
-			string file = FindFile(path);
-			if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
-				return new TextAsset { name = Path.GetFileNameWithoutExtension(file), m_bytes = File.ReadAllBytes(file) };
-			if (type == typeof(Object) || type == typeof(GameObject))
+			string name = Path.GetFileNameWithoutExtension(file);
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
 			{
-				GameObject go = Player.Placeholder(Path.GetFileName(path));
-				go.m_asset = true;
-				return go;
+				int w = 64, h = 64;
+				byte[] head = new byte[24];
+				using (FileStream fs = File.OpenRead(file))
+					if (ext == ".png" && fs.Read(head, 0, 24) == 24)
+					{
+						w = head[16] << 24 | head[17] << 16 | head[18] << 8 | head[19];
+						h = head[20] << 24 | head[21] << 16 | head[22] << 8 | head[23];
+					}
+				return new Texture2D(w, h) { name = name };
 			}
-			return null;
+			return new TextAsset { name = name, m_bytes = File.ReadAllBytes(file) };
+		}
+
+		/// What a missing path stands for: "texture", "prefab" or "none". A path in a folder that
+		/// is here (below the root) asks for data that is missing: none, as in Unity.
+		static string BlankKind(string path, Type type)
+		{
+			string root = Player.ResourcesRoot;
+			int slash = path.LastIndexOf('/');
+			if (root != null && slash > 0 && Directory.Exists(Path.Combine(root, path.Substring(0, slash).Replace('/', Path.DirectorySeparatorChar))))
+				return "none";
+			if (typeof(Texture).IsAssignableFrom(type)) return "texture";
+			if (type == typeof(GameObject)) return "prefab";
+			if (type != typeof(Object)) return "none";
+			foreach (string dir in path.Split('/'))
+			{
+				string d = dir.ToLowerInvariant();
+				if (d == "textures" || d == "texture") return "texture";
+			}
+			return "prefab";
+		}
+
+		static Object Blank(string path, Type type)
+		{
+			string name = Path.GetFileName(path);
+			switch (BlankKind(path, type))
+			{
+				case "texture":
+					return new Texture2D(64, 64) { name = name };
+				case "prefab":
+					GameObject go = Player.Placeholder(name);
+					go.m_asset = true;
+					return go;
+				default:
+					return null;
+			}
 		}
 
 		static string FindFile(string path)

@@ -17,18 +17,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_localRotation.ToEuler(); }
-			set { m_localRotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.ToEuler(); }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 position
 		{
 			get { return (object)m_parent == null ? m_localPosition : m_parent.localToWorldMatrix.MultiplyPoint3x4(m_localPosition); }
@@ -48,7 +36,6 @@ namespace UnityEngine
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -62,8 +49,7 @@ namespace UnityEngine
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+		internal Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		/// Moves by the translation in local axes.
@@ -101,19 +87,7 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_parent != null) t = t.m_parent;
-				return t;
-			}
-		}
-
-		public int childCount { get { return m_children.Count; } }
 		public int GetChildCount() { return m_children.Count; }
-		public Transform GetChild(int index) { return m_children[index]; }
 
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 

@@ -46,15 +46,23 @@ namespace IxtaVel.Tests
 			ReqUrlTable.Update(ReqUrlTable.URL_ID.PURCHASE_GOOGLE_STORE_CONFIRM, m_base + "confirm");
 			ReqUrlTable.Update(ReqUrlTable.URL_ID.COMMUNICATE, m_base + "communicate");
 
+			HttpRequestManager.ClearError();
 			global::UserData.Initialize();
 			global::UserData.SetLoginKey(new byte[20]);
 			global::UserData.SetSimpleUserData(new SimpleUserData { wallet_type = (uint)OTHER_WALLET_TYPE.GOOGLE });
 			CommunicateManager.Initialize();
 			Player.Placeholder("HUDCamera");
+			new GameObject("PartyTrackLaunch").AddComponent<PartyTrackLaunch>();
 		}
 
 		public void Dispose()
 		{
+			// requests still under way finish against this listener, and leave no error behind
+			DateTime until = DateTime.UtcNow.AddSeconds(10);
+			while (HttpRequestManager.IsBusy() && DateTime.UtcNow < until) {
+				Thread.Sleep(10);
+			}
+			HttpRequestManager.ClearError();
 			m_listener.Close();
 			Player.Reset();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
@@ -70,10 +78,13 @@ namespace IxtaVel.Tests
 			});
 			JewelShopProductData product = JewelWork.GetProductList()[0];
 			new GameObject("JewelConfirm").AddComponent<JewelConfirm>();
-			JewelPurchase purchase = new GameObject("JewelPurchase").AddComponent<JewelPurchase>();
+			MenuJewel menu = new GameObject("MenuJewel").AddComponent<MenuJewel>();
+			JewelPurchase purchase = menu.GetComponent<JewelPurchase>();
 			Player.Frame();
 
-			purchase.StartPurchase((int)product.id, null);
+			// what the menu does when the product is tapped in its MenuJewelView
+			menu.Purchasing = true;
+			purchase.StartPurchase((int)product.id, menu);
 			Assert.True(purchase.IsBusy());
 			RunUntil(() => Step(purchase) == "WAIT_DLG");
 
@@ -87,6 +98,7 @@ namespace IxtaVel.Tests
 			RunUntil(() => !purchase.IsBusy());
 			Assert.Equal(1, Hits("confirm"));
 			Assert.Equal("IDLE", Step(purchase));
+			Assert.False(menu.Purchasing);
 			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
 		}
 

@@ -5,6 +5,6 @@ namespace IxtaVel
 	/// </summary>
 	public static class KeyData
 	{
-		public const uint LOGIN_KEY_SIZE = 20;
+		public const int LOGIN_KEY_SIZE = (int)NET_TYPE.LOGIN_KEY_SIZE;
 	}
 }

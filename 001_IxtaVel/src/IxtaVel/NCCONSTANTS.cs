@@ -6,12 +6,12 @@ namespace IxtaVel
 	/// </summary>
 	public static class NCCONSTANTS
 	{
-		public const uint PLUS_PASS_RECEPT_NSIZE = 16;
-		public const uint URL_F_CODE_SIZE = 16;
+		public const uint PLUS_PASS_RECEPT_NSIZE = (uint)NET_TYPE.PLUS_PASS_SIZE;
+		public const uint URL_F_CODE_SIZE = (uint)NET_TYPE.FCODE_SIZE;
 
 		public enum LOGIN_KEY_SETUP_ID : uint
 		{
-			LOGIN_KEY_SIZE = KeyData.LOGIN_KEY_SIZE,
+			LOGIN_KEY_SIZE = (uint)NET_TYPE.LOGIN_KEY_SIZE,
 		}
 	}
 }

@@ -3,8 +3,8 @@ namespace IxtaVel
 	/// <summary>
 	/// Field sizes of the registration code reply: its message holds twice this many bytes.
 	/// </summary>
-	public enum NC_CERT_REGISTRY_CODE : uint
+	public static class NC_CERT_REGISTRY_CODE
 	{
-		NC_CERT_REGISTRY_CODE_NOTIFY_MESSAGE_VLEN = 128,
+		public const uint NC_CERT_REGISTRY_CODE_NOTIFY_MESSAGE_VLEN = 128;
 	}
 }

@@ -7,7 +7,7 @@ namespace IxtaVel
 	{
 		public enum NCKDATAKEY_USR_NAME : uint
 		{
-			NCKDATAKEY_USR_NAME_VLEN = 32,	// user name bytes, without the terminator
+			NCKDATAKEY_USR_NAME_VLEN = (uint)NET_TYPE.USER_NAME_SIZE,	// user name bytes, without the terminator
 		}
 	}
 }

@@ -9,6 +9,14 @@ namespace IxtaVel{
 	//####################################################
 	public class NotifyInfo
 	{
+		/// <summary>
+		/// Field positions of one INFO_LIST row, in the order of the fields below.
+		/// </summary>
+		public enum ResultIndex
+		{
+			ID, TITLE, STAMP, ALL_ANNOUNCE, NEW_FLG, IMPORTAT, COLOR, R, G, B, DISP_DEL_BTN, NUM
+		}
+
 		public int id;
 		public string title;
 		public int stamp;

@@ -249,8 +249,8 @@ namespace IxtaVel
 								// The second block holds two 2-byte counts per quest, in the same
 								// order as the first pass.
 								for(int i = 0 ; i < m_list.nums ; ++i) {
-									m_list.infos[i].all_num = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
-									m_list.infos[i].local_num = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
+									m_list.infos[i].all_num = (short)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
+									m_list.infos[i].local_num = (short)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
 								}
 
 								// レシピ進捗情報
@@ -403,8 +403,8 @@ namespace IxtaVel
 									m_list.infos[i].progress_now = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, idx));idx += 4;
 									m_list.infos[i].progress_end = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, idx));idx += 4;
 
-									m_list.infos[i].all_num = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
-									m_list.infos[i].local_num = (int)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
+									m_list.infos[i].all_num = (short)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
+									m_list.infos[i].local_num = (short)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(m_pResponce, idx));idx += 2;
 								}
 
 								// レシピ進捗情報

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Net;
 using System.Text;
+using Stage;
 
 namespace IxtaVel
 {

@@ -529,7 +529,7 @@ namespace NetCore
 		{
 			DeviceType.TYPE device_type = DeviceType.CheckType();
 
-			if( (int)device_type < (int)DeviceType.TYPE.TYPE_COUNT ) {
+			if( (int)device_type < (int)DeviceType.TYPE.Nums ) {
 				m_user_agent = m_agent[(int)device_type]+" "+DeviceInfo.GetOSVersionString();	// OS種別と名称取得(例：iPhone iOS5.0.1)
 				m_user_agent += "("+DeviceInfo.GetBrandName()+":"+DeviceInfo.GetModelName()+")";	// ベンダと製品名を付け足す(例：iPhone iOS5.0.1(Apple:iPhone4S))
 			} else {
@@ -549,7 +549,7 @@ namespace NetCore
 				DebugUtil.Log("start [SendHttpRequestCore]");
 
 				// ネット利用不可ならエラー
-				if( m_nConnectionStatus == (int)ConnectionStatus.Status.NOT_REACHABLE ) {
+				if( m_nConnectionStatus == ConnectionStatus.NONE ) {
 					DebugUtil.Log("connection status is 0");
 					SetErrorCodeCore((uint)ErrorCode.ERROR_CODE.ERROR_CONNECTION_ENV_NONE);
 					ChangeWorkStatus(WORK_STATUS.WORK_ERROR);

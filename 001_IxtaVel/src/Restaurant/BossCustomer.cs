@@ -11,7 +11,7 @@ namespace Restaurant
 	/// </summary>
 	class BossCustomer : Customer
 	{
-		private const Character.Anim posingAnim = Character.Anim.Pose;
+		protected const Character.Anim posingAnim = Character.Anim.Pose;
 
 		private Stage.StageBossData stageBossData;
 

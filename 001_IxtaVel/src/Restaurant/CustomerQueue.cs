@@ -715,7 +715,7 @@ namespace Restaurant
 			}
 
 			var customer = new CustomerInfo {
-				type = friend ? CUSTOMER_TYPE.PLAYER_FRIEND : CUSTOMER_TYPE.PLAYER,
+				type = friend ? CUSTOMER_TYPE.FRIEND : CUSTOMER_TYPE.PLAYER,
 				playerId = player_id,
 			};
 

@@ -110,7 +110,7 @@ namespace Restaurant
 		}
 
 		// イベント追加
-		public void AddEvent (TYPE type, object obj) {
+		public void AddEvent (TYPE type, object obj = null) {
             // A type missing from the priority table is logged and dropped rather than queued.
             if(!s_prio_tbl.ContainsKey(type)){
                 DebugUtil.LogError("RestaurantEventManager: unsupported type -> " + type);

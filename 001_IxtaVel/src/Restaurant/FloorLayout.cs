@@ -1569,7 +1569,7 @@ public class FloorLayout
     /// <summary>
     /// 指定した座標から目標の座標まで行く経路を算出する
     /// </summary>
-    public Vector3[] FindPath(Vector3 start, Vector3 goal, bool unlink_goal)
+    public Vector3[] FindPath(Vector3 start, Vector3 goal, bool unlink_goal = true)
     {
         int start_x;
         int start_y;
@@ -1834,7 +1834,7 @@ public class FloorLayout
     /// 給仕が待機する場所を求める
     /// 玄関に程近く、人とかぶらないところがよい
     /// </summary>
-	public Vector3 GetFirstButlerPos(Vector3[] escape_pos)
+	public Vector3 GetFirstButlerPos(params Vector3[] escape_pos)
 	{
         // The search starts in direction 1 and avoids cells listed in escape_pos, so a butler does
         // not land on someone else's spot. It returns the entrance if nothing is found.

@@ -823,7 +823,7 @@ namespace Restaurant
 				}
 			}
 			if (!hit) {
-				if (shop_genre != FURNITURE_GENRE.NONE) {
+				if (shop_genre != FURNITURE_GENRE.GENRE_NONE) {
 					m_local_save_work.m_redecorated = true;
 				}
 				m_local_save_work.m_most_furniture_genre = rankings[0].genre;
@@ -1034,7 +1034,7 @@ namespace Restaurant
 					RestaurantManager.Instance.UnblockCustomer();
 				}
 			};
-			eventManager.AddEvent(EventManager.TYPE.ORDER, new OrderRequest {
+			eventManager.AddEvent(EventManager.TYPE.HEROINE_COOK, new OrderRequest {
 				recipe_id = recipe_id,
 				cooking_tbl = cooking_tbl,
 				serving_tbl = serving_tbl,
@@ -1494,7 +1494,7 @@ namespace Restaurant
 			}
 		}
 
-		public IEnumerable<SeatInfo> GetVacantSeats(MapSystem.Furniture door)
+		public IEnumerable<SeatInfo> GetVacantSeats(MapSystem.Furniture door = null)
 		{
 			if (door == null) {
 				return m_vacant_seats;

@@ -323,7 +323,7 @@ namespace Restaurant
                     DebugUtil.LogError("preferenceData == null");
                     return 1f;
                 }
-                if (genre == RECIPE_GENRE.NONE)
+                if (genre == RECIPE_GENRE.GENRE_NONE)
                 {
                     DebugUtil.LogWarning("GENRE == NONE");
                 }

@@ -1790,12 +1790,12 @@ namespace Restaurant
 						SetText(eatTexts[loveKey]);
 					} else if (preference == FoodRater.Preference.Like && eatTexts.ContainsKey(likeKey)) {
 						SetText(eatTexts[likeKey]);
-					} else if (preference == FoodRater.Preference.Dislike || preference == FoodRater.Preference.Abhor) {
-						if (rating >= Restaurant.FoodRating.Normal && eatTexts.ContainsKey(deliciousWeakKey)) {
+					} else if (preference == FoodRater.Preference.Dislike || preference == FoodRater.Preference.Hate) {
+						if (rating >= Restaurant.FoodRating.Average && eatTexts.ContainsKey(deliciousWeakKey)) {
 							SetText(eatTexts[deliciousWeakKey]);
 						} else if (preference == FoodRater.Preference.Dislike && eatTexts.ContainsKey(dislikeKey)) {
 							SetText(eatTexts[dislikeKey]);
-						} else if (preference == FoodRater.Preference.Abhor && eatTexts.ContainsKey(hateKey)) {
+						} else if (preference == FoodRater.Preference.Hate && eatTexts.ContainsKey(hateKey)) {
 							SetText(eatTexts[hateKey]);
 						}
 					} else if (recipeInfo.genre == RECIPE_GENRE.GENRE_DRINK && eatTexts.ContainsKey(defaultDrinkKey)) {
@@ -1811,7 +1811,7 @@ namespace Restaurant
 				FoodRating rating = FoodRater.GetFoodRating(point);
 
 				// End-of-meal reactions happen only for Normal or better ratings.
-				if (rating < Restaurant.FoodRating.Normal) return false;
+				if (rating < Restaurant.FoodRating.Average) return false;
 
 				var flag = RestaurantWork.Instance.LocalSaveData.m_recipe_level_up;
 				int index = System.Array.IndexOf(flag, recipeInfo.id);

@@ -96,9 +96,9 @@ namespace Restaurant
 
         public FURNITURE_ACTION_PARAM GetActionParam_Idol(int idol_id)
         {
-            // Idol entries sit after ACTION_TARGET_IDOL in the same array, offset by idol_id, so
+            // Idol entries sit after TARGET_IDLE in the same array, offset by idol_id, so
             // that enum value must stay the first idol slot.
-            return this.GetActionParam(FURNITURE_ACTION_TARGET.ACTION_TARGET_IDOL + idol_id);
+            return this.GetActionParam(FURNITURE_ACTION_TARGET.TARGET_IDLE + idol_id);
         }
 
         public bool IsIdolGoods(int idol_id)

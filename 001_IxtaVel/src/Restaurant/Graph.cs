@@ -25,8 +25,6 @@ namespace Restaurant
 			}
 		}
 
-		public int NumNodes { get { return links.Length; } }
-
 		bool IsNode(int node)
 		{
 			return 0 <= node && node < links.Length;

@@ -543,7 +543,7 @@ namespace Restaurant
 			}
 			if (this.m_disliked_food)
 			{
-				if (this.Rating >= FoodRating.Great)
+				if (this.Rating >= FoodRating.VeryGood)
 				{
 					return IdolCustomerSpeaker.GetRandomVariationMessage(MessageID.DeliciousWeakFood, 3);
 				}
@@ -565,7 +565,7 @@ namespace Restaurant
 		{
 			// Only a Great or better rating earns an after-meal line. Anything worse is silent,
 			// including the null-recipe fallback.
-			if (this.Rating < FoodRating.Great)
+			if (this.Rating < FoodRating.VeryGood)
 			{
 				return MessageID.None;
 			}

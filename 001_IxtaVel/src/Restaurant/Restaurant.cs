@@ -249,13 +249,15 @@ namespace Restaurant
 		FinishEating,		// Thank you, I am full. Leave.
 		FinalRating,		// Final rating (Bad~Perfect)
 		LeaveSeat,			// Set the follow-up to say goodbye to this
+		Sit,				// Sat down
+		Order,				// Ordered
 	};
 
 	// Customer Interface
 	public interface CustomerSpeaker
 	{
 		bool Speak( CustomerSpeakID id );
-		string GetWords( CustomerSpeakID id, object param );
+		string GetWords( CustomerSpeakID id, object param = null );
 		void SetRecipeInfo( RecipeInfo recipeInfo );
 	};
 

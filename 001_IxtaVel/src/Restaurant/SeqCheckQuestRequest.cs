@@ -171,8 +171,7 @@ namespace Restaurant
                 return;
             }
 
-            // Diff mode, and the screen is not sealed during the request.
-            QuestManager.QuestCheck(null, as_diff: true, seal_screen: false);
+            QuestManager.QuestCheck(null);
         }
 
         private void WaitRequestCheck()

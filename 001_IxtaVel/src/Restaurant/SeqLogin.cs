@@ -91,7 +91,7 @@ namespace Restaurant
 		private void UpdateWork()
 		{
 			// マスターにセット
-			int resultBonus = floorMaster.UpdateWorkFromRes(m_response);
+			int resultBonus = floorMaster.UpdateWorkFromRes(m_response, true);
 
 			// A login reply is not expected to grant a bonus, so a nonzero result is only logged.
 			if(resultBonus != 0)

@@ -112,10 +112,10 @@ namespace Stage
 		/// </summary>
 		public void Resume(AcceptHandler acceptHandler) {
 			if(s_conds != null) {
+				m_state = STATE.BATTLE;
 				foreach(var cond in s_conds.Where(c => c.State == Manager.CondBase.STATE.ACTIVE)) {
 					cond.OnActive(m_manager, this);
 				}
-				m_state = STATE.BATTLE;
 				return;
 			}
 			if(m_manager.GetQuestData() != null) {
@@ -280,19 +280,21 @@ namespace Stage
 		//  @brief ボス
 		//------------------------------------
 		/// <summary>
-		/// Queues a boss to come; one at a time, so false while another is queued or in the
-		/// restaurant.
+		/// Queues a boss to come (once); false before the battle has begun.
 		/// </summary>
 		public bool AddNextBossId(uint bossId) {
-			if(s_nextBossIds.Count > 0 || s_bossOnFloor != 0) {
-				return s_nextBossIds.Contains(bossId);
+			if(m_state != STATE.BATTLE) {
+				return false;
 			}
-			s_nextBossIds.Add(bossId);
+			if(!s_nextBossIds.Contains(bossId)) {
+				s_nextBossIds.Add(bossId);
+			}
 			return true;
 		}
 
 		/// <summary>
-		/// The boss to come next (0 for none); it is taken, and the conditions hear of it.
+		/// The boss to come next (0 for none, and while one is in the restaurant); it is taken, and
+		/// the conditions hear of it.
 		/// </summary>
 		public uint GetNextBossId() {
 			if(m_state != STATE.BATTLE || s_bossOnFloor != 0 || s_nextBossIds.Count == 0) {

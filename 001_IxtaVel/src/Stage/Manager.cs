@@ -621,7 +621,7 @@ namespace Stage
 		}
 
 		public void DownloadStageData(CommunicateDelegate commHandler, uint stageId, bool clearError
-				, System.Action<StageData, object> onSucceed, OnFailedUsr onFailedUsr, object arg) {
+				, System.Action<StageData, object> onSucceed, OnFailedUsr onFailedUsr = null, object arg = null) {
 			m_communicator.GetStageData	(commHandler, stageId, clearError, onSucceed, onFailedUsr, arg);
 		}
 

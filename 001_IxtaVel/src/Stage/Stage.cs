@@ -104,6 +104,7 @@ namespace Stage
 		SEX_NONE,
 		SEX_MALE,
 		SEX_FEMALE,
+		SEX_WOMAN_MAN,	// both bits: invalid
 	}
 	public enum BOSS_RESULT
 	{

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// BGMメニュー。MenuBgmViewで曲の一覧を見せ、閉じたらCLOSEを通知する。
+/// </summary>
+public class MenuBgm : MenuBase
+{
+	private MenuBgmView m_view;
+
+	public override void Show(object param)
+	{
+		base.Show(param);
+		if (m_view == null) {
+			m_view = Controller.CreateMenuView<MenuBgmView>(Menu.TYPE.BGM, ViewEventHandler, null);
+		}
+		if (m_view != null) {
+			m_view.gameObject.SetActive(true);
+			m_view.Show();
+		}
+	}
+
+	public override void Hide()
+	{
+		if (m_view != null) {
+			m_view.Hide();
+		}
+	}
+
+	public override void OnPushBack()
+	{
+		if (m_view != null) {
+			m_view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
+		}
+	}
+
+	private void ViewEventHandler(object sender, UI_EVENT ui_event, object arg)
+	{
+		switch (ui_event) {
+		case UI_EVENT.TAP_CLOSE:
+			m_view.Hide();
+			break;
+
+		case UI_EVENT.CLOSE:
+			Object.Destroy(m_view.gameObject);
+			m_view = null;
+			IsDestroyable = true;
+			NotifyMenuEvent(Menu.EVENT.CLOSE);
+			break;
+		}
+	}
+}

@@ -1,0 +1,104 @@
+namespace Restaurant
+{
+	/// <summary>
+	/// よそのお店の訪問: 着いたらお店の主 (シェフ) を置き, Enter でプレイヤーが入店, Eat で配膳台の料理を
+	/// 1 つ選んで食べ, Leave で (店内にいれば退店を待って) 自分のお店に戻る.
+	/// </summary>
+	public class VisitorFlow
+	{
+		private enum STATE
+		{
+			START,
+			OUTSIDE,
+			INSIDE,
+			LEAVING,
+			END,
+		}
+
+		private FloorMaster m_master;
+		private STATE m_state = STATE.END;
+
+		public VisitorFlow(FloorMaster master)
+		{
+			m_master = master;
+		}
+
+		/// <summary>
+		/// 1 回だけ食べられる. 選んだら true
+		/// </summary>
+		public bool EatSelected { get; set; }
+
+		/// <summary>
+		/// お店の主を置き終えたか
+		/// </summary>
+		public bool IsReadyForAllCustomers { get; private set; }
+
+		public void Start()
+		{
+			EatSelected = false;
+			IsReadyForAllCustomers = false;
+			m_state = STATE.START;
+		}
+
+		public void Exec()
+		{
+			if (m_state == STATE.START) {
+				m_master.PutFriendChef();
+				IsReadyForAllCustomers = true;
+				m_state = STATE.OUTSIDE;
+			}
+		}
+
+		public void Enter()
+		{
+			if (m_state != STATE.OUTSIDE) {
+				return;
+			}
+			m_master.PutVisitor();
+			m_state = STATE.INSIDE;
+		}
+
+		public void Eat()
+		{
+			if (m_state != STATE.INSIDE || EatSelected || RestaurantManager.Instance == null) {
+				return;
+			}
+			int recipe_id = RestaurantManager.Instance.FloorLayout.RandomServingFoodID();
+			if (recipe_id <= 0) {
+				DebugUtil.Log("VisitorFlow.Eat: no food served.");
+				return;
+			}
+			EatSelected = true;
+			m_master.VisitorEat(recipe_id);
+		}
+
+		public void Leave()
+		{
+			if (m_state == STATE.LEAVING || m_state == STATE.END) {
+				return;
+			}
+			bool inside = (m_state == STATE.INSIDE && m_master.IsStayingVisitor);
+			m_state = STATE.LEAVING;
+			if (inside) {
+				m_master.VisitorLeave(scareclow => ReturnMyShop());
+			} else {
+				ReturnMyShop();
+			}
+		}
+
+		public void OnDestroy()
+		{
+			m_state = STATE.END;
+			IsReadyForAllCustomers = false;
+		}
+
+		private void ReturnMyShop()
+		{
+			if (m_state != STATE.LEAVING || RestaurantManager.Instance == null) {
+				return;
+			}
+			m_state = STATE.END;
+			RestaurantManager.Instance.ReturnAndReloadMyShop();
+		}
+	}
+}

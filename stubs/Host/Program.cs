@@ -1,0 +1,195 @@
+// Stands in for the Unity player, which is not part of this project: it does Unity's part and no
+// more. It puts the game's scenes (Scenes.cs) into the Unity stand-in's scene table, loads Boot,
+// runs the frame loop (UnityEngine.Player) and prints the log, and takes typed commands on stdin
+// in place of the touch screen:
+//   frames N          run N frames (1/30 s of game time each)
+//   tap PATH          press the EZ GUI control at the object path (a finger down and up on it)
+//   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
+//   type PATH TEXT    put TEXT into the text field at PATH
+//   dump [PATH]       the active objects (under PATH) with their controls and shown texts
+//   quit
+// PATH is an object path from its root (as dump prints it) or its unique end.
+// The game's server is given by IXTAVEL_ENTRY_URL, the saved data folder by IXTAVEL_DATA_DIR.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+namespace IxtaVelHost
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			try { System.Reflection.Assembly.Load("IxtaVel"); }
+			catch (System.IO.IOException) { }	// the game may be compiled into this assembly
+			Scenes.Register();
+			Player.LoadScene("Boot");
+			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, type PATH TEXT, dump [PATH], quit");
+			string line;
+			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
+			{
+				try
+				{
+					if (!Command(line)) break;
+				}
+				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+				{
+					Console.WriteLine("host: ? " + line);
+				}
+			}
+			return 0;
+		}
+
+		/// One typed command; false on quit.
+		public static bool Command(string line)
+		{
+			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) return true;
+			switch (w[0])
+			{
+				case "frames":
+					Frames(int.Parse(w[1]));
+					Console.WriteLine("host: time " + Time.time.ToString("0.0") + " s, scene " + Application.loadedLevelName);
+					break;
+				case "tap":
+					Report(Tap(w[1]), "tapped " + w[1]);
+					break;
+				case "touch":
+					Input.SimulateTap(new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+					break;
+				case "type":
+					Report(Type(w[1], w.Length > 2 ? w[2] : ""), "typed into " + w[1]);
+					break;
+				case "dump":
+					foreach (string s in Dump(w.Length > 1 ? w[1] : null)) Console.WriteLine(s);
+					break;
+				case "quit":
+					return false;
+				default:
+					Console.WriteLine("host: ? " + line);
+					break;
+			}
+			return true;
+		}
+
+		static void Report(string error, string done)
+		{
+			Console.WriteLine("host: " + (error ?? done));
+		}
+
+		/// Runs frames in step with real time enough for the network's worker threads to answer.
+		public static void Frames(int n)
+		{
+			for (int i = 0; i < n && !Player.QuitRequested; i++)
+			{
+				Player.Frame();
+				Thread.Sleep(1);
+			}
+		}
+
+		/// Presses the control at the path as EZ GUI's UIManager does: PRESS, then TAP on release.
+		/// Null when done, else why not.
+		public static string Tap(string path)
+		{
+			GameObject go = Find(path);
+			if (go == null) return "no active object " + path;
+			IUIObject control = go.GetComponents<MonoBehaviour>().OfType<IUIObject>().FirstOrDefault();
+			if (control == null) return "no control at " + path;
+			if (control is UIButton) Wire((UIButton)control);
+			POINTER_INFO ptr = new POINTER_INFO();
+			ptr.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
+			ptr.targetObj = control;
+			ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
+			control.OnInput(ref ptr);
+			ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+			ptr.isTap = true;
+			control.OnInput(ref ptr);
+			return null;
+		}
+
+		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
+		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
+		/// nearest script above the button that has one.
+		static void Wire(UIButton button)
+		{
+			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			string name = button.name.Replace("(Clone)", "");
+			if (name.StartsWith("Btn")) name = name.Substring(3);
+			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", "") };
+			for (Transform t = button.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
+					foreach (string method in methods)
+						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+							{
+								button.scriptWithMethodToInvoke = script;
+								button.methodToInvoke = method;
+								return;
+							}
+		}
+
+		public static string Type(string path, string text)
+		{
+			GameObject go = Find(path);
+			UITextField field = go == null ? null : go.GetComponents<UITextField>().FirstOrDefault();
+			if (field == null) return "no text field at " + path;
+			field.Text = text;
+			return null;
+		}
+
+		/// "path [controls] "texts"" for each active object under the path (all when null).
+		public static IEnumerable<string> Dump(string path)
+		{
+			GameObject top = path == null ? null : Find(path);
+			if (path != null && top == null) return new[] { "host: no active object " + path };
+			return Walk(top).Select(p => p.Key + Shown(p.Value));
+		}
+
+		static string Shown(GameObject go)
+		{
+			string s = "";
+			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
+			{
+				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
+				SpriteText text = c as SpriteText;
+				if (text != null && !text.IsHidden() && !string.IsNullOrEmpty(text.Text)) s += " \"" + text.Text + "\"";
+				UITextField field = c as UITextField;
+				if (field != null) s += " \"" + field.Content + "\"";
+			}
+			return s;
+		}
+
+		/// The active object at the path from its root, or else the one whose path ends so.
+		public static GameObject Find(string path)
+		{
+			path = path.Trim('/');
+			var all = Walk(null).ToList();
+			return all.Where(p => p.Key == path).Select(p => p.Value).FirstOrDefault()
+				?? all.Where(p => p.Key.EndsWith("/" + path)).Select(p => p.Value).FirstOrDefault();
+		}
+
+		/// The active objects with their paths, depth first, under top (all roots when null).
+		static IEnumerable<KeyValuePair<string, GameObject>> Walk(GameObject top)
+		{
+			var list = new List<KeyValuePair<string, GameObject>>();
+			if (top == null) foreach (GameObject root in Player.Roots) Add(root, root.name, list);
+			else Add(top, PathOf(top.transform), list);
+			return list;
+		}
+
+		static void Add(GameObject go, string path, List<KeyValuePair<string, GameObject>> list)
+		{
+			if (!go.activeSelf) return;
+			list.Add(new KeyValuePair<string, GameObject>(path, go));
+			foreach (Transform t in go.transform) Add(t.gameObject, path + "/" + t.name, list);
+		}
+
+		static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+	}
+}

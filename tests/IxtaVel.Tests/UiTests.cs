@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// Menus and dialogs as the game joins them: MenuManager opens the game's menus, which build
+	/// their views from (placeholder) prefabs under UIRoot/Center; UIController's DialogManager
+	/// queues and shows the dialogs. Buttons are pressed as EZ GUI's UIManager does, through the
+	/// control's OnInput; where the game wires a button in its prefab (methodToInvoke), or a
+	/// prefab's window holds its eight pieces, the test sets that up as the prefab would.
+	/// </summary>
+	[Collection("Player")]
+	public class UiTests : IDisposable
+	{
+		readonly MenuManager m_menus;
+
+		public UiTests()
+		{
+			Player.Reset();
+			Player.Placeholder("HUDCamera");
+			// the HUD as the scene has it: HUDCamera/Root with the UIController, and under it
+			// UIRoot/Center where the menus and dialogs go
+			Controller.transform.FindChild("UIRoot/Center");
+			Player.Placeholder("SoundPlayer");
+			Player.Placeholder("InputManager");
+			Player.Placeholder("ResourceManager");
+			m_menus = new GameObject("MenuManager").AddComponent<MenuManager>();
+			Player.Frame();
+		}
+
+		public void Dispose()
+		{
+			Player.Reset();
+		}
+
+		static UIController Controller
+		{
+			get { return GameObject.Find("HUDCamera/Root").GetComponent<UIController>(); }
+		}
+
+		static GameObject MenuRoot
+		{
+			get { return GameObject.Find("UIRoot/Center"); }
+		}
+
+		/// What is shown under the menu root (GetComponentsInChildren, which makes nothing on a
+		/// placeholder, unlike GetComponentInChildren).
+		static T[] Shown<T>() where T : Component
+		{
+			return MenuRoot.GetComponentsInChildren<T>();
+		}
+
+		/// A dialog module's prefab with its nine-piece window as the prefab has it: the eight edge
+		/// and corner sprites in place.
+		static void WindowPrefab(Module.TYPE type)
+		{
+			Transform win = ((GameObject)Resources.Load("UI/Module/" + type)).transform.FindChild("Window");
+			UIBaseWindow window = win.GetComponent<UIBaseWindow>();
+			SimpleSprite[] pieces = (SimpleSprite[])typeof(UIBaseWindow).GetField("m_sprites", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+			for (int i = 0; i < pieces.Length; i++) {
+				if (pieces[i] == null) {
+					pieces[i] = win.FindChild("Piece" + i).GetComponent<SimpleSprite>();
+				}
+			}
+		}
+
+		/// The windows of the text dialog's modules.
+		static void DialogPrefabs()
+		{
+			WindowPrefab(Module.TYPE.DLG_TEXT_BOX);
+			WindowPrefab(Module.TYPE.DLG_BASE);
+		}
+
+		/// A finger down and up on the control, as EZ GUI's UIManager sends them.
+		static void Tap(UIButton btn)
+		{
+			POINTER_INFO ptr = new POINTER_INFO();
+			ptr.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
+			ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
+			btn.OnInput(ref ptr);
+			ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+			ptr.isTap = true;
+			btn.OnInput(ref ptr);
+		}
+
+		/// The close button of the menu view's tab menu (TabMenu wires it itself in Start).
+		static UIButton TabMenuCloseButton(MenuPlayerView view)
+		{
+			TabMenu tabs = Assert.Single(view.GetComponentsInChildren<TabMenu>());
+			return tabs.transform.FindChild("MenuCloseBtn").GetComponent<UIButton>();
+		}
+
+		static void NoException()
+		{
+			Assert.True(Player.LastException == null, "" + Player.LastException);
+		}
+
+		[Fact]
+		public void ClosingTheFriendListFromItsButtonTellsTheCallerAndResumesTheStackedMenu()
+		{
+			List<Menu.EVENT> black = new List<Menu.EVENT>();
+			List<Menu.EVENT> friends = new List<Menu.EVENT>();
+			m_menus.ShowBlackListMenu((sender, ev, arg) => black.Add(ev), null);
+			Player.Frames(2);
+			Assert.True(m_menus.IsVisible);
+
+			// the black list steps aside for the friend list and waits on the stack
+			m_menus.StackCurrentMenu();
+			Player.Frames(2);
+			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
+			Assert.Empty(black);
+			m_menus.ShowFriendListMenu((sender, ev, arg) => friends.Add(ev), "arg");
+			Player.Frames(2);
+			MenuPlayerView view = Assert.Single(Shown<MenuPlayerView>());
+
+			Tap(TabMenuCloseButton(view));
+			Player.Frames(3);
+
+			// the friend list's own handler closed it: its CLOSE reached the caller, the stacked
+			// black list came back and is the menu shown now
+			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, friends);
+			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
+			Assert.True(m_menus.IsVisible);
+			Assert.Empty(black);
+			view = Assert.Single(Shown<MenuPlayerView>());
+			NoException();
+
+			// the black list closes through its button in turn
+			Tap(TabMenuCloseButton(view));
+			Player.Frames(3);
+			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, black);
+			Assert.False(m_menus.IsVisible);
+			Assert.False(m_menus.IsRunning);
+			Assert.Empty(Shown<MenuPlayerView>());
+			NoException();
+		}
+
+		[Fact]
+		public void AMenuOpenedOverAnotherWaitsItsTurnAndClearStackDropsTheWaitingOnes()
+		{
+			List<Menu.EVENT> first = new List<Menu.EVENT>();
+			List<Menu.EVENT> second = new List<Menu.EVENT>();
+			m_menus.ShowBlackListMenu((sender, ev, arg) => first.Add(ev), null);
+			m_menus.ShowTrackListMenu((sender, ev, arg) => second.Add(ev), null);
+			Player.Frames(2);
+
+			// the track list waits until the black list is done
+			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
+			m_menus.HideCurrentMenu();
+			Player.Frames(3);
+			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, first);
+			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
+			Assert.True(m_menus.IsVisible);
+			Assert.Empty(second);
+
+			// stacked and then cleared: it never comes back
+			m_menus.StackCurrentMenu();
+			Player.Frames(2);
+			Assert.True(m_menus.IsRunning);
+			m_menus.ClearStack();
+			Player.Frames(2);
+			Assert.False(m_menus.IsRunning);
+			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
+			Assert.Empty(second);
+			NoException();
+		}
+
+		/// The dialog's button module, with the button wired to its tap method as the prefab does.
+		static UIButton DialogButton(string button, string method)
+		{
+			ModDialogBtn buttons = Assert.Single(Shown<ModDialogBtn>());
+			UIButton btn = buttons.transform.FindChild(button).GetComponent<UIButton>();
+			btn.scriptWithMethodToInvoke = buttons;
+			btn.methodToInvoke = method;
+			return btn;
+		}
+
+		[Fact]
+		public void ADialogButtonReachesTheCallerOnceAndThenTheDialogCloses()
+		{
+			DialogPrefabs();
+			List<UI_EVENT> events = new List<UI_EVENT>();
+			List<object> args = new List<object>();
+			Controller.ShowDialogYesNo(Dialog.TYPE.NORMAL, "q", (sender, ev, arg) => { events.Add(ev); args.Add(arg); }, 7);
+			Player.Frames(2);
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY }, events);
+
+			UIButton yes = DialogButton("BtnYes", "OnTappedYes");
+			UIButton no = DialogButton("BtnNo", "OnTappedNo");
+			Tap(yes);
+			Tap(no);
+			Player.Frames(4);
+
+			// one answer per dialog: Yes, then the close; the later No is dropped
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY, UI_EVENT.TAP_YES, UI_EVENT.CLOSE }, events);
+			Assert.All(args, a => Assert.Equal(7, a));
+			Assert.Empty(Shown<CustomDialogView>());
+			Assert.False(Controller.IsVisible);
+			NoException();
+		}
+
+		[Fact]
+		public void TheBackKeyAnswersADialogWithItsCancellingButton()
+		{
+			DialogPrefabs();
+			List<UI_EVENT> yesno = new List<UI_EVENT>();
+			List<UI_EVENT> ok = new List<UI_EVENT>();
+			Controller.ShowDialogYesNo(Dialog.TYPE.BUTLER_WARN, "q", (sender, ev, arg) => yesno.Add(ev), null);
+			Controller.ShowDialogOK(Dialog.TYPE.NORMAL, "i", (sender, ev, arg) => ok.Add(ev));
+			Player.Frames(2);
+
+			// the second dialog waits behind the first
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY }, yesno);
+			Assert.Empty(ok);
+
+			Input.SimulateKey(KeyCode.Escape);
+			Player.Frames(4);
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY, UI_EVENT.TAP_NO, UI_EVENT.CLOSE }, yesno);
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY }, ok);
+
+			Input.SimulateKey(KeyCode.Escape);
+			Player.Frames(4);
+			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY, UI_EVENT.TAP_OK, UI_EVENT.CLOSE }, ok);
+			Assert.False(Controller.IsVisible);
+			NoException();
+		}
+
+		[Fact]
+		public void TabsMapToTheirTapEventsAndOnlyTapsCountAsTouches()
+		{
+			Assert.Equal(UI_EVENT.TAP_TAB_PLAYER_FRIEND, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_FRIEND));
+			Assert.Equal(UI_EVENT.TAP_TAB_VISIT_RANKER, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_VISIT_RANKER));
+			Assert.Equal(UI_EVENT.EMPTY, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PROF_PROFILE));
+
+			// a dialog drops further touches after the first, but never the notices
+			Assert.True(UIParams.IsTouchEvent(UI_EVENT.TAP_OK));
+			Assert.True(UIParams.IsTouchEvent(UI_EVENT.DRAG_LYT_POP));
+			Assert.False(UIParams.IsTouchEvent(UI_EVENT.CLOSE));
+			Assert.False(UIParams.IsTouchEvent(UI_EVENT.READY));
+		}
+	}
+}
