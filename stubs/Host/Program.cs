@@ -148,16 +148,20 @@ namespace IxtaVelHost
 			return Walk(top).Select(p => p.Key + Shown(p.Value));
 		}
 
+		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
+		/// UINumber...) unless hidden; a control's label shows on its own SpriteText.
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
-				SpriteText text = c as SpriteText;
-				if (text != null && !text.IsHidden() && !string.IsNullOrEmpty(text.Text)) s += " \"" + text.Text + "\"";
 				UITextField field = c as UITextField;
 				if (field != null) s += " \"" + field.Content + "\"";
+				if (c is IUIObject || (c is SpriteText && ((SpriteText)c).IsHidden())) continue;
+				PropertyInfo text = c.GetType().GetProperties().FirstOrDefault(p => p.Name == "Text" && p.PropertyType == typeof(string));
+				string value = text == null || !text.CanRead ? null : (string)text.GetValue(c, null);
+				if (!string.IsNullOrEmpty(value)) s += " \"" + value + "\"";
 			}
 			return s;
 		}

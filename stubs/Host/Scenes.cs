@@ -1,6 +1,7 @@
 // Stands in for the game's Unity scenes (Boot, Title, Restaurant, IdolTV, ScriptSequence, Empty),
 // whose files are not here: each scene is the list of its named objects, as the game's code finds
-// them (GameObject.Find, FindChild), with the components the code asks them for. The objects are
+// them (GameObject.Find, FindChild), with the components the code asks them for, and the HUD's
+// gauges (Gauge*), scripts that no code finds and that the scene held. The objects are
 // blank placeholders (UnityEngine.Player.Placeholder): a part that the code asks for and that is
 // not listed here is made on first ask, as a scene's serialized parts would be there. A line
 //   "path: Comp, Comp"             makes the object at path (and its parents) with the components,
@@ -18,6 +19,11 @@ namespace IxtaVelHost
 	public static class Scenes
 	{
 		const string UIRoot = "HUDCamera/Root/UIRoot";
+
+		/// Kept across scene loads once made (Object.DontDestroyOnLoad), as their OnLevelWasLoaded
+		/// handlers and SceneManager's load through the Empty scene need: the Boot scene made them
+		/// so. A later scene's line for one of them finds it and adds nothing.
+		static readonly string[] Kept = { "SceneManager", "SoundPlayer", "ResourceManager", "JewelConfirm" };
 
 		/// In every scene but Empty: the managers that the scene code finds by name or by Instance.
 		static readonly string[] Common = {
@@ -74,13 +80,20 @@ namespace IxtaVelHost
 				"RestaurantManager: RestaurantManager",
 				"QuestManager: QuestManager",
 				"Map: IsometricMap",
-				"Map/FoodCounter",
-				"Map/CookerMarker",
+				"Map/Floor: FloorMeshRenderer",
+				"Map/Wall: WallMeshRenderer",
+				"Map/FoodCounter: FoodCounter",
+				"Map/CookerMarker: CookerMarker",
 				"Map/CookerEffect: CookerEffect",
 				"Characters",
 				"CharacterGenerator: CharacterGenerator",
 				"TouchPanel: RestaurantTouchPanel",
 				UIRoot + "/Header/UpperPanel: UpperPanel",
+				UIRoot + "/Header/Status/GameMoney: UINumber, GaugeGameMoney",
+				UIRoot + "/Header/Status/RealMoney: UINumber, GaugeRealMoney",
+				UIRoot + "/Header/Status/Level: GaugeLevel",
+				UIRoot + "/Header/Status/Exp: GaugeExp",
+				UIRoot + "/Header/Status/ActionPoint: GaugeActionPoint",
 				UIRoot + "/Header/InformationBar: InformationBar",
 				UIRoot + "/Header/InformationBar/ThemeCookingInfo",
 				UIRoot + "/Footer/LowerPanel: LowerPanel",
@@ -138,12 +151,22 @@ namespace IxtaVelHost
 					if (wire.Length > 1 && c is UIButton) wires.Add(new KeyValuePair<UIButton, string>((UIButton)c, wire[1].Trim()));
 				}
 			}
+			foreach (GameObject root in Player.Roots.Where(r => Kept.Contains(r.name)).ToList())
+				KeepOnLoad(root);
 			foreach (KeyValuePair<UIButton, string> w in wires)
 			{
 				string[] target = w.Value.Split('.');
 				w.Key.scriptWithMethodToInvoke = made.OfType<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == target[0]);
 				w.Key.methodToInvoke = target[1];
 			}
+		}
+
+		/// Object.DontDestroyOnLoad, called by reflection while the Unity stand-in may not have it yet.
+		static void KeepOnLoad(GameObject go)
+		{
+			MethodInfo keep = typeof(UnityEngine.Object).GetMethod("DontDestroyOnLoad", new[] { typeof(UnityEngine.Object) });
+			if (keep != null) keep.Invoke(null, new object[] { go });
+			else Debug.LogWarning("host: no Object.DontDestroyOnLoad in the Unity stand-in; " + go.name + " goes with its scene");
 		}
 
 		/// The object at the path, made with its missing parents.

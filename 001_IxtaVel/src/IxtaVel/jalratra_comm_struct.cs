@@ -801,6 +801,7 @@ namespace IxtaVel
 	{
 		KIWI = 0,
 		GOOGLE,
+		APPSTORE,
 
 		NUM,
 	};

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The start as a player makes it: the host's scene table (stubs/Host) in the Unity stand-in,
+	/// against the server stand-in started in-process on 127.0.0.1, a new player pressing through
+	/// the title (start, new account, profile, confirm) into the Restaurant scene.
+	/// </summary>
+	[Collection("Player")]
+	public class StartTests : IDisposable
+	{
+		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+		readonly string m_data = Path.Combine(Path.GetTempPath(), "ixtavel-start-" + Guid.NewGuid().ToString("N"));
+
+		public StartTests()
+		{
+			Player.Reset();
+			m_server.Start(FreePort());
+			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
+			Scenes.Register();
+		}
+
+		public void Dispose()
+		{
+			Player.Reset();
+			m_server.Stop();
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
+			try { Directory.Delete(m_data, true); } catch (IOException) { }
+		}
+
+		static int FreePort()
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			return port;
+		}
+
+		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
+		static void Until(Func<bool> done, string what, Action step = null)
+		{
+			for (int i = 0; i < 9000 && !done(); i++)
+			{
+				if (step != null && i % 30 == 29) step();
+				Program.Frames(1);
+				Assert.True(Player.LastException == null, what + ": " + Player.LastException);
+			}
+			Assert.True(done(), "never " + what + " (scene " + Application.loadedLevelName + ")");
+		}
+
+		static bool Shown(string path)
+		{
+			return Program.Find(path) != null;
+		}
+
+		static void Tap(string path)
+		{
+			Assert.Null(Program.Tap(path));
+		}
+
+		[Fact]
+		public void A_new_player_boots_through_the_title_into_the_restaurant()
+		{
+			Player.LoadScene("Boot");
+			Until(() => Application.loadedLevelName == "Title", "reached the title");
+
+			Until(() => Shown("UsrMenuSelectPlusPass(Clone)/Btn0"), "asked new or continue", () => Program.Tap("GameStart"));
+			Tap("UsrMenuSelectPlusPass(Clone)/Btn0");
+
+			Until(() => Shown("UsrMenuInputProfile(Clone)/BtnNext"), "asked the profile");
+			Assert.Null(Program.Type("TextFieldName", "P1"));
+			Assert.Null(Program.Type("TextFieldMonth", "4"));
+			Assert.Null(Program.Type("TextFieldDay", "5"));
+			Tap("UsrMenuInputProfile(Clone)/BtnNext");
+
+			Until(() => Shown("DLG_BUTTON(Clone)/BtnYes"), "asked to confirm the profile");
+			Tap("DLG_BUTTON(Clone)/BtnYes");
+
+			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
+			Assert.Equal(1, m_server.State.Users.Count);
+			Assert.NotNull(GameObject.Find("HUDCamera/Root/UIRoot/Header/UpperPanel").GetComponent<UpperPanel>());
+		}
+	}
+}
