@@ -161,12 +161,9 @@ namespace IxtaVelHost
 			}
 		}
 
-		/// Object.DontDestroyOnLoad, called by reflection while the Unity stand-in may not have it yet.
 		static void KeepOnLoad(GameObject go)
 		{
-			MethodInfo keep = typeof(UnityEngine.Object).GetMethod("DontDestroyOnLoad", new[] { typeof(UnityEngine.Object) });
-			if (keep != null) keep.Invoke(null, new object[] { go });
-			else Debug.LogWarning("host: no Object.DontDestroyOnLoad in the Unity stand-in; " + go.name + " goes with its scene");
+			UnityEngine.Object.DontDestroyOnLoad(go);
 		}
 
 		/// The object at the path, made with its missing parents.

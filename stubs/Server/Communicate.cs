@@ -50,7 +50,7 @@ namespace IxtaVelServer
 		}
 	}
 
-	public static class Communicate
+	public static partial class Communicate
 	{
 		// Request codes (IxtaVel.Communicate, jalratra_comm_struct.cs).
 		const uint INFO_LIST = 0x0700, INFO_GET = 0x0701;
@@ -75,6 +75,8 @@ namespace IxtaVelServer
 			CHECK_SPECIFIED_EXPANSION_LEVEL = 0x2004, PURCHASE_SPECIFIED_EXPANSION_LEVEL = 0x2005,
 			EXCHANGE_FURNITURE_CONFIRM = 0x2006, EXCHANGE_FURNITURE_RESERVE = 0x2007,
 			GET_STAGE_QUEST_LIST = 0x2100, GET_STAGE_DATA = 0x2101, GET_SYSTEM_DATA = 0x1700, ACT_RECIPE_POWER_UP = 0x2401,
+			NOTIFY_STAGE_QUEST_START = 0x2102, NOTIFY_STAGE_QUEST_END = 0x2103, RESERVE_STAGE_QUEST_START = 0x2104,
+			GET_COMPOSITION_INFO = 0x2400, GET_USER_PRESENT_LIST = 0x1021, RECEIVE_USER_PRESENT_ALL = 0x1027,
 			SET_PUSH_NOTIFICATION_FLAGS = 0x2502;
 
 		// Codes whose handler reads a list (object[]) rather than a map; all others get a map.
@@ -100,7 +102,7 @@ namespace IxtaVelServer
 			{ GET_SYSTEM_DATA, c => SystemData() },
 			{ GET_RECIPE_LIST, RecipeList },
 			{ GET_FURNITURE_LIST, c => FurnitureList() },
-			{ GET_TEXTURE_TBL, c => M("texture_list", new object[0], "model_list", new object[0], "effect_list", new object[0], "se_list", new object[0], "motion_list", new object[0]) },
+			{ GET_TEXTURE_TBL, c => M("texture_list", Names(), "model_list", Names(), "effect_list", Names(), "se_list", Names(), "motion_list", Names()) },
 			{ GET_IDOL_LIST, c => State.IdolIds.Select(id => (object)M("cid", id, "gid", 1, "status", 0, "friendship", 0)).ToArray() },
 			{ GET_DOWNLOAD_DATA_TYPE, c => Pack.Write(new Dictionary<object, object>()) },	// nothing to download
 			{ GET_LAYOUT_DATA, GetLayout },
@@ -138,7 +140,18 @@ namespace IxtaVelServer
 			{ PURCHASE_SPECIFIED_EXPANSION_LEVEL, c => Expansion(c, true) },
 			{ GET_STAGE_QUEST_LIST, c => M("nums", 0, "data", new object[0]) },
 			{ GET_STAGE_DATA, c => StageData() },
+			{ GET_NPC_PARAMS, c => NpcParams() },
 			{ ACT_RECIPE_POWER_UP, RecipePowerUp },
+			{ GET_COMPOSITION_INFO, c => CompositionInfo() },
+			// No stage quest is offered (GET_STAGE_QUEST_LIST is empty); these answer in the shape
+			// their handlers read: the stage, no bosses, no conditions, no rewards.
+			{ RESERVE_STAGE_QUEST_START, c => M("item_init", 0, "item_result", 0, "jewel_init", c.User.Jewel, "jewel_result", c.User.Jewel, "item_id", 0) },
+			{ NOTIFY_STAGE_QUEST_START, c => M("stage", StageData(), "boss_nums", 0, "boss_data", new object[0], "cond_nums", 0, "cond_data", new object[0]) },
+			{ NOTIFY_STAGE_QUEST_END, c => M("stage", StageData(), "reward_nums", 0, "reward_data", new object[0],
+				"retry_data", M("jewel", 0, "item_nums", 0, "item_datas", new object[0]), "retry_wait", 0) },
+			// No presents are kept: the gift box is empty and receiving all gets nothing.
+			{ GET_USER_PRESENT_LIST, c => M("nums", 0, "infos", new object[0], "box_max", 100) },
+			{ RECEIVE_USER_PRESENT_ALL, c => M("exec_num", 0, "nums", 0, "infos", new object[0]) },
 			{ SET_PUSH_NOTIFICATION_FLAGS, c => { c.User.PushFlags = (int)c.Long("flags"); return M(); } },
 		};
 
@@ -204,7 +217,7 @@ namespace IxtaVelServer
 		{
 			var d = M(
 				"uid", u.Uid, "level", u.Level, "exp", u.Exp, "next_level_exp", u.Level * 100,
-				"hp_max", 100, "hp_now", 100, "rich_now", u.Rich, "jewel_now", u.Jewel, "jewel_free_now", u.JewelFree,
+				"hp_max", State.HpMax, "hp_now", u.Hp, "rich_now", u.Rich, "jewel_now", u.Jewel, "jewel_free_now", u.JewelFree,
 				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", 0,
 				"friend_now", u.Friends.Count, "friend_max", 30, "expansion_level", u.ExpansionLevel,
 				"fever_count", 0, "employee_idol_id", 0, "employee_timer", 0,
@@ -256,31 +269,87 @@ namespace IxtaVelServer
 		{
 			var info = State.Recipes.Select(r => (object)M(
 				"id", r.Id, "genre", r.Genre, "sub_genre", 0, "level", c.User.RecipeLevel(r.Id),
-				"cookware", 0, "cookaction", 0, "price", r.Price, "cost", r.Cost, "revive", 60, "unit", 1,
+				"cookware", 1, "cookaction", 1, "price", r.Price, "cost", r.Cost, "revive", 60, "unit", 1,
 				"eat_rate", 100, "limit_level", 1, "limit_quest", 0, "limit_rich", 0, "like_flg", 0, "dislike_flg", 0,
 				"new_flg", 0, "tex_id", r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
 				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", 1,
 				"delicious", 1, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
 				"sp_made_flg", 0)).ToArray();
-			return M("info", info, "level", new object[0], "rare", new object[0]);
+			// Level rates are in hundredths of a percent (10000 = x1), one entry per level 0..10 of
+			// level type 0 (RestaurantWork.GetRecipeLevelInfo indexes them by level); one rarity
+			// entry per RECIPE_RARELITY value (0..10), as RestaurantWork indexes them by rarity.
+			var level = Enumerable.Range(0, 11).Select(lv => (object)M("level_type", 0, "level", lv,
+				"rich_rate", 10000, "cost_rate", 10000, "delicious_rate", 10000)).ToArray();
+			var rare = Enumerable.Range(0, 11).Select(r => (object)M("rarelity", r, "rare_value", 0, "rare_param", 0,
+				"texture_id", 1)).ToArray();
+			return M("info", info, "level", level, "rare", rare);
+		}
+
+		// The client leaves a list null when it comes empty, so each resource table has entries:
+		// id -> resource name under Textures/Models/Effects/Sound "Managed/" (GameWork.SetTextureTbl
+		// takes their CRC); the names are the ids, and the resources are blank placeholders.
+		const int ResourceIds = 10;
+
+		static object[] Names()
+		{
+			return Enumerable.Range(1, ResourceIds).Select(i => (object)M("id", i, "name", i.ToString())).ToArray();
 		}
 
 		static object FurnitureList()
 		{
 			return State.FurnitureList.Select(f => (object)M(
-				"id", f[0], "genre", 0, "sub_genre", 0, "genre_param", 0, "category", 0, "sub_category", 0,
-				"category_param", 0, "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
-				"rotate", 1, "overlap", 0, "lug", 0, "height_type", 0, "display_type", 0, "shadow", 0, "data_id", f[0],
+				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
+				"category_param", f[5], "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
+				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f[0],
 				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
 		}
 
+		/// <summary>The one stage. Rates are in 1/10000 (FoodRater, CharacterFactory): every genre
+		/// rates x1, half the guests are male. npc_data gives one male and one female look (model
+		/// ids of the resource table). taste_data has the four entries FoodRater reads in order
+		/// (favorite, like, dislike, then the base score).</summary>
 		static object StageData()
 		{
 			return M("stage_id", 1, "genre", 0, "level", 1, "icon_id", 0, "wall_id", 0, "flame_id", 0,
-				"genre_rate", M("japanese", 1, "european", 1, "china", 1, "other", 1, "drink", 1, "material", 1),
+				"genre_rate", M("japanese", 10000, "european", 10000, "china", 10000, "other", 10000, "drink", 10000, "material", 10000),
 				"satisfy_max", 100, "satisfy_low", 30, "satisfy_hight", 70, "power_rate", 1, "power_start", 0, "power_num", 0,
-				"npc_num", 1, "npc_rate", 100, "boss_info_num", 0, "boss_info", new object[0],
-				"npc_male_rate", 50, "npc_data_num", 0, "npc_data", new object[0], "taste_data", new object[0]);
+				"npc_num", 1, "npc_rate", 10000, "boss_info_num", 0, "boss_info", new object[0],
+				"npc_male_rate", 5000, "npc_data_num", 2, "npc_data", new object[] {
+					M("sex", 1, "hair_id", 1, "face_id", 2, "body_id", 3),
+					M("sex", 2, "hair_id", 4, "face_id", 5, "body_id", 6),
+				},
+				"taste_data", Enumerable.Range(0, 4).Select(i => (object)M("taste_param", 10000, "recipe_id", 0,
+					"element_flgs", new object[] { 0u, 0u, 0u, 0u })).ToArray());
+		}
+
+		/// <summary>GET_NPC_PARAMS: each list exactly as long as the client's NPCParams arrays
+		/// (13 value/bias pairs, 10 rates, 5 costs, 36 simple values), or the client skips it.
+		/// Intervals count guests, times are seconds, rates and coefficients are in 1/10000.</summary>
+		static object NpcParams()
+		{
+			// NPC_PARAM_KIND: guest intervals (normal, many, fever), eat time, idol intervals (six),
+			// player, bonus and idol-event intervals: value and random extra.
+			var bias = new[] { 5, 3, 2, 10, 20, 15, 10, 30, 20, 15, 10, 10, 30 }
+				.Select(v => (object)M("value", v, "bias", Math.Max(1, v / 2))).ToArray();
+			// NPC_PARAM_RATE_KIND: idle favor, idol event, vogue/random choice, idol choices, fever discount.
+			var rate = Enumerable.Range(0, 10).Select(i => (object)M("value", 5000)).ToArray();
+			// NPC_PARAM_COST_KIND: bonus and idol-event costs, in action points.
+			var cost = Enumerable.Range(0, 5).Select(i => (object)M("value", State.BonusCost)).ToArray();
+			// NPC_PARAM_SIMPLE_KIND, in order: message time 3 s; confusion max 10, init 0, inc 1,
+			// dec 1; idle weights (5) and favor choice; satisfy borders (4); idol and boss recipe
+			// satisfaction (5 + 5); delicious change max/min; like/dislike motion rates; taste
+			// params (4); talk happen rate, like and dislike borders.
+			var simple = new[] {
+				3, 10, 0, 1, 1,
+				5, 4, 3, 2, 1, 1,
+				7500, 5000, 2500, 1000,
+				15000, 12500, 10000, 7500, 5000,
+				15000, 12500, 10000, 7500, 5000,
+				11000, 9000, 10000, 10000,
+				10000, 10000, 10000, 10000,
+				1000, 7500, 2500,
+			}.Select(v => (object)M("value", v)).ToArray();
+			return M("param_bias", bias, "param_rate", rate, "param_cost", cost, "param_simple", simple);
 		}
 
 		/// <summary>Composition: each added recipe costs RecipePowerUpCost rich and raises the base
@@ -303,6 +372,20 @@ namespace IxtaVelServer
 		}
 
 		const int RecipePowerUpCost = 100;
+
+		/// <summary>GET_COMPOSITION_INFO, matching RecipePowerUp: the client's cost is the base
+		/// level's cost (0) plus each added recipe's rarity cost (RecipePowerUpCost), for every
+		/// level 0..10 and rarity 0..10; every genre pair (1..6) has an exp bonus of 0.</summary>
+		static object CompositionInfo()
+		{
+			var level = Enumerable.Range(0, 11).Select(lv => (object)M("level", lv, "rich_cost", 0)).ToArray();
+			var rare = Enumerable.Range(0, 11).Select(r => (object)M("rarelity", r, "rich_cost", RecipePowerUpCost, "gain_exp", 1)).ToArray();
+			var numbers = Enumerable.Range(1, 4).Select(n => (object)M("numbers", n, "rich_rate", 0)).ToArray();
+			var genre = (from b in Enumerable.Range(1, 6) from a in Enumerable.Range(1, 6)
+				select (object)M("base_genre", b, "add_genre", a, "bonus_exp", 0)).ToArray();
+			return M("level_nums", level.Length, "level_info", level, "rarelity_nums", rare.Length, "rarelity_info", rare,
+				"numbers_nums", numbers.Length, "numbers_info", numbers, "genre_nums", genre.Length, "genre_info", genre);
+		}
 
 		// --- layout and its save slots
 

@@ -38,8 +38,9 @@ namespace IxtaVelServer
 			"PUT_LAYOUT_SAVE_LOAD", "READ_EVENT", "RECEIVE_USER_PRESENT",
 		};
 
-		// Sizes of the fixed-width strings of the AUTH reply (the client's IxtaVel/NCCONSTANTS.cs).
-		public const int PLUS_PASS_RECEPT_NSIZE = 16;
+		// Sizes of the fixed-width strings of the AUTH reply (the client's IxtaVel/NCCONSTANTS.cs,
+		// NET_TYPE in jalratra_comm_struct.cs: PLUS_PASS_LEN 12, FCODE_LEN 16, LOGIN_KEY_LEN 20).
+		public const int PLUS_PASS_RECEPT_NSIZE = 12;
 		public const int URL_F_CODE_SIZE = 16;
 		public const int LOGIN_KEY_SIZE = 20;
 
@@ -122,8 +123,11 @@ namespace IxtaVelServer
 		}
 
 		/// <summary>ReqNotifyRestaurantEvent.cs: the action block is five big-endian ints (action,
-		/// recipe, unit, nums, food); the reply is the fixed block, the 50 food counts, and the
-		/// optional tail left out.</summary>
+		/// recipe, unit, nums, food). The reply is the error code, then action, cost (the client's
+		/// action point), rich (the new total: UserData.AssignData sets rich_now to it), fever,
+		/// recipe id, its level and old level, player level and old level, bonus type and param,
+		/// cook count, hp-up, friend-up, next revive, the 50 serving-table counts, the new-recipe
+		/// count, recipe exp and next exp; the optional tail is left out.</summary>
 		static byte[] RestaurantEvent(State state, User user, Request req)
 		{
 			var a = req.Bytes("action") ?? new byte[20];
@@ -131,7 +135,12 @@ namespace IxtaVelServer
 			int cost = 0, rich = 0;
 			int levelOld = user.Level;
 			int recipeLevel = 0;
-			// 0 notify, 1 create (cooking costs the recipe's cost), 2 bonus, 3 login, 4 another bonus.
+			// 0 notify, 1 create (cooking costs the recipe's cost in rich), 2 bonus and 4 another bonus
+			// (a bonus guest costs State.BonusCost action points, the NPC_PARAMS bonus cost), 3 login.
+			if ((action == 2 || action == 4) && user.Hp >= State.BonusCost)
+			{
+				user.Hp -= State.BonusCost;
+			}
 			if (action == 1)
 			{
 				var r = State.Recipe(recipe);
@@ -155,7 +164,7 @@ namespace IxtaVelServer
 				}
 			}
 			user.Rich += rich;
-			var b = new Bin().I(action).I(cost).I(rich).I(0).I(recipe).I(recipeLevel).I(recipeLevel)
+			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevel)
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
 			for (int i = 0; i < 50; i++) b.I(0);
 			return b.I(0).I(0).I(0).ToArray();

@@ -8,7 +8,7 @@ namespace IxtaVelServer
 {
 	public class Recipe
 	{
-		public int Id, Genre, Price, Cost;
+		public int Id, Genre, Price, Cost;	// Genre: Restaurant.RECIPE_GENRE, 1 and up
 	}
 
 	public class Slot
@@ -30,6 +30,7 @@ namespace IxtaVelServer
 		public int Level = 1;
 		public long Exp;
 		public long Rich = 1000;
+		public int Hp = State.HpMax;	// action points
 		public long Jewel, JewelFree;
 		public int ExpansionLevel;
 		public byte[] Layout;			// PUT_LAYOUT_DATA
@@ -60,15 +61,23 @@ namespace IxtaVelServer
 	{
 		// Master data: the plainest few entries.
 		public static readonly Recipe[] Recipes = {
-			new Recipe { Id = 1, Genre = 0, Price = 10, Cost = 5 },
-			new Recipe { Id = 2, Genre = 1, Price = 20, Cost = 10 },
-			new Recipe { Id = 3, Genre = 2, Price = 30, Cost = 15 },
+			new Recipe { Id = 1, Genre = 1, Price = 10, Cost = 5 },
+			new Recipe { Id = 2, Genre = 2, Price = 20, Cost = 10 },
+			new Recipe { Id = 3, Genre = 3, Price = 30, Cost = 15 },
 		};
-		// furniture id, price in rich, width, depth
+		// furniture id, price in rich, width, depth, category (Restaurant.FURNITURE_CATEGORY: 1 door,
+		// 2 floor, 3 wall, 4 table, 5 chair, 6 cart, 7 counter), category_param (a counter's cookware
+		// bits: 1 stove, 2 oven, 4 worktop), display_type (1 billboard: data_id is a texture id, as
+		// floors and walls need; 2 model: data_id is a model id), height_type (2 middle), lug (a
+		// cart's servings per cell). Ids 1..7 are the kinds the client's Data/defaultLayout places.
 		public static readonly int[][] FurnitureList = {
-			new[] { 1, 100, 1, 1 },
-			new[] { 2, 200, 1, 1 },
-			new[] { 3, 300, 2, 1 },
+			new[] { 1, 100, 1, 1, 2, 0, 1, 0, 0 },
+			new[] { 2, 100, 1, 1, 3, 0, 1, 0, 0 },
+			new[] { 3, 200, 1, 1, 1, 0, 2, 0, 0 },
+			new[] { 4, 200, 1, 1, 4, 0, 2, 2, 0 },
+			new[] { 5, 100, 1, 1, 5, 0, 2, 2, 0 },
+			new[] { 6, 300, 1, 1, 6, 0, 2, 2, 4 },
+			new[] { 7, 300, 1, 1, 7, 7, 2, 2, 0 },
 		};
 		// finite item id, price in rich
 		public static readonly int[][] ItemList = {
@@ -77,6 +86,8 @@ namespace IxtaVelServer
 		};
 		public static readonly int[] IdolIds = { 1, 2, 3 };
 		public const int SlotMax = 5;
+		public const int HpMax = 100;
+		public const int BonusCost = 10;	// GET_NPC_PARAMS param_cost[0], NPCK_NPC_BONUS
 
 		readonly Dictionary<string, User> m_byKey = new Dictionary<string, User>();
 		readonly List<User> m_users = new List<User>();

@@ -17,6 +17,8 @@ namespace UnityEngine
 		internal int m_fillDepth;
 		/// Loaded by Resources (a prefab): not in the scene, gets no messages (read on the root only).
 		internal bool m_asset;
+		/// A root kept through level loads (Object.DontDestroyOnLoad).
+		internal bool m_keep;
 
 		public int layer;
 		public string tag = "Untagged";

@@ -77,6 +77,16 @@ namespace UnityEngine
 			Player.DestroyNow(obj);
 		}
 
+		/// Keeps the object's whole hierarchy (from its root) alive through level loads.
+		public static void DontDestroyOnLoad(Object target)
+		{
+			Component c = target as Component;
+			GameObject go = (object)c != null ? c.m_gameObject : target as GameObject;
+			if (IsNull(go)) return;
+			while ((object)go.m_transform.m_parent != null) go = go.m_transform.m_parent.m_gameObject;
+			go.m_keep = true;
+		}
+
 		/// Copy of an asset object other than a GameObject or Component (Material, Mesh, Texture...).
 		internal virtual Object CloneAsset()
 		{

@@ -53,6 +53,9 @@ namespace UnityEngine
 			System.Array.Copy(particles, m_particles, m_particles.Length);
 		}
 
+		/// A blank system waits to be played (an effect pool takes a playing one as busy).
+		internal override void FillPlaceholder() { playOnAwake = false; }
+
 		internal override void CopyFrom(Component src, Clone map)
 		{
 			ParticleSystem p = (ParticleSystem)src;

@@ -6,9 +6,10 @@
 // fills a prefab's fields: a GameObject/Component field gets a child placeholder named after the
 // field (a slot of an array the script sized itself: one named "field[i]"); a field typed
 // Object (a prefab) a placeholder prefab outside the scene; a Material,
-// Texture2D, Mesh or AnimationClip field a blank one; an array or List an empty one; a string "";
-// a [Serializable] class a new instance. A renderer gets a blank material, a mesh filter a blank
-// mesh, and an animation makes a missing state (a clip of length 0) on ask.
+// Texture2D, Mesh or AnimationClip field a blank one (a mesh is a white unit quad); an array or
+// List an empty one; a string ""; a [Serializable] class a new instance. A renderer gets a blank
+// material, a mesh filter the quad mesh, a particle system does not play on awake, and an
+// animation makes a missing state (a clip of length 0) on ask.
 using System;
 using System.Collections;
 using System.Reflection;
@@ -123,7 +124,7 @@ namespace UnityEngine
 			}
 			if (ft == typeof(Material)) return new Material((Shader)null) { name = name };
 			if (ft == typeof(Texture2D)) return new Texture2D(1, 1) { name = name };
-			if (ft == typeof(Mesh)) return new Mesh { name = name };
+			if (ft == typeof(Mesh)) return Mesh.Quad(name);
 			if (ft == typeof(AnimationClip)) return new AnimationClip { name = name };
 			return null;
 		}

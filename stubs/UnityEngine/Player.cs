@@ -5,8 +5,9 @@
 //     public static string ResourcesRoot {get;set;}   // folder Resources.Load reads; default: found by walking up
 //                                                     // from the AppDomain base dir to 001_IxtaVel/Resources
 //     public static void RegisterScene(string name, System.Action build); // build creates the scene's root objects
-//     public static void LoadScene(string name);      // what Application.LoadLevel does: destroys the roots, runs
-//                                                     // build, Awake/OnEnable now, OnLevelWasLoaded, Start before next Update
+//     public static void LoadScene(string name);      // what Application.LoadLevel does: destroys the roots but those
+//                                                     // kept by Object.DontDestroyOnLoad, runs build, Awake/OnEnable
+//                                                     // now, OnLevelWasLoaded (kept ones too), Start before next Update
 //     public static void Frame();                     // one frame: Start pending, FixedUpdate, Update, Invoke timers,
 //                                                     // coroutines, LateUpdate, OnGUI (once; GUI draws nothing),
 //                                                     // end-of-frame coroutines, destroys, a requested LoadLevel,
@@ -100,7 +101,8 @@ namespace UnityEngine
 				Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 				return;
 			}
-			foreach (GameObject root in Roots) DestroyNow(root);
+			foreach (GameObject root in Roots)
+				if (!root.m_keep) DestroyNow(root);
 			s_loadedLevelName = name;
 			s_building = true;
 			try

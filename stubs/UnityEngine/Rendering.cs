@@ -177,6 +177,19 @@ namespace UnityEngine
 
 		public void RecalculateBounds() { }
 
+		/// A blank placeholder's mesh: a unit quad in the xy plane, white, corners from the lower left clockwise.
+		internal static Mesh Quad(string name)
+		{
+			return new Mesh
+			{
+				name = name,
+				vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.5f, 0f) },
+				uv = new[] { new Vector2(0f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f), new Vector2(1f, 0f) },
+				colors = new[] { Color.white, Color.white, Color.white, Color.white },
+				triangles = new[] { 0, 1, 2, 0, 2, 3 }
+			};
+		}
+
 		public void Optimize() { }
 
 		internal override Object CloneAsset()
@@ -215,7 +228,7 @@ namespace UnityEngine
 
 		internal override void FillPlaceholder()
 		{
-			if (Object.IsNull(m_mesh)) m_mesh = new Mesh { name = name };
+			if (Object.IsNull(m_mesh)) m_mesh = Mesh.Quad(name);
 		}
 
 		internal override void CopyFrom(Component src, Clone map)

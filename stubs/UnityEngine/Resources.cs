@@ -4,8 +4,9 @@
 // bytes. A path with no file gives a blank placeholder: a Texture2D (64x64) when the path lies in a
 // textures folder ("Textures/...", ".../texture/...") or a texture type is asked for, else a
 // placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads; TextAsset loads
-// of a missing file, and any load of a missing file in a folder that is here (a data folder such
-// as Data/ or Scenario/Bin/), give null. An asset is loaded once and then handed out again.
+// of a missing file, Object loads of a missing name with an extension of its own (x.bin, x.json:
+// data), and any load of a missing file in a folder that is here (a data folder such as Data/ or
+// Scenario/Bin/), give null. An asset is loaded once and then handed out again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,7 +62,8 @@ namespace UnityEngine
 		}
 
 		/// What a missing path stands for: "texture", "prefab" or "none". A path in a folder that
-		/// is here (below the root) asks for data that is missing: none, as in Unity.
+		/// is here (below the root), a TextAsset load, or a name with an extension (x.bin) asks for
+		/// data that is missing: none, as in Unity.
 		static string BlankKind(string path, Type type)
 		{
 			string root = Player.ResourcesRoot;
@@ -76,7 +78,8 @@ namespace UnityEngine
 				string d = dir.ToLowerInvariant();
 				if (d == "textures" || d == "texture") return "texture";
 			}
-			return "prefab";
+			// a name with an extension of its own (x.bin, x.json: the file x.json.bytes) is data
+			return path.Substring(slash + 1).IndexOf('.') >= 0 ? "none" : "prefab";
 		}
 
 		static Object Blank(string path, Type type)

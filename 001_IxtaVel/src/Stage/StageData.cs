@@ -26,5 +26,14 @@ namespace Stage
 		public uint						icon_id;			// アイコンID
 		public uint						wall_id;			// 壁ID
 		public uint						flame_id;			// 枠ID
+
+		public StageData()
+		{
+			taste_data = new StageTasteData[4];
+			for(int i=0; i<4; i++)
+			{
+				taste_data[i] = new StageTasteData();
+			}
+		}
 	}
 }
