@@ -385,7 +385,7 @@ public partial class CommunicateManager
 					
 					// If the finite-item table is absent, the callback gets Success with an empty
 					// result.
-					if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_FINITE_ITEM_LIST, out objPossessionFiniteItemList))
+					if (res.tbl.TryGetValue((uint)IxtaVel.Communicate.GET_POSSESSION_FINITE_ITEM_LIST, out objPossessionFiniteItemList))
 					{
 						try
 						{

@@ -103,7 +103,7 @@ public static class UserData
 		s_layoutSortType = 0;
 		s_idolGoodsSortType = 0;
 		s_favoriteRecipes = new List<int>();
-		s_selectBGM = new int[0];
+		s_selectBGM = new int[50];	// the player's playlist: up to 50 BGM ids, 0 ends it
 		s_downloadLevel = 0;
 		s_updateNotified = false;
 		s_downloadDataVersion = string.Empty;

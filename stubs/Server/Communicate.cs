@@ -17,6 +17,8 @@ namespace IxtaVelServer
 		public User User;
 		public Dictionary<object, object> Params;	// string keys
 		public uint Error;
+		public object Raw;	// the params as sent (a list for some codes)
+		public Dictionary<object, object> Sections;	// further sections of the reply, keyed by their code
 
 		public long Long(string key)
 		{
@@ -95,15 +97,30 @@ namespace IxtaVelServer
 
 		static readonly Dictionary<uint, Func<Ctx, object>> Handlers = new Dictionary<uint, Func<Ctx, object>> {
 			{ CREATE_USER_DATA, CreateUserData },
-			{ CHANGE_PROFILE_DATA, CreateUserData },
+			{ CHANGE_PROFILE_DATA, ChangeProfile },
 			{ GET_USER_DATA, c => c.User.Created ? UserMap(c.User, true) : c.Fail(ERROR_USER_NO_DATA) },
 			{ GET_SIMPLE_USER_DATA, c => UserMap(c.User, false) },
 			{ GET_OTHERS_USER_DATA, OthersUserData },
-			{ GET_SYSTEM_DATA, c => SystemData() },
+			{ GET_SYSTEM_DATA, SystemDataWithLoginBonus },
 			{ GET_RECIPE_LIST, RecipeList },
 			{ GET_FURNITURE_LIST, c => FurnitureList() },
-			{ GET_TEXTURE_TBL, c => M("texture_list", Names(), "model_list", Names(), "effect_list", Names(), "se_list", Names(), "motion_list", Names()) },
-			{ GET_IDOL_LIST, c => State.IdolIds.Select(id => (object)M("cid", id, "gid", 1, "status", 0, "friendship", 0)).ToArray() },
+			{ GET_TEXTURE_TBL, c => M("texture_list", Names(Textures), "model_list", Names(Models), "effect_list", Names(null), "se_list", Names(null), "motion_list", Names(null)) },
+			{ GET_IDOL_LIST, IdolList },
+			{ GET_IDOL_SUPPORT_POINT_DEFS, c => SupportPointDefs() },
+			{ GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT, c => ComingBoost() },
+			{ NOTIFY_IDOL_SUPPORT_POINT, NotifySupportPoint },
+			{ GET_EVENT_LIST_V2, EventListV2 },
+			{ GET_IDOL_EVENT_ALL, IdolEventAll },
+			{ READ_EVENT, ReadEvent },
+			{ GET_QUEST_LIST, QuestList },
+			{ GET_QUEST_PROGRESS, QuestProgressList },
+			{ CHECK_QUEST, CheckQuest },
+			{ LOCAL_QUEST_LIST, LocalQuestList },
+			{ LOCAL_QUEST_COMPLETION, LocalQuestCompletion },
+			{ INFO_LIST, InfoList },
+			{ INFO_GET, InfoGet },
+			{ INFO_READ, InfoRead },
+			{ INFO_DELETE, InfoDelete },
 			{ GET_DOWNLOAD_DATA_TYPE, c => Pack.Write(new Dictionary<object, object>()) },	// nothing to download
 			{ GET_LAYOUT_DATA, GetLayout },
 			{ PUT_LAYOUT_DATA, PutLayout },
@@ -126,13 +143,15 @@ namespace IxtaVelServer
 			{ RELEASE_FRIEND_LIST, c => Friend(c, 4) },
 			{ ADD_BLACK_LIST, c => Friend(c, 5) },
 			{ RELEASE_BLACK_LIST, c => Friend(c, 6) },
-			{ GET_FINITE_ITEM_LIST, c => M("total_num", State.ItemList.Length, "list", State.ItemList.Select(i => (object)M("item_id", i[0], "tex_id", i[0], "tab", 0, "category", 0, "zero_disp_flag", 1, "use_flag", 1)).ToArray()) },
+			{ GET_FINITE_ITEM_LIST, ItemList },
 			{ GET_POSSESSION_FINITE_ITEM_LIST, c => Stacks(c.User.Items, false) },
-			{ GET_ITEM_SHOP_PRODUCT_LIST, c => M("total_num", State.ItemList.Length, "list", State.ItemList.Select(i => (object)M("id", i[0], "tex_id", i[0], "tab", 0, "type", 0, "money", i[1], "stats", 0)).ToArray()) },
-			{ EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, ItemShopReserve },
-			{ EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, ItemShopConfirm },
-			{ USE_FINITE_ITEM_RESERVE, UseItemReserve },
-			{ USE_FINITE_ITEM_CONFIRM, UseItemConfirm },
+			{ GET_ITEM_SHOP_PRODUCT_LIST, ShopProducts },
+			{ EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, ShopReserve },
+			{ EXCHANGE_ITEM_SHOP_PRODUCT_CONFIRM, ShopConfirm },
+			{ USE_FINITE_ITEM_RESERVE, UseReserve },
+			{ USE_FINITE_ITEM_CONFIRM, UseConfirm },
+			{ EXCHANGE_FROM_FURNITURE_RESERVE, ExchangeFromFurnitureReserve },
+			{ EXCHANGE_FROM_FURNITURE_CONFIRM, ExchangeFromFurnitureConfirm },
 			{ GET_POSSESSION_FURNITURE_LIST, c => Stacks(c.User.Furniture, true) },
 			{ EXCHANGE_FURNITURE_RESERVE, FurnitureReserve },
 			{ EXCHANGE_FURNITURE_CONFIRM, FurnitureConfirm },
@@ -142,17 +161,23 @@ namespace IxtaVelServer
 			{ GET_STAGE_DATA, c => StageData() },
 			{ GET_NPC_PARAMS, c => NpcParams() },
 			{ ACT_RECIPE_POWER_UP, RecipePowerUp },
-			{ GET_COMPOSITION_INFO, c => CompositionInfo() },
+			{ GET_COMPOSITION_INFO, CompositionInfo },
 			// No stage quest is offered (GET_STAGE_QUEST_LIST is empty); these answer in the shape
 			// their handlers read: the stage, no bosses, no conditions, no rewards.
 			{ RESERVE_STAGE_QUEST_START, c => M("item_init", 0, "item_result", 0, "jewel_init", c.User.Jewel, "jewel_result", c.User.Jewel, "item_id", 0) },
 			{ NOTIFY_STAGE_QUEST_START, c => M("stage", StageData(), "boss_nums", 0, "boss_data", new object[0], "cond_nums", 0, "cond_data", new object[0]) },
 			{ NOTIFY_STAGE_QUEST_END, c => M("stage", StageData(), "reward_nums", 0, "reward_data", new object[0],
 				"retry_data", M("jewel", 0, "item_nums", 0, "item_datas", new object[0]), "retry_wait", 0) },
-			// No presents are kept: the gift box is empty and receiving all gets nothing.
-			{ GET_USER_PRESENT_LIST, c => M("nums", 0, "infos", new object[0], "box_max", 100) },
-			{ RECEIVE_USER_PRESENT_ALL, c => M("exec_num", 0, "nums", 0, "infos", new object[0]) },
-			{ SET_PUSH_NOTIFICATION_FLAGS, c => { c.User.PushFlags = (int)c.Long("flags"); return M(); } },
+			{ GET_USER_PRESENT_LIST, PresentList },
+			{ RECEIVE_USER_PRESENT, ReceivePresent },
+			{ RESERVE_USER_PRESENT_ALL, ReservePresentAll },
+			{ RECEIVE_USER_PRESENT_ALL, ReceivePresentAll },
+			{ GET_GACHA_LIST, GachaList },
+			{ DRAW_GACHA_RESERVE, GachaReserve },
+			{ DRAW_GACHA, GachaDrawn },
+			{ GET_GACHA_LOG, GachaLog },
+			{ SET_PUSH_NOTIFICATION_FLAGS, PushFlags },
+			{ GET_BGM_LIST, BgmList },
 		};
 
 		// Expansion level -> price in rich (also sent as GET_SYSTEM_DATA shop_level_data).
@@ -171,13 +196,14 @@ namespace IxtaVelServer
 			foreach (var kv in batch)
 			{
 				uint code = (uint)Convert.ToInt64(kv.Key);
-				var ctx = new Ctx { State = state, User = user, Params = kv.Value as Dictionary<object, object> };
+				var ctx = new Ctx { State = state, User = user, Params = kv.Value as Dictionary<object, object>, Raw = kv.Value };
 				Func<Ctx, object> handler;
 				object reply = Handlers.TryGetValue(code, out handler) ? handler(ctx)
 					: ListReplies.Contains(code) ? (object)new object[0] : new Dictionary<object, object>();
 				Console.WriteLine("server: communicate 0x" + code.ToString("x4") + (ctx.Error != 0 ? " error 0x" + ctx.Error.ToString("x4") : ""));
 				if (ctx.Error != 0) return new Bin().U(ctx.Error).ToArray();
 				replies[code] = reply;
+				if (ctx.Sections != null) foreach (var s in ctx.Sections) replies[s.Key] = s.Value;
 			}
 			var body = Pack.Write(replies);
 			var b = new Bin().U(0).I(body.Length);
@@ -230,7 +256,7 @@ namespace IxtaVelServer
 			if (full)
 			{
 				d["user_name"] = u.Name;
-				d["shop_name"] = "";
+				AddProfile(u, d);
 				d["birthday_month"] = u.BirthMonth;
 				d["birthday_day"] = u.BirthDay;
 				d["open_date"] = u.OpenDate;
@@ -271,7 +297,7 @@ namespace IxtaVelServer
 				"id", r.Id, "genre", r.Genre, "sub_genre", 0, "level", c.User.RecipeLevel(r.Id),
 				"cookware", 1, "cookaction", 1, "price", r.Price, "cost", r.Cost, "revive", 60, "unit", 1,
 				"eat_rate", 100, "limit_level", 1, "limit_quest", 0, "limit_rich", 0, "like_flg", 0, "dislike_flg", 0,
-				"new_flg", 0, "tex_id", r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
+				"new_flg", 0, "tex_id", 10 + r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
 				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", 1,
 				"delicious", 1, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
 				"sp_made_flg", 0)).ToArray();
@@ -287,12 +313,26 @@ namespace IxtaVelServer
 
 		// The client leaves a list null when it comes empty, so each resource table has entries:
 		// id -> resource name under Textures/Models/Effects/Sound "Managed/" (GameWork.SetTextureTbl
-		// takes their CRC); the names are the ids, and the resources are blank placeholders.
+		// takes their CRC, and the client finds the built-in ones in its LocalResourceList). The
+		// furniture, recipes and guests of the master data name built-in ones: floor and wall
+		// textures 1 and 2, food textures 11.., furniture models 3..7 (FurnitureList data_id), guest
+		// models 11.. (StageData npc_data); others are ids only.
 		const int ResourceIds = 10;
+		static readonly Dictionary<int, string> Textures = new Dictionary<int, string> {
+			{ 1, "shop_floor_000" }, { 2, "shop_wall_000" }, { 11, "food_001" }, { 12, "food_002" }, { 13, "food_003" },
+		};
+		static readonly Dictionary<int, string> Models = new Dictionary<int, string> {
+			{ 3, "shop_door_000_x1y2z1" }, { 4, "shop_table_001_x1y1z1" }, { 5, "shop_chair_000_x1y1z1" },
+			{ 6, "shop_s_table_000_x1y2z1" }, { 7, "shop_kitchen_000_x1y2z1" },
+			{ 11, "npc_000_hair_000" }, { 12, "npc_000_face_000" }, { 13, "npc_000_body_000" },
+			{ 14, "npc_001_hair_000" }, { 15, "npc_001_face_000" }, { 16, "npc_001_body_000" },
+		};
 
-		static object[] Names()
+		static object[] Names(Dictionary<int, string> builtIn)
 		{
-			return Enumerable.Range(1, ResourceIds).Select(i => (object)M("id", i, "name", i.ToString())).ToArray();
+			var names = Enumerable.Range(1, ResourceIds).ToDictionary(i => i, i => i.ToString());
+			if (builtIn != null) foreach (var kv in builtIn) names[kv.Key] = kv.Value;
+			return names.Select(kv => (object)M("id", kv.Key, "name", kv.Value)).ToArray();
 		}
 
 		static object FurnitureList()
@@ -315,8 +355,8 @@ namespace IxtaVelServer
 				"satisfy_max", 100, "satisfy_low", 30, "satisfy_hight", 70, "power_rate", 1, "power_start", 0, "power_num", 0,
 				"npc_num", 1, "npc_rate", 10000, "boss_info_num", 0, "boss_info", new object[0],
 				"npc_male_rate", 5000, "npc_data_num", 2, "npc_data", new object[] {
-					M("sex", 1, "hair_id", 1, "face_id", 2, "body_id", 3),
-					M("sex", 2, "hair_id", 4, "face_id", 5, "body_id", 6),
+					M("sex", 1, "hair_id", 11, "face_id", 12, "body_id", 13),
+					M("sex", 2, "hair_id", 14, "face_id", 15, "body_id", 16),
 				},
 				"taste_data", Enumerable.Range(0, 4).Select(i => (object)M("taste_param", 10000, "recipe_id", 0,
 					"element_flgs", new object[] { 0u, 0u, 0u, 0u })).ToArray());
@@ -352,41 +392,6 @@ namespace IxtaVelServer
 			return M("param_bias", bias, "param_rate", rate, "param_cost", cost, "param_simple", simple);
 		}
 
-		/// <summary>Composition: each added recipe costs RecipePowerUpCost rich and raises the base
-		/// recipe one level, up to its level_cap (10).</summary>
-		static object RecipePowerUp(Ctx c)
-		{
-			int id = (int)c.Long("base_recipe");
-			if (State.Recipe(id) == null) return c.Fail(0x4100);	// ERROR_COMP_UNKNOWN_RECIPE
-			int added = new[] { "add_recipe00", "add_recipe01", "add_recipe02", "add_recipe03" }.Count(k => c.Long(k) > 0);
-			if (added == 0) return c.Fail(0x4105);	// ERROR_COMP_INVALID_COMBINATION
-			int pre = c.User.RecipeLevel(id);
-			if (pre >= 10) return c.Fail(0x4104);	// ERROR_COMP_MAX_LEVEL
-			long cost = (long)RecipePowerUpCost * added;
-			if (c.User.Rich < cost) return c.Fail(0x4103);	// ERROR_COMP_SHORTAGE_COST
-			long preRich = c.User.Rich;
-			c.User.Rich -= cost;
-			c.User.RecipeLevels[id] = Math.Min(10, pre + added);
-			return M("result", 1, "pre_rich", preRich, "now_rich", c.User.Rich, "recipe_id", id, "pre_level", pre,
-				"now_level", c.User.RecipeLevel(id), "now_exp", 0, "next_exp", 10, "add_num", 0);
-		}
-
-		const int RecipePowerUpCost = 100;
-
-		/// <summary>GET_COMPOSITION_INFO, matching RecipePowerUp: the client's cost is the base
-		/// level's cost (0) plus each added recipe's rarity cost (RecipePowerUpCost), for every
-		/// level 0..10 and rarity 0..10; every genre pair (1..6) has an exp bonus of 0.</summary>
-		static object CompositionInfo()
-		{
-			var level = Enumerable.Range(0, 11).Select(lv => (object)M("level", lv, "rich_cost", 0)).ToArray();
-			var rare = Enumerable.Range(0, 11).Select(r => (object)M("rarelity", r, "rich_cost", RecipePowerUpCost, "gain_exp", 1)).ToArray();
-			var numbers = Enumerable.Range(1, 4).Select(n => (object)M("numbers", n, "rich_rate", 0)).ToArray();
-			var genre = (from b in Enumerable.Range(1, 6) from a in Enumerable.Range(1, 6)
-				select (object)M("base_genre", b, "add_genre", a, "bonus_exp", 0)).ToArray();
-			return M("level_nums", level.Length, "level_info", level, "rarelity_nums", rare.Length, "rarelity_info", rare,
-				"numbers_nums", numbers.Length, "numbers_info", numbers, "genre_nums", genre.Length, "genre_info", genre);
-		}
-
 		// --- layout and its save slots
 
 		static object GetLayout(Ctx c)
@@ -403,6 +408,7 @@ namespace IxtaVelServer
 			if (layout == null) return c.Fail(ERROR_ILLEGAL_PARAM);
 			int size = c.Params.ContainsKey("size") ? (int)c.Long("size") : layout.Length;
 			c.User.Layout = layout.Take(Math.Min(size, layout.Length)).ToArray();
+			c.User.ReadServingTables(c.User.Layout);
 			return M();
 		}
 
@@ -426,8 +432,9 @@ namespace IxtaVelServer
 		{
 			int id = (int)c.Long("layout_id");
 			var layout = c.Bytes("layout");
-			if (layout == null || id < 0 || id >= c.User.SlotsUnlocked) return c.Fail(ERROR_ILLEGAL_PARAM);
-			c.User.Slots[id] = new Slot { Name = c.Str("layout_name") ?? "", Layout = layout, StageId = c.User.StageId };
+			// LayoutEdit numbers the slots from 1; GetSlots lists slot n at index n - 1.
+			if (layout == null || id < 1 || id > c.User.SlotsUnlocked) return c.Fail(ERROR_ILLEGAL_PARAM);
+			c.User.Slots[id - 1] = new Slot { Name = c.Str("layout_name") ?? "", Layout = layout, StageId = c.User.StageId };
 			return M();
 		}
 
@@ -465,14 +472,16 @@ namespace IxtaVelServer
 		{
 			var me = c.User;
 			uint uid = (uint)c.Long("peer_uid");
-			if (uid == me.Uid) return c.Fail(ERROR_FRIEND_ONESELF);
+			if (uid == me.Uid) return c.Fail(op >= 5 ? ERROR_BLACK_ONESELF : ERROR_FRIEND_ONESELF);
 			var peer = c.State.ByUid(uid);
-			if (peer == null) return c.Fail(ERROR_FRIEND_NO_PEER);
+			if (peer == null) return c.Fail(op >= 5 ? ERROR_BLACK_NO_PEER : ERROR_FRIEND_NO_PEER);
 			switch (op)
 			{
 				case 0:
 					if (me.Friends.Contains(uid)) return c.Fail(ERROR_FRIEND_REGISTERED_USER);
-					if (!me.Entries.Contains(uid)) me.Entries.Add(uid);
+					if (me.BlackList.Contains(uid) || peer.BlackList.Contains(me.Uid)) return c.Fail(ERROR_FRIEND_BLACK_USER);
+					if (me.Entries.Contains(uid)) return c.Fail(ERROR_FRIEND_ENTRY_USER);
+					me.Entries.Add(uid);
 					break;
 				case 1:
 					if (!peer.Entries.Remove(me.Uid)) return c.Fail(ERROR_FRIEND_NO_PEER);
@@ -483,8 +492,10 @@ namespace IxtaVelServer
 				case 3: me.Entries.Remove(uid); break;
 				case 4: me.Friends.Remove(uid); peer.Friends.Remove(me.Uid); break;
 				case 5:
+					if (me.BlackList.Contains(uid)) return c.Fail(ERROR_BLACK_REGISTERED_USER);
 					me.Friends.Remove(uid); peer.Friends.Remove(me.Uid);
-					if (!me.BlackList.Contains(uid)) me.BlackList.Add(uid);
+					me.Entries.Remove(uid); peer.Entries.Remove(me.Uid);
+					me.BlackList.Add(uid);
 					break;
 				case 6: me.BlackList.Remove(uid); break;
 			}
@@ -499,44 +510,6 @@ namespace IxtaVelServer
 				? M("item_id", kv.Key, "stack", kv.Value, "buy_flag", 1, "get_time", 0)
 				: M("item_id", kv.Key, "stack", kv.Value))).ToArray();
 			return M("total_num", list.Length, "list", list);
-		}
-
-		static object ItemShopReserve(Ctx c)
-		{
-			int id = (int)c.Long("sku_id");
-			var item = State.ItemList.FirstOrDefault(i => i[0] == id);
-			if (item == null) return c.Fail(ERROR_SHOP_NO_ID);
-			if (c.User.Rich < item[1]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
-			c.User.Reserve = new[] { (int)EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE, id, 1, item[1] };
-			return M();
-		}
-
-		static object ItemShopConfirm(Ctx c)
-		{
-			var r = Take(c, EXCHANGE_ITEM_SHOP_PRODUCT_RESERVE);
-			if (r == null) return c.Fail(ERROR_USER_NO_RESERVE);
-			if (c.User.Rich < r[3]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
-			c.User.Rich -= r[3];
-			Add(c.User.Items, r[1], r[2]);
-			return M();
-		}
-
-		static object UseItemReserve(Ctx c)
-		{
-			int id = (int)c.Long("item_id");
-			int have;
-			if (!c.User.Items.TryGetValue(id, out have) || have <= 0) return c.Fail(ERROR_USER_NO_STOCK);
-			c.User.Reserve = new[] { (int)USE_FINITE_ITEM_RESERVE, id, 1, 0 };
-			return M();
-		}
-
-		static object UseItemConfirm(Ctx c)
-		{
-			var r = Take(c, USE_FINITE_ITEM_RESERVE);
-			if (r == null) return c.Fail(ERROR_USER_NO_RESERVE);
-			Add(c.User.Items, r[1], -1);
-			// The master items have no effect entries.
-			return M("total_num", 0, "list", new object[0]);
 		}
 
 		static object FurnitureReserve(Ctx c)

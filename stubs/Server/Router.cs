@@ -48,7 +48,6 @@ namespace IxtaVelServer
 		public const uint OK = 0;
 		public const uint ERROR_AUTH_LPP_ID = 0x2130;
 		public const uint ERROR_NO_LOGINKEY = 0x1010;
-		public const uint ERROR_CODE_INVALID = 0x3100;
 		public const uint ERROR_STORE_ITUNES_ERROR = 0x208A;
 		public const uint ERROR_STORE_KIWI_NO_RECEIPT_DATA = 0x208B;
 		public const uint ERROR_STORE_GOOGLE_INVALID_RECEIPT = 0x208C;
@@ -64,8 +63,7 @@ namespace IxtaVelServer
 			switch (name)
 			{
 				case "CERT_REGISTRY_CODE":
-					// No registration code is known to the stand-in.
-					return new Bin().U(ERROR_CODE_INVALID).ToArray();
+					return Communicate.CertRegistryCode(user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":
@@ -123,20 +121,22 @@ namespace IxtaVelServer
 		}
 
 		/// <summary>ReqNotifyRestaurantEvent.cs: the action block is five big-endian ints (action,
-		/// recipe, unit, nums, food). The reply is the error code, then action, cost (the client's
-		/// action point), rich (the new total: UserData.AssignData sets rich_now to it), fever,
-		/// recipe id, its level and old level, player level and old level, bonus type and param,
-		/// cook count, hp-up, friend-up, next revive, the 50 serving-table counts, the new-recipe
-		/// count, recipe exp and next exp; the optional tail is left out.</summary>
+		/// recipe, unit, nums, food: the serving table cooked onto), the food block 50 eaten then 50
+		/// thrown-away counts by serving table. The reply is the error code, then action, cost (the
+		/// client's new action point total), rich (the new money total: UserData.AssignData sets
+		/// rich_now to it), fever, recipe id, its level and old level, player level and old level,
+		/// bonus type and param, cook count, hp-up, friend-up, next revive, the servings left on the
+		/// 50 serving tables (the login puts them on the map), the new-recipe count, recipe exp and
+		/// next exp; the optional tail is left out.</summary>
 		static byte[] RestaurantEvent(State state, User user, Request req)
 		{
 			var a = req.Bytes("action") ?? new byte[20];
-			int action = BeInt(a, 0), recipe = BeInt(a, 4), nums = BeInt(a, 12);
-			int cost = 0, rich = 0;
+			int action = BeInt(a, 0), recipe = BeInt(a, 4), nums = BeInt(a, 12), table = BeInt(a, 16);
 			int levelOld = user.Level;
 			int recipeLevel = 0;
-			// 0 notify, 1 create (cooking costs the recipe's cost in rich), 2 bonus and 4 another bonus
-			// (a bonus guest costs State.BonusCost action points, the NPC_PARAMS bonus cost), 3 login.
+			// 0 notify, 1 create (cooking costs the recipe's cost in rich per serving), 2 bonus and 4
+			// another bonus (a bonus guest costs State.BonusCost action points, the NPC_PARAMS bonus
+			// cost), 3 login.
 			if ((action == 2 || action == 4) && user.Hp >= State.BonusCost)
 			{
 				user.Hp -= State.BonusCost;
@@ -146,27 +146,30 @@ namespace IxtaVelServer
 				var r = State.Recipe(recipe);
 				if (r != null)
 				{
-					cost = r.Cost * Math.Max(1, nums);
+					int cost = r.Cost * Math.Max(1, nums);
 					if (user.Rich < cost) return new Bin().U(0x4001).ToArray();	// ERROR_COOK_SHORTAGE_COST
 					user.Rich -= cost;
 					recipeLevel = user.RecipeLevel(recipe);
+					if (table >= 1 && table <= State.ServingTables)
+					{
+						user.ServedRecipe[table - 1] = recipe;
+						user.Servings[table - 1] += Math.Max(1, nums);
+					}
 				}
 			}
-			// Eaten food is paid for at the recipe's price.
+			// Eaten servings are paid for at their recipe's price; eaten and thrown away ones leave
+			// their serving table.
 			var food = req.Bytes("food");
-			if (food != null)
+			for (int i = 0; food != null && i < State.ServingTables; i++)
 			{
-				for (int i = 0; i < 50 && (i + 1) * 4 <= food.Length; i++)
-				{
-					int eaten = BeInt(food, i * 4);
-					var r = State.Recipe(i + 1);
-					if (eaten > 0 && r != null) rich += r.Price * eaten;
-				}
+				int eaten = BeInt(food, i * 4), thrown = BeInt(food, (State.ServingTables + i) * 4);
+				var r = State.Recipe(user.ServedRecipe[i]);
+				if (eaten > 0 && r != null) user.Rich += r.Price * eaten;
+				user.Servings[i] = Math.Max(0, user.Servings[i] - Math.Max(0, eaten) - Math.Max(0, thrown));
 			}
-			user.Rich += rich;
 			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevel)
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
-			for (int i = 0; i < 50; i++) b.I(0);
+			for (int i = 0; i < State.ServingTables; i++) b.I(user.Servings[i]);
 			return b.I(0).I(0).I(0).ToArray();
 		}
 

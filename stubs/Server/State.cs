@@ -50,6 +50,22 @@ namespace IxtaVelServer
 		public int PushFlags;
 		public int[] Reserve;			// the pending reserve of a reserve/confirm pair: code, id, num, price
 
+		// The layout's serving tables (slot i is serving table i + 1): their recipe and the servings
+		// left on them, as the client's login reads them back (food_nums).
+		public readonly int[] ServedRecipe = new int[State.ServingTables];
+		public readonly int[] Servings = new int[State.ServingTables];
+
+		/// <summary>The serving tables of a layout as the client packs it (RestaurantLayoutSaveLoad):
+		/// 50 slots of recipe id, servings and furniture id (ushorts), rotation, x, y.</summary>
+		public void ReadServingTables(byte[] layout)
+		{
+			for (int i = 0; i < State.ServingTables && (i + 1) * 9 <= layout.Length; i++)
+			{
+				ServedRecipe[i] = BitConverter.ToUInt16(layout, i * 9);
+				Servings[i] = BitConverter.ToUInt16(layout, i * 9 + 2);
+			}
+		}
+
 		public int RecipeLevel(int id)
 		{
 			int lv;
@@ -86,6 +102,7 @@ namespace IxtaVelServer
 		};
 		public static readonly int[] IdolIds = { 1, 2, 3 };
 		public const int SlotMax = 5;
+		public const int ServingTables = 50;
 		public const int HpMax = 100;
 		public const int BonusCost = 10;	// GET_NPC_PARAMS param_cost[0], NPCK_NPC_BONUS
 

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the Android Java bridge, answering as on a desktop
 // player: nothing is called; a call returns the type's default, except that a Java object asked
 // for (a static field such as currentActivity, or a call result) is a blank one whose calls do
-// nothing in turn.
+// nothing in turn, and that a plugin's later reply to a named object says it failed.
 using System;
 
 namespace UnityEngine
@@ -18,7 +18,21 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void Call(string methodName, params object[] args) { }
+		/// A Java plugin that answers later is handed a GameObject's name and the method that its
+		/// UnitySendMessage reply calls; the plugins are not here, so the reply says "FAILED".
+		public void Call(string methodName, params object[] args)
+		{
+			for (int i = 0; args != null && i + 1 < args.Length; i++)
+			{
+				string method = args[i + 1] as string;
+				GameObject target = args[i] is string && method != null ? GameObject.Find((string)args[i]) : null;
+				if (target != null)
+				{
+					target.SendMessage(method, "FAILED", SendMessageOptions.DontRequireReceiver);
+					return;
+				}
+			}
+		}
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(); }
 

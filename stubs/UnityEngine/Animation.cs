@@ -223,6 +223,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// An animation prefab's (a motion file's) own clip: a blank one named after the prefab.
+		internal override void FillPlaceholder()
+		{
+			if ((object)clip == null) clip = new AnimationClip { name = name.Replace("(Clone)", "") };
+		}
+
 		internal override void CopyFrom(Component src, Clone map)
 		{
 			Animation a = (Animation)src;

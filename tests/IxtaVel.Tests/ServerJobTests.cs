@@ -219,11 +219,14 @@ namespace IxtaVel.Tests
 			Assert.Equal(RESTAURANT_EVENT_TYPE.EVENT_LOGIN, login.action);
 
 			uint before = Rich();
-			// recipe 1, unit 1, 2 dishes, food 1, idol 1
-			var cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 2, 1, 1);
+			// recipe 1, unit 1, 2 dishes onto serving table 1, idol 0. The reply carries the new
+			// money total (rich) and action point total (cost), as the client reads them.
+			var cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 2, 1, 0);
 			Assert.Equal(0u, error);
-			Assert.True(cook.cost > 0);
-			Assert.Equal(before - (uint)cook.cost, Rich());
+			Assert.Equal(before - 2 * (uint)IxtaVelServer.State.Recipe(1).Cost, (uint)cook.rich);
+			Assert.Equal((uint)cook.rich, Rich());
+			Assert.Equal(login.cost, cook.cost);
+			Assert.Equal(2, cook.food_nums[0]);
 		}
 
 		[Fact]

@@ -11,7 +11,8 @@ namespace IxtaVel.Tests
 	/// <summary>
 	/// The start as a player makes it: the host's scene table (stubs/Host) in the Unity stand-in,
 	/// against the server stand-in started in-process on 127.0.0.1, a new player pressing through
-	/// the title (start, new account, profile, confirm) into the Restaurant scene.
+	/// the title (start, new account, profile, confirm) into the Restaurant scene, where customers
+	/// come, eat and pay.
 	/// </summary>
 	[Collection("Player")]
 	public class StartTests : IDisposable
@@ -70,6 +71,24 @@ namespace IxtaVel.Tests
 		[Fact]
 		public void A_new_player_boots_through_the_title_into_the_restaurant()
 		{
+			ToRestaurant();
+			Assert.Single(m_server.State.Users);
+			Assert.NotNull(GameObject.Find("HUDCamera/Root/UIRoot/Header/UpperPanel").GetComponent<UpperPanel>());
+		}
+
+		[Fact]
+		public void In_the_running_restaurant_a_customer_comes_eats_and_pays()
+		{
+			ToRestaurant();
+			uint before = global::UserData.GetRich();
+			bool came = false;
+			// The news shown on entering is closed with its OK button.
+			Until(() => (came |= GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Length > 0)
+				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
+		}
+
+		void ToRestaurant()
+		{
 			Player.LoadScene("Boot");
 			Until(() => Application.loadedLevelName == "Title", "reached the title");
 
@@ -86,8 +105,6 @@ namespace IxtaVel.Tests
 			Tap("DLG_BUTTON(Clone)/BtnYes");
 
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
-			Assert.Equal(1, m_server.State.Users.Count);
-			Assert.NotNull(GameObject.Find("HUDCamera/Root/UIRoot/Header/UpperPanel").GetComponent<UpperPanel>());
 		}
 	}
 }

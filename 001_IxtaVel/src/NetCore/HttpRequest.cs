@@ -413,7 +413,7 @@ namespace NetCore
 			}
 
 			if( m_waitHandle != null ) {
-				m_waitHandle.Unregister(null);
+				m_waitHandle?.Unregister(null);	// the wait callback may clear it meanwhile
 				m_waitHandle = null;
 			}
 		}
@@ -511,13 +511,13 @@ namespace NetCore
 					request.Abort();
 				if (m_waitHandle != null) {
 					DebugUtil.Log("Timeout:Unregister Handle");
-					m_waitHandle.Unregister(null);
+					m_waitHandle?.Unregister(null);
 					m_waitHandle = null;
 				}
 			} else {
 				if (m_waitHandle != null) {
 					DebugUtil.Log("Signaled:Unregister Handle");
-					m_waitHandle.Unregister(null);
+					m_waitHandle?.Unregister(null);
 					m_waitHandle = null;
 				}
 			}

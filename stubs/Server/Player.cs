@@ -1,0 +1,65 @@
+// Part of the stand-in for the game's server (see Program.cs): the player's own settings: the
+// profile (CHANGE_PROFILE_DATA), the BGM list (GET_BGM_LIST) and the direct CERT_REGISTRY_CODE request
+// (IxtaVel/ReqCertRegistryCode.cs), which the stand-in refuses: it knows no registration code.
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace IxtaVelServer
+{
+	public static partial class Communicate
+	{
+		/// <summary>What the profile change sets beside the name (IxtaVel/ReqChangeProfileData.cs
+		/// sends the same field names): the shop name and the four comments.</summary>
+		class Profile
+		{
+			public readonly Dictionary<string, string> Fields = new Dictionary<string, string> {
+				{ "shop_name", "" }, { "comment_a", "" }, { "comment_b", "" }, { "comment_c", "" }, { "comment_d", "" },
+			};
+		}
+
+		static readonly ConditionalWeakTable<User, Profile> Profiles = new ConditionalWeakTable<User, Profile>();
+
+		// Longest field in UTF-16 chars, as ReqChangeProfileData checks them: the name 32, the rest 64.
+		const int NameMax = 32, FieldMax = 64;
+
+		/// <summary>Each field sent is changed; one empty or too long changes nothing.</summary>
+		static object ChangeProfile(Ctx c)
+		{
+			var profile = Profiles.GetOrCreateValue(c.User);
+			var name = c.Str("user_name");
+			if (name != null && (name.Length == 0 || name.Length > NameMax)) return c.Fail(ERROR_ILLEGAL_PARAM);
+			var sent = profile.Fields.Keys.Where(k => c.Str(k) != null).ToList();
+			if (sent.Any(k => c.Str(k).Length == 0 || c.Str(k).Length > FieldMax)) return c.Fail(ERROR_ILLEGAL_PARAM);
+			if (name == null && sent.Count == 0) return c.Fail(ERROR_ILLEGAL_PARAM);
+			if (name != null) c.User.Name = name;
+			foreach (var k in sent) profile.Fields[k] = c.Str(k);
+			return M();
+		}
+
+		/// <summary>The profile fields of GET_USER_DATA.</summary>
+		static void AddProfile(User u, Dictionary<object, object> d)
+		{
+			foreach (var kv in Profiles.GetOrCreateValue(u).Fields) d[kv.Key] = kv.Value;
+		}
+
+		/// <summary>BGM id -> the sound label the client plays it by (as the client's own
+		/// "BGM_01" fallback), one group, no idol.</summary>
+		static object BgmList(Ctx c)
+		{
+			return new[] { 1, 2, 3 }.Select(id => (object)M("id", id, "label", "BGM_0" + id, "group_id", 1, "idol_id", 0)).ToArray();
+		}
+
+		// NetCore.HTTP_ERROR: an unknown registration code; friend and black list refusals (Friend).
+		const uint ERROR_CERTIFICATE_WRONG_CODE = 0x3115, ERROR_FRIEND_BLACK_USER = 0x2304, ERROR_FRIEND_ENTRY_USER = 0x2305,
+			ERROR_BLACK_ONESELF = 0x2310, ERROR_BLACK_NO_PEER = 0x2311, ERROR_BLACK_REGISTERED_USER = 0x2313;
+
+		/// <summary>CERT_REGISTRY_CODE: no code is known, so every code is refused as unknown.</summary>
+		public static byte[] CertRegistryCode(User user, Request req)
+		{
+			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
+			if (string.IsNullOrEmpty(req.Str("code"))) return new Bin().U(ERROR_ILLEGAL_PARAM).ToArray();
+			return new Bin().U(ERROR_CERTIFICATE_WRONG_CODE).ToArray();
+		}
+	}
+}

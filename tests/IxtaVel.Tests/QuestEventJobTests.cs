@@ -1,0 +1,388 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using IxtaVel;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// Quests, idols' support points and events, notifications, push flags and the login stamp
+	/// through the client's own classes (QuestManager/QuestWork, RestaurantWork and ConditionWork,
+	/// IdolWork, NotifyInfoWork, NativeNotificationManager, CommunicateManager's handlers) against
+	/// the server stand-in (stubs/Server) started in-process on 127.0.0.1.
+	/// </summary>
+	[Collection("network")]
+	public class QuestEventJobTests : IDisposable
+	{
+		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+
+		public QuestEventJobTests()
+		{
+			Player.Reset();
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			m_server.Start(port);
+			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			HttpRequestManager.ClearError();
+			CommunicateManager.Initialize();
+
+			// ENTRY, a new account and its profile, as UserAuth makes them.
+			var entry = new RequestData(RequestData.TYPE.ENTRY);
+			entry.SetCallback(new ReqEntry.CompCbFunc((e, res) => Assert.Equal(0u, e)));
+			Send(entry);
+			AuthData auth = null;
+			var create = new RequestData(RequestData.TYPE.AUTH_CREATE);
+			create.SetCallback(new ReqAuth.CompCbFunc((e, res) => auth = res));
+			Send(create);
+			global::UserData.SetPlusPass(auth.plus_pass);
+			global::UserData.SetLoginKey(auth.login_key);
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.CREATE_USER_DATA, new Dictionary<string, object> { { "name", "ab" }, { "birthday_m", (byte)4 }, { "birthday_d", (byte)5 } }); CommunicateManager.SetCallback(id, new CommunicateManager.CreateUserDataCallback(e => { })); }));
+		}
+
+		public void Dispose()
+		{
+			Player.Reset();
+			m_server.Stop();
+		}
+
+		static void Until(Func<bool> done)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done())
+			{
+				Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
+				Player.Frame();
+				System.Threading.Thread.Sleep(5);
+			}
+		}
+
+		static void Send(RequestData request)
+		{
+			Assert.True(HttpRequestManager.AddRequest(request));
+			Until(() => HttpRequestManager.IsStarted(request.ID) && !HttpRequestManager.IsBusy());
+		}
+
+		/// One request of the batch; returns the error the whole batch got.
+		static uint Batch(Action<int> addRequest)
+		{
+			int id = CommunicateManager.StartCreateRequest();
+			addRequest(id);
+			var request = CommunicateManager.FinishCreateRequest(id);
+			Send(request);
+			uint error = HttpRequestManager.IsError() ? HttpRequestManager.GetErrorCode() : 0u;
+			HttpRequestManager.ClearError();
+			return error;
+		}
+
+		/// Runs a Work class's request coroutine (it yields only frames) to its end.
+		static void Run(IEnumerator routine)
+		{
+			Until(() => !routine.MoveNext());
+		}
+
+		uint Rich()
+		{
+			return (uint)m_server.State.Users.Single().Rich;
+		}
+
+		// --- quests
+
+		static uint QuestLoad()
+		{
+			uint? error = null;
+			QuestManager.QuestLoad(e => error = e);
+			Until(() => error.HasValue);
+			return error.Value;
+		}
+
+		static bool QuestCheck()
+		{
+			bool? updated = null;
+			QuestManager.QuestCheck((e, u) => { Assert.Equal(0u, e); updated = u; });
+			Until(() => updated.HasValue);
+			return updated.Value;
+		}
+
+		/// LOCAL_QUEST_LIST as RestaurantWork.LoadData sends it: the keys held; the reply's sections
+		/// go to RestaurantWork.CommunicateCbFunc.
+		static void LoadConditions()
+		{
+			uint[] keys = ConditionWork.Instance.GetCheckKeyList().ToArray();
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.LOCAL_QUEST_LIST, keys); CommunicateManager.SetCallback(id, new CommunicateManager.LocalQuestListCallback(RestaurantWork.Instance.CommunicateCbFunc)); }));
+		}
+
+		/// LOCAL_QUEST_COMPLETION as SeqCheckQuestRequest sends it: the complete conditions.
+		static void SendCompletes(Dictionary<uint, int> completes)
+		{
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.LOCAL_QUEST_COMPLETION, completes); CommunicateManager.SetCallback(id, new CommunicateManager.LocalQuestCompletionCallback(RestaurantWork.Instance.CommunicateCbFunc)); }));
+		}
+
+		static void ServeRecipe(int recipeId)
+		{
+			ConditionWork.Instance.CheckConditionEatResult(null, new List<Restaurant.RecipeInfo> { new Restaurant.RecipeInfo { id = recipeId } }, 3);
+		}
+
+		[Fact]
+		public void A_served_recipe_completes_the_quest_condition_and_the_check_reports_it_cleared_and_the_next_opened()
+		{
+			new GameObject("QuestManager").AddComponent<QuestManager>();
+			ConditionWork.Instance.Init();
+			Assert.Equal(0u, QuestLoad());
+			Assert.True(QuestWork.Accepted(1));
+			Assert.False(QuestWork.Exists(3));
+
+			LoadConditions();
+			Assert.Equal(0f, ConditionWork.Instance.QuestProgress(1));
+			ServeRecipe(2);
+			Assert.False(ConditionWork.Instance.IsComp());
+			ServeRecipe(1);
+			Assert.Equal(1f, ConditionWork.Instance.QuestProgress(1));
+
+			uint before = Rich();
+			SendCompletes(ConditionWork.Instance.GetCompleteKeyDictionary());
+			Assert.Equal(before + 100, Rich());
+			// the cleared condition is dropped, the next quest's is taken
+			Assert.Equal(-1f, ConditionWork.Instance.QuestProgress(1));
+			Assert.Equal(0f, ConditionWork.Instance.QuestProgress(3));
+
+			Assert.True(QuestCheck());
+			Assert.True(QuestWork.IsSuccess(1));
+			Assert.True(QuestWork.Accepted(3));
+			Assert.True(QuestWork.IsOpened);
+			Assert.Equal(new[] { 1, 3 }, QuestWork.GetUpdatedQuestList().Select(q => q.id).ToArray());
+			// reported once
+			Assert.False(QuestCheck());
+		}
+
+		[Fact]
+		public void A_completion_sent_again_is_not_paid_twice_and_a_wrong_quest_for_a_key_is_refused()
+		{
+			uint before = Rich();
+			SendCompletes(new Dictionary<uint, int> { { 101u, 1 } });
+			SendCompletes(new Dictionary<uint, int> { { 101u, 1 } });
+			Assert.Equal(before + 100, Rich());
+
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, Batch(id => { CommunicateManager.AddRequest(id, Communicate.LOCAL_QUEST_COMPLETION, new Dictionary<uint, int> { { 103u, 1 } }); CommunicateManager.SetCallback(id, new CommunicateManager.LocalQuestCompletionCallback((e, r) => { })); }));
+			Assert.Equal(before + 100, Rich());
+		}
+
+		[Fact]
+		public void The_progress_check_keeps_the_quests_loaded_and_their_status()
+		{
+			new GameObject("QuestManager").AddComponent<QuestManager>();
+			Assert.Equal(0u, QuestLoad());
+			QuestManager.QuestCheckProgress(null);
+			Player.Frame();
+			Until(() => !QuestWork.IsLoading);
+			Assert.False(QuestWork.IsLoadError);
+			Assert.True(QuestWork.Accepted(1));
+			Assert.Equal(0, QuestWork.GetQuestData(1).progress_now);
+			Assert.Equal(1, QuestWork.GetQuestData(1).progress_end);
+		}
+
+		// --- idols
+
+		/// The support points as SeqNotifyIdolSupportPoint sends them: IsometricMap's
+		/// IdolSupportPointByIdolId, idols 1 to 6.
+		static uint NotifySupportPoints(int idol1)
+		{
+			var points = Enumerable.Range(1, 6).ToDictionary(i => i, i => i == 1 ? idol1 : 0);
+			return Batch(id => { CommunicateManager.AddRequest(id, Communicate.NOTIFY_IDOL_SUPPORT_POINT, new Dictionary<string, object> { { "idol_support_point", points } }); CommunicateManager.SetCallback(id, new CommunicateManager.NotifyIdolSupportPointCallback(e => { })); });
+		}
+
+		static bool Opened(int eventId)
+		{
+			return IdolWork.GetEventInfo(eventId).isOpened;
+		}
+
+		[Fact]
+		public void Support_points_notified_raise_the_idol_and_open_its_events_by_rank()
+		{
+			Run(IdolWork.RequestLoadIdolInfoList());
+			Run(IdolWork.RequestLoadEventInfoList());
+			Assert.Equal(0, IdolWork.GetIdolInfo(1).friendship);
+			Assert.Equal(0, IdolWork.CountNewEvent());
+			Assert.Equal(1, IdolWork.GetCurrentRank(10));
+			Assert.Equal(new KeyValuePair<int, float>(1, 0.5f), IdolWork.GetCurrentRankProgress(20));
+
+			Assert.Equal(0u, NotifySupportPoints(35));
+			Run(IdolWork.RequestLoadIdolInfoList());
+			Run(IdolWork.RequestLoadEventInfoList());
+			Assert.Equal(35, IdolWork.GetIdolInfo(1).friendship);
+			Assert.True(Opened(11) && Opened(12));
+			Assert.False(Opened(13) || Opened(21));
+			Assert.Equal(2, IdolWork.CountNewEvent());
+			Assert.Equal(2, IdolWork.GetStoryEventInfo(1).m_nOpendEventNum);
+
+			// the restaurant's load takes the open events not yet seen
+			IdolEventInfoList all = null;
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_IDOL_EVENT_ALL); CommunicateManager.SetCallback(id, new CommunicateManager.GetIdolEventAllCallback((uint e, ref IdolEventInfoList r) => all = r)); }));
+			Assert.Equal(new[] { 11, 12 }, all.infos.Select(i => i.id).ToArray());
+		}
+
+		[Fact]
+		public void Negative_support_points_are_refused_and_keep_the_points_held()
+		{
+			Assert.Equal(0u, NotifySupportPoints(12));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, NotifySupportPoints(-1));
+			Run(IdolWork.RequestLoadIdolInfoList());
+			Assert.Equal(12, IdolWork.GetIdolInfo(1).friendship);
+		}
+
+		// --- notifications and push flags
+
+		[Fact]
+		public void A_notification_listed_is_read_fetched_and_deleted()
+		{
+			Send(NotifyInfoWork.CreateRequestNotifyInfoList());
+			Assert.Equal(new[] { 1, 2 }, NotifyInfoWork.NotifyInfoDictionary.Keys.OrderBy(k => k).ToArray());
+			Assert.Equal(2, NotifyInfoWork.CountNewNotifyInfo());
+			Assert.True(NotifyInfoWork.NotifyInfoDictionary[2].important);
+
+			uint? read = null;
+			Send(NotifyInfoWork.CreateRequestReadData(new[] { 1 }, e => read = e));
+			Assert.Equal(0u, read);
+			Assert.Equal(1, NotifyInfoWork.CountNewNotifyInfo());
+
+			Send(NotifyInfoWork.CreateRequestNotifyInfoData(new[] { 1 }));
+			Assert.True(NotifyInfoWork.NotifyDataDictionary.ContainsKey(1));
+
+			Send(NotifyInfoWork.CreateRequestDeleteData(new[] { 1 }));
+			Assert.False(NotifyInfoWork.NotifyInfoDictionary.ContainsKey(1));
+			Assert.False(NotifyInfoWork.NotifyDataDictionary.ContainsKey(1));
+
+			Send(NotifyInfoWork.CreateRequestNotifyInfoList());
+			Assert.Equal(new[] { 2 }, NotifyInfoWork.NotifyInfoDictionary.Keys.ToArray());
+		}
+
+		[Fact]
+		public void A_deleted_notification_is_no_longer_given_and_only_unread_important_ones_are_queued()
+		{
+			Send(NotifyInfoWork.CreateRequestDeleteData(new[] { 1 }));
+			HttpRequestManager.ClearError();
+			Send(NotifyInfoWork.CreateRequestNotifyInfoData(new[] { 1 }));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_INFO_DELETED_DATA, HttpRequestManager.GetErrorCode());
+			HttpRequestManager.ClearError();
+
+			NotifyInfoWork.ClearImportantInfo();
+			Send(NotifyInfoWork.CreateRequestNotifyInfoListForced());
+			Assert.Equal(new[] { 2 }, NotifyInfoWork.GetInfosForced().Select(i => i.id).ToArray());
+		}
+
+		[Fact]
+		public void Push_flags_sent_by_the_notification_manager_come_back_with_the_user_and_unknown_bits_are_refused()
+		{
+			new GameObject("NativeNotificationManager").AddComponent<NativeNotificationManager>();
+			uint? error = null;
+			Assert.True(NativeNotificationManager.StartSendPushNotificationFlags(2, e => error = e));
+			Until(() => error.HasValue);
+			Assert.Equal(0u, error);
+			Assert.Equal(2, m_server.State.Users.Single().PushFlags);
+
+			IxtaVel.UserData user = null;
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_USER_DATA); CommunicateManager.SetCallback(id, new CommunicateManager.GetUserDataCallback((e, res) => user = res)); }));
+			Assert.Equal(2, user.m_nPushNotificationFlags);
+
+			error = null;
+			NativeNotificationManager.StartSendPushNotificationFlags(4, e => error = e);
+			Until(() => error.HasValue);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, error);
+			HttpRequestManager.ClearError();
+			Assert.Equal(2, m_server.State.Users.Single().PushFlags);
+		}
+
+		// --- login stamp
+
+		static IxtaVel.SystemData LoadSystemData()
+		{
+			IxtaVel.SystemData data = null;
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_SYSTEM_DATA); CommunicateManager.SetCallback(id, new CommunicateManager.GetSystemDataCallback((e, res) => data = res)); }));
+			return data;
+		}
+
+		/// The shop opened the day before, so today's first load is a login day.
+		void OpenedYesterday()
+		{
+			m_server.State.Users.Single().OpenDate -= 86400;
+		}
+
+		[Fact]
+		public void The_first_load_of_a_day_after_the_opening_day_stamps_it_and_pays_its_bonus_once()
+		{
+			uint before = Rich();
+			Assert.Equal(0u, LoadSystemData().login_bonus.history_num);
+			Assert.Equal(before, Rich());
+
+			OpenedYesterday();
+			var first = LoadSystemData();
+			Assert.Equal(before + 100, Rich());
+			Assert.Equal(1u, first.login_bonus.history_num);
+			Assert.Equal(0u, first.login_bonus.history[0].start_grid);
+			Assert.Equal(1u, first.login_bonus.history[0].end_grid);
+			var day = first.login_bonus.sheet[0].grid.Single(g => g.grid_number == 1);
+			Assert.Equal(LOGIN_BONUS_TYPE.BONUS_RICH, day.item[0].bonus_type);
+			Assert.Equal(100u, day.item[0].bonus_num);
+
+			var again = LoadSystemData();
+			Assert.Equal(0u, again.login_bonus.history_num);
+			Assert.Equal(before + 100, Rich());
+		}
+
+		/// A dialog module's prefab with its nine-piece window as the prefab has it (as UiTests).
+		static void WindowPrefab(Module.TYPE type)
+		{
+			Transform win = ((GameObject)Resources.Load("UI/Module/" + type)).transform.FindChild("Window");
+			UIBaseWindow window = win.GetComponent<UIBaseWindow>();
+			SimpleSprite[] pieces = (SimpleSprite[])typeof(UIBaseWindow).GetField("m_sprites", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
+			for (int i = 0; i < pieces.Length; i++) {
+				if (pieces[i] == null) {
+					pieces[i] = win.FindChild("Piece" + i).GetComponent<SimpleSprite>();
+				}
+			}
+		}
+
+		[Fact]
+		public void The_login_stamp_menu_stamps_the_day_then_shows_its_bonus_and_closes_on_ok()
+		{
+			OpenedYesterday();
+			GameWork.SystemData = LoadSystemData();
+			Player.Placeholder("HUDCamera");
+			GameObject.Find("HUDCamera/Root").GetComponent<UIController>().transform.FindChild("UIRoot/Center");
+			Player.Placeholder("SoundPlayer");
+			Player.Placeholder("InputManager");
+			Player.Placeholder("ResourceManager");
+			var menus = new GameObject("MenuManager").AddComponent<MenuManager>();
+			Player.Frame();
+			WindowPrefab(Module.TYPE.DLG_TEXT_BOX);
+			WindowPrefab(Module.TYPE.DLG_BASE);
+			GameObject center = GameObject.Find("UIRoot/Center");
+
+			var events = new List<Menu.EVENT>();
+			menus.ShowLoginStampMenu((s, e, a) => events.Add(e));
+			Player.Frames(120);
+			MenuLoginStampView view = Assert.Single(center.GetComponentsInChildren<MenuLoginStampView>());
+			Assert.Equal(1, (int)typeof(MenuLoginStampView).GetField("m_showEffs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view));
+			Assert.Empty(center.GetComponentsInChildren<ModDialogLoginBonusInfo>());
+
+			view.OnTappedClose();
+			Player.Frames(4);
+			Assert.False(view.gameObject.activeInHierarchy);
+			Assert.Single(center.GetComponentsInChildren<ModDialogLoginBonusInfo>());
+			Assert.DoesNotContain(Menu.EVENT.CLOSE, events);
+
+			Input.SimulateKey(KeyCode.Escape);
+			Player.Frames(6);
+			Assert.Contains(Menu.EVENT.CLOSE, events);
+			Assert.True(Player.LastException == null, "" + Player.LastException);
+		}
+	}
+}

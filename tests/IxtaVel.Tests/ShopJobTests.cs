@@ -1,0 +1,382 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using IxtaVel;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The shop jobs through the game's own classes: the request coroutines of GachaWork,
+	/// CompositionWork and ItemWork, the requests MenuExchange sends, and the gift box filling
+	/// PresentWork, against the server stand-in (stubs/Server) started in-process on 127.0.0.1 for a
+	/// new player.
+	/// </summary>
+	[Collection("network")]
+	public class ShopJobTests : IDisposable
+	{
+		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+
+		public ShopJobTests()
+		{
+			var l = new TcpListener(IPAddress.Loopback, 0);
+			l.Start();
+			int port = ((IPEndPoint)l.LocalEndpoint).Port;
+			l.Stop();
+			m_server.Start(port);
+			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			HttpRequestManager.ClearError();
+			CommunicateManager.Initialize();
+
+			// a new player, as UserAuth makes one, with the recipes the title loads
+			uint error = 1;
+			var entry = new RequestData(RequestData.TYPE.ENTRY);
+			entry.SetCallback(new ReqEntry.CompCbFunc((e, res) => error = e));
+			Send(entry);
+			Assert.Equal(0u, error);
+			AuthData auth = null;
+			var create = new RequestData(RequestData.TYPE.AUTH_CREATE);
+			create.SetCallback(new ReqAuth.CompCbFunc((e, res) => { error = e; auth = res; }));
+			Send(create);
+			Assert.Equal(0u, error);
+			global::UserData.SetLoginKey(auth.login_key);
+			Assert.Equal(0u, Batch(Communicate.CREATE_USER_DATA, new Dictionary<string, object> { { "name", "ab" } },
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.CreateUserDataCallback(e => { }))));
+			LoadRecipes();
+		}
+
+		public void Dispose()
+		{
+			HttpRequestManager.ClearError();
+			m_server.Stop();
+		}
+
+		static void Until(Func<bool> done)
+		{
+			var clock = Stopwatch.StartNew();
+			while (!done()) {
+				Assert.True(clock.Elapsed.TotalSeconds < 30, "request timed out");
+				Thread.Sleep(5);
+			}
+		}
+
+		static void Send(RequestData request)
+		{
+			Assert.True(HttpRequestManager.AddRequest(request));
+			Until(() => HttpRequestManager.IsStarted(request.ID) && !HttpRequestManager.IsBusy());
+		}
+
+		/// Runs a Work class's request coroutine as the game's StartCoroutine does, a frame a step.
+		static void Run(IEnumerator job)
+		{
+			Until(() => !job.MoveNext());
+		}
+
+		/// Sends one request as the menus do and gives the error of the batch (then cleared).
+		static uint Batch(Communicate code, Dictionary<string, object> param, Action<int> setCallback)
+		{
+			int id = CommunicateManager.StartCreateRequest();
+			if (param != null) {
+				CommunicateManager.AddRequest(id, code, param);
+			} else {
+				CommunicateManager.AddRequest(id, code);
+			}
+			setCallback(id);
+			Send(CommunicateManager.FinishCreateRequest(id, false));
+			uint error = HttpRequestManager.IsError() ? HttpRequestManager.GetErrorCode() : 0u;
+			HttpRequestManager.ClearError();
+			return error;
+		}
+
+		static uint LastError()
+		{
+			uint error = HttpRequestManager.IsError() ? HttpRequestManager.GetErrorCode() : 0u;
+			HttpRequestManager.ClearError();
+			return error;
+		}
+
+		/// The recipes and system data (the cap on a recipe's count) as the title loads them.
+		static void LoadRecipes()
+		{
+			Assert.Equal(0u, Batch(Communicate.GET_SYSTEM_DATA, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetSystemDataCallback((e, res) => GameWork.SystemData = res))));
+			Assert.Equal(0u, Batch(Communicate.GET_RECIPE_LIST, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetRecipeListCallback((e, res) => RestaurantWork.Instance.SetRecipeList(res)))));
+		}
+
+		static SimpleUserData User()
+		{
+			SimpleUserData user = null;
+			Assert.Equal(0u, Batch(Communicate.GET_SIMPLE_USER_DATA, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetSimpleUserDataCallback((e, res) => user = res))));
+			return user;
+		}
+
+		static uint ItemNum(uint item)
+		{
+			Run(ItemWork.RequestLoadItemNum());
+			Assert.Equal(0u, LastError());
+			return ItemWork.GetItemNum(item);
+		}
+
+		static uint Buy(uint product)
+		{
+			ItemWork.ExchangeItemShopProductReserve(product);
+			Until(() => ItemWork.Reserved && !HttpRequestManager.IsBusy());
+			if (HttpRequestManager.IsError()) {
+				return LastError();
+			}
+			ItemWork.ExchangeItemShopProductConfirm();
+			Until(() => ItemWork.Comfirmed && !HttpRequestManager.IsBusy());
+			return LastError();
+		}
+
+		static uint Use(uint item)
+		{
+			ItemWork.UseFiniteItemReserve(item);
+			Until(() => ItemWork.Reserved && !HttpRequestManager.IsBusy());
+			if (HttpRequestManager.IsError()) {
+				return LastError();
+			}
+			ItemWork.UseFiniteItemConfirm();
+			Until(() => ItemWork.Comfirmed && !HttpRequestManager.IsBusy());
+			return LastError();
+		}
+
+		static uint PowerUp(int base_id, params int[] add)
+		{
+			var param = new Composition.PowerUpParam { base_id = base_id };
+			add.CopyTo(param.add_ids, 0);
+			Run(CompositionWork.RequestPowerup(param));
+			return LastError();
+		}
+
+		static PresentInfoList Presents()
+		{
+			var list = new PresentInfoList();
+			Assert.Equal(0u, Batch(Communicate.GET_USER_PRESENT_LIST, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetUserPresentListCallback((uint e, ref PresentInfoList res) => {
+					// what the gift box keeps for MenuGiftBoxView
+					PresentWork.Clear();
+					PresentWork.SetPresentMax(res.box_max);
+					for (int i = 0; i < res.nums; i++) {
+						PresentWork.SetPresentInfo(res.infos[i]);
+					}
+					list = res;
+				}))));
+			return list;
+		}
+
+		static uint ReserveAllPresents()
+		{
+			return Batch(Communicate.RESERVE_USER_PRESENT_ALL, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.ReserveUserPresentAllCallback((uint e, ref ReservePresentInfo res) => { })));
+		}
+
+		[Fact]
+		public void A_gacha_draw_gives_what_the_server_drew_and_costs_its_price()
+		{
+			Run(GachaWork.RequestLoadInfos());
+			Assert.Equal(0u, LastError());
+			Assert.Equal(new[] { 1, 2 }, GachaWork.GachaIDs);
+			Assert.Equal(Gacha.TYPE.PAY, GachaWork.GetGachaInfo(1).type);
+			uint rich = User().rich_now;
+			var nums = RestaurantWork.Instance.GetRecipeDictionary().ToDictionary(r => r.Key, r => r.Value.nums);
+
+			Run(GachaWork.RequestReserveGacha(1));
+			Assert.Equal(0u, LastError());
+			// the confirm dialog MenuGacha shows from the reserve: its OK button answers yes
+			UnityEngine.Player.Reset();
+			UnityEngine.Player.Placeholder("SoundPlayer").AddComponent<SoundPlayer>();
+			UnityEngine.Player.Placeholder("ResourceManager").AddComponent<ResourceManager>();
+			var answers = new List<UI_EVENT>();
+			var dialog = new UnityEngine.GameObject("DialogViewLyt").AddComponent<DialogViewLyt>();
+			dialog.SetUIHandler((sender, evt, arg) => answers.Add(evt), null);
+			dialog.Show(GachaWork.ReserveDialog);
+			UnityEngine.Player.Frames(2);
+			var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
+			foreach (var t in dialog.GetComponentsInChildren<UIButton>(true)) Console.WriteLine("DBG " + t.name + " " + t.IsHidden() + " " + t.controlIsEnabled);
+			dialog.GetComponentsInChildren<UIButton>()[0].OnInput(ref tap);
+			Assert.Equal(UI_EVENT.TAP_YES, answers[0]);
+			Run(GachaWork.RequestDrawGacha(1));
+			Assert.Equal(0u, LastError());
+			Gacha.Reward reward = Assert.Single(GachaWork.Result.recipe_ids);
+			Assert.Equal(GACHA_PACK_REWARD_TYPE.RECIPE, reward.type);
+			GachaWork.UpdateGameWorkByResult();
+
+			Assert.Equal(nums[reward.id] + 1, RestaurantWork.Instance.GetRecipeInfo(reward.id).nums);
+			Assert.Equal(rich - 100, User().rich_now);
+			Run(GachaWork.RequestLoadHistory(0));
+			Assert.Equal(0u, LastError());
+			Assert.NotNull(GachaWork.HistoryMessage);
+		}
+
+		[Fact]
+		public void A_power_up_raises_the_recipe_level_and_costs_what_the_client_computed()
+		{
+			Run(CompositionWork.RequestLoadInfos());
+			Assert.True(CompositionWork.IsLoaded);
+			var param = new Composition.PowerUpParam { base_id = 1 };
+			param.add_ids[0] = 2;
+			int cost = CompositionWork.CalcPowerUpRichCost(param);
+			Assert.True(cost > 0);
+			uint rich = User().rich_now;
+
+			Assert.Equal(0u, PowerUp(1, 2));
+			var result = CompositionWork.GetPowerUpResult();
+			Assert.Equal(Composition.POWERUP_RESULT.SUCCESS, result.result);
+			Assert.Equal(1, result.recipe_id);
+			Assert.Equal(result.pre_level + 1, result.now_level);
+			Assert.Equal(rich - (uint)cost, User().rich_now);
+			LoadRecipes();
+			Assert.Equal(result.now_level, RestaurantWork.Instance.GetRecipeInfo(1).level);
+		}
+
+		[Fact]
+		public void An_item_bought_is_in_the_inventory_and_using_it_consumes_it_and_restores_action_points()
+		{
+			Run(ItemWork.RequestLoadItemInfo());
+			Run(ItemWork.RequestLoadShopItemList());
+			Assert.Equal(0u, LastError());
+			ShopItem.ItemInfo product = ItemWork.GetShopItemInfo(2);
+			Assert.True(ItemWork.IsFullRecoverPotion(ItemWork.GetItemInfo(2)));
+			uint rich = User().rich_now;
+
+			Assert.Equal(0u, Buy(2));
+			Assert.Equal(1u, ItemNum(2));
+			Assert.Equal(rich - product.money, User().rich_now);
+
+			// a bonus guest takes action points, as SeqBonus asks the server
+			uint error = 1;
+			var bonus = new RequestData(RequestData.TYPE.RESTAURANT_BONUS);
+			bonus.SetCallback(new ReqNotifyRestaurantEvent.CompCbFunc((e, res) => error = e));
+			Send(bonus);
+			Assert.Equal(0u, error);
+			SimpleUserData tired = User();
+			Assert.True(tired.hp_now < tired.hp_max);
+
+			Assert.Equal(0u, Use(2));
+			Assert.Equal(FINITE_ITEM_EFFECT_ID.RECOVERY, Assert.Single(ItemWork.FinitateItemEffects).id);
+			Assert.Equal(0u, ItemNum(2));
+			Assert.Equal(tired.hp_max, User().hp_now);
+		}
+
+		[Fact]
+		public void Furniture_exchanged_leaves_the_furniture_list_and_becomes_items()
+		{
+			// two pieces bought as LayoutEdit buys them
+			var buy = new[] { new Dictionary<string, int> { { "id", 1 }, { "num", 2 } } };
+			Assert.Equal(0u, Batch(Communicate.EXCHANGE_FURNITURE_RESERVE, new Dictionary<string, object> { { "ex_data", buy } },
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFurnitureReserveCallback((e, res) => { }))));
+			Assert.Equal(0u, Batch(Communicate.EXCHANGE_FURNITURE_CONFIRM, null,
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFurnitureConfirmCallback((e, res) => { }))));
+			uint rich = User().rich_now;
+
+			// MenuExchange's reserve and confirm
+			ExchangeFromFurnitureReserve reserve = null;
+			var entry = new Dictionary<ushort, ushort> { { 1, 2 } };
+			Assert.Equal(0u, Batch(Communicate.EXCHANGE_FROM_FURNITURE_RESERVE, new Dictionary<string, object> { { "ex_data", entry } },
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFromFurnitureReserveCallback((e, res) => reserve = res))));
+			Assert.Equal(1, (int)reserve.list[0].furniture_id);
+			Assert.Equal(2, (int)reserve.list[0].num);
+			Assert.Equal(0u, Batch(Communicate.EXCHANGE_FROM_FURNITURE_CONFIRM, null,
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFromFurnitureConfirmCallback((e, res) => { }))));
+
+			Assert.Equal(0u, Batch(Communicate.GET_POSSESSION_FURNITURE_LIST, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetPossessionFurnitureListCallback((e, res) => RestaurantWork.Instance.SetFurnitureData(res)))));
+			Assert.Equal(0u, RestaurantWork.Instance.GetFurnitureData(1).num);
+			Assert.Equal(2u, ItemNum(1));
+			Assert.Equal(rich - reserve.total_rich, User().rich_now);
+		}
+
+		[Fact]
+		public void Presents_received_land_with_the_player_and_leave_the_box()
+		{
+			PresentInfoList box = Presents();
+			Assert.Equal(box.nums, PresentWork.Count());
+			Assert.True(box.nums > 0);
+			uint rich = User().rich_now;
+			uint items = ItemNum(1);
+
+			Assert.Equal(0u, ReserveAllPresents());
+			ReceivePresentList got = new ReceivePresentList();
+			Assert.Equal(0u, Batch(Communicate.RECEIVE_USER_PRESENT_ALL, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.ReceiveUserPresentAllCallback((uint e, ref ReceivePresentList res) => got = res))));
+			Assert.Equal(box.nums, got.exec_num);
+
+			// item_type is a Present.TYPE: 4 money, 6 a finite item
+			int addRich = box.infos.Where(p => p.item_type == 4).Sum(p => p.item_num);
+			int addItems = box.infos.Where(p => p.item_type == 6 && p.item_id == 1).Sum(p => p.item_num);
+			Assert.Equal(rich + (uint)addRich, User().rich_now);
+			Assert.Equal(items + (uint)addItems, ItemNum(1));
+			Assert.Equal(0, Presents().nums);
+			Assert.Equal(0, PresentWork.Count());
+		}
+
+		[Fact]
+		public void Money_short_draws_and_buys_are_refused_and_charge_nothing()
+		{
+			// no jewels yet: the jewel gacha is refused at the reserve and leaves no reserve text
+			Run(GachaWork.RequestReserveGacha(2));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.SSL_ERROR_GACHA_NOT_ENOUGH_JEWEL, LastError());
+			Assert.Equal(string.Empty, GachaWork.ReserveText);
+			// a draw that was not reserved gives nothing
+			Run(GachaWork.RequestDrawGacha(2));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.SSL_ERROR_GACHA_NO_RESERVE, LastError());
+			Assert.Null(GachaWork.Result);
+
+			// 1000 rich buys three items at 300, not a fourth
+			for (int i = 0; i < 3; i++) {
+				Assert.Equal(0u, Buy(2));
+			}
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_SHOP_NOT_ENOUGH_RICH, Buy(2));
+			Assert.Equal(3u, ItemNum(2));
+			Assert.Equal(100u, User().rich_now);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_SHORTAGE_COST, PowerUp(1, 2, 3));
+			Assert.Null(CompositionWork.GetPowerUpResult());
+		}
+
+		[Fact]
+		public void Items_furniture_and_recipes_not_held_cannot_be_used()
+		{
+			// full action points: nothing to restore; no item held: nothing to use
+			Assert.Equal(0u, Buy(1));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_HP_MAX, Use(1));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, Use(2));
+			Assert.Equal(1u, ItemNum(1));
+
+			var entry = new Dictionary<ushort, ushort> { { 1, 1 } };
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, Batch(Communicate.EXCHANGE_FROM_FURNITURE_RESERVE,
+				new Dictionary<string, object> { { "ex_data", entry } },
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFromFurnitureReserveCallback((e, res) => { }))));
+
+			// one of each recipe is held: the base cannot also be its own material, nor one used twice
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(1, 1));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(1, 2, 2));
+			Assert.Equal(0u, PowerUp(1, 2));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(3, 2));
+		}
+
+		[Fact]
+		public void An_empty_gift_box_has_nothing_to_receive_and_receiving_needs_a_reserve()
+		{
+			Presents();
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_RESERVE, Batch(Communicate.RECEIVE_USER_PRESENT_ALL, null,
+				id => CommunicateManager.SetCallback(id, new CommunicateManager.ReceiveUserPresentAllCallback((uint e, ref ReceivePresentList res) => { }))));
+			// each present taken on its own, then the box is empty
+			foreach (PresentInfo p in Presents().infos) {
+				Assert.Equal(0u, Batch(Communicate.RECEIVE_USER_PRESENT, new Dictionary<string, object> { { "present_id", p.present_id } },
+					id => CommunicateManager.SetCallback(id, new CommunicateManager.ReceiveUserPresentCallback(e => { }))));
+			}
+			PresentInfoList box = Presents();
+			Assert.Equal(0, box.nums);
+			Assert.Null(box.infos);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, ReserveAllPresents());
+		}
+	}
+}
