@@ -299,8 +299,8 @@ namespace IxtaVelServer
 
 		// --- login stamp
 
-		/// <summary>GET_SYSTEM_DATA with login_bonus: the first load of a UTC day after the shop's
-		/// opening day stamps the next day of the sheet (after the last, a new sheet) and pays its
+		/// <summary>GET_SYSTEM_DATA with login_bonus: the first load of a UTC day (the opening day
+		/// too) stamps the next day of the sheet (after the last, a new sheet) and pays its
 		/// rich; other loads show none.</summary>
 		static object SystemDataWithLoginBonus(Ctx c)
 		{
@@ -308,7 +308,7 @@ namespace IxtaVelServer
 			var p = P(c);
 			var today = DateTime.UtcNow.Date;
 			var history = new object[0];
-			if (p.LastLogin != today && today > DateTimeOffset.FromUnixTimeSeconds(c.User.OpenDate).UtcDateTime.Date)
+			if (p.LastLogin != today)
 			{
 				p.LastLogin = today;
 				p.StampDay = p.StampDay % StampDays + 1;

@@ -27,7 +27,7 @@ namespace IxtaVelServer
 		const int COST_JEWEL = 3, COST_RICH = 4;
 		const int PRESENT_RECIPE = 1, PRESENT_FURNITURE = 2, PRESENT_RICH = 4, PRESENT_JEWEL = 5, PRESENT_ITEM = 6;
 		const int REWARD_RECIPE = 1;
-		const int ITEM_RECOVERY = 1;
+		const int ITEM_RECOVERY = 1;	// FINITE_ITEM_TAB, FINITE_ITEM_CATEGORY and FINITE_ITEM_EFFECT_ID RECOVERY
 
 		/// <summary>Gachas: id, cost type (rich or jewel), price, recipes drawn.</summary>
 		static readonly int[][] Gachas = {
@@ -71,7 +71,7 @@ namespace IxtaVelServer
 		/// <summary>What the shop jobs keep per user.</summary>
 		class ShopUser
 		{
-			public readonly Dictionary<int, int> RecipeNums = State.Recipes.ToDictionary(r => r.Id, r => 1);	// GET_RECIPE_LIST "nums"
+			public readonly Dictionary<int, int> RecipeNums = State.Recipes.ToDictionary(r => r.Id, r => 1);	// recipes held: one of each, as GET_RECIPE_LIST tells a new user
 			public readonly List<Present> Box = new List<Present> {
 				// A new user's gift box: two finite items and some money.
 				new Present { Id = 1, Type = PRESENT_ITEM, ItemId = 1, Num = 2 },

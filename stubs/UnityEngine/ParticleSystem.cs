@@ -53,8 +53,11 @@ namespace UnityEngine
 			System.Array.Copy(particles, m_particles, m_particles.Length);
 		}
 
-		/// A blank system waits to be played (an effect pool takes a playing one as busy).
-		internal override void FillPlaceholder() { playOnAwake = false; }
+		/// A blank system keeps playOnAwake (CharacterEffect checks it) but waits to be played (an
+		/// effect pool takes a playing one as busy): it counts as woken, so waking plays nothing.
+		bool m_blank;
+
+		internal override void FillPlaceholder() { m_blank = m_awoken = true; }
 
 		internal override void CopyFrom(Component src, Clone map)
 		{
@@ -64,6 +67,8 @@ namespace UnityEngine
 			playOnAwake = p.playOnAwake;
 			loop = p.loop;
 			duration = p.duration;
+			m_blank = p.m_blank;
+			m_awoken |= m_blank;
 		}
 	}
 }

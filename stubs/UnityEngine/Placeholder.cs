@@ -8,8 +8,8 @@
 // Object (a prefab) a placeholder prefab outside the scene; a Material,
 // Texture2D, Mesh or AnimationClip field a blank one (a mesh is a white unit quad); an array or
 // List an empty one; a string ""; a [Serializable] class a new instance. A renderer gets a blank
-// material, a mesh filter the quad mesh, a particle system does not play on awake, and an
-// animation has a blank clip and makes a missing state (a clip of length 0) on ask.
+// material, a mesh filter the quad mesh, a particle system waits to be played (playOnAwake kept),
+// and an animation has a blank clip and makes a missing state (a clip of length 0) on ask.
 using System;
 using System.Collections;
 using System.Reflection;

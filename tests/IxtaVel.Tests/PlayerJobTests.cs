@@ -169,7 +169,7 @@ namespace IxtaVel.Tests
 			LoadUser();
 		}
 
-		static void LoadUser()
+		static IxtaVel.UserData LoadUser()
 		{
 			IxtaVel.UserData user = null;
 			Batch(id => {
@@ -178,6 +178,7 @@ namespace IxtaVel.Tests
 			});
 			Assert.NotNull(user);
 			global::UserData.SetDownloadUserData(user);
+			return user;
 		}
 
 		static uint ChangeProfile(Dictionary<string, object> fields)
@@ -264,8 +265,7 @@ namespace IxtaVel.Tests
 			// a restart reads the saved options; the server keeps the flags for the next download
 			global::UserData.Load();
 			Assert.False(global::UserData.GetVibrate());
-			LoadUser();
-			Assert.Equal(flags, m_server.State.Users[0].PushFlags);
+			Assert.Equal(flags, LoadUser().m_nPushNotificationFlags);
 		}
 
 		[Fact]
@@ -286,6 +286,15 @@ namespace IxtaVel.Tests
 			int last = ids.Last();
 			Assert.Equal(ids.Length - 1, Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last));
 			Assert.True(Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last + 1) < 0);
+
+			// the BGM menu lists each, none picked yet: the pick is only the closing 0
+			m_menus.ShowBgmMenu();
+			Player.Frames(2);
+			MenuBgmView view = Assert.Single(Shown<MenuBgmView>());
+			UIStateToggleBtn[] rows = view.GetComponentsInChildren<UIStateToggleBtn>();
+			Assert.Equal(ids, rows.Select(r => (int)r.Data).ToArray());
+			Assert.All(rows, r => Assert.Equal("False", r.StateName));
+			Assert.Equal(new[] { 0 }, view.SelectedBGMs());
 		}
 
 		// ---- registration code ---------------------------------------------------------------

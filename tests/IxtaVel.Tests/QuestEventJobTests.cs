@@ -309,20 +309,10 @@ namespace IxtaVel.Tests
 			return data;
 		}
 
-		/// The shop opened the day before, so today's first load is a login day.
-		void OpenedYesterday()
-		{
-			m_server.State.Users.Single().OpenDate -= 86400;
-		}
-
 		[Fact]
-		public void The_first_load_of_a_day_after_the_opening_day_stamps_it_and_pays_its_bonus_once()
+		public void The_first_load_of_a_day_stamps_it_and_pays_its_bonus_once()
 		{
 			uint before = Rich();
-			Assert.Equal(0u, LoadSystemData().login_bonus.history_num);
-			Assert.Equal(before, Rich());
-
-			OpenedYesterday();
 			var first = LoadSystemData();
 			Assert.Equal(before + 100, Rich());
 			Assert.Equal(1u, first.login_bonus.history_num);
@@ -353,7 +343,6 @@ namespace IxtaVel.Tests
 		[Fact]
 		public void The_login_stamp_menu_stamps_the_day_then_shows_its_bonus_and_closes_on_ok()
 		{
-			OpenedYesterday();
 			GameWork.SystemData = LoadSystemData();
 			Player.Placeholder("HUDCamera");
 			GameObject.Find("HUDCamera/Root").GetComponent<UIController>().transform.FindChild("UIRoot/Center");

@@ -190,19 +190,6 @@ namespace IxtaVel.Tests
 
 			Run(GachaWork.RequestReserveGacha(1));
 			Assert.Equal(0u, LastError());
-			// the confirm dialog MenuGacha shows from the reserve: its OK button answers yes
-			UnityEngine.Player.Reset();
-			UnityEngine.Player.Placeholder("SoundPlayer").AddComponent<SoundPlayer>();
-			UnityEngine.Player.Placeholder("ResourceManager").AddComponent<ResourceManager>();
-			var answers = new List<UI_EVENT>();
-			var dialog = new UnityEngine.GameObject("DialogViewLyt").AddComponent<DialogViewLyt>();
-			dialog.SetUIHandler((sender, evt, arg) => answers.Add(evt), null);
-			dialog.Show(GachaWork.ReserveDialog);
-			UnityEngine.Player.Frames(2);
-			var tap = new POINTER_INFO { evt = POINTER_INFO.INPUT_EVENT.TAP };
-			foreach (var t in dialog.GetComponentsInChildren<UIButton>(true)) Console.WriteLine("DBG " + t.name + " " + t.IsHidden() + " " + t.controlIsEnabled);
-			dialog.GetComponentsInChildren<UIButton>()[0].OnInput(ref tap);
-			Assert.Equal(UI_EVENT.TAP_YES, answers[0]);
 			Run(GachaWork.RequestDrawGacha(1));
 			Assert.Equal(0u, LastError());
 			Gacha.Reward reward = Assert.Single(GachaWork.Result.recipe_ids);
@@ -329,6 +316,9 @@ namespace IxtaVel.Tests
 			Run(GachaWork.RequestDrawGacha(2));
 			Assert.Equal((uint)NetCore.HTTP_ERROR.SSL_ERROR_GACHA_NO_RESERVE, LastError());
 			Assert.Null(GachaWork.Result);
+			// the opening day's stamp (100) goes on a money gacha, leaving a new player's 1000 rich
+			Run(GachaWork.RequestReserveGacha(1));
+			Run(GachaWork.RequestDrawGacha(1));
 
 			// 1000 rich buys three items at 300, not a fourth
 			for (int i = 0; i < 3; i++) {

@@ -11,8 +11,8 @@ namespace IxtaVel.Tests
 	/// <summary>
 	/// The start as a player makes it: the host's scene table (stubs/Host) in the Unity stand-in,
 	/// against the server stand-in started in-process on 127.0.0.1, a new player pressing through
-	/// the title (start, new account, profile, confirm) into the Restaurant scene, where customers
-	/// come, eat and pay.
+	/// the title (start, new account, profile, confirm, login stamp) into the Restaurant scene,
+	/// where customers come, eat and pay.
 	/// </summary>
 	[Collection("Player")]
 	public class StartTests : IDisposable
@@ -103,6 +103,13 @@ namespace IxtaVel.Tests
 
 			Until(() => Shown("DLG_BUTTON(Clone)/BtnYes"), "asked to confirm the profile");
 			Tap("DLG_BUTTON(Clone)/BtnYes");
+
+			// The opening day's login stamp: its sheet is closed as its close button does, then the
+			// bonus's dialog with its OK.
+			Until(() => Shown("LOGIN_STAMP(Clone)/Panel/BtnClose"), "shown the login stamp");
+			Program.Find("LOGIN_STAMP(Clone)").GetComponent<MenuLoginStampView>().OnTappedClose();
+			Until(() => Shown("BtnLargeOK"), "shown the login bonus");
+			Tap("BtnLargeOK");
 
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
 		}
