@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// BGMメニュー。MenuBgmViewで曲の一覧を見せ、閉じたらCLOSEを通知する。
+/// BGMメニュー。MenuBgmViewで曲の一覧を見せ、閉じるときに選んだ曲を保存してCLOSEを通知する。
 /// </summary>
 public class MenuBgm : MenuBase
 {
@@ -37,6 +37,9 @@ public class MenuBgm : MenuBase
 	{
 		switch (ui_event) {
 		case UI_EVENT.TAP_CLOSE:
+			// 選んだ曲を次のBGMの再生リストにする
+			UserData.SetSelectBGM(m_view.SelectedBGMs());
+			UserData.Save();
 			m_view.Hide();
 			break;
 

@@ -467,6 +467,7 @@ public static class UserData
 	public static void RemoveFavoriteRecipe(int recipe_id) { Prepare(); s_favoriteRecipes.Remove(recipe_id); }
 
 	public static int[] GetSelectBGM() { Prepare(); return s_selectBGM; }
+	public static void SetSelectBGM(int[] ids) { Prepare(); s_selectBGM = ids; }
 
 	public static WakeupVoiceCheckWithSettings GetWakeupVoiceCheckWithSettings(int type)
 	{

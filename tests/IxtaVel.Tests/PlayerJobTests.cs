@@ -295,6 +295,11 @@ namespace IxtaVel.Tests
 			Assert.Equal(ids, rows.Select(r => (int)r.Data).ToArray());
 			Assert.All(rows, r => Assert.Equal("False", r.StateName));
 			Assert.Equal(new[] { 0 }, view.SelectedBGMs());
+
+			// one picked and the menu closed: the pick is the next playlist
+			rows[0].SetToggleState("True");
+			view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
+			Assert.Equal(new[] { ids[0], 0 }, global::UserData.GetSelectBGM());
 		}
 
 		// ---- registration code ---------------------------------------------------------------
