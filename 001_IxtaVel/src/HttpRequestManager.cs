@@ -185,6 +185,19 @@ public static class HttpRequestManager
 		case RequestData.TYPE.CERT_REGISTRY_CODE:
 			return ((ReqCertRegistryCode)req).StartAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.CertRegistryCodeCallback);
 
+		case RequestData.TYPE.CHANGE_USERNAME:
+			return ((ReqChangeProfileData)req).StartChangeUserNameAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+		case RequestData.TYPE.CHANGE_SHOPNAME:
+			return ((ReqChangeProfileData)req).StartChangeShopNameAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+		case RequestData.TYPE.CHANGE_COMMENT_HELLO:
+			return ((ReqChangeProfileData)req).StartChangeHelloCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+		case RequestData.TYPE.CHANGE_COMMENT_EAT:
+			return ((ReqChangeProfileData)req).StartChangeEatCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+		case RequestData.TYPE.CHANGE_COMMENT_WELCOME:
+			return ((ReqChangeProfileData)req).StartChangeWelComeCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+		case RequestData.TYPE.CHANGE_COMMENT_GOODBY:
+			return ((ReqChangeProfileData)req).StartChangeGoodbyeCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+
 		case RequestData.TYPE.RESTAURANT:
 			return ((ReqNotifyRestaurantEvent)req).StartNotifyAsync(LoginKey(), CRYPT, request.RestaurantEventCallback);
 		case RequestData.TYPE.RESTAURANT_COOK:

@@ -645,6 +645,8 @@ public static class UserData
 	public static uint GetUserID() { Prepare(); return s_user.uid; }
 	public static string GetUserName() { Prepare(); return s_user.user_name; }
 	public static string GetShopName() { Prepare(); return s_user.shop_name; }
+	public static void SetUserName(string name) { Prepare(); s_user.user_name = name; }
+	public static void SetShopName(string name) { Prepare(); s_user.shop_name = name; }
 	public static int GetBirthMonth() { Prepare(); return s_user.birthday_month; }
 	public static int GetBirthDay() { Prepare(); return s_user.birthday_day; }
 
@@ -769,6 +771,10 @@ public static class UserData
 	public static string GetEatComment() { Prepare(); return s_user.comment_b; }
 	public static string GetWelcomeComment() { Prepare(); return s_user.comment_c; }
 	public static string GetGoodbyeComment() { Prepare(); return s_user.comment_d; }
+	public static void SetHelloComment(string comment) { Prepare(); s_user.comment_a = comment; }
+	public static void SetEatComment(string comment) { Prepare(); s_user.comment_b = comment; }
+	public static void SetWelcomeComment(string comment) { Prepare(); s_user.comment_c = comment; }
+	public static void SetGoodbyeComment(string comment) { Prepare(); s_user.comment_d = comment; }
 
 	public static ushort GetPartsID(CharacterFactory.Parts parts)
 	{

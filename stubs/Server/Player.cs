@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's server (see Program.cs): the player's own settings: the
-// profile (CHANGE_PROFILE_DATA), the BGM list (GET_BGM_LIST) and the direct CERT_REGISTRY_CODE request
+// profile (CHANGE_PROFILE_DATA, batched or direct), the BGM list (GET_BGM_LIST) and the direct CERT_REGISTRY_CODE request
 // (IxtaVel/ReqCertRegistryCode.cs), which the stand-in refuses: it knows no registration code.
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +35,16 @@ namespace IxtaVelServer
 			if (name != null) c.User.Name = name;
 			foreach (var k in sent) profile.Fields[k] = c.Str(k);
 			return M();
+		}
+
+		/// <summary>The direct CHANGE_PROFILE_DATA (IxtaVel/ReqChangeProfileData.cs): its form fields by
+		/// ChangeProfile's rules; the reply is the error code alone.</summary>
+		public static byte[] ChangeProfileData(User user, Request req)
+		{
+			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
+			var c = new Ctx { User = user, Params = req.Fields.ToDictionary(f => (object)f.Key, f => (object)f.Value) };
+			ChangeProfile(c);
+			return new Bin().U(c.Error).ToArray();
 		}
 
 		/// <summary>The profile fields of GET_USER_DATA.</summary>

@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
-// and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
+// and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs, ReqChangeProfileData.cs,
 // ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its CompCallback reads.
 using System;
 using System.Collections.Generic;
@@ -64,6 +64,8 @@ namespace IxtaVelServer
 			{
 				case "CERT_REGISTRY_CODE":
 					return Communicate.CertRegistryCode(user, req);
+				case "CHANGE_PROFILE_DATA":
+					return Communicate.ChangeProfileData(user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":

@@ -194,20 +194,28 @@ namespace IxtaVel.Tests
 		// ---- profile -------------------------------------------------------------------------
 
 		[Fact]
-		public void A_profile_change_is_read_back_into_the_profile_menu()
+		public void A_name_changed_in_the_profile_menu_is_shown_and_kept_on_the_server()
 		{
 			SignUp("ab");
-			Assert.Equal(0u, ChangeProfile(new Dictionary<string, object> { { "user_name", "cd" }, { "shop_name", "s1" }, { "comment_a", "h1" } }));
-			LoadUser();
-
 			m_menus.ShowMyProfileMenu();
 			Player.Frames(2);
 			Assert.Single(Shown<MenuProfileView>());
+			Assert.True(ShowsText("ab"), "the name is shown");
+
+			// the edit button under the name, the editor, its text, Yes
+			ProfileItem player = Shown<ProfileItem>().First();
+			Tap(player.GetComponentsInChildren<UIButton>().First());
+			Until(() => Shown<ModEditor>().Length > 0, "the editor");
+			Player.Frames(4);
+			UITextField field = Assert.Single(Shown<ModEditor>()).GetComponentInChildren<UITextField>();
+			Assert.Equal("ab", field.Text);
+			field.Text = "cd";
+			TapDialog("BtnYes", "OnTappedYes");
+			Until(() => global::UserData.GetUserName() == "cd", "the new name in the user data");
+			Player.Frames(2);
 			Assert.True(ShowsText("cd"), "the new name is shown");
-			Assert.True(ShowsText("s1"), "the new shop name is shown");
-			MenuProfileModel mine = MenuProfileModel.CreateMine();
-			Assert.Equal("h1", mine.Profile.hello_comment);
-			Assert.Equal(4, mine.Profile.birth_month);
+			Assert.False(ShowsText("ab"), "the old name is gone");
+			Assert.Equal("cd", LoadUser().user_name);
 
 			// the plus pass menu shows the account's pass (its prefab's two panels hold a script)
 			m_menus.HideCurrentMenu();

@@ -284,25 +284,65 @@ namespace IxtaVel.Tests
 		[Fact]
 		public void Presents_received_land_with_the_player_and_leave_the_box()
 		{
-			PresentInfoList box = Presents();
-			Assert.Equal(box.nums, PresentWork.Count());
-			Assert.True(box.nums > 0);
+			// the HUD and the menus as the restaurant scene has them (see UiTests)
+			UnityEngine.Player.Reset();
+			UnityEngine.Player.Placeholder("HUDCamera");
+			UnityEngine.GameObject.Find("HUDCamera/Root").GetComponent<UIController>().transform.FindChild("UIRoot/Center");
+			UnityEngine.Player.Placeholder("SoundPlayer");
+			UnityEngine.Player.Placeholder("InputManager");
+			UnityEngine.Player.Placeholder("ResourceManager");
+			MenuManager menus = new UnityEngine.GameObject("MenuManager").AddComponent<MenuManager>();
+			UnityEngine.Player.Frame();
+			Func<Func<bool>, bool> frames = done => {
+				var clock = Stopwatch.StartNew();
+				while (!done() && clock.Elapsed.TotalSeconds < 30) {
+					UnityEngine.Player.Frame();
+					Thread.Sleep(5);
+				}
+				Assert.True(UnityEngine.Player.LastException == null, "" + UnityEngine.Player.LastException);
+				return done();
+			};
 			uint rich = User().rich_now;
+			uint clientRich = global::UserData.GetRich();
 			uint items = ItemNum(1);
 
-			Assert.Equal(0u, ReserveAllPresents());
-			ReceivePresentList got = new ReceivePresentList();
-			Assert.Equal(0u, Batch(Communicate.RECEIVE_USER_PRESENT_ALL, null, id => CommunicateManager.SetCallback(id,
-				new CommunicateManager.ReceiveUserPresentAllCallback((uint e, ref ReceivePresentList res) => got = res))));
-			Assert.Equal(box.nums, got.exec_num);
+			// the menu loads the box before it shows it
+			PresentWork.Clear();
+			menus.ShowGiftBoxMenu();
+			UnityEngine.GameObject root = UnityEngine.GameObject.Find("UIRoot/Center");
+			Assert.True(frames(() => root.GetComponentsInChildren<MenuGiftBoxView>().Length == 1 && PresentWork.Count() == 2));
+			MenuGiftBoxView list = root.GetComponentsInChildren<MenuGiftBoxView>()[0];
 
-			// item_type is a Present.TYPE: 4 money, 6 a finite item
-			int addRich = box.infos.Where(p => p.item_type == 4).Sum(p => p.item_num);
-			int addItems = box.infos.Where(p => p.item_type == 6 && p.item_id == 1).Sum(p => p.item_num);
-			Assert.Equal(rich + (uint)addRich, User().rich_now);
-			Assert.Equal(items + (uint)addItems, ItemNum(1));
+			// a present picked in the list and received from its details
+			UIScrollList rows = list.GetComponentsInChildren<UIScrollList>()[0];
+			Assert.True(frames(() => rows.Count == 2));
+			UIButton row = rows.GetItem(0).transform.FindChild("Base").GetComponent<UIButton>();
+			POINTER_INFO ptr = new POINTER_INFO();
+			ptr.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
+			ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
+			row.OnInput(ref ptr);
+			ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+			ptr.isTap = true;
+			row.OnInput(ref ptr);
+			PresentInfo one;
+			Assert.True(PresentWork.GetPresentInfo(list.LastSelectedPresentID, out one));
+			Assert.True(frames(() => root.GetComponentsInChildren<MenuGiftDetailsView>().Length == 1));
+			root.GetComponentsInChildren<MenuGiftDetailsView>()[0].OnTappedReceive();
+			Assert.True(frames(() => PresentWork.Count() == 1 && root.GetComponentsInChildren<MenuGiftDetailsView>().Length == 0));
+			Assert.False(PresentWork.GetPresentInfo(one.present_id, out one));
+
+			// the rest at once from the list's button
+			list.NotifyUIEvent(UI_EVENT.TAP_GIFTBOX_MENU_GET_ALL);
+			Assert.True(frames(() => PresentWork.Count() == 0 && !HttpRequestManager.IsBusy()));
+			Assert.False(HttpRequestManager.IsError());
+
+			// the new player's box: two finite items (id 1) and 500 money
+			Assert.Equal(rich + 500u, User().rich_now);
+			Assert.Equal(clientRich + 500u, global::UserData.GetRich());
+			Assert.Equal(items + 2u, ItemNum(1));
 			Assert.Equal(0, Presents().nums);
-			Assert.Equal(0, PresentWork.Count());
+			Assert.Single(root.GetComponentsInChildren<MenuGiftBoxView>());
+			UnityEngine.Player.Reset();
 		}
 
 		[Fact]
