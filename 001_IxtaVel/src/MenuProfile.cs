@@ -96,7 +96,7 @@ public class MenuProfile : MenuBase
 	}
 
 	/// <summary>
-	/// 入力ダイアログを表示する。argは送るリクエストの種類
+	/// 入力ダイアログを表示する。ダイアログの引数は送るリクエストの種類
 	/// </summary>
 	private void ShowEditor(RequestData.TYPE type, TextRes.TEXT_ID title, int max_length, string text)
 	{

@@ -1,6 +1,7 @@
 // Part of the stand-in for the game's server (see Program.cs): the player's own settings: the
-// profile (CHANGE_PROFILE_DATA, batched or direct), the BGM list (GET_BGM_LIST) and the direct CERT_REGISTRY_CODE request
-// (IxtaVel/ReqCertRegistryCode.cs), which the stand-in refuses: it knows no registration code.
+// profile (CHANGE_PROFILE_DATA, batched or direct), the BGM list (GET_BGM_LIST) and the direct
+// CERT_REGISTRY_CODE request (IxtaVel/ReqCertRegistryCode.cs), which the stand-in refuses: it knows
+// no registration code.
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
