@@ -185,6 +185,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.CERT_REGISTRY_CODE:
 			return ((ReqCertRegistryCode)req).StartAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.CertRegistryCodeCallback);
 
+		case RequestData.TYPE.OTHER_USER_FCODE:
+			return ((ReqGetOthersUserData)req).StartGetOthersUserDataAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.GetOtherUserDataCallback);
+
 		case RequestData.TYPE.CHANGE_USERNAME:
 			return ((ReqChangeProfileData)req).StartChangeUserNameAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
 		case RequestData.TYPE.CHANGE_SHOPNAME:

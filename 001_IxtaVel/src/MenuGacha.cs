@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// ガチャメニュー。選択画面でガチャを選ぶと予約して確認のダイアログを出し、「はい」で引く。
-/// 引いたら演出、結果（1件／複数件）を見せて選択画面に戻る。
+/// 引いたら演出、結果（1件／複数件）を見せて選択画面に戻る。履歴ボタンで選択中のタブの履歴を、
+/// 複数件の結果で報酬を押すとその詳細をダイアログで見せる。
 /// </summary>
 public class MenuGacha : MenuBase
 {
@@ -63,6 +64,12 @@ public class MenuGacha : MenuBase
 			}
 			break;
 
+		case UI_EVENT.TAP_GACHA_HISTORY:
+			if (!m_busy) {
+				StartCoroutine(ShowHistory(m_select.SelectedTab));
+			}
+			break;
+
 		case UI_EVENT.TAP_CLOSE:
 			if (!m_busy) {
 				m_select.Hide();
@@ -79,6 +86,21 @@ public class MenuGacha : MenuBase
 			}
 			break;
 		}
+	}
+
+	/// <summary>
+	/// 選択中のタブのガチャ履歴を読んでダイアログで見せる
+	/// </summary>
+	private IEnumerator ShowHistory(int group)
+	{
+		m_busy = true;
+		yield return StartCoroutine(GachaWork.RequestLoadHistory(group));
+		m_busy = false;
+		if (HttpRequestManager.IsError()) {
+			ShowRequestError();
+			yield break;
+		}
+		Controller.ShowDialogOK(Dialog.TYPE.NORMAL, GachaWork.HistoryMessage, null, null);
 	}
 
 	/// <summary>
@@ -154,6 +176,16 @@ public class MenuGacha : MenuBase
 	private void ResultEventHandler(object sender, UI_EVENT ui_event, object arg)
 	{
 		switch (ui_event) {
+		case UI_EVENT.TAP_GACHA_RECIPE_ICON:
+			// 複数件の結果で押した報酬の詳細
+			Gacha.Reward reward = (m_result as MenuGachaResultManyView).LastSelectedRecipeID;
+			if (reward.type == IxtaVel.GACHA_PACK_REWARD_TYPE.FURNITURE) {
+				Controller.ShowDialogFurnitureDetails(reward.id, reward.rare, null, null);
+			} else {
+				Controller.ShowDialogRecipeDetails(reward.id, reward.new_flag != 0, null, null);
+			}
+			break;
+
 		case UI_EVENT.TAP_CLOSE:
 			MenuGachaResultSingleView single = m_result as MenuGachaResultSingleView;
 			if (single != null) {

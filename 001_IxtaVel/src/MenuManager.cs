@@ -252,12 +252,22 @@ public class MenuManager : MonoBehaviour
 
 	public void ShowEventMenu(bool from_menu)
 	{
-		NotAvailable(Menu.TYPE.EVENTS_V2);
+		MenuEvent.Params param = new MenuEvent.Params();
+		param.from_menu = from_menu;
+		Show<MenuEvent>(Menu.TYPE.ALBUM, param, null, null);
 	}
 
+	/// <summary>
+	/// スクリプトから戻ったときのイベントメニュー：そのアイドルのイベント一覧から開く。
+	/// 限定か書き下ろしか（from_limited）はイベント一覧のビューのブックマークが覚えている
+	/// </summary>
 	public void ShowEventMenuAfterScript(int idol_id, bool from_menu, bool from_limited)
 	{
-		NotAvailable(Menu.TYPE.EVENTS_V2);
+		MenuEvent.Params param = new MenuEvent.Params();
+		param.from_menu = from_menu;
+		param.after_script = true;
+		param.idol_id = idol_id;
+		Show<MenuEvent>(Menu.TYPE.ALBUM, param, null, null);
 	}
 
 	public void ShowThemeCookingEventInfoMenu(byte[] chunk)
@@ -265,17 +275,6 @@ public class MenuManager : MonoBehaviour
 		Show<MenuThemeCookingEventInfo>(Menu.TYPE.THEME_COOKING_EVENT_INFO, chunk, null, null);
 	}
 	#endregion
-
-	/// <summary>
-	/// このメニューの制御クラスはない：開かずに、積まれているメニューがあればそれを戻す
-	/// </summary>
-	private void NotAvailable(Menu.TYPE type)
-	{
-		DebugUtil.LogError("MenuManager: no menu for " + type);
-		if (m_current == null) {
-			OpenNext();
-		}
-	}
 
 	/// <summary>
 	/// メニューを作って開く。表示中のメニューがあれば待ちとして積む

@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// レシピ選択メニュー（注文する料理を選ぶ）。選ぶとRECIPE_SELECTEDを通知して閉じる。
 /// クエスト対象のレシピから選ぶときはそのクエストのレシピ一覧を見せる。
+/// 「合成」で合成（MenuFusion）を子メニューで開き、閉じたら一覧に戻る。
 /// </summary>
 public class MenuRecipe : MenuBase
 {
@@ -16,6 +17,8 @@ public class MenuRecipe : MenuBase
 	}
 
 	private MenuRecipeViewWithSort m_view;
+	private Params m_param;
+	private MenuFusion m_fusion;
 
 	/// <summary>
 	/// 最後に選ばれたレシピのID
@@ -29,6 +32,7 @@ public class MenuRecipe : MenuBase
 		if (prm == null) {
 			prm = new Params();
 		}
+		m_param = prm;
 		if (m_view == null) {
 			Menu.TYPE type = prm.quest_target ? Menu.TYPE.RECIPE_QUEST_TARGET : Menu.TYPE.MY_RECIPE;
 			m_view = Controller.CreateMenuView<MenuRecipeViewWithSort>(type, ViewEventHandler, null);
@@ -52,6 +56,11 @@ public class MenuRecipe : MenuBase
 
 	public override void OnPushBack()
 	{
+		// 合成が開いていればそちらへ
+		if (m_fusion != null) {
+			m_fusion.OnPushBack();
+			return;
+		}
 		if (m_view != null) {
 			m_view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
 		}
@@ -64,6 +73,14 @@ public class MenuRecipe : MenuBase
 			LastSelectedRecipeID = m_view.LastSelectedRecipeID;
 			NotifyMenuEvent(Menu.EVENT.RECIPE_SELECTED);
 			m_view.Hide();
+			break;
+
+		case UI_EVENT.TAP_RECIPE_COMPOSITION:
+			if (m_fusion == null) {
+				m_view.gameObject.SetActive(false);
+				m_fusion = CreateChildMenu<MenuFusion>(FusionMenuHandler);
+				m_fusion.Show(null);
+			}
 			break;
 
 		case UI_EVENT.TAP_OPEN_RECIPE_SORT_SELECT:
@@ -81,6 +98,16 @@ public class MenuRecipe : MenuBase
 			IsDestroyable = true;
 			NotifyMenuEvent(Menu.EVENT.CLOSE);
 			break;
+		}
+	}
+
+	private void FusionMenuHandler(MenuBase sender, Menu.EVENT menu_event, object arg)
+	{
+		if (menu_event == Menu.EVENT.CLOSE) {
+			// 合成でレシピのレベルが変わるので一覧を見せ直す
+			DestroyChildMenu(m_fusion);
+			m_fusion = null;
+			Show(m_param);
 		}
 	}
 

@@ -67,6 +67,8 @@ namespace IxtaVelServer
 					return Communicate.CertRegistryCode(user, req);
 				case "CHANGE_PROFILE_DATA":
 					return Communicate.ChangeProfileData(user, req);
+				case "GET_OTHERS_USER_DATA":
+					return Communicate.OthersUserDataByCode(server.State, user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":

@@ -13,7 +13,7 @@
 //                                                     // end-of-frame coroutines, destroys, a requested LoadLevel,
 //                                                     // then Time += 1/30 s
 //     public static void Frames(int n);
-//     public static void Reset();                     // forgets all objects (they read as destroyed), scenes, time,
+//     public static void Reset();                     // destroys all objects (OnDisable/OnDestroy, as at exit), forgets scenes, time,
 //                                                     // loaded assets, queued input; Random is seeded with 0
 //     public static IEnumerable<GameObject> Roots {get;}
 //     public static System.Action<string> Log;        // where Debug.Log goes (default Console.WriteLine)
@@ -153,6 +153,11 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// The player quits first: every object is destroyed with OnDisable/OnDestroy, as at exit.
+			foreach (GameObject go in s_all.ToArray())
+			{
+				if (!go.m_destroyed && (object)go.m_transform.m_parent == null) DestroyTree(go);
+			}
 			foreach (GameObject go in s_all)
 			{
 				go.m_destroyed = true;

@@ -577,6 +577,49 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void A_friend_code_typed_in_the_invite_menu_finds_its_player_and_petitions_them()
+		{
+			byte[] a = SignUp("ab");
+			uint aUid = global::UserData.GetUserID();
+			string aCode = m_server.State.ByUid(aUid).FCode;	// what the AUTH reply gave a
+			SignUp("cd");
+			uint bUid = global::UserData.GetUserID();
+			LoadLists();
+			// the view's three panels carry a script in the prefab (the view takes them as MonoBehaviour)
+			GameObject prefab = (GameObject)Resources.Load(MenuParams.MenuViewPrefabPath(Menu.TYPE.FRIENDCODE));
+			foreach (string panel in new[] { "InviteWindow", "InviteInput", "InviteConfirm" })
+				prefab.transform.FindChild(panel).gameObject.AddComponent<UIPanel>();
+			m_menus.ShowInviteMenu();
+			Player.Frames(2);
+			MenuFriendCodeView view = Assert.Single(Shown<MenuFriendCodeView>());
+			Transform input = view.transform.FindChild("InviteInput");
+			UITextField field = input.FindChild("TextField0").GetComponent<UITextField>();
+
+			// copying the own code leaves the window as it is
+			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_COPY);
+			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_REVIEW);
+			Assert.True(input.gameObject.activeSelf);
+
+			// a code nobody has is refused and the input stays
+			field.Text = aCode + "0";
+			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
+			Until(() => ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_NO_FCODE).ToString("X4")), "refused the unknown code");
+			Assert.True(input.gameObject.activeSelf);
+			Assert.False(HttpRequestManager.IsError());
+
+			field.Text = aCode;
+			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
+			Until(() => ShowsText("ab"), "confirmed the player of the code");
+			Assert.False(input.gameObject.activeSelf);
+			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_CONFIRM_NEXT);
+			Until(() => Ids(CommunityWork.FriendEntryList).Contains(aUid), "petitioned the player");
+
+			Use(a);
+			LoadLists();
+			Assert.Contains(bUid, Ids(CommunityWork.FriendPendingList));
+		}
+
+		[Fact]
 		public void Visiting_loads_the_other_player_s_layout_and_none_is_found_for_a_player_without_one()
 		{
 			byte[] a = SignUp("ab");

@@ -373,5 +373,52 @@ namespace IxtaVel.Tests
 			Assert.Contains(Menu.EVENT.CLOSE, events);
 			Assert.True(Player.LastException == null, "" + Player.LastException);
 		}
+
+		// --- event menu
+
+		/// A finger down and up on the control, as EZ GUI's UIManager sends them.
+		static void Tap(UIButton btn)
+		{
+			POINTER_INFO ptr = new POINTER_INFO();
+			ptr.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
+			ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
+			btn.OnInput(ref ptr);
+			ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
+			ptr.isTap = true;
+			btn.OnInput(ref ptr);
+		}
+
+		/// The list item of a menu view (made from its prefab under the menu root).
+		static UIButton ListButton(string view, int index)
+		{
+			GameObject go = null;
+			Until(() => (go = GameObject.Find(view + "(Clone)")) != null && go.GetComponentsInChildren<TabMenu>().Length == 1 && go.GetComponentInChildren<TabMenu>().ScrollList.Count > index);
+			return go.GetComponentInChildren<TabMenu>().ScrollList.GetItem(index).transform.GetComponentInChildren<UIButton>();
+		}
+
+		[Fact]
+		public void The_event_menu_opened_from_the_main_menu_leads_from_an_idol_to_her_open_event_and_leaves_for_its_script()
+		{
+			Assert.Equal(0u, NotifySupportPoints(35));
+			GameWork.SystemData = LoadSystemData();
+			IxtaVelHost.Scenes.Register();
+			Player.LoadScene("Restaurant");
+			// the scene's objects; the restaurant's start, which needs the title's loads, is not run
+			RestaurantManager.Instance.enabled = false;
+
+			RestaurantManager.Instance.Menus.ShowEventMenu(true);
+			Tap(ListButton("ALBUM", 0));			// idol 1
+			Tap(ListButton("EVENTS_V2", 0));		// her event 11, open at rank 1
+			Assert.True(Player.LastException == null, "" + Player.LastException);
+			GameWork.ScriptParamFromAlbum album = GameWork.GetScriptParamFromAlbum();
+			Assert.True(album.isFromAlbum && album.isFromMenu);
+			Assert.Equal(11, album.eventId);
+
+			// (the map, never set up without the start, fails as the restaurant is left)
+			Until(() => Application.loadedLevelName == "ScriptSequence" && ScenarioCore.GetInstance() != null);
+			Assert.Equal(11u, GameWork.GetScriptParamForBoot().eventId);
+			Assert.Equal(1, GameWork.GetScriptParamForBoot().idolId);
+			GameWork.Clear();
+		}
 	}
 }

@@ -408,5 +408,41 @@ namespace IxtaVel.Tests
 			Assert.Null(box.infos);
 			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, ReserveAllPresents());
 		}
+
+		/// Frames until the condition holds (the menu's coroutines and the network's replies).
+		static void Frames(Func<bool> done)
+		{
+			Until(() => { UnityEngine.Player.Frame(); return done(); });
+			Assert.True(UnityEngine.Player.LastException == null, "" + UnityEngine.Player.LastException);
+		}
+
+		[Fact]
+		public void The_gacha_menu_s_history_button_shows_the_player_s_draws_in_a_dialog()
+		{
+			Run(GachaWork.RequestReserveGacha(1));
+			Run(GachaWork.RequestDrawGacha(1));
+			Assert.Equal(0u, LastError());
+			// the HUD as the scene has it (see UiTests), and the gacha menu opened on it
+			UnityEngine.Player.Reset();
+			try {
+				UnityEngine.Player.Placeholder("HUDCamera");
+				UnityEngine.Player.Placeholder("SoundPlayer");
+				UnityEngine.Player.Placeholder("InputManager");
+				UnityEngine.Player.Placeholder("ResourceManager");
+				UnityEngine.GameObject.Find("HUDCamera/Root").transform.FindChild("UIRoot/Center");
+				var menus = new UnityEngine.GameObject("MenuManager").AddComponent<MenuManager>();
+				UnityEngine.Player.Frame();
+				menus.ShowGachaMenu(null, null);
+				UnityEngine.GameObject root = UnityEngine.GameObject.Find("UIRoot/Center");
+				Frames(() => root.GetComponentsInChildren<MenuGachaSelectView>().Length == 1);
+
+				root.GetComponentsInChildren<MenuGachaSelectView>()[0].NotifyUIEvent(UI_EVENT.TAP_GACHA_HISTORY);
+				Frames(() => root.GetComponentsInChildren<CustomDialogView>().Length == 1);
+				Assert.NotNull(GachaWork.HistoryMessage);
+				Assert.True(menus.IsVisible);
+			} finally {
+				UnityEngine.Player.Reset();
+			}
+		}
 	}
 }
