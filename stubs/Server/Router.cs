@@ -1,6 +1,6 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
 // and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
-// ReqChangeProfileData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its
+// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its
 // CompCallback reads.
 using System;
 using System.Collections.Generic;

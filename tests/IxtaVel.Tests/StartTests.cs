@@ -105,6 +105,8 @@ namespace IxtaVel.Tests
 			baseList().NotifyUIEvent(UI_EVENT.TAP_CLOSE);
 			Until(() => baseList() == null && list.gameObject.activeSelf, "came back to the recipe list");
 			Assert.True(RestaurantManager.Instance.Menus.IsVisible);
+			list.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
+			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the recipe list");
 		}
 
 		void ToRestaurant()
