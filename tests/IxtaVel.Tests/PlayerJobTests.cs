@@ -22,7 +22,7 @@ namespace IxtaVel.Tests
 	[Collection("Player")]
 	public class PlayerJobTests : IDisposable
 	{
-		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+		readonly IxtaVelServer.Program m_server;
 		readonly string m_data = Path.Combine(Path.GetTempPath(), "ixtavel-player-" + Guid.NewGuid().ToString("N"));
 		readonly MenuManager m_menus;
 
@@ -30,8 +30,7 @@ namespace IxtaVel.Tests
 		{
 			Player.Reset();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
-			m_server.Start(FreePort());
-			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			m_server = LocalServer.Start();
 			HttpRequestManager.ClearError();
 			CommunicateManager.Initialize();
 			global::UserData.Initialize();
@@ -53,15 +52,6 @@ namespace IxtaVel.Tests
 			m_server.Stop();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
 			try { Directory.Delete(m_data, true); } catch (IOException) { }
-		}
-
-		static int FreePort()
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
 		}
 
 		static UIController Controller

@@ -17,12 +17,11 @@ namespace IxtaVel.Tests
 	[Collection("network")]
 	public class ServerJobTests : IDisposable
 	{
-		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+		readonly IxtaVelServer.Program m_server;
 
 		public ServerJobTests()
 		{
-			m_server.Start(FreePort());
-			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			m_server = LocalServer.Start();
 			HttpRequestManager.ClearError();
 			CommunicateManager.Initialize();
 		}
@@ -30,15 +29,6 @@ namespace IxtaVel.Tests
 		public void Dispose()
 		{
 			m_server.Stop();
-		}
-
-		static int FreePort()
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
 		}
 
 		// Sends the request and polls the queue as the game's coroutines do, until it is done.

@@ -20,16 +20,11 @@ namespace IxtaVel.Tests
 	[Collection("network")]
 	public class ShopJobTests : IDisposable
 	{
-		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+		readonly IxtaVelServer.Program m_server;
 
 		public ShopJobTests()
 		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			m_server.Start(port);
-			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			m_server = LocalServer.Start();
 			HttpRequestManager.ClearError();
 			CommunicateManager.Initialize();
 

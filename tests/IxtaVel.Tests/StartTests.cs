@@ -17,14 +17,13 @@ namespace IxtaVel.Tests
 	[Collection("Player")]
 	public class StartTests : IDisposable
 	{
-		readonly IxtaVelServer.Program m_server = new IxtaVelServer.Program();
+		readonly IxtaVelServer.Program m_server;
 		readonly string m_data = Path.Combine(Path.GetTempPath(), "ixtavel-start-" + Guid.NewGuid().ToString("N"));
 
 		public StartTests()
 		{
 			Player.Reset();
-			m_server.Start(FreePort());
-			Environment.SetEnvironmentVariable("IXTAVEL_ENTRY_URL", m_server.EntryUrl);
+			m_server = LocalServer.Start();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
 			Scenes.Register();
 		}
@@ -35,15 +34,6 @@ namespace IxtaVel.Tests
 			m_server.Stop();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
 			try { Directory.Delete(m_data, true); } catch (IOException) { }
-		}
-
-		static int FreePort()
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
 		}
 
 		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
