@@ -116,6 +116,27 @@ public abstract class MenuBase : MonoBehaviour
 	}
 
 	/// <summary>
+	/// 通信エラーのダイアログ。閉じたとき、致命的なら再起動、そうでなくcloseMenu()が真ならメニューを閉じる
+	/// </summary>
+	protected void ShowRequestError(System.Func<bool> closeMenu)
+	{
+		uint error = HttpRequestManager.GetErrorCode();
+		HttpRequestManager.ClearError();
+		bool fatal = NetworkManager.IsFatalError(error);
+		Controller.ShowErrorDialog((NetCore.HTTP_ERROR)error, fatal, (object sender, UI_EVENT ui_event, object arg) => {
+			if (ui_event != UI_EVENT.CLOSE) {
+				return;
+			}
+			if (fatal) {
+				RestaurantManager.Instance.Reboot();
+			} else if (closeMenu()) {
+				IsDestroyable = true;
+				NotifyMenuEvent(Menu.EVENT.CLOSE);
+			}
+		}, null);
+	}
+
+	/// <summary>
 	/// 子メニューを破棄する
 	/// </summary>
 	protected void DestroyChildMenu(MenuBase menu)

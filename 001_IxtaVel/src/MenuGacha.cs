@@ -44,7 +44,7 @@ public class MenuGacha : MenuBase
 	{
 		yield return StartCoroutine(GachaWork.RequestLoadInfos());
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_select == null);
 			yield break;
 		}
 		if (m_select == null) {
@@ -97,7 +97,7 @@ public class MenuGacha : MenuBase
 		yield return StartCoroutine(GachaWork.RequestLoadHistory(group));
 		m_busy = false;
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_select == null);
 			yield break;
 		}
 		Controller.ShowDialogOK(Dialog.TYPE.NORMAL, GachaWork.HistoryMessage, null, null);
@@ -112,7 +112,7 @@ public class MenuGacha : MenuBase
 		yield return StartCoroutine(GachaWork.RequestReserveGacha(gacha_id));
 		if (HttpRequestManager.IsError()) {
 			m_busy = false;
-			ShowRequestError();
+			ShowRequestError(() => m_select == null);
 			yield break;
 		}
 		Controller.ShowDialog(GachaWork.ReserveDialog, (object sender, UI_EVENT ui_event, object arg) => {
@@ -137,7 +137,7 @@ public class MenuGacha : MenuBase
 		yield return StartCoroutine(GachaWork.RequestDrawGacha(gacha_id));
 		if (HttpRequestManager.IsError()) {
 			m_busy = false;
-			ShowRequestError();
+			ShowRequestError(() => m_select == null);
 			yield break;
 		}
 		GachaDrawn = true;
@@ -212,26 +212,5 @@ public class MenuGacha : MenuBase
 			}
 			break;
 		}
-	}
-
-	/// <summary>
-	/// 通信エラーのダイアログ。致命的なら再起動、そうでなければそのまま
-	/// </summary>
-	private void ShowRequestError()
-	{
-		uint error = HttpRequestManager.GetErrorCode();
-		HttpRequestManager.ClearError();
-		bool fatal = NetworkManager.IsFatalError(error);
-		Controller.ShowErrorDialog((NetCore.HTTP_ERROR)error, fatal, (object sender, UI_EVENT ui_event, object arg) => {
-			if (ui_event != UI_EVENT.CLOSE) {
-				return;
-			}
-			if (fatal) {
-				RestaurantManager.Instance.Reboot();
-			} else if (m_select == null) {
-				IsDestroyable = true;
-				NotifyMenuEvent(Menu.EVENT.CLOSE);
-			}
-		}, null);
 	}
 }

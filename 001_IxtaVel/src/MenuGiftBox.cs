@@ -57,7 +57,7 @@ public class MenuGiftBox : MenuBase
 		CommunicateManager.SetCallback(index, new CommunicateManager.GetUserPresentListCallback(PresentListCallback));
 		yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_list == null);
 			yield break;
 		}
 		if (m_list == null) {
@@ -100,7 +100,7 @@ public class MenuGiftBox : MenuBase
 		}));
 		yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_list == null);
 			yield break;
 		}
 		if (m_details != null) {
@@ -120,7 +120,7 @@ public class MenuGiftBox : MenuBase
 		CommunicateManager.AddRequest(index, IxtaVel.Communicate.RESERVE_USER_PRESENT_ALL);
 		yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_list == null);
 			yield break;
 		}
 		index = CommunicateManager.StartCreateRequest();
@@ -132,31 +132,10 @@ public class MenuGiftBox : MenuBase
 		}));
 		yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
 		if (HttpRequestManager.IsError()) {
-			ShowRequestError();
+			ShowRequestError(() => m_list == null);
 			yield break;
 		}
 		yield return StartCoroutine(ShowList());
-	}
-
-	/// <summary>
-	/// 通信エラーのダイアログ。致命的なら再起動、一覧を見せる前ならメニューを閉じる
-	/// </summary>
-	private void ShowRequestError()
-	{
-		uint error = HttpRequestManager.GetErrorCode();
-		HttpRequestManager.ClearError();
-		bool fatal = NetworkManager.IsFatalError(error);
-		Controller.ShowErrorDialog((NetCore.HTTP_ERROR)error, fatal, (object sender, UI_EVENT ui_event, object arg) => {
-			if (ui_event != UI_EVENT.CLOSE) {
-				return;
-			}
-			if (fatal) {
-				RestaurantManager.Instance.Reboot();
-			} else if (m_list == null) {
-				IsDestroyable = true;
-				NotifyMenuEvent(Menu.EVENT.CLOSE);
-			}
-		}, null);
 	}
 
 	private void ListEventHandler(object sender, UI_EVENT ui_event, object arg)
