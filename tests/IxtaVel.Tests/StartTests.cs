@@ -17,52 +17,23 @@ namespace IxtaVel.Tests
 	[Collection("Player")]
 	public class StartTests : IDisposable
 	{
-		readonly IxtaVelServer.Program m_server;
-		readonly string m_data = Path.Combine(Path.GetTempPath(), "ixtavel-start-" + Guid.NewGuid().ToString("N"));
-
-		public StartTests()
-		{
-			Player.Reset();
-			m_server = LocalServer.Start();
-			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
-			Scenes.Register();
-		}
+		readonly Play m_play = new Play();
 
 		public void Dispose()
 		{
-			Player.Reset();
-			m_server.Stop();
-			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
-			try { Directory.Delete(m_data, true); } catch (IOException) { }
+			m_play.Dispose();
 		}
 
-		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
 		static void Until(Func<bool> done, string what, Action step = null)
 		{
-			for (int i = 0; i < 9000 && !done(); i++)
-			{
-				if (step != null && i % 30 == 29) step();
-				Program.Frames(1);
-				Assert.True(Player.LastException == null, what + ": " + Player.LastException);
-			}
-			Assert.True(done(), "never " + what + " (scene " + Application.loadedLevelName + ")");
-		}
-
-		static bool Shown(string path)
-		{
-			return Program.Find(path) != null;
-		}
-
-		static void Tap(string path)
-		{
-			Assert.Null(Program.Tap(path));
+			Play.Until(done, what, step);
 		}
 
 		[Fact]
 		public void A_new_player_boots_through_the_title_into_the_restaurant()
 		{
 			ToRestaurant();
-			Assert.Single(m_server.State.Users);
+			Assert.Single(m_play.Server.State.Users);
 			Assert.NotNull(GameObject.Find("HUDCamera/Root/UIRoot/Header/UpperPanel").GetComponent<UpperPanel>());
 		}
 
@@ -101,29 +72,7 @@ namespace IxtaVel.Tests
 
 		void ToRestaurant()
 		{
-			Player.LoadScene("Boot");
-			Until(() => Application.loadedLevelName == "Title", "reached the title");
-
-			Until(() => Shown("UsrMenuSelectPlusPass(Clone)/Btn0"), "asked new or continue", () => Program.Tap("GameStart"));
-			Tap("UsrMenuSelectPlusPass(Clone)/Btn0");
-
-			Until(() => Shown("UsrMenuInputProfile(Clone)/BtnNext"), "asked the profile");
-			Assert.Null(Program.Type("TextFieldName", "P1"));
-			Assert.Null(Program.Type("TextFieldMonth", "4"));
-			Assert.Null(Program.Type("TextFieldDay", "5"));
-			Tap("UsrMenuInputProfile(Clone)/BtnNext");
-
-			Until(() => Shown("DLG_BUTTON(Clone)/BtnYes"), "asked to confirm the profile");
-			Tap("DLG_BUTTON(Clone)/BtnYes");
-
-			// The opening day's login stamp: its sheet is closed as its close button does, then the
-			// bonus's dialog with its OK.
-			Until(() => Shown("LOGIN_STAMP(Clone)/Panel/BtnClose"), "shown the login stamp");
-			Program.Find("LOGIN_STAMP(Clone)").GetComponent<MenuLoginStampView>().OnTappedClose();
-			Until(() => Shown("BtnLargeOK"), "shown the login bonus");
-			Tap("BtnLargeOK");
-
-			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
+			m_play.ToRestaurant();
 		}
 	}
 }

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// A player at the host (stubs/Host) as the README's start makes one: the server stand-in
+	/// in-process on 127.0.0.1, a fresh save folder, the host's scene table, and the host's own
+	/// typed commands (tap, type, touch, frames) to reach each job from the Restaurant.
+	/// </summary>
+	public sealed class Play : IDisposable
+	{
+		public readonly IxtaVelServer.Program Server;
+		readonly string m_data = Path.Combine(Path.GetTempPath(), "ixtavel-play-" + Guid.NewGuid().ToString("N"));
+
+		public Play(IxtaVelServer.Program server = null)
+		{
+			Player.Reset();
+			Server = server ?? LocalServer.Start();
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
+			Scenes.Register();
+		}
+
+		public void Dispose()
+		{
+			Player.Reset();
+			Server.Stop();
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
+			try { Directory.Delete(m_data, true); } catch (IOException) { }
+		}
+
+		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
+		public static void Until(Func<bool> done, string what, Action step = null)
+		{
+			for (int i = 0; i < 9000 && !done(); i++)
+			{
+				if (step != null && i % 30 == 29) step();
+				Program.Frames(1);
+				Assert.True(Player.LastException == null, what + ": " + Player.LastException);
+			}
+			Assert.True(done(), "never " + what + " (scene " + Application.loadedLevelName + ")");
+		}
+
+		public static bool Shown(string path)
+		{
+			return Program.Find(path) != null;
+		}
+
+		/// A typed host command, as a user types it.
+		public static void Type(string line)
+		{
+			Assert.True(Program.Command(line), line);
+			Assert.True(Player.LastException == null, line + ": " + Player.LastException);
+		}
+
+		public static void Tap(string path)
+		{
+			Assert.Null(Program.Tap(path));
+		}
+
+		/// The README's "A new player" commands up to the running Restaurant.
+		public void ToRestaurant()
+		{
+			Player.LoadScene("Boot");
+			Until(() => Application.loadedLevelName == "Title", "reached the title");
+
+			Until(() => Shown("UsrMenuSelectPlusPass(Clone)/Btn0"), "asked new or continue", () => Program.Tap("GameStart"));
+			Tap("UsrMenuSelectPlusPass(Clone)/Btn0");
+
+			Until(() => Shown("UsrMenuInputProfile(Clone)/BtnNext"), "asked the profile");
+			Assert.Null(Program.Type("TextFieldName", "P1"));
+			Assert.Null(Program.Type("TextFieldMonth", "4"));
+			Assert.Null(Program.Type("TextFieldDay", "5"));
+			Tap("UsrMenuInputProfile(Clone)/BtnNext");
+
+			Until(() => Shown("DLG_BUTTON(Clone)/BtnYes"), "asked to confirm the profile");
+			Tap("DLG_BUTTON(Clone)/BtnYes");
+
+			Until(() => Shown("LOGIN_STAMP(Clone)/Panel/BtnClose"), "shown the login stamp");
+			Tap("LOGIN_STAMP(Clone)/Panel/BtnClose");
+			Until(() => Shown("BtnLargeOK"), "shown the login bonus");
+			Tap("BtnLargeOK");
+
+			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
+		}
+	}
+}
