@@ -1,5 +1,6 @@
 // Stand-in for EZ GUI's UIPanelTab: a radio button that brings in its panel through its panel
-// manager when it is turned on; the one marked panelShowingAtStart is on from the start.
+// manager when it is turned on, and dismisses it when turned off while it is the manager's current
+// one; the one marked panelShowingAtStart is on from the start.
 using UnityEngine;
 
 public class UIPanelTab : UIRadioBtn
@@ -24,6 +25,8 @@ public class UIPanelTab : UIRadioBtn
 			base.Value = value;
 			if (value && !was && panelManager != null && panel != null) {
 				panelManager.BringIn(panel);
+			} else if (!value && was && panelManager != null && panel != null && panelManager.CurrentPanel == panel) {
+				panelManager.Dismiss();
 			}
 		}
 	}

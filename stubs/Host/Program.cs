@@ -4,11 +4,15 @@
 // in place of the touch screen:
 //   frames N          run N frames (1/30 s of game time each)
 //   tap PATH          press the EZ GUI control at the object path (a finger down and up on it)
+//   tap PATH#N        the same on the Nth object (from 1, in dump's order) that PATH names, when
+//                     several have that path (dump marks the 2nd and later ones so: list rows...)
 //   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
 //   type PATH TEXT    put TEXT into the text field at PATH
-//   dump [PATH]       the active objects (under PATH) with their controls and shown texts
+//   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
+//                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
 //   quit
-// PATH is an object path from its root (as dump prints it) or its unique end.
+// PATH is an object path from its root (as dump prints it) or its unique end. An exception that the
+// game throws during a command is printed with its stack.
 // The game's server is given by IXTAVEL_ENTRY_URL, the saved data folder by IXTAVEL_DATA_DIR.
 using System;
 using System.Collections.Generic;
@@ -35,9 +39,13 @@ namespace IxtaVelHost
 				{
 					if (!Command(line)) break;
 				}
-				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException && e.TargetSite != null && e.TargetSite.DeclaringType == typeof(Program))
 				{
 					Console.WriteLine("host: ? " + line);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("host: " + line + ": " + e);
 				}
 			}
 			return 0;
@@ -48,6 +56,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
+			Controls.Settle(false);
 			switch (w[0])
 			{
 				case "frames":
@@ -86,6 +95,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
+				Controls.Settle(true);
 				Thread.Sleep(1);
 			}
 		}
@@ -118,7 +128,7 @@ namespace IxtaVelHost
 			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
-			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", "") };
+			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
 			for (Transform t = button.transform; t != null; t = t.parent)
 				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
 					foreach (string method in methods)
@@ -145,7 +155,19 @@ namespace IxtaVelHost
 		{
 			GameObject top = path == null ? null : Find(path);
 			if (path != null && top == null) return new[] { "host: no active object " + path };
-			return Walk(top).Select(p => p.Key + Shown(p.Value));
+			return Numbered(Walk(top)).Select(p => p.Key + Shown(p.Value));
+		}
+
+		/// The paths with "#N" on the Nth (from 2) object of the same path.
+		static IEnumerable<KeyValuePair<string, GameObject>> Numbered(IEnumerable<KeyValuePair<string, GameObject>> list)
+		{
+			var seen = new Dictionary<string, int>();
+			foreach (var p in list)
+			{
+				int n;
+				seen[p.Key] = n = seen.TryGetValue(p.Key, out n) ? n + 1 : 1;
+				yield return new KeyValuePair<string, GameObject>(n == 1 ? p.Key : p.Key + "#" + n, p.Value);
+			}
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
@@ -153,6 +175,7 @@ namespace IxtaVelHost
 		static string Shown(GameObject go)
 		{
 			string s = "";
+			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
@@ -166,13 +189,16 @@ namespace IxtaVelHost
 			return s;
 		}
 
-		/// The active object at the path from its root, or else the one whose path ends so.
+		/// The active object at the path from its root, or else the first whose path ends so;
+		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			int n = 1, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');
 			var all = Walk(null).ToList();
-			return all.Where(p => p.Key == path).Select(p => p.Value).FirstOrDefault()
-				?? all.Where(p => p.Key.EndsWith("/" + path)).Select(p => p.Value).FirstOrDefault();
+			var exact = all.Where(p => p.Key == path).ToList();
+			return (exact.Count > 0 ? exact : all.Where(p => p.Key.EndsWith("/" + path))).Select(p => p.Value).Skip(n - 1).FirstOrDefault();
 		}
 
 		/// The active objects with their paths, depth first, under top (all roots when null).

@@ -23,6 +23,9 @@
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
 //     public static bool IsPlaceholder(GameObject go);
+//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
+//                                                     // fields are filled and before it wakes (the host adds the
+//                                                     // prefab's controls for it)
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
@@ -55,6 +58,7 @@ namespace UnityEngine
 		internal static string s_loadedLevelName = "";
 
 		public static Action<string> Log = Console.WriteLine;
+		public static Action<Component> Placed;
 		public static Exception LastException { get; private set; }
 		public static bool QuitRequested { get; internal set; }
 
@@ -311,7 +315,11 @@ namespace UnityEngine
 			{
 				// field objects are woken after the whole fill, as a prefab's are after loading
 				s_filling++;
-				try { UnityEngine.Placeholder.Fill(c); }
+				try
+				{
+					UnityEngine.Placeholder.Fill(c);
+					if (Placed != null) Placed(c);
+				}
 				finally { s_filling--; }
 			}
 			if (s_building) s_deferred.Add(c);
