@@ -1,4 +1,5 @@
-// Stand-in for EZ GUI's UIListItemContainer: a list item made of several child controls.
+// Stand-in for EZ GUI's UIListItemContainer: a list item made of several child controls. A pointer
+// on the row lands on the row's control (its button, on the row or under it).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -53,5 +54,15 @@ public class UIListItemContainer : MonoBehaviour, IUIListObject
 
 	public void OnInput(ref POINTER_INFO ptr)
 	{
+		if (!m_enabled || m_hidden) {
+			return;
+		}
+		foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>()) {
+			IUIObject control = mb as IUIObject;
+			if (control != null && !(control is UIListItemContainer)) {
+				control.OnInput(ref ptr);
+				return;
+			}
+		}
 	}
 }

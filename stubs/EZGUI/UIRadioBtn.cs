@@ -1,11 +1,15 @@
 // Stand-in for EZ GUI's UIRadioBtn: a button that is on or off; turning one on turns off the
-// others of its group under the same parent.
+// others of its group under the same parent. On the event named by whenToInvoke it invokes
+// methodToInvoke on scriptWithMethodToInvoke (after delay seconds), as a UIButton does.
 using UnityEngine;
 
 public class UIRadioBtn : AutoSpriteControlBase
 {
 	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	public int radioGroup;
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = "";
+	public float delay;
 
 	protected bool m_value;
 
@@ -47,6 +51,9 @@ public class UIRadioBtn : AutoSpriteControlBase
 		}
 		if (ptr.evt == whenToInvoke) {
 			Value = true;
+			if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
+				scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
+			}
 		}
 	}
 }

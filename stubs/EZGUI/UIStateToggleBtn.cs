@@ -1,12 +1,13 @@
 // Stand-in for EZ GUI's UIStateToggleBtn: a button with named states; each press moves it to
-// the next state.
+// the next state, after its input delegate has seen the event. The game's toggles hold the two
+// states "False" and "True" that their callers set.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UIStateToggleBtn : AutoSpriteControlBase
 {
 	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
-	public List<string> states = new List<string>();
+	public List<string> states = new List<string> { "False", "True" };
 
 	int m_curState;
 

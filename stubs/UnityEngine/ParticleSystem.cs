@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): ParticleSystem, keeping its settings and its
 // particles as set. A played system is playing for startDelay + duration seconds of the stepped
-// clock (for ever when loop); no particles are made.
+// clock (for ever when loop); no particles are made. A blank one (a placeholder's) has no
+// particles to emit: its duration is 0, so it is done once its start delay has passed.
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
@@ -57,7 +58,7 @@ namespace UnityEngine
 		/// effect pool takes a playing one as busy): it counts as woken, so waking plays nothing.
 		bool m_blank;
 
-		internal override void FillPlaceholder() { m_blank = m_awoken = true; }
+		internal override void FillPlaceholder() { m_blank = m_awoken = true; duration = 0f; }
 
 		internal override void CopyFrom(Component src, Clone map)
 		{

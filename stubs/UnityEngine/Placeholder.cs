@@ -7,7 +7,9 @@
 // field (a slot of an array the script sized itself: one named "field[i]"); a field typed
 // Object (a prefab) a placeholder prefab outside the scene; a Material,
 // Texture2D, Mesh or AnimationClip field a blank one (a mesh is a white unit quad); an array or
-// List an empty one; a string ""; a [Serializable] class a new instance. A renderer gets a blank
+// List an empty one (an array listed in Player.PlaceholderArrays: one of that length, its slots
+// filled as above); a script asked for (GetComponent) by an abstract type or interface is the
+// one listed in Player.PlaceholderScripts, a field of such a type stays null; a string ""; a [Serializable] class a new instance. A renderer gets a blank
 // material, a mesh filter the quad mesh, a particle system waits to be played (playOnAwake kept),
 // and an animation has a blank clip and makes a missing state (a clip of length 0) on ask.
 using System;
@@ -44,6 +46,7 @@ namespace UnityEngine
 		internal static Component AddFor(GameObject go, Type type)
 		{
 			Type t = Concrete(type);
+			if (t == null && type != null) Player.PlaceholderScripts.TryGetValue(type, out t);
 			return t == null ? null : go.AddComponent(t);
 		}
 
@@ -70,6 +73,9 @@ namespace UnityEngine
 					if (!Clone.IsSerialized(f)) continue;
 					object v = f.GetValue(c);
 					Type ft = f.FieldType;
+					int length;
+					if (v == null && ft.IsArray && Player.PlaceholderArrays.TryGetValue(t.Name + "." + f.Name, out length))
+						f.SetValue(c, v = Array.CreateInstance(ft.GetElementType(), length));
 					if (typeof(Object).IsAssignableFrom(ft))
 					{
 						if (!Object.IsNull((Object)v) || go.m_fillDepth >= MaxFillDepth) continue;

@@ -23,6 +23,10 @@
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
 //     public static bool IsPlaceholder(GameObject go);
+//     public static Dictionary<Type, Type> PlaceholderScripts; // the script a placeholder makes when asked for an
+//                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
+//     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
+//                                                     // serialized array of that field gets, as the prefabs held
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
@@ -57,6 +61,8 @@ namespace UnityEngine
 		public static Action<string> Log = Console.WriteLine;
 		public static Exception LastException { get; private set; }
 		public static bool QuitRequested { get; internal set; }
+		public static readonly Dictionary<Type, Type> PlaceholderScripts = new Dictionary<Type, Type>();
+		public static readonly Dictionary<string, int> PlaceholderArrays = new Dictionary<string, int>();
 
 		sealed class InvokeEntry
 		{

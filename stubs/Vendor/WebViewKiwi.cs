@@ -1,5 +1,5 @@
 // Stand-in for the Kiwi SDK's web view (WebViewKiwi). No page is shown on this machine: each URL it
-// is asked to show is recorded in ShownUrls, and the page then closes itself as a page does from its
+// is asked to show is recorded in ShownUrls and logged ("webview: URL", "browser: URL"), and the page then closes itself as a page does from its
 // own close link: the next PollWebViewMessage answers "CLOSE", and the view then reports "Disappear"
 // to the caller's object and method, when the game closes it (CloseWebView) or else on the second
 // frame after the "CLOSE" was taken.
@@ -20,6 +20,7 @@ public static class WebViewKiwi
 	public static void OpenWebView(string url, string gameObjectName, string eventName)
 	{
 		ShownUrls.Add(url);
+		Debug.Log("webview: " + url);
 		s_open = true;
 		s_closeTaken = false;
 		s_frames = 0;
@@ -59,6 +60,7 @@ public static class WebViewKiwi
 	public static void OpenBrowser(string url)
 	{
 		ShownUrls.Add(url);
+		Debug.Log("browser: " + url);
 	}
 
 	public static void SetButtonVisibility(bool back, bool forward, bool refresh = false)
