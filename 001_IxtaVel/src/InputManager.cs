@@ -85,10 +85,11 @@ public class InputManager : MonoBehaviour
 		} else if (m_pressed && Input.GetMouseButton(0)) {
 			float threshold = (UIMgr != null) ? UIMgr.dragThreshold : 8f;
 			if (!m_dragged && (ptr.devicePos - m_pressPos).magnitude <= threshold) {
-				return;
+				ptr.evt = POINTER_INFO.INPUT_EVENT.NO_CHANGE;
+			} else {
+				m_dragged = true;
+				ptr.evt = POINTER_INFO.INPUT_EVENT.DRAG;
 			}
-			m_dragged = true;
-			ptr.evt = POINTER_INFO.INPUT_EVENT.DRAG;
 		} else {
 			return;
 		}

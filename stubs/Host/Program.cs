@@ -5,6 +5,8 @@
 //   frames N          run N frames (1/30 s of game time each)
 //   tap PATH          press the EZ GUI control at the object path (a finger down and up on it)
 //   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
+//   hold X Y N        a finger resting at X Y for N frames, then lifted (a long press)
+//   drag X1 Y1 X2 Y2 N  a finger put down at X1 Y1, moved to X2 Y2 over N frames, then lifted
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts
 //   quit
@@ -27,7 +29,7 @@ namespace IxtaVelHost
 			catch (System.IO.IOException) { }	// the game may be compiled into this assembly
 			Scenes.Register();
 			Player.LoadScene("Boot");
-			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, type PATH TEXT, dump [PATH], quit");
+			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, hold X Y N, drag X1 Y1 X2 Y2 N, type PATH TEXT, dump [PATH], quit");
 			string line;
 			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -59,6 +61,14 @@ namespace IxtaVelHost
 					break;
 				case "touch":
 					Input.SimulateTap(new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+					break;
+				case "hold":
+				case "drag":
+					{
+						float[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(float.Parse).ToArray();
+						if (w[0] == "hold") Input.SimulateHold(new Vector2(a[0], a[1]), (int)a[2]);
+						else Input.SimulateDrag(new Vector2(a[0], a[1]), new Vector2(a[2], a[3]), (int)a[4]);
+					}
 					break;
 				case "type":
 					Report(Type(w[1], w.Length > 2 ? w[2] : ""), "typed into " + w[1]);

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): Camera, with Unity's projection math (view space
 // looks down -z; screen pixels from the bottom left; Screen gives the size). Nothing is drawn.
+// A scene's camera (made on a blank placeholder) is orthographic: the game's map, UI and Live2D
+// code takes every camera of its scenes so (MapCamera, L2dModelController).
 using System;
 
 namespace UnityEngine
@@ -124,6 +126,8 @@ namespace UnityEngine
 			Vector3 dir = orthographic ? transform.forward : origin - transform.position;
 			return new Ray(origin, dir);
 		}
+
+		internal override void FillPlaceholder() { orthographic = true; }
 
 		internal override void CopyFrom(Component src, Clone map)
 		{

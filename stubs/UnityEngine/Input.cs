@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Input (touches and the mouse). The host or a test
-// queues input with SimulateTouch / SimulateTap; each queued state is the input of one frame.
+// queues input with SimulateTouch / SimulateTap / SimulateHold / SimulateDrag; each queued state
+// is the input of one frame.
 // A touch is mirrored on mouse button 0 (Began = down, Ended/Canceled = up) and mousePosition.
 // SimulateKey queues a key (only Escape, the Android back key) for one frame's GetKeyDown.
 using System.Collections.Generic;
@@ -49,6 +50,23 @@ namespace UnityEngine
 		{
 			SimulateTouch(position, TouchPhase.Began);
 			SimulateTouch(position, TouchPhase.Ended);
+		}
+
+		/// Queues a finger resting at the point: Began, frames frames Stationary, then Ended.
+		public static void SimulateHold(Vector2 position, int frames)
+		{
+			SimulateTouch(position, TouchPhase.Began);
+			for (int i = 0; i < frames; i++) SimulateTouch(position, TouchPhase.Stationary);
+			SimulateTouch(position, TouchPhase.Ended);
+		}
+
+		/// Queues a finger put down at from and moved in a straight line to to over frames frames
+		/// (Moved), then lifted there (Ended).
+		public static void SimulateDrag(Vector2 from, Vector2 to, int frames)
+		{
+			SimulateTouch(from, TouchPhase.Began);
+			for (int i = 1; i <= frames; i++) SimulateTouch(Vector2.Lerp(from, to, (float)i / frames), TouchPhase.Moved);
+			SimulateTouch(to, TouchPhase.Ended);
 		}
 
 		internal static void BeginFrame()
