@@ -132,23 +132,25 @@ namespace IxtaVelHost
 
 		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
 		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
-		/// nearest script above the button that has one.
+		/// nearest script above the button that has one (of the script the code set, if it did).
 		static void Wire(UIButton button)
 		{
-			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			for (Transform t = button.transform; t != null; t = t.parent)
-				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
-					foreach (string method in methods)
-						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-							{
-								button.scriptWithMethodToInvoke = script;
-								button.methodToInvoke = method;
-								return;
-							}
+			var scripts = new List<MonoBehaviour>();
+			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
+			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
+			foreach (MonoBehaviour script in scripts)
+				foreach (string method in methods)
+					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+						{
+							button.scriptWithMethodToInvoke = script;
+							button.methodToInvoke = method;
+							return;
+						}
 		}
 
 		public static string Type(string path, string text)
