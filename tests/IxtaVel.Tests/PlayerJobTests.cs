@@ -34,6 +34,7 @@ namespace IxtaVel.Tests
 			HttpRequestManager.ClearError();
 			CommunicateManager.Initialize();
 			global::UserData.Initialize();
+			IxtaVelHost.Scenes.Register();	// the host's stand-ins of the prefabs' controls
 			// the HUD as the scene has it (see UiTests)
 			Player.Placeholder("HUDCamera");
 			Controller.transform.FindChild("UIRoot/Center");
@@ -207,12 +208,9 @@ namespace IxtaVel.Tests
 			Assert.False(ShowsText("ab"), "the old name is gone");
 			Assert.Equal("cd", LoadUser().user_name);
 
-			// the plus pass menu shows the account's pass (its prefab's two panels hold a script)
+			// the plus pass menu shows the account's pass
 			m_menus.HideCurrentMenu();
 			Player.Frames(3);
-			var prefab = (GameObject)Resources.Load(MenuParams.MenuViewPrefabPath(Menu.TYPE.PLUSPASS));
-			prefab.transform.FindChild("PlusPassWindow").gameObject.AddComponent<UIPanel>();
-			prefab.transform.FindChild("PlusPassEditor").gameObject.AddComponent<UIPanel>();
 			m_menus.ShowPlusPassMenu();
 			Player.Frames(2);
 			Assert.Single(Shown<MenuPlusPassView>());
@@ -309,16 +307,10 @@ namespace IxtaVel.Tests
 			// the menu's prefab: its input panel holds the fields and buttons
 			GameObject go = Player.Placeholder("MenuRegistrationCode");
 			go.SetActive(false);
-			Transform input = go.transform.FindChild("Input");
-			input.gameObject.AddComponent<UIPanel>();
 			var menu = go.AddComponent<MenuRegistrationCode>();
 			menu.Show();
-			for (int i = 0; i < 3; i++) input.FindChild("TextField" + i).GetComponent<UITextField>().Text = "123" + i;
-			// the prefab wires its Next button to the menu
-			UIButton next = input.FindChild("BtnNext").GetComponent<UIButton>();
-			next.scriptWithMethodToInvoke = menu;
-			next.methodToInvoke = "OnTappedInputNext";
-			Tap(next);
+			for (int i = 0; i < 3; i++) Assert.Null(IxtaVelHost.Program.Type("Input/TextField" + i, "123" + i));
+			Assert.Null(IxtaVelHost.Program.Tap("Input/BtnNext"));
 
 			string code = ((uint)NetCore.HTTP_ERROR.ERROR_CERTIFICATE_WRONG_CODE).ToString("X4");
 			Until(() => ShowsText(code), "the error dialog");
@@ -575,33 +567,29 @@ namespace IxtaVel.Tests
 			SignUp("cd");
 			uint bUid = global::UserData.GetUserID();
 			LoadLists();
-			// the view's three panels carry a script in the prefab (the view takes them as MonoBehaviour)
-			GameObject prefab = (GameObject)Resources.Load(MenuParams.MenuViewPrefabPath(Menu.TYPE.FRIENDCODE));
-			foreach (string panel in new[] { "InviteWindow", "InviteInput", "InviteConfirm" })
-				prefab.transform.FindChild(panel).gameObject.AddComponent<UIPanel>();
 			m_menus.ShowInviteMenu();
 			Player.Frames(2);
 			MenuFriendCodeView view = Assert.Single(Shown<MenuFriendCodeView>());
 			Transform input = view.transform.FindChild("InviteInput");
-			UITextField field = input.FindChild("TextField0").GetComponent<UITextField>();
 
 			// copying the own code leaves the window as it is
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_COPY);
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_REVIEW);
+			Assert.Null(IxtaVelHost.Program.Tap("InviteWindow/TextButton"));
+			Assert.Null(IxtaVelHost.Program.Tap("InviteWindow/TextButtonReview"));
+			Player.Frames(2);
 			Assert.True(input.gameObject.activeSelf);
 
 			// a code nobody has is refused and the input stays
-			field.Text = aCode + "0";
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
+			Assert.Null(IxtaVelHost.Program.Type("InviteInput/TextField0", aCode + "0"));
+			Assert.Null(IxtaVelHost.Program.Tap("InviteInput/BtnNext"));
 			Until(() => ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_NO_FCODE).ToString("X4")), "refused the unknown code");
 			Assert.True(input.gameObject.activeSelf);
 			Assert.False(HttpRequestManager.IsError());
 
-			field.Text = aCode;
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
+			Assert.Null(IxtaVelHost.Program.Type("InviteInput/TextField0", aCode));
+			Assert.Null(IxtaVelHost.Program.Tap("InviteInput/BtnNext"));
 			Until(() => ShowsText("ab"), "confirmed the player of the code");
 			Assert.False(input.gameObject.activeSelf);
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_CONFIRM_NEXT);
+			Assert.Null(IxtaVelHost.Program.Tap("InviteConfirm/BtnNext"));
 			Until(() => Ids(CommunityWork.FriendEntryList).Contains(aUid), "petitioned the player");
 
 			Use(a);
