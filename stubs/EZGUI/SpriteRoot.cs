@@ -14,15 +14,12 @@ public abstract class SpriteRoot : MonoBehaviour
 		MIDDLE_RIGHT,
 		BOTTOM_LEFT,
 		BOTTOM_CENTER,
-		BOTTOM_RIGHT,
-		TEXTURE_OFFSET
+		BOTTOM_RIGHT
 	}
 
 	public enum SPRITE_PLANE
 	{
-		XY,
-		XZ,
-		YZ
+		XY
 	}
 
 	public float width;

@@ -200,7 +200,7 @@ namespace IxtaVelServer
 				Func<Ctx, object> handler;
 				object reply = Handlers.TryGetValue(code, out handler) ? handler(ctx)
 					: ListReplies.Contains(code) ? (object)new object[0] : new Dictionary<object, object>();
-				Console.WriteLine("server: communicate 0x" + code.ToString("x4") + (ctx.Error != 0 ? " error 0x" + ctx.Error.ToString("x4") : ""));
+				Console.WriteLine("server: communicate 0x" + code.ToString("x4") + (Handlers.ContainsKey(code) ? "" : " unhandled") + (ctx.Error != 0 ? " error 0x" + ctx.Error.ToString("x4") : ""));
 				if (ctx.Error != 0) return new Bin().U(ctx.Error).ToArray();
 				replies[code] = reply;
 				if (ctx.Sections != null) foreach (var s in ctx.Sections) replies[s.Key] = s.Value;

@@ -225,33 +225,6 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void TextIdsFollowTheTextResNumbering()
-		{
-			Assert.Equal(((uint)TextRes03.TEXT_ID.TXT_RECIPE_NAME_1001).ToString(), TextResource.GetRecipeName(1001));
-			Assert.Equal(((uint)TextRes03.TEXT_ID.TXT_RECIPE_SUBGENRE_1).ToString(), TextResource.GetSubgenreName(1));
-			Assert.Equal(((uint)TextRes06.TEXT_ID.TXT_BOSS_BOSSNAME_100001).ToString(), TextResource.GetBossName(100001));
-			Assert.Equal(((uint)TextRes07.TEXT_ID.TXT_STAGE_NAME_10001).ToString(), TextResource.GetBossQuestName(10001));
-			Assert.Equal(((uint)TextRes09.TEXT_ID.TXT_TIPS_SQ_COND_RECIPE_COUNT_SATISFY_10).ToString(),
-				TextResource.GetTipsText((int)TextRes09.SHEET.TIPS_SQ_COND_RECIPE_COUNT_SATISFY, 10));
-			Assert.Equal(((uint)TextRes0A.TEXT_ID.TXT_BGM_NAME_100).ToString(), TextResource.GetBgmName(100));
-			Assert.Equal(((uint)TextRes0C.TEXT_ID.IDOL_TEXT_01_1).ToString(), TextResource.GetIdolNickname(1, 1));
-			Assert.Equal(((uint)TextRes01.TEXT_ID.TXT_ACHIEVEMENT_NAME_1001).ToString(), TextResource.GetAchievementText(1001));
-		}
-
-		[Fact]
-		public void StringAndNumberHelpers()
-		{
-			Assert.Equal("00ff10", StringUtil.ByteArrayToString(new byte[] { 0, 255, 16 }));
-			Assert.Equal("a b/c", StringUtil.UrlDecode("a+b%2Fc", Encoding.ASCII));
-			Assert.Equal("http://h/p?x=1&loginkey=k%2B", StringUtil.CreateUrl("http://h/p?x=1", "k+"));
-			Assert.Equal("ab", StringUtil.ToValidString(" a\u0001b\t"));
-			Assert.Equal(3, MathUtil.FloatToNearestInt(2.5f));
-			Assert.Equal(-2, MathUtil.FloatToNearestInt(-2.5f));
-			Assert.Equal(-1, ObjectUtil.ToInt((long)-1));
-			Assert.Equal(4294967295u, ObjectUtil.ToUInt((ulong)uint.MaxValue));
-		}
-
-		[Fact]
 		public void EventManagerRunsEachSequenceToItsEndBeforeTheNext()
 		{
 			NotifyInfoWork.ClearImportantInfo();

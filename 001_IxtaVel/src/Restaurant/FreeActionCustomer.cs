@@ -1810,7 +1810,7 @@ namespace Restaurant
 				float point = FoodRater.ComputeSatisfactionIdol(recipeInfo, c.IdolID);
 				FoodRating rating = FoodRater.GetFoodRating(point);
 
-				// End-of-meal reactions happen only for Normal or better ratings.
+				// End-of-meal reactions happen only for Average or better ratings.
 				if (rating < Restaurant.FoodRating.Average) return false;
 
 				var flag = RestaurantWork.Instance.LocalSaveData.m_recipe_level_up;

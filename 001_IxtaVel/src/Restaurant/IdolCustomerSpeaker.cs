@@ -563,7 +563,7 @@ namespace Restaurant
 
 		private MessageID SelectAfterEatingSpeak()
 		{
-			// Only a Great or better rating earns an after-meal line. Anything worse is silent,
+			// Only a VeryGood or better rating earns an after-meal line. Anything worse is silent,
 			// including the null-recipe fallback.
 			if (this.Rating < FoodRating.VeryGood)
 			{
