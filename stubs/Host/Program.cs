@@ -58,7 +58,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
-			Controls.Settle(false);
+			Controls.Settle();
 			switch (w[0])
 			{
 				case "frames":
@@ -105,7 +105,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
-				Controls.Settle(true);
+				Controls.Settle();
 				Thread.Sleep(1);
 			}
 		}
@@ -205,6 +205,7 @@ namespace IxtaVelHost
 		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			Controls.Settle();
 			int n = 1, hash = path.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');

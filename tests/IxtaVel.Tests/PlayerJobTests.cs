@@ -201,7 +201,7 @@ namespace IxtaVel.Tests
 			UITextField field = Assert.Single(Shown<ModEditor>()).GetComponentInChildren<UITextField>();
 			Assert.Equal("ab", field.Text);
 			field.Text = "cd";
-			TapDialog("BtnYes", "OnTappedYes");
+			TapDialog("BtnYes");
 			Until(() => global::UserData.GetUserName() == "cd", "the new name in the user data");
 			Player.Frames(2);
 			Assert.True(ShowsText("cd"), "the new name is shown");
@@ -435,12 +435,9 @@ namespace IxtaVel.Tests
 			Until(() => Shown<ModTextBtn>().Any(b => b.GetComponentInChildren<UIButton>().Text == Text(button)), "the popup's choices");
 			Player.Frames(4);
 			ModTextBtn choice = Shown<ModTextBtn>().First(b => b.GetComponentInChildren<UIButton>().Text == Text(button));
-			UIButton btn = choice.GetComponentInChildren<UIButton>();
-			btn.scriptWithMethodToInvoke = choice;
-			btn.methodToInvoke = "OnTapped";
-			Tap(btn);
+			Tap(choice.GetComponentInChildren<UIButton>());
 			Until(() => ShowsText(Text(confirm)), "the confirm dialog");
-			TapDialog("BtnYes", "OnTappedYes");
+			TapDialog("BtnYes");
 			Until(() => !HttpRequestManager.IsBusy() && Shown<ModDialogBtn>().Length > 0, "the result dialog");
 		}
 
@@ -471,19 +468,19 @@ namespace IxtaVel.Tests
 		}
 
 		/// A button of the dialog shown, wired to its tap method as the prefab does.
-		static void TapDialog(string button, string method)
+		/// A button of the dialog shown, pressed as the host's tap does.
+		static void TapDialog(string button)
 		{
 			ModDialogBtn buttons = Assert.Single(Shown<ModDialogBtn>());
-			UIButton btn = buttons.transform.FindChild(button).GetComponent<UIButton>();
-			btn.scriptWithMethodToInvoke = buttons;
-			btn.methodToInvoke = method;
-			Tap(btn);
+			string error = IxtaVelHost.Program.Tap(buttons.name + "/" + button);
+			Assert.True(error == null, error);
 			Player.Frames(4);
 		}
 
+		/// The OK shown (the large one on a wide dialog).
 		static void TapDialogOK()
 		{
-			TapDialog("BtnOK", "OnTappedOK");
+			TapDialog(Assert.Single(Shown<ModDialogBtn>()).transform.FindChild("BtnOK").gameObject.activeSelf ? "BtnOK" : "BtnLargeOK");
 		}
 
 		/// The community lists as the game loads them before a player list is shown.

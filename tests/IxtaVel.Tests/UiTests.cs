@@ -10,8 +10,8 @@ namespace IxtaVel.Tests
 	/// Menus and dialogs as the game joins them: MenuManager opens the game's menus, which build
 	/// their views from (placeholder) prefabs under UIRoot/Center; UIController's DialogManager
 	/// queues and shows the dialogs. Buttons are pressed as EZ GUI's UIManager does, through the
-	/// control's OnInput; where the game wires a button in its prefab (methodToInvoke), or a
-	/// prefab's window holds its eight pieces, the test sets that up as the prefab would.
+	/// control's OnInput, or with the host's tap (stubs/Host, which holds the prefabs' controls); where
+	/// a prefab's window holds its eight pieces, the test sets that up as the prefab would.
 	/// </summary>
 	[Collection("Player")]
 	public class UiTests : IDisposable
@@ -21,6 +21,7 @@ namespace IxtaVel.Tests
 		public UiTests()
 		{
 			Player.Reset();
+			IxtaVelHost.Scenes.Register();	// the host's stand-ins of the prefabs' controls
 			Player.Placeholder("HUDCamera");
 			// the HUD as the scene has it: HUDCamera/Root with the UIController, and under it
 			// UIRoot/Center where the menus and dialogs go
@@ -169,14 +170,12 @@ namespace IxtaVel.Tests
 			NoException();
 		}
 
-		/// The dialog's button module, with the button wired to its tap method as the prefab does.
-		static UIButton DialogButton(string button, string method)
+		/// A button of the dialog shown, pressed as the host's tap does.
+		static void TapDialog(string button)
 		{
 			ModDialogBtn buttons = Assert.Single(Shown<ModDialogBtn>());
-			UIButton btn = buttons.transform.FindChild(button).GetComponent<UIButton>();
-			btn.scriptWithMethodToInvoke = buttons;
-			btn.methodToInvoke = method;
-			return btn;
+			string error = IxtaVelHost.Program.Tap(buttons.name + "/" + button);
+			Assert.True(error == null, error);
 		}
 
 		[Fact]
@@ -189,10 +188,8 @@ namespace IxtaVel.Tests
 			Player.Frames(2);
 			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY }, events);
 
-			UIButton yes = DialogButton("BtnYes", "OnTappedYes");
-			UIButton no = DialogButton("BtnNo", "OnTappedNo");
-			Tap(yes);
-			Tap(no);
+			TapDialog("BtnYes");
+			TapDialog("BtnNo");
 			Player.Frames(4);
 
 			// one answer per dialog: Yes, then the close; the later No is dropped
