@@ -27,6 +27,9 @@
 //                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
 //     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
 //                                                     // serialized array of that field gets, as the prefabs held
+//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
+//                                                     // fields are filled and before it wakes (the host adds the
+//                                                     // prefab's controls for it)
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
@@ -59,6 +62,7 @@ namespace UnityEngine
 		internal static string s_loadedLevelName = "";
 
 		public static Action<string> Log = Console.WriteLine;
+		public static Action<Component> Placed;
 		public static Exception LastException { get; private set; }
 		public static bool QuitRequested { get; internal set; }
 		public static readonly Dictionary<Type, Type> PlaceholderScripts = new Dictionary<Type, Type>();
@@ -317,7 +321,11 @@ namespace UnityEngine
 			{
 				// field objects are woken after the whole fill, as a prefab's are after loading
 				s_filling++;
-				try { UnityEngine.Placeholder.Fill(c); }
+				try
+				{
+					UnityEngine.Placeholder.Fill(c);
+					if (Placed != null) Placed(c);
+				}
 				finally { s_filling--; }
 			}
 			if (s_building) s_deferred.Add(c);
