@@ -3,7 +3,8 @@
 // Texture2D of the image's size (no pixels are read), any other file a TextAsset holding its
 // bytes. A path with no file gives a blank placeholder: a Texture2D (64x64) when the path lies in a
 // textures folder ("Textures/...", ".../texture/...") or a texture type is asked for, else a
-// placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads; TextAsset loads
+// placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads (one in a models
+// folder, "Models/...", is a blank model: it holds its one mesh and renderer, as a model does); TextAsset loads
 // of a missing file, Object loads of a missing name with an extension of its own (x.bin, x.json:
 // data), and any load of a missing file in a folder that is here (a data folder such as Data/ or
 // Scenario/Bin/), give null. An asset is loaded once and then handed out again.
@@ -92,6 +93,11 @@ namespace UnityEngine
 				case "prefab":
 					GameObject go = Player.Placeholder(name);
 					go.m_asset = true;
+					if (Array.Exists(path.Split('/'), d => d.ToLowerInvariant() == "models"))
+					{
+						go.AddComponent<MeshFilter>();
+						go.AddComponent<MeshRenderer>();
+					}
 					return go;
 				default:
 					return null;
