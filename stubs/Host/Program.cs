@@ -181,7 +181,8 @@ namespace IxtaVelHost
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
-		/// UINumber...) unless hidden; a control's label shows on its own SpriteText.
+		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
+		/// button shows its state, a radio button on or off.
 		static string Shown(GameObject go)
 		{
 			string s = "";
@@ -189,6 +190,8 @@ namespace IxtaVelHost
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
+				if (c is UIStateToggleBtn) s += " state " + ((UIStateToggleBtn)c).StateName;
+				if (c is UIRadioBtn) s += ((UIRadioBtn)c).Value ? " on" : " off";
 				UITextField field = c as UITextField;
 				if (field != null) s += " \"" + field.Content + "\"";
 				if (c is IUIObject || (c is SpriteText && ((SpriteText)c).IsHidden())) continue;
