@@ -76,7 +76,7 @@ namespace IxtaVel.Tests
 		{
 			Play.Type("tap BtnLayout");
 			Program.Frames(90);
-			Play.Type("tap LowerPanel/LowerPanelManager/LytEdit/BtnEditFurniture");
+			Play.Type("tap LytEdit/BtnEditFurniture");
 			Program.Frames(90);
 
 			Idle();

@@ -11,7 +11,7 @@ namespace IxtaVel.Tests
 	/// edit's panels down to the save slots that the game finds by name.
 	/// </summary>
 	[Collection("Player")]
-	public class ControlsTests : IDisposable
+	public class MenuControlsTests : IDisposable
 	{
 		readonly Play m_play = new Play();
 
