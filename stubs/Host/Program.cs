@@ -139,18 +139,17 @@ namespace IxtaVelHost
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			var scripts = new List<MonoBehaviour>();
-			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
-			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
-			foreach (MonoBehaviour script in scripts)
-				foreach (string method in methods)
-					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-						{
-							button.scriptWithMethodToInvoke = script;
-							button.methodToInvoke = method;
-							return;
-						}
+			MonoBehaviour set = button.scriptWithMethodToInvoke;
+			for (Transform t = set != null ? set.transform : button.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>().Where(c => set == null || c == set))
+					foreach (string method in methods)
+						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+							{
+								button.scriptWithMethodToInvoke = script;
+								button.methodToInvoke = method;
+								return;
+							}
 		}
 
 		public static string Type(string path, string text)
