@@ -184,11 +184,20 @@ namespace IxtaVelHost
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
 		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
-		/// button shows its state, a radio button on or off.
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
