@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -20,6 +21,19 @@ public class MenuPlayer : MenuBase
 	{
 		base.Show(param);
 		m_type = (param is MenuPlayerView.TYPE) ? (MenuPlayerView.TYPE)param : MenuPlayerView.TYPE.FRIEND;
+		StartCoroutine(LoadAndShow());
+	}
+
+	/// <summary>
+	/// 一覧をサーバーから読み直してから開く（申請・承認待ち・足あとは開くたびに変わる）
+	/// </summary>
+	private IEnumerator LoadAndShow()
+	{
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendList(true));
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendPendingList());
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendEntryList());
+		yield return StartCoroutine(CommunityWork.RequestLoadBlackList());
+		yield return StartCoroutine(CommunityWork.RequestLoadTrackerList());
 		if (m_view == null) {
 			m_view = Controller.CreateMenuView<MenuPlayerView>(Menu.TYPE.PLAYER, ViewEventHandler, null);
 		}

@@ -132,7 +132,7 @@ namespace IxtaVelServer
 			{ GET_BLACK_LIST, c => M("max_num", 30, "total_num", c.User.BlackList.Count, "list", Users(c, c.User.BlackList)) },
 			{ GET_FRIEND_ENTRY_LIST, c => M("total_num", c.User.Entries.Count, "list", Users(c, c.User.Entries)) },
 			{ GET_FRIEND_PENDING_LIST, c => Pending(c) },
-			{ GET_FOOTPRINT_LIST, c => M("total_num", c.User.Footprints.Count, "list", Users(c, c.User.Footprints)) },
+			{ GET_FOOTPRINT_LIST, Footprints },
 			{ GET_ACTIVE_USER_LIST, c => Others(c) },
 			{ GET_FRIEND_OF_FRIEND_LIST, c => Others(c) },
 			{ GET_RANKING_FOR_OUTING_LIST, c => Others(c) },
@@ -399,6 +399,13 @@ namespace IxtaVelServer
 			long uid = c.Long("uid");
 			var owner = uid == 0 || uid == c.User.Uid ? c.User : c.State.ByUid((uint)uid);
 			if (owner == null || owner.Layout == null) return c.Fail(ERROR_LAYOUT_NOT_FOUND);
+			if (owner != c.User)
+			{
+				// a visit leaves the visitor's footprint in the visited shop
+				owner.Footprints.Remove(c.User.Uid);
+				owner.Footprints.Insert(0, c.User.Uid);
+				owner.FootprintTime[c.User.Uid] = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			}
 			return M("size", owner.Layout.Length, "layout", owner.Layout, "stage_id", owner.StageId);
 		}
 
@@ -453,6 +460,16 @@ namespace IxtaVelServer
 			return uids.Select(id => c.State.ByUid(id)).Where(u => u != null).Take(100).Select(u => (object)M(
 				"uid", u.Uid, "user_name", u.Name, "hair_id", 0, "head_id", 0, "body_id", 0, "ate_num", 0,
 				"footprint_time", 0, "time", 0)).ToArray();
+		}
+
+		/// <summary>The visitors since check_time (all when 0), with the time of their visit.</summary>
+		static object Footprints(Ctx c)
+		{
+			long since = c.Long("check_time");
+			var uids = c.User.Footprints.Where(id => c.User.FootprintTime[id] > since).ToList();
+			var list = Users(c, uids);
+			foreach (Dictionary<object, object> m in list) m["footprint_time"] = m["time"] = c.User.FootprintTime[(uint)m["uid"]];
+			return M("total_num", list.Length, "list", list);
 		}
 
 		static object Pending(Ctx c)

@@ -43,7 +43,8 @@ namespace IxtaVelServer
 		public readonly List<uint> Friends = new List<uint>();
 		public readonly List<uint> BlackList = new List<uint>();
 		public readonly List<uint> Entries = new List<uint>();		// requests this user sent
-		public readonly List<uint> Footprints = new List<uint>();
+		public readonly List<uint> Footprints = new List<uint>();		// visitors, the latest first
+		public readonly Dictionary<uint, uint> FootprintTime = new Dictionary<uint, uint>();	// visitor -> when (unix s)
 		public readonly Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
 		public readonly HashSet<int> ReadEvents = new HashSet<int>();
 		public readonly HashSet<int> ReadInfos = new HashSet<int>();

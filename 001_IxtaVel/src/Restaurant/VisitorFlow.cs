@@ -1,7 +1,7 @@
 namespace Restaurant
 {
 	/// <summary>
-	/// よそのお店の訪問: 着いたらお店の主 (シェフ) を置き, Enter でプレイヤーが入店, Eat で配膳台の料理を
+	/// よそのお店の訪問: そのお店のレイアウトを読んで置き終えたらお店の主 (シェフ) を置き, Enter でプレイヤーが入店, Eat で配膳台の料理を
 	/// 1 つ選んで食べ, Leave で (店内にいれば退店を待って) 自分のお店に戻る.
 	/// </summary>
 	public class VisitorFlow
@@ -9,6 +9,8 @@ namespace Restaurant
 		private enum STATE
 		{
 			START,
+			LOADING,
+			LOADED,
 			OUTSIDE,
 			INSIDE,
 			LEAVING,
@@ -43,9 +45,28 @@ namespace Restaurant
 		public void Exec()
 		{
 			if (m_state == STATE.START) {
+				m_state = STATE.LOADING;
+				RestaurantManager.Instance.LoadVisitedShop(OnLoadVisitedShop);
+			} else if (m_state == STATE.LOADED && RestaurantManager.Instance.IsFinishedLayoutLoad()) {
 				m_master.PutFriendChef();
 				IsReadyForAllCustomers = true;
 				m_state = STATE.OUTSIDE;
+			}
+		}
+
+		/// <summary>
+		/// よそのお店のレイアウトを読み終えた. 読めなければ自分のお店に戻る
+		/// </summary>
+		private void OnLoadVisitedShop()
+		{
+			if (m_state != STATE.LOADING) {
+				return;
+			}
+			if (RestaurantManager.Instance.IsSucceedLoadVisitedShop()) {
+				m_state = STATE.LOADED;
+			} else {
+				m_state = STATE.LEAVING;
+				ReturnMyShop();
 			}
 		}
 
