@@ -188,6 +188,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.OTHER_USER_FCODE:
 			return ((ReqGetOthersUserData)req).StartGetOthersUserDataAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.GetOtherUserDataCallback);
 
+		case RequestData.TYPE.EATFOOD:
+			return ((ReqNotifyEatFood)req).StartAsync(LoginKey(), Convert.ToInt32(request.GetParam(0)), Convert.ToInt32(request.GetParam(1)), CRYPT, request.NotifyEatFoodCallback);
+
 		case RequestData.TYPE.CHANGE_USERNAME:
 			return ((ReqChangeProfileData)req).StartChangeUserNameAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
 		case RequestData.TYPE.CHANGE_SHOPNAME:

@@ -34,6 +34,8 @@ public class MenuPlayer : MenuBase
 		yield return StartCoroutine(CommunityWork.RequestLoadFriendEntryList());
 		yield return StartCoroutine(CommunityWork.RequestLoadBlackList());
 		yield return StartCoroutine(CommunityWork.RequestLoadTrackerList());
+		yield return StartCoroutine(CommunityWork.RequestLoadRankerList());
+		CommunityWork.UpdatePlayerListStatus();
 		if (m_view == null) {
 			m_view = Controller.CreateMenuView<MenuPlayerView>(Menu.TYPE.PLAYER, ViewEventHandler, null);
 		}

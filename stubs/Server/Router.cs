@@ -69,6 +69,8 @@ namespace IxtaVelServer
 					return Communicate.ChangeProfileData(user, req);
 				case "GET_OTHERS_USER_DATA":
 					return Communicate.OthersUserDataByCode(server.State, user, req);
+				case "NOTIFY_EAT_FOOD":
+					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : EatFood(server.State, user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":
@@ -176,6 +178,23 @@ namespace IxtaVelServer
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
 			for (int i = 0; i < State.ServingTables; i++) b.I(user.Servings[i]);
 			return b.I(0).I(0).I(0).ToArray();
+		}
+
+		/// <summary>ReqNotifyEatFood: a visitor eats one serving of the recipe from the serving tables
+		/// of the shop of uid; the shop's owner is paid its price and the visitor's action points
+		/// come back in full. The reply is the error code, cost, revive (the visitor's action points
+		/// after eating) and next revive.</summary>
+		static byte[] EatFood(State state, User user, Request req)
+		{
+			var owner = state.ByUid(req.UInt("uid"));
+			int recipe = (int)req.UInt("recipe");
+			int table = owner == null ? -1 : Array.FindIndex(owner.ServedRecipe, (r) => r == recipe);
+			if (owner == null || owner == user || table < 0 || owner.Servings[table] <= 0)
+				return new Bin().U(0x1000).ToArray();	// ERROR_ILLEGAL_PARAM
+			owner.Servings[table]--;
+			owner.Rich += State.Recipe(recipe) == null ? 0 : State.Recipe(recipe).Price;
+			user.Hp = State.HpMax;
+			return new Bin().U(OK).I(0).I(user.Hp).I(0).ToArray();
 		}
 
 		static int BeInt(byte[] b, int at)

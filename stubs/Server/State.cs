@@ -130,6 +130,7 @@ namespace IxtaVelServer
 			};
 			u.PlusPass = "P" + u.Uid;
 			u.FCode = "F" + u.Uid;
+			Console.WriteLine("server: new player " + u.Uid + ", PlusPass " + u.PlusPass + ", friend code " + u.FCode);
 			m_byKey[Hex(u.LoginKey)] = u;
 			m_users.Add(u);
 			return u;

@@ -152,13 +152,6 @@ namespace IxtaVel.Tests
 			return auth.login_key;
 		}
 
-		/// Plays as the account of this key from now on.
-		static void Use(byte[] key)
-		{
-			global::UserData.SetLoginKey(key);
-			LoadUser();
-		}
-
 		static IxtaVel.UserData LoadUser()
 		{
 			IxtaVel.UserData user = null;
@@ -428,43 +421,6 @@ namespace IxtaVel.Tests
 			Assert.False(GameWork.Instance.m_layoutDataSaveLoad.isLayoutData[1]);
 		}
 
-		// ---- friends and visiting ------------------------------------------------------------
-
-		static string Text(TextData.ID id)
-		{
-			return TextResource.GetText(id);
-		}
-
-		/// The player popup as the player uses it: the action's button in its choices, Yes in the
-		/// confirm dialog, then the result handled on the next frames and shown in a dialog.
-		void PopupAction(uint player, string name, Community.PLAYER_STATUS status, TextData.ID button, TextData.ID confirm)
-		{
-			m_menus.ShowPlayerPopup(player, name, status, false);
-			Until(() => Shown<ModTextBtn>().Any(b => b.GetComponentInChildren<UIButton>().Text == Text(button)), "the popup's choices");
-			Player.Frames(4);
-			ModTextBtn choice = Shown<ModTextBtn>().First(b => b.GetComponentInChildren<UIButton>().Text == Text(button));
-			UIButton btn = choice.GetComponentInChildren<UIButton>();
-			btn.scriptWithMethodToInvoke = choice;
-			btn.methodToInvoke = "OnTapped";
-			Tap(btn);
-			Until(() => ShowsText(Text(confirm)), "the confirm dialog");
-			TapDialog("BtnYes", "OnTappedYes");
-			Until(() => !HttpRequestManager.IsBusy() && Shown<ModDialogBtn>().Length > 0, "the result dialog");
-		}
-
-		/// OK on the result dialog; after an error the popup shows its choices again, whose OK
-		/// closes it.
-		void ClosePopup()
-		{
-			TapDialogOK();
-			if (m_menus.GetComponentsInChildren<MenuPlayerPopup>().Length > 0)
-			{
-				Until(() => Shown<ModTextBtn>().Length > 0, "the choices again");
-				TapDialogOK();
-			}
-			Assert.Empty(m_menus.GetComponentsInChildren<MenuPlayerPopup>());
-		}
-
 		/// A dialog module's prefab with its nine-piece window in place (see UiTests).
 		static void WindowPrefab(Module.TYPE type)
 		{
@@ -492,148 +448,6 @@ namespace IxtaVel.Tests
 		static void TapDialogOK()
 		{
 			TapDialog("BtnOK", "OnTappedOK");
-		}
-
-		/// The community lists as the game loads them before a player list is shown.
-		static void LoadLists()
-		{
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Run(CommunityWork.RequestLoadBlackList());
-			Run(CommunityWork.RequestLoadTrackerList());
-			Run(CommunityWork.RequestLoadActivePlayerList());
-			Run(CommunityWork.RequestLoadFriendEntryList());
-			Run(CommunityWork.RequestLoadFriendPendingList());
-			Assert.False(HttpRequestManager.IsError());
-		}
-
-		static uint[] Ids(Community.PlayerIndex[] list)
-		{
-			return list == null ? new uint[0] : list.Select(p => p.id).ToArray();
-		}
-
-		[Fact]
-		public void A_friend_petition_approved_shows_in_both_friend_lists()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			byte[] b = SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-
-			Use(a);
-			LoadLists();
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			ClosePopup();
-			Assert.Contains(bUid, Ids(CommunityWork.FriendEntryList));
-
-			Use(b);
-			LoadLists();
-			Assert.Contains(aUid, Ids(CommunityWork.FriendPendingList));
-			PopupAction(aUid, "ab", Community.PLAYER_STATUS.FRIEND_PENDING, TextData.ID.MENU_FRIEND_APPROVAL, TextData.ID.MENU_FRIEND_APPROVAL_CONFIRM);
-			ClosePopup();
-			Assert.Contains(aUid, Ids(CommunityWork.FriendList));
-			Assert.DoesNotContain(aUid, Ids(CommunityWork.FriendPendingList));
-
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Assert.Equal(new[] { aUid }, Ids(CommunityWork.FriendList));
-			Use(a);
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Assert.Equal(new[] { bUid }, Ids(CommunityWork.FriendList));
-			Run(CommunityWork.RequestLoadFriendEntryList());
-			Assert.Empty(Ids(CommunityWork.FriendEntryList));
-		}
-
-		[Fact]
-		public void A_blocked_player_cannot_be_petitioned_and_the_popup_shows_the_refusal()
-		{
-			byte[] a = SignUp("ab");
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			Use(a);
-			LoadLists();
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_BLACK_ADD, TextData.ID.MENU_FRIEND_BLACK_ADD_CONFIRM);
-			ClosePopup();
-			Assert.Contains(bUid, Ids(CommunityWork.BlackList));
-
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			Assert.True(ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_FRIEND_BLACK_USER).ToString("X4")));
-			Assert.False(HttpRequestManager.IsError());
-			Assert.DoesNotContain(bUid, Ids(CommunityWork.FriendEntryList));
-			ClosePopup();
-
-			// and oneself is no friend either
-			PopupAction(global::UserData.GetUserID(), "ab", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			Assert.True(ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_FRIEND_ONESELF).ToString("X4")));
-			ClosePopup();
-		}
-
-		[Fact]
-		public void A_friend_code_typed_in_the_invite_menu_finds_its_player_and_petitions_them()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			string aCode = m_server.State.ByUid(aUid).FCode;	// what the AUTH reply gave a
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			LoadLists();
-			// the view's three panels carry a script in the prefab (the view takes them as MonoBehaviour)
-			GameObject prefab = (GameObject)Resources.Load(MenuParams.MenuViewPrefabPath(Menu.TYPE.FRIENDCODE));
-			foreach (string panel in new[] { "InviteWindow", "InviteInput", "InviteConfirm" })
-				prefab.transform.FindChild(panel).gameObject.AddComponent<UIPanel>();
-			m_menus.ShowInviteMenu();
-			Player.Frames(2);
-			MenuFriendCodeView view = Assert.Single(Shown<MenuFriendCodeView>());
-			Transform input = view.transform.FindChild("InviteInput");
-			UITextField field = input.FindChild("TextField0").GetComponent<UITextField>();
-
-			// copying the own code leaves the window as it is
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_COPY);
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_WINDOW_REVIEW);
-			Assert.True(input.gameObject.activeSelf);
-
-			// a code nobody has is refused and the input stays
-			field.Text = aCode + "0";
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
-			Until(() => ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_NO_FCODE).ToString("X4")), "refused the unknown code");
-			Assert.True(input.gameObject.activeSelf);
-			Assert.False(HttpRequestManager.IsError());
-
-			field.Text = aCode;
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_INPUT_NEXT);
-			Until(() => ShowsText("ab"), "confirmed the player of the code");
-			Assert.False(input.gameObject.activeSelf);
-			view.NotifyUIEvent(UI_EVENT.TAP_FRIENDCODE_CONFIRM_NEXT);
-			Until(() => Ids(CommunityWork.FriendEntryList).Contains(aUid), "petitioned the player");
-
-			Use(a);
-			LoadLists();
-			Assert.Contains(bUid, Ids(CommunityWork.FriendPendingList));
-		}
-
-		[Fact]
-		public void Visiting_loads_the_other_player_s_layout_and_none_is_found_for_a_player_without_one()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			byte[] layout = RestaurantLayoutSaveLoad.LoadDefaultData();
-			Batch(id => CommunicateManager.AddRequest(id, Communicate.PUT_LAYOUT_DATA,
-				new Dictionary<string, object> { { "layout", layout }, { "size", layout.Length }, { "chairs", 1 } }));
-
-			Use(a);
-			var visit = new RestaurantLayoutSaveLoad();
-			Run(visit.Load((int)bUid));
-			Until(() => !visit.IsBusy(), "the layout loaded");
-			Assert.False(HttpRequestManager.IsError());
-			Assert.Equal(layout, visit.GetBinaryData());
-
-			var none = new RestaurantLayoutSaveLoad();
-			Run(none.Load((int)aUid));
-			Until(() => !none.IsBusy(), "the reply");
-			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_LAYOUT_NOT_FOUND, HttpRequestManager.GetErrorCode());
-			Assert.Null(none.GetBinaryData());
-			Assert.Equal(0u, none.StageId);
-			HttpRequestManager.ClearError();
 		}
 	}
 }

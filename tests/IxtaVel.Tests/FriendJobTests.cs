@@ -1,0 +1,77 @@
+using System.Linq;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// Friends and visiting at the host, against one server that holds a second player B (as B's
+	/// own device leaves B there: a layout, and a friend request to A): A finds B's request under
+	/// Receive in the friend menu, approves it, visits B's restaurant (B's layout comes from the
+	/// server, A's footprint stays with B), returns home, and finds B in the ranking.
+	/// </summary>
+	[Collection("Player")]
+	public class FriendJobTests
+	{
+		static void Step(string tap, int frames = 30)
+		{
+			Play.Tap(tap);
+			Program.Frames(frames);
+			Assert.True(Player.LastException == null, tap + ": " + Player.LastException);
+		}
+
+		static string Shows(string path)
+		{
+			return string.Join("\n", Program.Dump(path));
+		}
+
+		[Fact]
+		public void A_friend_request_is_approved_and_the_friend_s_restaurant_visited()
+		{
+			using (var a = new Play())
+			{
+				a.ToRestaurant();
+				var state = a.Server.State;
+				var playerA = state.Users.Single();
+				var playerB = state.CreateUser();
+				playerB.Created = true;
+				playerB.Name = "PB";
+				playerB.Layout = playerA.Layout;
+				playerB.Entries.Add(playerA.Uid);
+				Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+				Step("BtnLargeOK");
+
+				// A finds B under Receive and approves
+				Step("BtnMenu");
+				Play.Tap("BtnFriend");
+				Play.Until(() => Play.Shown("PLAYER_RECEIVE"), "opened the friend list");
+				Step("PLAYER_RECEIVE");
+				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+				Step("m_prefabPlayerItem(Clone)");
+				Step("TEXT_BUTTON(Clone)#2");
+				Step("BtnYes", 90);
+				Assert.Contains(playerB.Uid, playerA.Friends);
+				Assert.Contains(playerA.Uid, playerB.Friends);
+				Step("BtnLargeOK");
+				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/BtnClose");
+				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
+
+				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
+				Play.Tap("BtnVisit");
+				Play.Until(() => Play.Shown("m_prefabPlayerItem(Clone)"), "listed B to visit");
+				Step("m_prefabPlayerItem(Clone)");
+				Play.Until(() => Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
+				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
+				Step("VisitFriendEntryPanel/BtnReturn");
+				Play.Until(() => Play.Shown("LowerPanelManager/MainButton/BtnVisit"), "came home");
+
+				// the ranking lists B
+				Play.Tap("BtnVisit");
+				Play.Until(() => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
+				Step("PLAYER_VISIT_RANKER");
+				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+			}
+		}
+	}
+}
