@@ -43,7 +43,8 @@ namespace IxtaVelServer
 		public readonly List<uint> Friends = new List<uint>();
 		public readonly List<uint> BlackList = new List<uint>();
 		public readonly List<uint> Entries = new List<uint>();		// requests this user sent
-		public readonly List<uint> Footprints = new List<uint>();
+		public readonly List<uint> Footprints = new List<uint>();		// visitors, the latest first
+		public readonly Dictionary<uint, uint> FootprintTime = new Dictionary<uint, uint>();	// visitor -> when (unix s)
 		public readonly Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
 		public readonly HashSet<int> ReadEvents = new HashSet<int>();
 		public readonly HashSet<int> ReadInfos = new HashSet<int>();
@@ -129,6 +130,7 @@ namespace IxtaVelServer
 			};
 			u.PlusPass = "P" + u.Uid;
 			u.FCode = "F" + u.Uid;
+			Console.WriteLine("server: new player " + u.Uid + ", PlusPass " + u.PlusPass + ", friend code " + u.FCode);
 			m_byKey[Hex(u.LoginKey)] = u;
 			m_users.Add(u);
 			return u;
