@@ -21,13 +21,19 @@ public class MenuPlayer : MenuBase
 	{
 		base.Show(param);
 		m_type = (param is MenuPlayerView.TYPE) ? (MenuPlayerView.TYPE)param : MenuPlayerView.TYPE.FRIEND;
-		StartCoroutine(LoadAndShow());
+		if (m_view == null) {
+			m_view = Controller.CreateMenuView<MenuPlayerView>(Menu.TYPE.PLAYER, ViewEventHandler, null);
+		}
+		if (m_view != null) {
+			m_view.Show(m_type, false);
+		}
+		StartCoroutine(Reload());
 	}
 
 	/// <summary>
-	/// 一覧をサーバーから読み直してから開く（申請・承認待ち・足あとは開くたびに変わる）
+	/// 一覧をサーバーから読み直して見せ直す（申請・承認待ち・足あと・ランキングは開くたびに変わる）
 	/// </summary>
-	private IEnumerator LoadAndShow()
+	private IEnumerator Reload()
 	{
 		yield return StartCoroutine(CommunityWork.RequestLoadFriendList(true));
 		yield return StartCoroutine(CommunityWork.RequestLoadFriendPendingList());
@@ -36,11 +42,8 @@ public class MenuPlayer : MenuBase
 		yield return StartCoroutine(CommunityWork.RequestLoadTrackerList());
 		yield return StartCoroutine(CommunityWork.RequestLoadRankerList());
 		CommunityWork.UpdatePlayerListStatus();
-		if (m_view == null) {
-			m_view = Controller.CreateMenuView<MenuPlayerView>(Menu.TYPE.PLAYER, ViewEventHandler, null);
-		}
-		if (m_view != null) {
-			m_view.Show(m_type, false);
+		if (m_view != null && m_view.gameObject.activeSelf) {
+			m_view.UpdateList();
 		}
 	}
 

@@ -44,8 +44,8 @@ namespace IxtaVel.Tests
 
 				// A finds B under Receive and approves
 				Step("BtnMenu");
-				Play.Tap("BtnFriend");
-				Play.Until(() => Play.Shown("PLAYER_RECEIVE"), "opened the friend list");
+				Step("BarFriend");
+				Step("BtnFriend", 300);
 				Step("PLAYER_RECEIVE");
 				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
 				Step("m_prefabPlayerItem(Clone)");
@@ -54,12 +54,11 @@ namespace IxtaVel.Tests
 				Assert.Contains(playerB.Uid, playerA.Friends);
 				Assert.Contains(playerA.Uid, playerB.Friends);
 				Step("BtnLargeOK");
-				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/BtnClose");
+				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/MenuCloseBtn");
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
 				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
-				Play.Tap("BtnVisit");
-				Play.Until(() => Play.Shown("m_prefabPlayerItem(Clone)"), "listed B to visit");
+				Step("BtnVisit", 300);
 				Step("m_prefabPlayerItem(Clone)");
 				Play.Until(() => Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
 				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
@@ -67,8 +66,7 @@ namespace IxtaVel.Tests
 				Play.Until(() => Play.Shown("LowerPanelManager/MainButton/BtnVisit"), "came home");
 
 				// the ranking lists B
-				Play.Tap("BtnVisit");
-				Play.Until(() => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
+				Step("BtnVisit", 300);
 				Step("PLAYER_VISIT_RANKER");
 				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
 			}
