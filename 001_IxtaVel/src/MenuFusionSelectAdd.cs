@@ -64,7 +64,7 @@ public class MenuFusionSelectAdd : MenuBase
 	}
 
 	/// <summary>
-	/// 強化を頼み、結果をゲームワークへ反映してから結果へ進む
+	/// 強化を頼み、結果へ進む（結果をゲームワークへ反映するのは結果のメニュー）
 	/// </summary>
 	private IEnumerator RequestPowerUp()
 	{
@@ -85,7 +85,6 @@ public class MenuFusionSelectAdd : MenuBase
 		if (CompositionWork.GetPowerUpResult() == null) {
 			yield break;
 		}
-		CompositionWork.UpdateGameWorkByPowerUpResult(m_param);
 		NotifyMenuEvent(Menu.EVENT.COMPOSITION_TO_PW_RESULT);
 	}
 }

@@ -11,6 +11,7 @@ public class MenuGacha : MenuBase
 	private MenuGachaSelectView m_select;
 	private MenuGachaAnimationView m_anim;
 	private ViewBase m_result;
+	private Gacha.Result m_drawn;	// 引いた結果（ゲームワークへの反映でGachaWorkからは消える）
 	private SoundEffectPlayer m_player;
 	private bool m_busy;	// 予約・抽選の通信中
 
@@ -141,8 +142,9 @@ public class MenuGacha : MenuBase
 			yield break;
 		}
 		GachaDrawn = true;
-		GachaWork.UpdateGameWorkByResult();
 		Gacha.Result result = GachaWork.Result;
+		m_drawn = result;
+		GachaWork.UpdateGameWorkByResult();
 
 		m_player = SoundEffectPlayer.Create(gameObject, GameWork.GetSETableNameCrc(result.se_tbl_id));
 		if (m_select != null) {
@@ -160,7 +162,7 @@ public class MenuGacha : MenuBase
 		Object.Destroy(m_anim.gameObject);
 		m_anim = null;
 
-		Gacha.Result result = GachaWork.Result;
+		Gacha.Result result = m_drawn;
 		Gacha.Reward[] rewards = result.recipe_ids ?? new Gacha.Reward[0];
 		if (rewards.Length == 1) {
 			MenuGachaResultSingleView view = Controller.CreateMenuView<MenuGachaResultSingleView>(Menu.TYPE.GACHA_RESULT_SINGLE, ResultEventHandler, null);

@@ -104,7 +104,7 @@ namespace IxtaVelServer
 			{ GET_SYSTEM_DATA, SystemDataWithLoginBonus },
 			{ GET_RECIPE_LIST, RecipeList },
 			{ GET_FURNITURE_LIST, c => FurnitureList() },
-			{ GET_TEXTURE_TBL, c => M("texture_list", Names(Textures), "model_list", Names(Models), "effect_list", Names(null), "se_list", Names(null), "motion_list", Names(null)) },
+			{ GET_TEXTURE_TBL, c => M("texture_list", Names(Textures), "model_list", Names(Models), "effect_list", Names(Effects), "se_list", Names(Sounds), "motion_list", Names(null)) },
 			{ GET_IDOL_LIST, IdolList },
 			{ GET_IDOL_SUPPORT_POINT_DEFS, c => SupportPointDefs() },
 			{ GET_IDOL_COMING_BOOST_SETTING_BY_SUPPORT_POINT, c => ComingBoost() },
@@ -242,7 +242,7 @@ namespace IxtaVelServer
 		static Dictionary<object, object> UserMap(User u, bool full)
 		{
 			var d = M(
-				"uid", u.Uid, "level", u.Level, "exp", u.Exp, "next_level_exp", u.Level * 100,
+				"uid", u.Uid, "level", u.Level, "exp", u.Exp, "next_level_exp", u.NextLevelExp,
 				"hp_max", State.HpMax, "hp_now", u.Hp, "rich_now", u.Rich, "jewel_now", u.Jewel, "jewel_free_now", u.JewelFree,
 				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", 0,
 				"friend_now", u.Friends.Count, "friend_max", 30, "expansion_level", u.ExpansionLevel,
@@ -297,9 +297,10 @@ namespace IxtaVelServer
 				"id", r.Id, "genre", r.Genre, "sub_genre", 0, "level", c.User.RecipeLevel(r.Id),
 				"cookware", 1, "cookaction", 1, "price", r.Price, "cost", r.Cost, "revive", 60, "unit", 1,
 				"eat_rate", 100, "limit_level", 1, "limit_quest", 0, "limit_rich", 0, "like_flg", 0, "dislike_flg", 0,
-				"new_flg", 0, "tex_id", 10 + r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
-				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", 1,
-				"delicious", 1, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
+				"new_flg", 0, "tex_id", 10 + r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", State.RecipeGainExp,
+				"now_exp", c.User.RecipeExp(r.Id), "next_exp", User.RecipeNextExp(c.User.RecipeLevel(r.Id)),
+				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", Shop(c).RecipeNums[r.Id],
+				"delicious", 1, "level_type", 0, "level_cap", RecipeLevelCap, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
 				"sp_made_flg", 0)).ToArray();
 			// Level rates are in hundredths of a percent (10000 = x1), one entry per level 0..10 of
 			// level type 0 (RestaurantWork.GetRecipeLevelInfo indexes them by level); one rarity
@@ -316,7 +317,8 @@ namespace IxtaVelServer
 		// takes their CRC, and the client finds the built-in ones in its LocalResourceList). The
 		// furniture, recipes and guests of the master data name built-in ones: floor and wall
 		// textures 1 and 2, food textures 11.., furniture models 3..7 (FurnitureList data_id), guest
-		// models 11.. (StageData npc_data); others are ids only.
+		// models 11.. (StageData npc_data), the gacha's effects 1 and 2 and its sound table 1 (its
+		// draw's effect ids); others are ids only.
 		const int ResourceIds = 10;
 		static readonly Dictionary<int, string> Textures = new Dictionary<int, string> {
 			{ 1, "shop_floor_000" }, { 2, "shop_wall_000" }, { 11, "food_001" }, { 12, "food_002" }, { 13, "food_003" },
@@ -326,6 +328,13 @@ namespace IxtaVelServer
 			{ 6, "shop_s_table_000_x1y2z1" }, { 7, "shop_kitchen_000_x1y2z1" },
 			{ 11, "npc_000_hair_000" }, { 12, "npc_000_face_000" }, { 13, "npc_000_body_000" },
 			{ 14, "npc_001_hair_000" }, { 15, "npc_001_face_000" }, { 16, "npc_001_body_000" },
+		};
+
+		static readonly Dictionary<int, string> Effects = new Dictionary<int, string> {
+			{ 1, "gacha_ensyutsu_base_01" }, { 2, "gacha_effect_normal_01" },
+		};
+		static readonly Dictionary<int, string> Sounds = new Dictionary<int, string> {
+			{ 1, "se_tbl_gacha_normal" },
 		};
 
 		static object[] Names(Dictionary<int, string> builtIn)

@@ -132,13 +132,14 @@ namespace IxtaVelServer
 		/// rich_now to it), fever, recipe id, its level and old level, player level and old level,
 		/// bonus type and param, cook count, hp-up, friend-up, next revive, the servings left on the
 		/// 50 serving tables (the login puts them on the map), the new-recipe count, recipe exp and
-		/// next exp; the optional tail is left out.</summary>
+		/// next exp; the optional tail is left out. A cooking gives its recipe State.RecipeGainExp
+		/// exp, an eaten serving the player as much.</summary>
 		static byte[] RestaurantEvent(State state, User user, Request req)
 		{
 			var a = req.Bytes("action") ?? new byte[20];
 			int action = BeInt(a, 0), recipe = BeInt(a, 4), nums = BeInt(a, 12), table = BeInt(a, 16);
 			int levelOld = user.Level;
-			int recipeLevel = 0;
+			int recipeLevel = 0, recipeLevelOld = 0;
 			// 0 notify, 1 create (cooking costs the recipe's cost in rich per serving), 2 bonus and 4
 			// another bonus (a bonus guest costs State.BonusCost action points, the NPC_PARAMS bonus
 			// cost), 3 login.
@@ -154,6 +155,8 @@ namespace IxtaVelServer
 					int cost = r.Cost * Math.Max(1, nums);
 					if (user.Rich < cost) return new Bin().U(0x4001).ToArray();	// ERROR_COOK_SHORTAGE_COST
 					user.Rich -= cost;
+					recipeLevelOld = user.RecipeLevel(recipe);
+					user.GainRecipeExp(recipe, State.RecipeGainExp, Communicate.RecipeLevelCap);
 					recipeLevel = user.RecipeLevel(recipe);
 					if (table >= 1 && table <= State.ServingTables)
 					{
@@ -170,12 +173,13 @@ namespace IxtaVelServer
 				int eaten = BeInt(food, i * 4), thrown = BeInt(food, (State.ServingTables + i) * 4);
 				var r = State.Recipe(user.ServedRecipe[i]);
 				if (eaten > 0 && r != null) user.Rich += r.Price * eaten;
+				if (eaten > 0 && r != null) user.GainExp(State.RecipeGainExp * eaten);
 				user.Servings[i] = Math.Max(0, user.Servings[i] - Math.Max(0, eaten) - Math.Max(0, thrown));
 			}
-			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevel)
+			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevelOld)
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
 			for (int i = 0; i < State.ServingTables; i++) b.I(user.Servings[i]);
-			return b.I(0).I(0).I(0).ToArray();
+			return b.I(0).I(user.RecipeExp(recipe)).I(User.RecipeNextExp(user.RecipeLevel(recipe))).ToArray();
 		}
 
 		static int BeInt(byte[] b, int at)

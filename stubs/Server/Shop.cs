@@ -43,16 +43,21 @@ namespace IxtaVelServer
 			new[] { 2, 100 },
 		};
 
-		/// <summary>A recipe goes up one level per added recipe, to this level; a power-up costs
-		/// RecipePowerUpCost rich per added recipe (the client adds the base level's cost, 0, and
-		/// each added recipe's rarity cost).</summary>
-		const int RecipeLevelCap = 10;
+		/// <summary>Each added recipe gives the base RecipePowerUpExp exp (its rarity's gain_exp; no
+		/// genre or composition bonus), which raises its level as User.GainRecipeExp does, to this
+		/// level; a power-up costs RecipePowerUpCost rich per added recipe (the client adds the base
+		/// level's cost, 0, and each added recipe's rarity cost).</summary>
+		internal const int RecipeLevelCap = 10;
 		const int RecipePowerUpCost = 100;
+		const int RecipePowerUpExp = 5;
 
 		/// <summary>Furniture exchange: each piece given up costs this much rich and becomes one of
 		/// finite item ExchangeItemId.</summary>
 		const int FurnitureExchangeCost = 10;
 		const int ExchangeItemId = 1;
+
+		/// <summary>The gachas' one tab (MenuGachaSelectView.TAB.RECIPE), also its group.</summary>
+		const int GachaTab = 1;
 
 		const int GiftBoxMax = 100;
 		const int GachaLogMax = 10, GachaLogDays = 14;
@@ -76,6 +81,7 @@ namespace IxtaVelServer
 				// A new user's gift box: two finite items and some money.
 				new Present { Id = 1, Type = PRESENT_ITEM, ItemId = 1, Num = 2 },
 				new Present { Id = 2, Type = PRESENT_RICH, ItemId = 0, Num = 500 },
+				new Present { Id = 3, Type = PRESENT_JEWEL, ItemId = 0, Num = 5 },	// free jewels: one draw of the jewel gacha (three recipes)
 			};
 			public readonly List<GachaDraw> Log = new List<GachaDraw>();
 		}
@@ -92,11 +98,11 @@ namespace IxtaVelServer
 
 		static object GachaList(Ctx c)
 		{
-			var infos = Gachas.Select(g => (object)M("id", g[0], "tab_id", 0, "use_jewel", g[1] == COST_JEWEL ? g[2] : 0,
+			var infos = Gachas.Select(g => (object)M("id", g[0], "tab_id", GachaTab, "use_jewel", g[1] == COST_JEWEL ? g[2] : 0,
 				"use_item", 0, "have_item", 0, "item_id", 0, "tex_id", g[0], "bg_tex_id", g[0], "remain_nums", g[3], "free", 0)).ToArray();
 			return M("nums", infos.Length, "infos", infos, "have_jewel", c.User.Jewel, "have_jewel_free", c.User.JewelFree,
 				"disp_odds_f", 0, "yell_point", 0, "layout_num", 0, "tab_num", 1,
-				"tab_infos", new object[] { M("tab_id", 0, "group_id", 0, "tex_id", 1) }, "tab_layout_num", 0, "disp_tab_odds_num", 0);
+				"tab_infos", new object[] { M("tab_id", GachaTab, "group_id", GachaTab, "tex_id", 1) }, "tab_layout_num", 0, "disp_tab_odds_num", 0);
 		}
 
 		static int[] Gacha(int id)
@@ -171,7 +177,7 @@ namespace IxtaVelServer
 			if (shop.Log.Count > GachaLogMax) shop.Log.RemoveAt(GachaLogMax);
 			var pack = new Dictionary<object, object> {
 				{ 0, rewards },
-				{ 2, new object[] { 1, 0, 0, 1, 1, 0 } },
+				{ 2, new object[] { 1, 0, 0, 2, 1, 0 } },
 			};
 			return M("data", Pack.Write(pack));
 		}
@@ -206,7 +212,7 @@ namespace IxtaVelServer
 		static object CompositionInfo(Ctx c)
 		{
 			var level = Enumerable.Range(0, RecipeLevelCap).Select(lv => (object)M("level", lv, "rich_cost", 0)).ToArray();
-			var rare = Enumerable.Range(0, 11).Select(r => (object)M("rarelity", r, "rich_cost", RecipePowerUpCost, "gain_exp", 1)).ToArray();
+			var rare = Enumerable.Range(0, 11).Select(r => (object)M("rarelity", r, "rich_cost", RecipePowerUpCost, "gain_exp", RecipePowerUpExp)).ToArray();
 			var numbers = Enumerable.Range(1, 4).Select(n => (object)M("numbers", n, "rich_rate", 0)).ToArray();
 			var genre = (from b in Enumerable.Range(1, 6) from a in Enumerable.Range(1, 6)
 				select (object)M("base_genre", b, "add_genre", a, "bonus_exp", 0)).ToArray();
@@ -215,8 +221,8 @@ namespace IxtaVelServer
 		}
 
 		/// <summary>Each added recipe (one of the user's, not counting the base itself) is used
-		/// up, costs RecipePowerUpCost rich and raises the base one level, up to the cap. The reply
-		/// gives the new level and money and what is left of each added recipe.</summary>
+		/// up, costs RecipePowerUpCost rich and gives the base RecipePowerUpExp exp, up to the cap.
+		/// The reply gives the new level, exp and money and what is left of each added recipe.</summary>
 		static object RecipePowerUp(Ctx c)
 		{
 			int id = (int)c.Long("base_recipe");
@@ -238,11 +244,11 @@ namespace IxtaVelServer
 			if (c.User.Rich < cost) return c.Fail(ERROR_COMP_SHORTAGE_COST);
 			long preRich = c.User.Rich;
 			c.User.Rich -= cost;
-			c.User.RecipeLevels[id] = Math.Min(RecipeLevelCap, pre + adds.Count);
+			c.User.GainRecipeExp(id, RecipePowerUpExp * adds.Count, RecipeLevelCap);
 			foreach (int a in adds) nums[a]--;
 			var info = adds.Distinct().Select(a => (object)M("recipe_id", a, "nums", nums[a])).ToArray();
 			return M("result", 1, "pre_rich", preRich, "now_rich", c.User.Rich, "recipe_id", id, "pre_level", pre,
-				"now_level", c.User.RecipeLevel(id), "now_exp", 0, "next_exp", 10, "add_num", info.Length, "add_info", info);
+				"now_level", c.User.RecipeLevel(id), "now_exp", c.User.RecipeExp(id), "next_exp", User.RecipeNextExp(c.User.RecipeLevel(id)), "add_num", info.Length, "add_info", info);
 		}
 
 		// --- finite items and the item shop

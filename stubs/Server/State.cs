@@ -40,6 +40,7 @@ namespace IxtaVelServer
 		public readonly Dictionary<int, int> Items = new Dictionary<int, int>();		// finite item id -> stack
 		public readonly Dictionary<int, int> Furniture = new Dictionary<int, int>();	// furniture id -> stack
 		public readonly Dictionary<int, int> RecipeLevels = new Dictionary<int, int>();
+		public readonly Dictionary<int, int> RecipeExps = new Dictionary<int, int>();	// exp gained within the recipe's level
 		public readonly List<uint> Friends = new List<uint>();
 		public readonly List<uint> BlackList = new List<uint>();
 		public readonly List<uint> Entries = new List<uint>();		// requests this user sent
@@ -71,6 +72,47 @@ namespace IxtaVelServer
 			int lv;
 			return RecipeLevels.TryGetValue(id, out lv) ? lv : 1;
 		}
+
+		public int RecipeExp(int id)
+		{
+			int exp;
+			return RecipeExps.TryGetValue(id, out exp) ? exp : 0;
+		}
+
+		/// <summary>The exp a recipe needs from its level to the next.</summary>
+		public static int RecipeNextExp(int level)
+		{
+			return State.RecipeExpStep * level;
+		}
+
+		/// <summary>Adds exp to a recipe: each time it reaches the next level's exp the recipe goes
+		/// up a level, up to the cap (where the exp stops growing).</summary>
+		public void GainRecipeExp(int id, int exp, int cap)
+		{
+			int level = RecipeLevel(id);
+			exp += RecipeExp(id);
+			while (level < cap && exp >= RecipeNextExp(level))
+			{
+				exp -= RecipeNextExp(level);
+				level++;
+			}
+			RecipeLevels[id] = level;
+			RecipeExps[id] = level < cap ? exp : 0;
+		}
+
+		/// <summary>Adds exp to the player, a level up each time it reaches the level's
+		/// next_level_exp (GET_USER_DATA).</summary>
+		public void GainExp(int exp)
+		{
+			Exp += exp;
+			while (Exp >= NextLevelExp)
+			{
+				Exp -= NextLevelExp;
+				Level++;
+			}
+		}
+
+		public int NextLevelExp { get { return Level * 100; } }
 	}
 
 	public class State
@@ -105,6 +147,8 @@ namespace IxtaVelServer
 		public const int ServingTables = 50;
 		public const int HpMax = 100;
 		public const int BonusCost = 10;	// GET_NPC_PARAMS param_cost[0], NPCK_NPC_BONUS
+		public const int RecipeExpStep = 10;	// a recipe needs this much exp times its level for the next level
+		public const int RecipeGainExp = 1;	// exp a cooking gives its recipe, and an eaten serving the player (GET_RECIPE_LIST gain_exp)
 
 		readonly Dictionary<string, User> m_byKey = new Dictionary<string, User>();
 		readonly List<User> m_users = new List<User>();
