@@ -29,10 +29,12 @@ namespace IxtaVelServer
 		const int REWARD_RECIPE = 1;
 		const int ITEM_RECOVERY = 1;	// FINITE_ITEM_TAB, FINITE_ITEM_CATEGORY and FINITE_ITEM_EFFECT_ID RECOVERY
 
-		/// <summary>Gachas: id, cost type (rich or jewel), price, recipes drawn.</summary>
+		/// <summary>Gachas: id, cost type (rich or jewel), price, recipes drawn. A player who pays
+		/// nothing draws several at once from the money gacha 3.</summary>
 		static readonly int[][] Gachas = {
 			new[] { 1, COST_RICH, 100, 1 },
 			new[] { 2, COST_JEWEL, 5, 3 },
+			new[] { 3, COST_RICH, 300, 3 },
 		};
 
 		/// <summary>Finite items (State.ItemList: id, price in rich) are recovery items: id, share of
@@ -81,7 +83,6 @@ namespace IxtaVelServer
 				// A new user's gift box: two finite items and some money.
 				new Present { Id = 1, Type = PRESENT_ITEM, ItemId = 1, Num = 2 },
 				new Present { Id = 2, Type = PRESENT_RICH, ItemId = 0, Num = 500 },
-				new Present { Id = 3, Type = PRESENT_JEWEL, ItemId = 0, Num = 5 },	// free jewels: one draw of the jewel gacha (three recipes)
 			};
 			public readonly List<GachaDraw> Log = new List<GachaDraw>();
 		}
