@@ -321,7 +321,7 @@ namespace IxtaVelServer
 		// draw's effect ids); others are ids only.
 		const int ResourceIds = 10;
 		static readonly Dictionary<int, string> Textures = new Dictionary<int, string> {
-			{ 1, "shop_floor_000" }, { 2, "shop_wall_000" }, { 11, "food_001" }, { 12, "food_002" }, { 13, "food_003" },
+			{ 1, "shop_floor_000" }, { 2, "shop_wall_000" }, { 11, "food_001" }, { 12, "food_002" }, { 13, "food_003" }, { 14, "food_004" },
 		};
 		static readonly Dictionary<int, string> Models = new Dictionary<int, string> {
 			{ 3, "shop_door_000_x1y2z1" }, { 4, "shop_table_001_x1y1z1" }, { 5, "shop_chair_000_x1y1z1" },

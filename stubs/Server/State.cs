@@ -122,6 +122,7 @@ namespace IxtaVelServer
 			new Recipe { Id = 1, Genre = 1, Price = 10, Cost = 5 },
 			new Recipe { Id = 2, Genre = 2, Price = 20, Cost = 10 },
 			new Recipe { Id = 3, Genre = 3, Price = 30, Cost = 15 },
+			new Recipe { Id = 4, Genre = 1, Price = 40, Cost = 8 },	// a second of genre 1: the recipe list's sorts order its tab
 		};
 		// furniture id, price in rich, width, depth, category (Restaurant.FURNITURE_CATEGORY: 1 door,
 		// 2 floor, 3 wall, 4 table, 5 chair, 6 cart, 7 counter), category_param (a counter's cookware

@@ -220,6 +220,29 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void Each_cooking_gives_its_recipe_exp_and_the_one_reaching_the_next_level_tells_the_old_and_new_level()
+		{
+			SignUp();
+			Assert.Equal(0u, CreateUser("ab"));
+			uint error;
+			RestaurantEvent(RequestData.TYPE.RESTAURANT_LOGIN, out error);
+			var cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			Assert.Equal(0u, error);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			int next = cook.next_recipes_exp;
+			for (int i = 2; i < next; i++) {
+				cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			}
+			Assert.Equal(new[] { 1, 1, next - 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			Assert.Equal(new[] { 2, 1, 0 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			Assert.True(cook.next_recipes_exp > next);
+			// another recipe's cooking leaves it be
+			cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 2, 1, 1, 2, 0);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+		}
+
+		[Fact]
 		public void A_layout_put_is_returned_by_the_next_get_and_none_is_found_before()
 		{
 			SignUp();

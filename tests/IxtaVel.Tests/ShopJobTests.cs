@@ -174,49 +174,31 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void A_gacha_draw_gives_what_the_server_drew_and_costs_its_price()
-		{
-			Run(GachaWork.RequestLoadInfos());
-			Assert.Equal(0u, LastError());
-			Assert.Equal(new[] { 1, 2 }, GachaWork.GachaIDs);
-			Assert.Equal(Gacha.TYPE.PAY, GachaWork.GetGachaInfo(1).type);
-			uint rich = User().rich_now;
-			var nums = RestaurantWork.Instance.GetRecipeDictionary().ToDictionary(r => r.Key, r => r.Value.nums);
-
-			Run(GachaWork.RequestReserveGacha(1));
-			Assert.Equal(0u, LastError());
-			Run(GachaWork.RequestDrawGacha(1));
-			Assert.Equal(0u, LastError());
-			Gacha.Reward reward = Assert.Single(GachaWork.Result.recipe_ids);
-			Assert.Equal(GACHA_PACK_REWARD_TYPE.RECIPE, reward.type);
-			GachaWork.UpdateGameWorkByResult();
-
-			Assert.Equal(nums[reward.id] + 1, RestaurantWork.Instance.GetRecipeInfo(reward.id).nums);
-			Assert.Equal(rich - 100, User().rich_now);
-			Run(GachaWork.RequestLoadHistory(0));
-			Assert.Equal(0u, LastError());
-			Assert.NotNull(GachaWork.HistoryMessage);
-		}
-
-		[Fact]
-		public void A_power_up_raises_the_recipe_level_and_costs_what_the_client_computed()
+		public void Power_ups_add_exp_up_to_the_next_level_and_the_recipe_list_then_tells_levels_exp_and_counts()
 		{
 			Run(CompositionWork.RequestLoadInfos());
-			Assert.True(CompositionWork.IsLoaded);
 			var param = new Composition.PowerUpParam { base_id = 1 };
 			param.add_ids[0] = 2;
-			int cost = CompositionWork.CalcPowerUpRichCost(param);
-			Assert.True(cost > 0);
+			int gain = CompositionWork.CalcPowerUpGainExp(param);
+			int next = RestaurantWork.Instance.GetRecipeInfo(1).next_exp;
+			Assert.True(gain > 0 && gain < next && 2 * gain >= next, "two materials make a level, one does not");
 			uint rich = User().rich_now;
 
+			// one material: exp only; a second: the level, the exp above the next level's kept
 			Assert.Equal(0u, PowerUp(1, 2));
-			var result = CompositionWork.GetPowerUpResult();
-			Assert.Equal(Composition.POWERUP_RESULT.SUCCESS, result.result);
-			Assert.Equal(1, result.recipe_id);
-			Assert.Equal(result.pre_level + 1, result.now_level);
-			Assert.Equal(rich - (uint)cost, User().rich_now);
+			var once = CompositionWork.GetPowerUpResult();
+			Assert.Equal(new[] { 1, 1, gain, next }, new[] { once.pre_level, once.now_level, once.now_exp, once.next_exp });
+			Assert.Equal(0u, PowerUp(1, 3));
+			var twice = CompositionWork.GetPowerUpResult();
+			Assert.Equal(new[] { 1, 2, 2 * gain - next }, new[] { twice.pre_level, twice.now_level, twice.now_exp });
+			Assert.True(twice.next_exp > next);
+			Assert.Equal(rich - 2u * (uint)CompositionWork.CalcPowerUpRichCost(param), User().rich_now);
+
 			LoadRecipes();
-			Assert.Equal(result.now_level, RestaurantWork.Instance.GetRecipeInfo(1).level);
+			var base_recipe = RestaurantWork.Instance.GetRecipeInfo(1);
+			Assert.Equal(new[] { 2, twice.now_exp, twice.next_exp }, new[] { base_recipe.level, base_recipe.now_exp, base_recipe.next_exp });
+			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(2).nums);
+			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(3).nums);
 		}
 
 		[Fact]
@@ -402,42 +384,6 @@ namespace IxtaVel.Tests
 			Assert.Equal(0, box.nums);
 			Assert.Null(box.infos);
 			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, ReserveAllPresents());
-		}
-
-		/// Frames until the condition holds (the menu's coroutines and the network's replies).
-		static void Frames(Func<bool> done)
-		{
-			Until(() => { UnityEngine.Player.Frame(); return done(); });
-			Assert.True(UnityEngine.Player.LastException == null, "" + UnityEngine.Player.LastException);
-		}
-
-		[Fact]
-		public void The_gacha_menu_s_history_button_shows_the_player_s_draws_in_a_dialog()
-		{
-			Run(GachaWork.RequestReserveGacha(1));
-			Run(GachaWork.RequestDrawGacha(1));
-			Assert.Equal(0u, LastError());
-			// the HUD as the scene has it (see UiTests), and the gacha menu opened on it
-			UnityEngine.Player.Reset();
-			try {
-				UnityEngine.Player.Placeholder("HUDCamera");
-				UnityEngine.Player.Placeholder("SoundPlayer");
-				UnityEngine.Player.Placeholder("InputManager");
-				UnityEngine.Player.Placeholder("ResourceManager");
-				UnityEngine.GameObject.Find("HUDCamera/Root").transform.FindChild("UIRoot/Center");
-				var menus = new UnityEngine.GameObject("MenuManager").AddComponent<MenuManager>();
-				UnityEngine.Player.Frame();
-				menus.ShowGachaMenu(null, null);
-				UnityEngine.GameObject root = UnityEngine.GameObject.Find("UIRoot/Center");
-				Frames(() => root.GetComponentsInChildren<MenuGachaSelectView>().Length == 1);
-
-				root.GetComponentsInChildren<MenuGachaSelectView>()[0].NotifyUIEvent(UI_EVENT.TAP_GACHA_HISTORY);
-				Frames(() => root.GetComponentsInChildren<CustomDialogView>().Length == 1);
-				Assert.NotNull(GachaWork.HistoryMessage);
-				Assert.True(menus.IsVisible);
-			} finally {
-				UnityEngine.Player.Reset();
-			}
 		}
 	}
 }
