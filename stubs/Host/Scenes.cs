@@ -120,6 +120,7 @@ namespace IxtaVelHost
 		public static void Register()
 		{
 			Controls.Register();
+			Prefabs.Register();
 			foreach (KeyValuePair<string, string[]> scene in Table)
 			{
 				string[] lines = scene.Key == "Empty" ? scene.Value : Common.Concat(scene.Value).ToArray();

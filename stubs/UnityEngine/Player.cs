@@ -26,6 +26,10 @@
 //     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
 //                                                     // fields are filled and before it wakes (the host adds the
 //                                                     // prefab's controls for it)
+//     public static Dictionary<Type, Type> PlaceholderScripts; // the script a placeholder makes when asked for an
+//                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
+//     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
+//                                                     // serialized array of that field gets, as the prefabs held
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
@@ -61,6 +65,8 @@ namespace UnityEngine
 		public static Action<Component> Placed;
 		public static Exception LastException { get; private set; }
 		public static bool QuitRequested { get; internal set; }
+		public static readonly Dictionary<Type, Type> PlaceholderScripts = new Dictionary<Type, Type>();
+		public static readonly Dictionary<string, int> PlaceholderArrays = new Dictionary<string, int>();
 
 		sealed class InvokeEntry
 		{
