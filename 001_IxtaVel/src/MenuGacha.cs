@@ -148,7 +148,8 @@ public class MenuGacha : MenuBase
 
 		m_player = SoundEffectPlayer.Create(gameObject, GameWork.GetSETableNameCrc(result.se_tbl_id));
 		if (m_select != null) {
-			m_select.gameObject.SetActive(false);
+			// 選択画面は表示タブを保存して閉じ、結果の後で作り直す
+			m_select.Hide();
 		}
 		m_anim = Controller.CreateMenuView<MenuGachaAnimationView>(Menu.TYPE.GACHA_ANIMATION, AnimEventHandler, null);
 		m_anim.Show(m_player, Controller, result.eft_base_id, result.eft_add_ids);

@@ -51,7 +51,7 @@ namespace IxtaVelServer
 		/// level's cost, 0, and each added recipe's rarity cost).</summary>
 		internal const int RecipeLevelCap = 10;
 		const int RecipePowerUpCost = 100;
-		const int RecipePowerUpExp = 5;
+		const int RecipePowerUpExp = 10;
 
 		/// <summary>Furniture exchange: each piece given up costs this much rich and becomes one of
 		/// finite item ExchangeItemId.</summary>

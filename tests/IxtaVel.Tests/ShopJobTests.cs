@@ -180,23 +180,22 @@ namespace IxtaVel.Tests
 			var param = new Composition.PowerUpParam { base_id = 1 };
 			param.add_ids[0] = 2;
 			int gain = CompositionWork.CalcPowerUpGainExp(param);
-			int next = RestaurantWork.Instance.GetRecipeInfo(1).next_exp;
-			Assert.True(gain > 0 && gain < next && 2 * gain >= next, "two materials make a level, one does not");
+			Assert.Equal(RestaurantWork.Instance.GetRecipeInfo(1).next_exp, gain);
 			uint rich = User().rich_now;
 
-			// one material: exp only; a second: the level, the exp above the next level's kept
+			// one material reaches the next level; the next level needs more, so a second adds exp only
 			Assert.Equal(0u, PowerUp(1, 2));
 			var once = CompositionWork.GetPowerUpResult();
-			Assert.Equal(new[] { 1, 1, gain, next }, new[] { once.pre_level, once.now_level, once.now_exp, once.next_exp });
+			Assert.Equal(new[] { 1, 2, 0 }, new[] { once.pre_level, once.now_level, once.now_exp });
+			Assert.True(once.next_exp > gain);
 			Assert.Equal(0u, PowerUp(1, 3));
 			var twice = CompositionWork.GetPowerUpResult();
-			Assert.Equal(new[] { 1, 2, 2 * gain - next }, new[] { twice.pre_level, twice.now_level, twice.now_exp });
-			Assert.True(twice.next_exp > next);
+			Assert.Equal(new[] { 2, 2, gain, once.next_exp }, new[] { twice.pre_level, twice.now_level, twice.now_exp, twice.next_exp });
 			Assert.Equal(rich - 2u * (uint)CompositionWork.CalcPowerUpRichCost(param), User().rich_now);
 
 			LoadRecipes();
 			var base_recipe = RestaurantWork.Instance.GetRecipeInfo(1);
-			Assert.Equal(new[] { 2, twice.now_exp, twice.next_exp }, new[] { base_recipe.level, base_recipe.now_exp, base_recipe.next_exp });
+			Assert.Equal(new[] { 2, gain, once.next_exp }, new[] { base_recipe.level, base_recipe.now_exp, base_recipe.next_exp });
 			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(2).nums);
 			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(3).nums);
 		}
