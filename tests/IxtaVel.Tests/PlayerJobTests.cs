@@ -337,7 +337,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void The_recipe_sort_picked_is_saved_and_cost_sorts_dearest_first_then_by_genre_and_id()
+		public void The_cost_sort_puts_the_dearest_first_and_equal_keys_in_genre_and_id_order()
 		{
 			SignUp("ab");
 			RecipeInfoList recipes = null;
@@ -356,15 +356,6 @@ namespace IxtaVel.Tests
 			// equal keys fall back to genre then id
 			var byDefault = infos.OrderBy(i => i, Sorter("CompareByDefault")).ToList();
 			Assert.Equal(infos.OrderBy(i => i.genre).ThenBy(i => i.sub_genre).ThenBy(i => i.id).Select(i => i.id), byDefault.Select(i => i.id));
-
-			// the sort dialog's choice is what the recipe menu reads on its next show
-			var dialog = new GameObject("RecipeSort").AddComponent<RecipeSortMenuPopDialogView>();
-			dialog.Show();
-			MenuRecipeSortSelectView select = dialog.GetComponentInChildren<MenuRecipeSortSelectView>();
-			// a sort button's tap
-			typeof(MenuRecipeSortSelectView).GetMethod("OnSelected", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(select, new object[] { MenuRecipeSortSelectView.SORT_TYPE.COST });
-			Assert.Equal((int)MenuRecipeSortSelectView.SORT_TYPE.COST, global::UserData.GetRecipeSortType());
 		}
 
 		// ---- layout save slots ---------------------------------------------------------------

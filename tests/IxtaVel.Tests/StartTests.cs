@@ -48,28 +48,6 @@ namespace IxtaVel.Tests
 				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
 		}
 
-		[Fact]
-		public void The_recipe_list_s_composition_button_opens_the_power_up_and_closing_it_comes_back_to_the_list()
-		{
-			ToRestaurant();
-			GameObject center = GameObject.Find("HUDCamera/Root/UIRoot/Center");
-			RestaurantManager.Instance.Menus.ShowRecipeMenu(0, new int[0], null, Restaurant.RECIPE_GENRE.GENRE_JAPANESE);
-			Until(() => center.GetComponentsInChildren<MenuRecipeViewWithSort>().Length == 1, "shown the recipe list");
-			MenuRecipeViewWithSort list = center.GetComponentsInChildren<MenuRecipeViewWithSort>()[0];
-
-			// the power-up's base list (a MenuRecipeView of its own) takes the recipe list's place
-			list.NotifyUIEvent(UI_EVENT.TAP_RECIPE_COMPOSITION);
-			Func<MenuRecipeView> baseList = () => Array.Find(center.GetComponentsInChildren<MenuRecipeView>(), v => !(v is MenuRecipeViewWithSort));
-			Until(() => baseList() != null, "opened the power-up");
-			Assert.False(list.gameObject.activeSelf);
-
-			baseList().NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Until(() => baseList() == null && list.gameObject.activeSelf, "came back to the recipe list");
-			Assert.True(RestaurantManager.Instance.Menus.IsVisible);
-			list.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the recipe list");
-		}
-
 		void ToRestaurant()
 		{
 			m_play.ToRestaurant();

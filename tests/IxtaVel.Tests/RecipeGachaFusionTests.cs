@@ -1,0 +1,190 @@
+using System;
+using System.Linq;
+using IxtaVelHost;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The recipe list, the gacha and the recipe power-up (fusion) as a player plays them from the
+	/// Restaurant with the host's typed commands, against the server stand-in in-process.
+	/// </summary>
+	[Collection("Player")]
+	public class RecipeGachaFusionTests : IDisposable
+	{
+		const string Kitchen = "touch 60 230";	// the new player's kitchen on the screen
+		const string RecipeList = "MY_RECIPE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover";
+		const string Banner = "Mover/m_prefabBannerItem(Clone)";	// #1 money gacha, #2 jewel gacha, #3 money gacha of three
+
+		readonly Play m_play = new Play();
+
+		public void Dispose()
+		{
+			m_play.Dispose();
+		}
+
+		IxtaVelServer.User User
+		{
+			get { return m_play.Server.State.Users[0]; }
+		}
+
+		/// The README's start and the news closed.
+		void Start()
+		{
+			m_play.ToRestaurant();
+			Until("BtnLargeOK", "shown the news");
+			Play.Tap("BtnLargeOK");
+			Play.Until(() => !RestaurantManager.IsPaused, "the restaurant running");
+		}
+
+		/// The player's money and the servings on the tables at their price: guests eating move
+		/// the one into the other, so only what the player pays changes it.
+		long Worth()
+		{
+			var u = User;
+			return u.Rich + Enumerable.Range(0, u.Servings.Length)
+				.Sum(i => IxtaVelServer.State.Recipe(u.ServedRecipe[i]) == null ? 0L : (long)IxtaVelServer.State.Recipe(u.ServedRecipe[i]).Price * u.Servings[i]);
+		}
+
+		static void Until(string path, string what, string step = null)
+		{
+			Play.Until(() => Play.Shown(path), what, step == null ? (Action)null : () => Program.Command(step));
+		}
+
+		/// The text ids shown by the objects named name under the path, in the list's order.
+		static string[] Shown(string path, string name)
+		{
+			return Program.Dump(path).Where(l => l.Split(' ')[0].Split('/').Last().Split('#')[0] == name)
+				.Select(l => l.Split('"')[1]).ToArray();
+		}
+
+		static string[] Names(params int[] recipes)
+		{
+			return recipes.Select(TextResource.GetRecipeName).ToArray();
+		}
+
+		static int Held()
+		{
+			return RestaurantWork.Instance.GetRecipeDictionary().Values.Sum(r => r.nums);
+		}
+
+		void Draw(string banner, string result)
+		{
+			Play.Type("tap " + banner);
+			Until("DialogViewLyt/composer/root/ROOT/EBUTTON", "asked to confirm the draw");
+			Play.Type("tap ROOT/EBUTTON");
+			Until(result + "/BtnReturn", "shown the draw's result");
+		}
+
+		static void Sort(string item)
+		{
+			Play.Type("tap MY_RECIPE(Clone)/BtnSort");
+			Until("m_prefabSortItem(Clone)/" + item, "shown the sorts");
+			Play.Type("tap m_prefabSortItem(Clone)/" + item);
+		}
+
+		[Fact]
+		public void Touching_the_kitchen_lists_each_genre_s_recipes_in_the_sort_chosen_and_the_favourite_ones()
+		{
+			Start();
+			Play.Type(Kitchen);
+			Until("MY_RECIPE(Clone)/BtnSort", "opened the recipe list");
+			// the first tab: genre 1
+			Sort("Base#7");	// by genre and id
+			Play.Type("frames 30");
+			Assert.Equal(Names(1, 4), Shown(RecipeList, "Name"));
+			Sort("Base");	// dearest to cook first
+			Play.Type("frames 30");
+			Assert.Equal(Names(4, 1), Shown(RecipeList, "Name"));
+			Play.Type("tap m_prefabItemFavoriteTab(Clone)/ToFavoriteBtn/Btn");
+
+			Play.Type("tap MENU_TABS(Clone)/RECIPE_EUROPEAN");
+			Play.Type("frames 30");
+			Assert.Equal(Names(2), Shown(RecipeList, "Name"));
+			Play.Type("tap MENU_TABS(Clone)/RECIPE_FAVORITE");
+			Play.Type("frames 30");
+			Assert.Equal(Names(4), Shown(RecipeList, "Name"));
+		}
+
+		[Fact]
+		public void Draws_cost_their_price_and_give_what_the_result_shows_and_a_draw_not_paid_for_gives_nothing()
+		{
+			Start();
+			Play.Type("tap MainButton/BtnGacha");
+			Until(Banner + "#3", "listed the server's gachas");
+			long worth = Worth();
+			int held = Held();
+
+			Draw(Banner, "GACHA_RESULT_SINGLE(Clone)");
+			var drawn = RestaurantWork.Instance.GetRecipeDictionary().Values.Single(r => r.nums == 2);
+			Assert.Equal(Names(drawn.id), Shown("GACHA_RESULT_SINGLE(Clone)", "m_recipe_name").Take(1));
+			Assert.Equal(worth - 100, Worth());
+			Play.Type("tap GACHA_RESULT_SINGLE(Clone)/BtnReturn");
+			Until(Banner + "#3", "back at the gacha list");
+			Draw(Banner, "GACHA_RESULT_SINGLE(Clone)");
+			Assert.Equal(worth - 200, Worth());
+			Play.Type("tap GACHA_RESULT_SINGLE(Clone)/BtnReturn");
+			Until(Banner + "#3", "back at the gacha list");
+
+			Draw(Banner + "#3", "GACHA_RESULT_MANY(Clone)");
+			Play.Until(() => Program.Dump("GACHA_RESULT_MANY(Clone)").Count(l => l.Contains("RecipeIconButton(Clone)") && l.Contains("[UIButton]")) == 3, "shown the three recipes");
+			Assert.Equal(worth - 500, Worth());
+			Assert.Equal(held + 5, Held());
+			Play.Type("tap GACHA_RESULT_MANY(Clone)/BtnReturn");
+			Until(Banner + "#3", "back at the gacha list");
+
+			// the jewel gacha with no jewels: the game's error, nothing drawn or paid
+			Play.Type("tap " + Banner + "#2");
+			Until("CustomDialogView/root/DLG_BUTTON(Clone)/BtnLargeOK", "shown the error");
+			Assert.Equal(((uint)NetCore.HTTP_ERROR.SSL_ERROR_GACHA_NOT_ENOUGH_JEWEL).ToString("X4"), Shown("CustomDialogView", "DLG_TEXT_BOX(Clone)").Single());
+			Assert.Equal(held + 5, Held());
+			Assert.Equal(worth - 500, Worth());
+			Assert.Equal(0, User.Jewel + User.JewelFree);
+		}
+
+		[Fact]
+		public void A_copy_won_from_a_draw_powers_up_a_recipe_for_the_server_s_price_and_no_material_sends_nothing()
+		{
+			Start();
+			// three and one recipes of four: some recipe is held twice
+			Play.Type("tap MainButton/BtnGacha");
+			Until(Banner + "#3", "listed the server's gachas");
+			Draw(Banner + "#3", "GACHA_RESULT_MANY(Clone)");
+			Play.Type("tap GACHA_RESULT_MANY(Clone)/BtnReturn");
+			Until(Banner + "#3", "back at the gacha list");
+			Draw(Banner, "GACHA_RESULT_SINGLE(Clone)");
+			Play.Type("tap GACHA_RESULT_SINGLE(Clone)/BtnReturn");
+			Until(Banner + "#3", "back at the gacha list");
+			Play.Type("tap GACHA_SELECT(Clone)/BtnClose");
+
+			Play.Type(Kitchen);
+			Until("MY_RECIPE(Clone)/BtnComposition", "opened the recipe list");
+			Play.Type("tap MY_RECIPE(Clone)/BtnComposition");
+			Until("COMPOSITION_PW_SELECTBASE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base", "listed the bases");
+			Play.Type("tap m_prefabItem(Clone)/Base");
+			Until("COMPOSITION_PW_SELECTADD(Clone)/RecipeAdd/BtnStart", "asked for the materials");
+			string name = Shown("COMPOSITION_PW_SELECTADD(Clone)/RecipeBase", "FIT_TEXT(Clone)").Single();
+			int base_id = RestaurantWork.Instance.GetRecipeDictionary().Keys.Single(id => TextResource.GetRecipeName(id) == name);
+			long worth = Worth();
+
+			// nothing chosen: nothing is sent
+			Play.Type("tap RecipeAdd/BtnStart");
+			Play.Type("frames 60");
+			Assert.Equal(worth, Worth());
+			Assert.Equal(0, User.RecipeExp(base_id));
+
+			foreach (string tab in new[] { "BtnTabJp", "BtnTabEu", "BtnTabCh", "BtnTabEtc" })
+			{
+				Play.Type("tap " + tab);
+				Play.Type("frames 10");
+				if (Play.Shown("item/m_prefabRecipeIcon(Clone)")) break;
+			}
+			Play.Type("tap item/m_prefabRecipeIcon(Clone)");
+			Play.Type("tap RecipeAdd/BtnStart");
+			Play.Until(() => RestaurantWork.Instance.GetRecipeInfo(base_id).level == 2, "powered up the base",
+				() => Program.Tap("COMPOSITION_PW_RESULT(Clone)/BtnClose"));
+			Assert.Equal(2, User.RecipeLevel(base_id));
+			Assert.Equal(worth - 100, Worth());
+		}
+	}
+}
