@@ -119,6 +119,8 @@ namespace IxtaVelHost
 		/// Puts every scene into the player's scene table (Boot first: it is scene 0).
 		public static void Register()
 		{
+			Controls.Register();
+			Prefabs.Register();
 			foreach (KeyValuePair<string, string[]> scene in Table)
 			{
 				string[] lines = scene.Key == "Empty" ? scene.Value : Common.Concat(scene.Value).ToArray();

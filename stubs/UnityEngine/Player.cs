@@ -23,6 +23,13 @@
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
 //     public static bool IsPlaceholder(GameObject go);
+//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
+//                                                     // fields are filled and before it wakes (the host adds the
+//                                                     // prefab's controls for it)
+//     public static Dictionary<Type, Type> PlaceholderScripts; // the script a placeholder makes when asked for an
+//                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
+//     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
+//                                                     // serialized array of that field gets, as the prefabs held
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
@@ -55,8 +62,11 @@ namespace UnityEngine
 		internal static string s_loadedLevelName = "";
 
 		public static Action<string> Log = Console.WriteLine;
+		public static Action<Component> Placed;
 		public static Exception LastException { get; private set; }
 		public static bool QuitRequested { get; internal set; }
+		public static readonly Dictionary<Type, Type> PlaceholderScripts = new Dictionary<Type, Type>();
+		public static readonly Dictionary<string, int> PlaceholderArrays = new Dictionary<string, int>();
 
 		sealed class InvokeEntry
 		{
@@ -311,7 +321,11 @@ namespace UnityEngine
 			{
 				// field objects are woken after the whole fill, as a prefab's are after loading
 				s_filling++;
-				try { UnityEngine.Placeholder.Fill(c); }
+				try
+				{
+					UnityEngine.Placeholder.Fill(c);
+					if (Placed != null) Placed(c);
+				}
 				finally { s_filling--; }
 			}
 			if (s_building) s_deferred.Add(c);
