@@ -58,7 +58,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
-			Controls.Settle(false);
+			Controls.Settle();
 			switch (w[0])
 			{
 				case "frames":
@@ -105,7 +105,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
-				Controls.Settle(true);
+				Controls.Settle();
 				Thread.Sleep(1);
 			}
 		}
@@ -184,11 +184,20 @@ namespace IxtaVelHost
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
 		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
-		/// button shows its state, a radio button on or off.
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
@@ -208,6 +217,7 @@ namespace IxtaVelHost
 		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			Controls.Settle();
 			int n = 1, hash = path.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');
