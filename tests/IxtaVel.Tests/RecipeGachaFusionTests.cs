@@ -12,7 +12,7 @@ namespace IxtaVel.Tests
 	[Collection("Player")]
 	public class RecipeGachaFusionTests : IDisposable
 	{
-		const string Kitchen = "touch 60 230";	// the new player's kitchen on the screen
+		const string Kitchen = "touch 65 259";	// the kitchen's screen point, as dump Map prints it
 		const string RecipeList = "MY_RECIPE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover";
 		const string Banner = "Mover/m_prefabBannerItem(Clone)";	// #1 money gacha, #2 jewel gacha, #3 money gacha of three
 
@@ -46,9 +46,9 @@ namespace IxtaVel.Tests
 				.Sum(i => IxtaVelServer.State.Recipe(u.ServedRecipe[i]) == null ? 0L : (long)IxtaVelServer.State.Recipe(u.ServedRecipe[i]).Price * u.Servings[i]);
 		}
 
-		static void Until(string path, string what, string step = null)
+		static void Until(string path, string what)
 		{
-			Play.Until(() => Play.Shown(path), what, step == null ? (Action)null : () => Program.Command(step));
+			Play.Until(() => Play.Shown(path), what);
 		}
 
 		/// The text ids shown by the objects named name under the path, in the list's order.
