@@ -11,6 +11,7 @@ public class MenuGacha : MenuBase
 	private MenuGachaSelectView m_select;
 	private MenuGachaAnimationView m_anim;
 	private ViewBase m_result;
+	private Gacha.Result m_drawn;	// 引いた結果（ゲームワークへの反映でGachaWorkからは消える）
 	private SoundEffectPlayer m_player;
 	private bool m_busy;	// 予約・抽選の通信中
 
@@ -141,12 +142,14 @@ public class MenuGacha : MenuBase
 			yield break;
 		}
 		GachaDrawn = true;
-		GachaWork.UpdateGameWorkByResult();
 		Gacha.Result result = GachaWork.Result;
+		m_drawn = result;
+		GachaWork.UpdateGameWorkByResult();
 
 		m_player = SoundEffectPlayer.Create(gameObject, GameWork.GetSETableNameCrc(result.se_tbl_id));
 		if (m_select != null) {
-			m_select.gameObject.SetActive(false);
+			// 選択画面は表示タブを保存して閉じ、結果の後で作り直す
+			m_select.Hide();
 		}
 		m_anim = Controller.CreateMenuView<MenuGachaAnimationView>(Menu.TYPE.GACHA_ANIMATION, AnimEventHandler, null);
 		m_anim.Show(m_player, Controller, result.eft_base_id, result.eft_add_ids);
@@ -160,7 +163,7 @@ public class MenuGacha : MenuBase
 		Object.Destroy(m_anim.gameObject);
 		m_anim = null;
 
-		Gacha.Result result = GachaWork.Result;
+		Gacha.Result result = m_drawn;
 		Gacha.Reward[] rewards = result.recipe_ids ?? new Gacha.Reward[0];
 		if (rewards.Length == 1) {
 			MenuGachaResultSingleView view = Controller.CreateMenuView<MenuGachaResultSingleView>(Menu.TYPE.GACHA_RESULT_SINGLE, ResultEventHandler, null);
