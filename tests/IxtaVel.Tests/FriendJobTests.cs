@@ -45,9 +45,9 @@ namespace IxtaVel.Tests
 				// A finds B under Receive and approves
 				Step("BtnMenu");
 				Step("BarFriend");
-				Step("BtnFriend", 300);
+				Step("BtnFriend");
 				Step("PLAYER_RECEIVE");
-				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B's request");
 				Step("m_prefabPlayerItem(Clone)");
 				Step("TEXT_BUTTON(Clone)#2");
 				Step("BtnYes", 90);
@@ -58,17 +58,18 @@ namespace IxtaVel.Tests
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
 				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
-				Step("BtnVisit", 300);
+				Step("BtnVisit");
+				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
 				Step("m_prefabPlayerItem(Clone)");
-				Play.Until(() => Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
+				Play.Until(() => Play.Shown("Characters/Player") && Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
 				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
 				Step("VisitFriendEntryPanel/BtnReturn");
 				Play.Until(() => Play.Shown("LowerPanelManager/MainButton/BtnVisit"), "came home");
 
 				// the ranking lists B
-				Step("BtnVisit", 300);
+				Step("BtnVisit");
 				Step("PLAYER_VISIT_RANKER");
-				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
 			}
 		}
 	}

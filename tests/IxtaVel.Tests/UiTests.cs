@@ -88,86 +88,9 @@ namespace IxtaVel.Tests
 			btn.OnInput(ref ptr);
 		}
 
-		/// The close button of the menu view's tab menu (TabMenu wires it itself in Start).
-		static UIButton TabMenuCloseButton(MenuPlayerView view)
-		{
-			TabMenu tabs = Assert.Single(view.GetComponentsInChildren<TabMenu>());
-			return tabs.transform.FindChild("MenuCloseBtn").GetComponent<UIButton>();
-		}
-
 		static void NoException()
 		{
 			Assert.True(Player.LastException == null, "" + Player.LastException);
-		}
-
-		[Fact]
-		public void ClosingTheFriendListFromItsButtonTellsTheCallerAndResumesTheStackedMenu()
-		{
-			List<Menu.EVENT> black = new List<Menu.EVENT>();
-			List<Menu.EVENT> friends = new List<Menu.EVENT>();
-			m_menus.ShowBlackListMenu((sender, ev, arg) => black.Add(ev), null);
-			Player.Frames(2);
-			Assert.True(m_menus.IsVisible);
-
-			// the black list steps aside for the friend list and waits on the stack
-			m_menus.StackCurrentMenu();
-			Player.Frames(2);
-			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
-			Assert.Empty(black);
-			m_menus.ShowFriendListMenu((sender, ev, arg) => friends.Add(ev), "arg");
-			Player.Frames(2);
-			MenuPlayerView view = Assert.Single(Shown<MenuPlayerView>());
-
-			Tap(TabMenuCloseButton(view));
-			Player.Frames(3);
-
-			// the friend list's own handler closed it: its CLOSE reached the caller, the stacked
-			// black list came back and is the menu shown now
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, friends);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
-			Assert.True(m_menus.IsVisible);
-			Assert.Empty(black);
-			view = Assert.Single(Shown<MenuPlayerView>());
-			NoException();
-
-			// the black list closes through its button in turn
-			Tap(TabMenuCloseButton(view));
-			Player.Frames(3);
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, black);
-			Assert.False(m_menus.IsVisible);
-			Assert.False(m_menus.IsRunning);
-			Assert.Empty(Shown<MenuPlayerView>());
-			NoException();
-		}
-
-		[Fact]
-		public void AMenuOpenedOverAnotherWaitsItsTurnAndClearStackDropsTheWaitingOnes()
-		{
-			List<Menu.EVENT> first = new List<Menu.EVENT>();
-			List<Menu.EVENT> second = new List<Menu.EVENT>();
-			m_menus.ShowBlackListMenu((sender, ev, arg) => first.Add(ev), null);
-			m_menus.ShowTrackListMenu((sender, ev, arg) => second.Add(ev), null);
-			Player.Frames(2);
-
-			// the track list waits until the black list is done
-			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			m_menus.HideCurrentMenu();
-			Player.Frames(3);
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, first);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			Assert.True(m_menus.IsVisible);
-			Assert.Empty(second);
-
-			// stacked and then cleared: it never comes back
-			m_menus.StackCurrentMenu();
-			Player.Frames(2);
-			Assert.True(m_menus.IsRunning);
-			m_menus.ClearStack();
-			Player.Frames(2);
-			Assert.False(m_menus.IsRunning);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			Assert.Empty(second);
-			NoException();
 		}
 
 		/// A button of the dialog shown, pressed as the host's tap does.

@@ -95,7 +95,8 @@ namespace Restaurant
 
 		public void Leave()
 		{
-			if (m_state == STATE.LEAVING || m_state == STATE.END) {
+			// 着いて (お店を読み終えて) からでないと帰れない
+			if (m_state == STATE.LEAVING || m_state == STATE.END || m_state == STATE.LOADING || m_state == STATE.LOADED) {
 				return;
 			}
 			bool inside = (m_state == STATE.INSIDE && m_master.IsStayingVisitor);
