@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The banner shown when a challenge starts (prefab UI/Prefabs/ChallengeTelop); each label is a
-/// clip of its Animation.
+/// clip of its Animation. The banner removes itself once its clip has played.
 /// </summary>
 public class ChallengeTelop : MonoBehaviour
 {
@@ -10,6 +10,8 @@ public class ChallengeTelop : MonoBehaviour
 	{
 		ENTER,
 	}
+
+	private Animation m_anim;
 
 	/// <summary>
 	/// Plays the label's clip and gives the Animation playing it (null without one).
@@ -23,6 +25,15 @@ public class ChallengeTelop : MonoBehaviour
 			return null;
 		}
 		anim.Play(label.ToString());
+		m_anim = anim;
 		return anim;
+	}
+
+	void Update()
+	{
+		if (m_anim != null && !m_anim.isPlaying)
+		{
+			Destroy(gameObject);
+		}
 	}
 }

@@ -914,6 +914,7 @@ public static class UserData
 
 	public static void AddThemeCookingEventPoint(uint point) { ThemeCookingData.m_uEventPoint += point; }
 	public static void CommitThemeCookingEventPoint(uint point) { Prepare(); s_themeEventPointDisp += point; }
+	public static uint GetThemeCookingEventPointForDisp() { Prepare(); return s_themeEventPointDisp; }
 
 	/// <summary>
 	/// idol_id は 1 から

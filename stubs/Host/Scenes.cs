@@ -96,6 +96,8 @@ namespace IxtaVelHost
 				UIRoot + "/Header/Status/ActionPoint: GaugeActionPoint",
 				UIRoot + "/Header/InformationBar: InformationBar",
 				UIRoot + "/Header/InformationBar/ThemeCookingInfo",
+				UIRoot + "/Header/InformationBar/ThemeCookingInfo: ThemeCookingInfo",
+				UIRoot + "/Header/InformationBar/ThemeCookingInfo/BtnInfo: UIButton > ThemeCookingInfo.OnTappedInfo",
 				UIRoot + "/Footer/LowerPanel: LowerPanel",
 			} },
 			{ "IdolTV", new[] {

@@ -157,17 +157,18 @@ namespace IxtaVelServer
 			{ EXCHANGE_FURNITURE_CONFIRM, FurnitureConfirm },
 			{ CHECK_SPECIFIED_EXPANSION_LEVEL, c => Expansion(c, false) },
 			{ PURCHASE_SPECIFIED_EXPANSION_LEVEL, c => Expansion(c, true) },
-			{ GET_STAGE_QUEST_LIST, c => M("nums", 0, "data", new object[0]) },
-			{ GET_STAGE_DATA, c => StageData() },
+			{ GET_STAGE_QUEST_LIST, StageQuestList },
+			{ GET_STAGE_DATA, GetStageData },
 			{ GET_NPC_PARAMS, c => NpcParams() },
 			{ ACT_RECIPE_POWER_UP, RecipePowerUp },
 			{ GET_COMPOSITION_INFO, CompositionInfo },
-			// No stage quest is offered (GET_STAGE_QUEST_LIST is empty); these answer in the shape
-			// their handlers read: the stage, no bosses, no conditions, no rewards.
-			{ RESERVE_STAGE_QUEST_START, c => M("item_init", 0, "item_result", 0, "jewel_init", c.User.Jewel, "jewel_result", c.User.Jewel, "item_id", 0) },
-			{ NOTIFY_STAGE_QUEST_START, c => M("stage", StageData(), "boss_nums", 0, "boss_data", new object[0], "cond_nums", 0, "cond_data", new object[0]) },
-			{ NOTIFY_STAGE_QUEST_END, c => M("stage", StageData(), "reward_nums", 0, "reward_data", new object[0],
-				"retry_data", M("jewel", 0, "item_nums", 0, "item_datas", new object[0]), "retry_wait", 0) },
+			{ RESERVE_STAGE_QUEST_START, StageQuestReserve },
+			{ NOTIFY_STAGE_QUEST_START, StageQuestStart },
+			{ NOTIFY_STAGE_QUEST_END, StageQuestEnd },
+			{ GET_THEME_COOKING_SETTING_DATA, ThemeCookingSettings },
+			{ GET_THEME_COOKING_EVENT_INFO, ThemeCookingEventInfo },
+			{ NOTIFY_THEME_COOKING_BOSS_DEFEAT, ThemeCookingBossDefeat },
+			{ NOTIFY_THEME_COOKING_BOSS_ENTER, ThemeCookingBossEnter },
 			{ GET_USER_PRESENT_LIST, PresentList },
 			{ RECEIVE_USER_PRESENT, ReceivePresent },
 			{ RESERVE_USER_PRESENT_ALL, ReservePresentAll },
@@ -251,7 +252,7 @@ namespace IxtaVelServer
 				"last_eat_count", 0, "favorite_recipe_id", 0, "total_recipe_num", State.Recipes.Length,
 				"chara_hair_id", 0, "chara_head_id", 0, "chara_body_id", 0,
 				"trans_timer", 0, "trans_hair_id", 0, "trans_head_id", 0, "trans_body_id", 0, "dl_level", 0,
-				"is_entry_theme_cooking", false, "is_bonus_time_on_theme_cooking", false,
+				"is_entry_theme_cooking", true, "is_bonus_time_on_theme_cooking", false,
 				"default_cook_speed_ratio", 1, "trans_cook_speed_ratio", 1, "idol_come_as_boss_rate", 0);
 			if (full)
 			{
@@ -299,7 +300,7 @@ namespace IxtaVelServer
 				"eat_rate", 100, "limit_level", 1, "limit_quest", 0, "limit_rich", 0, "like_flg", 0, "dislike_flg", 0,
 				"new_flg", 0, "tex_id", 10 + r.Id, "ui_tex_id", r.Id, "get_date", 0, "gain_exp", 1, "now_exp", 0, "next_exp", 10,
 				"favorite_flg", 0, "abhor_flg", 0, "rarelity", 1, "composition_bonus", 0, "icon_tex_id", r.Id, "nums", 1,
-				"delicious", 1, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
+				"delicious", 100, "level_type", 0, "level_cap", 10, "element_flgs", new object[] { 0u, 0u, 0u, 0u },
 				"sp_made_flg", 0)).ToArray();
 			// Level rates are in hundredths of a percent (10000 = x1), one entry per level 0..10 of
 			// level type 0 (RestaurantWork.GetRecipeLevelInfo indexes them by level); one rarity

@@ -111,7 +111,7 @@ namespace IxtaVelServer
 			var open = p.Opened.Select(id => (object)QuestEntry(Quests.First(q => q.Id == id), QuestStarted)).ToArray();
 			p.Cleared.Clear();
 			p.Opened.Clear();
-			return M("success_list", success, "failure_list", new object[0], "open_list", open);
+			return M("success_list", success, "failure_list", new object[0], "open_list", open, "stage_quest", StageQuestCheck(c));
 		}
 
 		/// <summary>A condition as RestaurantWork.ConditionListAdd reads it: key, quest id, number of

@@ -878,12 +878,12 @@ namespace Restaurant
                     {
                         var pt = ThemeCookingManager.Instance.CalcEventPoint(Recipe, FoodCurrentlyEating.RecipeLevel, IdolID);
 
-                        // Points are only added here; they are committed elsewhere. A positive
-                        // gain also pauses the flow in WaitGainPointState before any combo or
-                        // finish.
+                        // Points are added and committed (shown) here. A positive gain also
+                        // pauses the flow in WaitGainPointState before any combo or finish.
                         if (pt > 0)
                         {
                             UserData.AddThemeCookingEventPoint(pt);
+                            UserData.CommitThemeCookingEventPoint(pt);
 
                             // 表示
                             CharacterEffectFactory.DestroyEffect(gameObject);

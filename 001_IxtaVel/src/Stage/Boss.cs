@@ -195,19 +195,69 @@ namespace Stage
 		//  @brief 終了
 		//------------------------------------
 		/// <summary>
-		/// Tells the server how the quest ended; once it answered, the battle can terminate.
+		/// Tells the server how the quest ended; once it answered, the result (but for a cancel)
+		/// and its rewards are shown, and when they are closed the battle can terminate.
 		/// </summary>
 		public void End(STAGE_QUEST_ACTION questAction, bool reboot, string tips) {
 			if(m_state == STATE.ENDING || m_state == STATE.ENDED) { return; }
 
 			DeactivateConds();
 			m_state = STATE.ENDING;
+			uint questId = m_manager.CurrentQuestId;
 			Manager.SharedData.Instance.EndResult = questAction;
 			m_manager.NotifyStageQuestEnd(m_manager.CommunicateHandler, 0, questAction, reboot,
 				(object arg) => {
 					Manager.SharedData.Instance.EndResult = STAGE_QUEST_ACTION.STAGE_QUEST_ACTION_NONE;
-					m_state = STATE.ENDED;
+					if(questAction == STAGE_QUEST_ACTION.STAGE_QUEST_ACTION_CANCEL) {
+						m_state = STATE.ENDED;
+						return;
+					}
+					ShowResult(questId, questAction == STAGE_QUEST_ACTION.STAGE_QUEST_ACTION_SUCCCESS, tips);
 				}, null, null, s_randomComeIdolId);
+		}
+
+		/// <summary>
+		/// The result dialog, then one dialog a reward the server paid (the money and jewels are
+		/// added here as the server added them); the battle ends when the last one closes.
+		/// </summary>
+		private void ShowResult(uint questId, bool success, string tips) {
+			UIController ctrl = global::RestaurantManager.Instance.UIController;
+			int open = 1;
+			UIHandler closed = (object sender, UI_EVENT ui_event, object arg) => {
+				if(ui_event == UI_EVENT.CLOSE && --open == 0) {
+					m_state = STATE.ENDED;
+				}
+			};
+			ctrl.ShowDialogStageQuestResult(questId, tips, success, true, closed, null);
+			ResNotifyStageQuestEnd result = m_manager.GetQuestResult();
+			if(result == null || result.reward_data == null) { return; }
+			foreach(StageQuestRewardData reward in result.reward_data) {
+				if(reward == null) { continue; }
+				++open;
+				switch(reward.reward) {
+					case STAGE_QUEST_REWARD.STAGE_QUEST_REWARD_RICH:
+						UserData.AddRich(reward.num);
+						ctrl.ShowDialogGetRich((int)reward.num, closed);
+						break;
+					case STAGE_QUEST_REWARD.STAGE_QUEST_REWARD_JEWEL:
+						UserData.AddJewel(reward.num, 2);
+						ctrl.ShowDialogGetJewel((int)reward.num, closed);
+						break;
+					case STAGE_QUEST_REWARD.STAGE_QUEST_REWARD_ITEM:
+						ctrl.ShowDialogGetItem(reward.id, (int)reward.num, closed);
+						break;
+					case STAGE_QUEST_REWARD.STAGE_QUEST_REWARD_RECIPE:
+						RestaurantWork.Instance.AddRecipe((int)reward.id, (int)reward.num);
+						ctrl.ShowDialogGetRecipe((int)reward.id, (int)reward.num, closed);
+						break;
+					case STAGE_QUEST_REWARD.STAGE_QUEST_REWARD_FURNITURE_GET:
+						ctrl.ShowDialogGetFurniture((int)reward.id, (int)reward.num, closed);
+						break;
+					default:
+						--open;
+						break;
+				}
+			}
 		}
 
 		public bool CanTerminate {
@@ -313,9 +363,14 @@ namespace Stage
 		}
 
 		/// <summary>
-		/// The boss's result was sent by the boss itself (SetBossResult); it leaves by OnLeaveBoss.
+		/// A boss of the quest that leaves its seat (its result was sent by the boss itself,
+		/// SetBossResult) no longer holds the restaurant: the next boss may come.
 		/// </summary>
 		public void VacateSeat(CustomerBehaviour customer) {
+			CustomerBase boss = customer as CustomerBase;
+			if(boss != null && boss.CustomerInfo != null && boss.CustomerInfo.IsBoss) {
+				OnLeaveBoss(boss.CustomerInfo);
+			}
 		}
 
 		public void OnLeaveBoss(CustomerInfo info) {
