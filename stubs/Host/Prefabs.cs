@@ -4,7 +4,9 @@
 //   MenuFriendCodeView's Invite*, MenuRegistrationCode's Input) held EZ GUI's UIPanel;
 // - a list row that a menu takes as an IUIListObject held a UIListItemContainer, as
 //   UIScrollList.AddItem makes of a blank row;
-// - a serialized array that a script indexes held as many slots as the script uses.
+// - a serialized array that a script indexes held as many slots as the script uses;
+// - the stage result title's sprites (ModDialogTitle StageResult/Success, Failure) held their
+//   art's size, which the dialog takes as its title's (a blank texture's 64x64).
 using UnityEngine;
 
 namespace IxtaVelHost
@@ -17,6 +19,11 @@ namespace IxtaVelHost
 			Player.PlaceholderScripts[typeof(IUIListObject)] = typeof(UIListItemContainer);
 			Player.PlaceholderArrays["MenuFusionSelectAddView.m_add_recipes_anchors"] = 4;	// ADDITIONAL_RECIPE_MAX_NUM
 			Player.PlaceholderArrays["IdolSupportPointPanel.m_points"] = 6;	// the six idols' points
+			Player.Placed += c => {
+				SimpleSprite sprite = c as SimpleSprite;
+				if (sprite != null && sprite.transform.parent != null && sprite.transform.parent.name == "StageResult")
+					sprite.width = sprite.height = 64f;
+			};
 		}
 	}
 }

@@ -125,7 +125,7 @@ namespace IxtaVelHost
 		/// nearest script above the button that has one.
 		static void Wire(UIButton button)
 		{
-			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };

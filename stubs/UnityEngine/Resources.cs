@@ -1,15 +1,17 @@
 // Stand-in for the Unity engine (UnityEngine): Resources and TextAsset. Load reads the file under
 // Player.ResourcesRoot whose path without extension is the asked path: an image (.png, .jpg) is a
-// Texture2D of the image's size (no pixels are read), any other file a TextAsset holding its
+// Texture2D of the image's size (no pixels are read), a .prefab a blank placeholder (an empty file
+// standing in a folder of prefabs), any other file a TextAsset holding its
 // bytes. A path with no file gives a blank placeholder: a Texture2D (64x64) when the path lies in a
 // textures folder ("Textures/...", ".../texture/...") or a texture type is asked for, else a
 // placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads; TextAsset loads
 // of a missing file, Object loads of a missing name with an extension of its own (x.bin, x.json:
-// data), and any load of a missing file in a folder that is here (a data folder such as Data/ or
+// data), and any load of a missing file in a folder here that holds data files (such as Data/ or
 // Scenario/Bin/), give null. An asset is loaded once and then handed out again.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -58,6 +60,13 @@ namespace UnityEngine
 					}
 				return new Texture2D(w, h) { name = name };
 			}
+			if (ext == ".prefab")
+			{
+				// A blank prefab that stands in a folder of prefabs the code loads all of.
+				GameObject go = Player.Placeholder(name);
+				go.m_asset = true;
+				return go;
+			}
 			return new TextAsset { name = name, m_bytes = File.ReadAllBytes(file) };
 		}
 
@@ -68,7 +77,8 @@ namespace UnityEngine
 		{
 			string root = Player.ResourcesRoot;
 			int slash = path.LastIndexOf('/');
-			if (root != null && slash > 0 && Directory.Exists(Path.Combine(root, path.Substring(0, slash).Replace('/', Path.DirectorySeparatorChar))))
+			string folder = root == null || slash <= 0 ? null : Path.Combine(root, path.Substring(0, slash).Replace('/', Path.DirectorySeparatorChar));
+			if (folder != null && Directory.Exists(folder) && Directory.GetFiles(folder).Any(f => !f.EndsWith(".prefab")))
 				return "none";
 			if (typeof(Texture).IsAssignableFrom(type)) return "texture";
 			if (type == typeof(GameObject)) return "prefab";
