@@ -14,9 +14,9 @@ namespace IxtaVelServer
 		const uint GET_THEME_COOKING_SETTING_DATA = 0x2600, GET_THEME_COOKING_EVENT_INFO = 0x2601,
 			NOTIFY_THEME_COOKING_BOSS_DEFEAT = 0x2602, NOTIFY_THEME_COOKING_BOSS_ENTER = 0x2603;
 
-		// The theme is recipe genre 1; its one boss (id 101) comes to 1 guest in 20 and pays 200 rich
+		// The theme is recipe genre 1; its one boss (id 101) comes to 1 guest in 5 and pays 200 rich
 		// (THEME_COOKING_REWARD_TYPE RICH 4) when beaten.
-		const int ThemeGenre = 1, ThemeBoss = 101, ThemeBossAppearRate = 500, ThemeBossRich = 200, ThemeRewardRich = 4;
+		const int ThemeGenre = 1, ThemeBoss = 101, ThemeBossAppearRate = 2000, ThemeBossRich = 200, ThemeRewardRich = 4;
 		const int ThemeMaxEventPoint = 999999;
 
 		/// <summary>The theme bosses each user has seen enter and not yet beaten.</summary>
