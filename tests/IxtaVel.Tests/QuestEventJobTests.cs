@@ -99,63 +99,10 @@ namespace IxtaVel.Tests
 			return error.Value;
 		}
 
-		static bool QuestCheck()
-		{
-			bool? updated = null;
-			QuestManager.QuestCheck((e, u) => { Assert.Equal(0u, e); updated = u; });
-			Until(() => updated.HasValue);
-			return updated.Value;
-		}
-
-		/// LOCAL_QUEST_LIST as RestaurantWork.LoadData sends it: the keys held; the reply's sections
-		/// go to RestaurantWork.CommunicateCbFunc.
-		static void LoadConditions()
-		{
-			uint[] keys = ConditionWork.Instance.GetCheckKeyList().ToArray();
-			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.LOCAL_QUEST_LIST, keys); CommunicateManager.SetCallback(id, new CommunicateManager.LocalQuestListCallback(RestaurantWork.Instance.CommunicateCbFunc)); }));
-		}
-
 		/// LOCAL_QUEST_COMPLETION as SeqCheckQuestRequest sends it: the complete conditions.
 		static void SendCompletes(Dictionary<uint, int> completes)
 		{
 			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.LOCAL_QUEST_COMPLETION, completes); CommunicateManager.SetCallback(id, new CommunicateManager.LocalQuestCompletionCallback(RestaurantWork.Instance.CommunicateCbFunc)); }));
-		}
-
-		static void ServeRecipe(int recipeId)
-		{
-			ConditionWork.Instance.CheckConditionEatResult(null, new List<Restaurant.RecipeInfo> { new Restaurant.RecipeInfo { id = recipeId } }, 3);
-		}
-
-		[Fact]
-		public void A_served_recipe_completes_the_quest_condition_and_the_check_reports_it_cleared_and_the_next_opened()
-		{
-			new GameObject("QuestManager").AddComponent<QuestManager>();
-			ConditionWork.Instance.Init();
-			Assert.Equal(0u, QuestLoad());
-			Assert.True(QuestWork.Accepted(1));
-			Assert.False(QuestWork.Exists(3));
-
-			LoadConditions();
-			Assert.Equal(0f, ConditionWork.Instance.QuestProgress(1));
-			ServeRecipe(2);
-			Assert.False(ConditionWork.Instance.IsComp());
-			ServeRecipe(1);
-			Assert.Equal(1f, ConditionWork.Instance.QuestProgress(1));
-
-			uint before = Rich();
-			SendCompletes(ConditionWork.Instance.GetCompleteKeyDictionary());
-			Assert.Equal(before + 100, Rich());
-			// the cleared condition is dropped, the next quest's is taken
-			Assert.Equal(-1f, ConditionWork.Instance.QuestProgress(1));
-			Assert.Equal(0f, ConditionWork.Instance.QuestProgress(3));
-
-			Assert.True(QuestCheck());
-			Assert.True(QuestWork.IsSuccess(1));
-			Assert.True(QuestWork.Accepted(3));
-			Assert.True(QuestWork.IsOpened);
-			Assert.Equal(new[] { 1, 3 }, QuestWork.GetUpdatedQuestList().Select(q => q.id).ToArray());
-			// reported once
-			Assert.False(QuestCheck());
 		}
 
 		[Fact]
@@ -182,6 +129,73 @@ namespace IxtaVel.Tests
 			Assert.True(QuestWork.Accepted(1));
 			Assert.Equal(0, QuestWork.GetQuestData(1).progress_now);
 			Assert.Equal(1, QuestWork.GetQuestData(1).progress_end);
+		}
+
+		// --- stage quests and the theme cooking event
+
+		/// A stage quest's start (action ORDER 1) or end (SUCCESS 2, TIMEOUT 5) as Stage.Manager's
+		/// Communicator sends it.
+		static uint StageQuest(Communicate code, uint questId, int action)
+		{
+			var param = new Dictionary<string, object> { { "quest_id", questId }, { "action", action }, { "random_come_idol", 0u } };
+			return code == Communicate.NOTIFY_STAGE_QUEST_START
+				? Batch(id => { CommunicateManager.AddRequest(id, code, param); CommunicateManager.SetCallback(id, new CommunicateManager.NotifyStageQuestStartCallback((e, r) => { })); })
+				: Batch(id => { CommunicateManager.AddRequest(id, code, param); CommunicateManager.SetCallback(id, new CommunicateManager.NotifyStageQuestEndCallback((e, r) => { })); });
+		}
+
+		[Fact]
+		public void A_stage_quest_pays_its_first_then_its_later_reward_on_success_only_and_unknown_or_unplayed_quests_are_refused()
+		{
+			uint before = Rich();
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_STAGE_QUEST_NOT_FOUND, StageQuest(Communicate.NOTIFY_STAGE_QUEST_START, 9, 1));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_STAGE_NOT_HAVING, StageQuest(Communicate.NOTIFY_STAGE_QUEST_END, 1, 2));
+
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_START, 1, 1));
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_END, 1, 2));
+			Assert.Equal(before + 500, Rich());
+			// ended once: not paid twice
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_STAGE_NOT_HAVING, StageQuest(Communicate.NOTIFY_STAGE_QUEST_END, 1, 2));
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_START, 1, 1));
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_END, 1, 2));
+			Assert.Equal(before + 600, Rich());
+			// a quest whose time ran out pays nothing
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_START, 2, 1));
+			Assert.Equal(0u, StageQuest(Communicate.NOTIFY_STAGE_QUEST_END, 2, 5));
+			Assert.Equal(before + 600, Rich());
+		}
+
+		[Fact]
+		public void The_stage_asked_for_comes_with_its_quests_bosses_and_an_unknown_stage_is_refused()
+		{
+			ResGetStageData got = null;
+			Func<uint, uint> stage = stageId => Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_STAGE_DATA, new Dictionary<string, object> { { "stage_id", stageId } }); CommunicateManager.SetCallback(id, new CommunicateManager.GetStageDataCallback((e, r) => got = r)); });
+			Assert.Equal(0u, stage(2));
+			Assert.Equal(2u, got.data.stage_id);
+			Assert.Equal(new uint[] { 1 }, got.data.boss_info.Select(b => b.boss_id).ToArray());
+			Assert.Equal(0u, stage(0));
+			Assert.Equal(1u, got.data.stage_id);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_STAGE_NOT_FOUND, stage(7));
+		}
+
+		static uint ThemeBoss(Communicate code, uint bossId)
+		{
+			var param = new Dictionary<string, object> { { "boss_id", bossId } };
+			return code == Communicate.NOTIFY_THEME_COOKING_BOSS_ENTER
+				? Batch(id => { CommunicateManager.AddRequest(id, code, param); CommunicateManager.SetCallback(id, new CommunicateManager.NotifyThemeCookingBossEnterCallback((uint e, ref ThemeCooking.ResNotifyThemeCookingBossEnter r) => { })); })
+				: Batch(id => { CommunicateManager.AddRequest(id, code, param); CommunicateManager.SetCallback(id, new CommunicateManager.NotifyThemeCookingBossDefeatCallback((uint e, ref ThemeCooking.ResNotifyThemeCookingBossDefeat r) => { })); });
+		}
+
+		[Fact]
+		public void A_theme_boss_is_beaten_once_after_it_entered_and_unknown_or_unentered_bosses_are_refused()
+		{
+			uint before = Rich();
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, ThemeBoss(Communicate.NOTIFY_THEME_COOKING_BOSS_DEFEAT, 101));
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, ThemeBoss(Communicate.NOTIFY_THEME_COOKING_BOSS_ENTER, 7));
+			Assert.Equal(0u, ThemeBoss(Communicate.NOTIFY_THEME_COOKING_BOSS_ENTER, 101));
+			Assert.Equal(0u, ThemeBoss(Communicate.NOTIFY_THEME_COOKING_BOSS_DEFEAT, 101));
+			Assert.Equal(before + 200, Rich());
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM, ThemeBoss(Communicate.NOTIFY_THEME_COOKING_BOSS_DEFEAT, 101));
+			Assert.Equal(before + 200, Rich());
 		}
 
 		// --- idols

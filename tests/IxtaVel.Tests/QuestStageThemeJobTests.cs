@@ -1,0 +1,137 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// Quests, stage quests with their bosses and the theme cooking event, played from the Restaurant
+	/// with the host's typed commands against the server stand-in (stubs/Server) in-process.
+	/// </summary>
+	[Collection("Player")]
+	public class QuestStageThemeJobTests : IDisposable
+	{
+		readonly Play m_play = new Play();
+
+		public void Dispose()
+		{
+			m_play.Dispose();
+		}
+
+		static void Until(Func<bool> done, string what, Action step = null)
+		{
+			Play.Until(done, what, step);
+		}
+
+		/// The texts the object shows, as dump prints them.
+		static string Shows(string path)
+		{
+			return Program.Dump(path).First();
+		}
+
+		long Rich()
+		{
+			return m_play.Server.State.Users.Single().Rich;
+		}
+
+		/// Closes the dialogs shown (the news, a theme boss's reward) with their OK.
+		static void CloseDialogs()
+		{
+			Until(() => !Play.Shown("BtnLargeOK"), "closed the dialogs", () => Program.Tap("BtnLargeOK"));
+		}
+
+		/// The Restaurant open: the news shown on entering closed.
+		void ToOpenRestaurant()
+		{
+			m_play.ToRestaurant();
+			Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			CloseDialogs();
+		}
+
+		/// The main menu's quest bar: the quest check runs, then the quest list opens.
+		static void OpenQuests()
+		{
+			Until(() => Play.Shown("BarQuest"), "opened the main menu", () => Program.Tap("BtnMenu"));
+			Play.Tap("BarQuest");
+		}
+
+		[Fact]
+		public void Serving_the_asked_recipe_clears_the_quest_with_its_result_and_reward_and_the_next_quest_appears()
+		{
+			m_play.ToRestaurant();
+			Until(() => ConditionWork.Instance.IsComp(), "served recipe 1", () => Program.Tap("BtnLargeOK"));
+			CloseDialogs();
+			uint before = global::UserData.GetRich();
+			OpenQuests();
+			Until(() => Play.Shown("DLG_TITLE(Clone)/QuestResult"), "shown the quest's result");
+			Play.Tap("BtnLargeOK");
+			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
+			Assert.Contains("\"100\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Assert.True(global::UserData.GetRich() >= before + 100);
+			Play.Tap("BtnLargeOK");
+			Until(() => Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"), "shown the next quest");
+			Play.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose");
+			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list");
+			Assert.Contains("\"335544323\"", Shows("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover/m_prefabQuestItem(Clone)/Name"));
+		}
+
+		/// From the quest list: the boss list's first quest, applied for.
+		static void StartFirstStageQuest()
+		{
+			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list",
+				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
+			Play.Tap("QUESTS(Clone)/BtnToBossList");
+			Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
+			Play.Tap("Mover/m_prefabListItem(Clone)");
+			Until(() => Play.Shown("BtnApply"), "shown the quest's details");
+			Play.Tap("BtnApply");
+		}
+
+		[Fact]
+		public void A_stage_quest_s_boss_comes_and_served_clears_it_with_its_reward_and_a_quest_whose_time_ran_out_fails()
+		{
+			ToOpenRestaurant();
+			OpenQuests();
+			StartFirstStageQuest();
+			Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
+			long rich = Rich();
+			Until(() => Play.Shown("StageResult/Success"), "the boss ate and the quest was cleared");
+			Assert.True(Rich() >= rich + 500);
+			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
+			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
+			Assert.Contains("\"500\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Play.Tap("BtnLargeOK");
+
+			// the cleared quest comes last in the list: the first is the one of 5 seconds
+			OpenQuests();
+			StartFirstStageQuest();
+			Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
+			var clock = Stopwatch.StartNew();
+			Until(() => clock.Elapsed.TotalSeconds > 6, "its time ran out");
+			OpenQuests();
+			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list");
+			Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
+			Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
+			Assert.Equal(0u, RestaurantManager.Instance.StageManager.CurrentQuestId);
+		}
+
+		[Fact]
+		public void The_theme_cooking_event_s_info_opens_from_the_hud_serving_gains_points_shown_there_and_its_boss_is_beaten()
+		{
+			ToOpenRestaurant();
+			Play.Tap("ThemeCookingInfo/BtnInfo");
+			Until(() => Play.Shown("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON"), "opened the event's info");
+			Play.Tap("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON");
+			Until(() => !Play.Shown("THEME_COOKING_EVENT_INFO(Clone)"), "closed the event's info");
+
+			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "the theme boss came, ate and was beaten");
+			Assert.Contains("\"200\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			uint points = global::UserData.GetThemeCookingEventPointForDisp();
+			Assert.True(points > 0);
+			Assert.Contains("\"" + points + "\"", Shows("ThemeCookingInfo/m_eventPoint"));
+		}
+	}
+}
