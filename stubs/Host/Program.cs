@@ -7,6 +7,8 @@
 //   tap PATH#N        the same on the Nth object (from 1, in dump's order) that PATH names, when
 //                     several have that path (dump marks the 2nd and later ones so: list rows...)
 //   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
+//   hold X Y N        a finger resting at X Y for N frames, then lifted (a long press)
+//   drag X1 Y1 X2 Y2 N  a finger put down at X1 Y1, moved to X2 Y2 over N frames, then lifted
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
 //                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
@@ -31,7 +33,7 @@ namespace IxtaVelHost
 			catch (System.IO.IOException) { }	// the game may be compiled into this assembly
 			Scenes.Register();
 			Player.LoadScene("Boot");
-			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, type PATH TEXT, dump [PATH], quit");
+			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, hold X Y N, drag X1 Y1 X2 Y2 N, type PATH TEXT, dump [PATH], quit");
 			string line;
 			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -68,6 +70,14 @@ namespace IxtaVelHost
 					break;
 				case "touch":
 					Input.SimulateTap(new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+					break;
+				case "hold":
+				case "drag":
+					{
+						float[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(float.Parse).ToArray();
+						if (w[0] == "hold") Input.SimulateHold(new Vector2(a[0], a[1]), (int)a[2]);
+						else Input.SimulateDrag(new Vector2(a[0], a[1]), new Vector2(a[2], a[3]), (int)a[4]);
+					}
 					break;
 				case "type":
 					Report(Type(w[1], w.Length > 2 ? w[2] : ""), "typed into " + w[1]);
@@ -122,23 +132,25 @@ namespace IxtaVelHost
 
 		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
 		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
-		/// nearest script above the button that has one.
+		/// nearest script above the button that has one (of the script the code set, if it did).
 		static void Wire(UIButton button)
 		{
 			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			for (Transform t = button.transform; t != null; t = t.parent)
-				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
-					foreach (string method in methods)
-						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-							{
-								button.scriptWithMethodToInvoke = script;
-								button.methodToInvoke = method;
-								return;
-							}
+			var scripts = new List<MonoBehaviour>();
+			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
+			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
+			foreach (MonoBehaviour script in scripts)
+				foreach (string method in methods)
+					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+						{
+							button.scriptWithMethodToInvoke = script;
+							button.methodToInvoke = method;
+							return;
+						}
 		}
 
 		public static string Type(string path, string text)
@@ -171,7 +183,8 @@ namespace IxtaVelHost
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
-		/// UINumber...) unless hidden; a control's label shows on its own SpriteText.
+		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
+		/// button shows its state, a radio button on or off.
 		static string Shown(GameObject go)
 		{
 			string s = "";
@@ -179,6 +192,8 @@ namespace IxtaVelHost
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
+				if (c is UIStateToggleBtn) s += " state " + ((UIStateToggleBtn)c).StateName;
+				if (c is UIRadioBtn) s += ((UIRadioBtn)c).Value ? " on" : " off";
 				UITextField field = c as UITextField;
 				if (field != null) s += " \"" + field.Content + "\"";
 				if (c is IUIObject || (c is SpriteText && ((SpriteText)c).IsHidden())) continue;
