@@ -123,7 +123,6 @@ namespace IxtaVelHost
 		{
 			Controls.Register();
 			Prefabs.Register();
-			Controls.Register();
 			foreach (KeyValuePair<string, string[]> scene in Table)
 			{
 				string[] lines = scene.Key == "Empty" ? scene.Value : Common.Concat(scene.Value).ToArray();

@@ -252,7 +252,7 @@ namespace IxtaVelServer
 				"last_eat_count", 0, "favorite_recipe_id", 0, "total_recipe_num", State.Recipes.Length,
 				"chara_hair_id", 0, "chara_head_id", 0, "chara_body_id", 0,
 				"trans_timer", 0, "trans_hair_id", 0, "trans_head_id", 0, "trans_body_id", 0, "dl_level", 0,
-				"is_entry_theme_cooking", true, "is_bonus_time_on_theme_cooking", false,
+				"is_entry_theme_cooking", ThemeCookingEntered(u), "is_bonus_time_on_theme_cooking", false,
 				"default_cook_speed_ratio", 1, "trans_cook_speed_ratio", 1, "idol_come_as_boss_rate", 0);
 			if (full)
 			{

@@ -18,11 +18,11 @@ namespace IxtaVelServer
 		const int ActionSuccess = 2, RewardStageRich = 4, CondBossSatisfy = 51, CondServiceCount = 56;
 
 		/// <summary>A stage quest: its stage, its one clear condition (a goal: validate_flg bit 0) with
-		/// its three parameters, the boss it calls (0 for none), the seconds it may be played, and
+		/// its parameters (the third unused: 0), the boss it calls (0 for none), the seconds it may be played, and
 		/// the rich paid on the first clear and on each later one.</summary>
 		class StageQuestDef
 		{
-			public int Id, Stage, Cond, Param0, Param1, Param2, Boss, TimeLimit, FirstRich, SecondRich;
+			public int Id, Stage, Cond, Param0, Param1, Boss, TimeLimit, FirstRich, SecondRich;
 		}
 
 		// Quest 1: the boss 1 comes and must rate its meal at least Good (FoodRating 3). Quest 2:
@@ -131,7 +131,7 @@ namespace IxtaVelServer
 			return M("stage", StageData(q.Stage), "boss_nums", bosses.Length, "boss_data", bosses,
 				"boss_taste_data", bosses.Select(b => (object)BossTastes()).ToArray(),
 				"cond_nums", 1, "cond_data", new object[] {
-					M("condition", q.Cond, "param00", q.Param0, "param01", q.Param1, "param02", q.Param2, "validate_flg", 1) });
+					M("condition", q.Cond, "param00", q.Param0, "param01", q.Param1, "param02", 0, "validate_flg", 1) });
 		}
 
 		/// <summary>NOTIFY_STAGE_QUEST_END: only the quest being played ends; a success pays its

@@ -1,7 +1,8 @@
 // Part of the stand-in for the game's server (see Program.cs): the theme cooking event (0x2600 its
 // settings, 0x2601 its info layout, 0x2602 a boss defeated, 0x2603 a boss entered), each reply in
-// the shape its reader in CommunicateManager.12.cs reads. Every user is entered in it (GET_USER_DATA
-// is_entry_theme_cooking). Master data is ids and numbers.
+// the shape its reader in CommunicateManager.12.cs reads. A user who has cleared a stage quest is
+// entered in it (GET_USER_DATA is_entry_theme_cooking; while entered, the client hides the stage
+// quests). Master data is ids and numbers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +27,11 @@ namespace IxtaVelServer
 		}
 
 		static readonly ConditionalWeakTable<User, ThemeProgress> s_theme = new ConditionalWeakTable<User, ThemeProgress>();
+
+		static bool ThemeCookingEntered(User u)
+		{
+			return s_stage.GetOrCreateValue(u).Clears.Count > 0;
+		}
 
 		static object ThemeCookingSettings(Ctx c)
 		{

@@ -30,9 +30,6 @@
 //                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
 //     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
 //                                                     // serialized array of that field gets, as the prefabs held
-//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
-//                                                     // fields are filled and before it wakes (the host adds the
-//                                                     // prefab's controls for it)
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
