@@ -18,18 +18,18 @@ namespace IxtaVelServer
 		const int ActionSuccess = 2, RewardStageRich = 4, CondBossSatisfy = 51, CondServiceCount = 56;
 
 		/// <summary>A stage quest: its stage, its one clear condition (a goal: validate_flg bit 0) with
-		/// its parameters (the third unused: 0), the boss it calls (0 for none), the seconds it may be played, and
-		/// the rich paid on the first clear and on each later one.</summary>
+		/// its parameters (the third unused: 0), the boss it calls (0 for none), the seconds it may be
+		/// played, and the rich paid on the first clear and on each later one.</summary>
 		class StageQuestDef
 		{
 			public int Id, Stage, Cond, Param0, Param1, Boss, TimeLimit, FirstRich, SecondRich;
 		}
 
 		// Quest 1: the boss 1 comes and must rate its meal at least Good (FoodRating 3). Quest 2:
-		// serve 100 guests in 5 seconds, which runs out.
+		// serve 100 guests in 3 seconds, which runs out.
 		static readonly StageQuestDef[] StageQuests = {
 			new StageQuestDef { Id = 1, Stage = 2, Cond = CondBossSatisfy, Param0 = 1, Param1 = 3, Boss = 1, TimeLimit = 600, FirstRich = 500, SecondRich = 100 },
-			new StageQuestDef { Id = 2, Stage = 2, Cond = CondServiceCount, Param0 = 100, TimeLimit = 5, FirstRich = 300, SecondRich = 50 },
+			new StageQuestDef { Id = 2, Stage = 2, Cond = CondServiceCount, Param0 = 100, TimeLimit = 3, FirstRich = 300, SecondRich = 50 },
 		};
 		static readonly int[] Stages = { 1, 2 };
 

@@ -1,7 +1,7 @@
 // Part of the stand-in for the game's server (see Program.cs): the theme cooking event (0x2600 its
 // settings, 0x2601 its info layout, 0x2602 a boss defeated, 0x2603 a boss entered), each reply in
-// the shape its reader in CommunicateManager.12.cs reads. A user who has cleared a stage quest is
-// entered in it (GET_USER_DATA is_entry_theme_cooking; while entered, the client hides the stage
+// the shape its reader in CommunicateManager.12.cs reads. A new user is entered in it until its boss
+// is beaten (GET_USER_DATA is_entry_theme_cooking; while entered, the client hides the stage
 // quests). Master data is ids and numbers.
 using System;
 using System.Collections.Generic;
@@ -20,17 +20,18 @@ namespace IxtaVelServer
 		const int ThemeGenre = 1, ThemeBoss = 101, ThemeBossAppearRate = 2000, ThemeBossRich = 200, ThemeRewardRich = 4;
 		const int ThemeMaxEventPoint = 999999;
 
-		/// <summary>The theme bosses each user has seen enter and not yet beaten.</summary>
+		/// <summary>The theme bosses each user has seen enter and not yet beaten; whether one was.</summary>
 		class ThemeProgress
 		{
 			public readonly HashSet<int> Entered = new HashSet<int>();
+			public bool Beaten;
 		}
 
 		static readonly ConditionalWeakTable<User, ThemeProgress> s_theme = new ConditionalWeakTable<User, ThemeProgress>();
 
 		static bool ThemeCookingEntered(User u)
 		{
-			return s_stage.GetOrCreateValue(u).Clears.Count > 0;
+			return !s_theme.GetOrCreateValue(u).Beaten;
 		}
 
 		static object ThemeCookingSettings(Ctx c)
@@ -67,11 +68,14 @@ namespace IxtaVelServer
 			return M("is_bonus_time", false);
 		}
 
-		/// <summary>A boss that entered is beaten once: its reward is paid and named.</summary>
+		/// <summary>A boss that entered is beaten once: its reward is paid and named, and the user's
+		/// event ends.</summary>
 		static object ThemeCookingBossDefeat(Ctx c)
 		{
 			int id = (int)c.Long("boss_id");
-			if (!s_theme.GetOrCreateValue(c.User).Entered.Remove(id)) return c.Fail(ERROR_ILLEGAL_PARAM);
+			var p = s_theme.GetOrCreateValue(c.User);
+			if (!p.Entered.Remove(id)) return c.Fail(ERROR_ILLEGAL_PARAM);
+			p.Beaten = true;
 			c.User.Rich += ThemeBossRich;
 			return M("boss_id", id, "is_bonus_time", false,
 				"reward_datas", new object[] { M("reward_type", ThemeRewardRich, "id", 0, "num", ThemeBossRich) });
