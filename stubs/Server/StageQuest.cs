@@ -15,7 +15,7 @@ namespace IxtaVelServer
 		const uint ERROR_STAGE_NOT_FOUND = 0x7000, ERROR_STAGE_QUEST_NOT_FOUND = 0x7001, ERROR_STAGE_NOT_HAVING = 0x7007;
 
 		// Stage.STAGE_QUEST_ACTION and STAGE_QUEST_REWARD values, SRAGE_QUEST_CONDITION ids.
-		const int ActionSuccess = 2, RewardStageRich = 4, CondBossSatisfy = 51, CondServiceCount = 56;
+		const int ActionSuccess = 2, RewardStageRich = 4, CondBossSatisfy = 51;
 
 		/// <summary>A stage quest: its stage, its one clear condition (a goal: validate_flg bit 0) with
 		/// its parameters (the third unused: 0), the boss it calls (0 for none), the seconds it may be
@@ -25,11 +25,11 @@ namespace IxtaVelServer
 			public int Id, Stage, Cond, Param0, Param1, Boss, TimeLimit, FirstRich, SecondRich;
 		}
 
-		// Quest 1: the boss 1 comes and must rate its meal at least Good (FoodRating 3). Quest 2:
-		// serve 100 guests in 3 seconds, which runs out.
+		// Quest 1: the boss 1 comes and must rate its meal at least Good (FoodRating 3). Quest 2: the
+		// boss 2 must rate its meal above Excellent (6), which none does, within 3 seconds.
 		static readonly StageQuestDef[] StageQuests = {
 			new StageQuestDef { Id = 1, Stage = 2, Cond = CondBossSatisfy, Param0 = 1, Param1 = 3, Boss = 1, TimeLimit = 600, FirstRich = 500, SecondRich = 100 },
-			new StageQuestDef { Id = 2, Stage = 2, Cond = CondServiceCount, Param0 = 100, TimeLimit = 3, FirstRich = 300, SecondRich = 50 },
+			new StageQuestDef { Id = 2, Stage = 2, Cond = CondBossSatisfy, Param0 = 2, Param1 = 6, Boss = 2, TimeLimit = 3, FirstRich = 300, SecondRich = 50 },
 		};
 		static readonly int[] Stages = { 1, 2 };
 

@@ -171,7 +171,7 @@ namespace IxtaVel.Tests
 			Func<uint, uint> stage = stageId => Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_STAGE_DATA, new Dictionary<string, object> { { "stage_id", stageId } }); CommunicateManager.SetCallback(id, new CommunicateManager.GetStageDataCallback((e, r) => got = r)); });
 			Assert.Equal(0u, stage(2));
 			Assert.Equal(2u, got.data.stage_id);
-			Assert.Equal(new uint[] { 1 }, got.data.boss_info.Select(b => b.boss_id).ToArray());
+			Assert.Equal(new uint[] { 1, 2 }, got.data.boss_info.Select(b => b.boss_id).ToArray());
 			Assert.Equal(0u, stage(0));
 			Assert.Equal(1u, got.data.stage_id);
 			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_STAGE_NOT_FOUND, stage(7));

@@ -74,26 +74,35 @@ namespace IxtaVel.Tests
 			Play.Tap("BtnLargeOK");
 			Until(() => Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"), "shown the next quest");
 			Play.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose");
-			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list");
-			Assert.Contains("\"335544323\"", Shows("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover/m_prefabQuestItem(Clone)/Name"));
+			Until(() => Play.Shown("Mover/m_prefabQuestItem(Clone)/Name"), "shown the quest list");
+			Assert.Contains("\"335544323\"", Shows("Mover/m_prefabQuestItem(Clone)/Name"));
 		}
 
 		/// From the quest list: the boss list's first quest, applied for.
 		static void StartFirstStageQuest()
 		{
-			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list",
+			Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list",
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
-			Play.Tap("QUESTS(Clone)/BtnToBossList");
+			Play.Tap("QUESTS(Clone)/ToBossBtn");
 			Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
 			Play.Tap("Mover/m_prefabListItem(Clone)");
 			Until(() => Play.Shown("BtnApply"), "shown the quest's details");
 			Play.Tap("BtnApply");
 		}
 
+		/// The theme cooking boss came, ate and was beaten: its reward is shown.
+		static void ThemeBossBeaten()
+		{
+			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "the theme boss came, ate and was beaten");
+			Assert.Contains("\"200\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+		}
+
 		[Fact]
-		public void A_stage_quest_s_boss_comes_and_served_clears_it_with_its_reward_and_a_quest_whose_time_ran_out_fails()
+		public void Once_the_theme_event_is_over_a_stage_quest_s_boss_comes_and_served_clears_it_with_its_reward_and_a_quest_whose_time_ran_out_fails()
 		{
 			ToOpenRestaurant();
+			ThemeBossBeaten();
+			CloseDialogs();
 			OpenQuests();
 			StartFirstStageQuest();
 			Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
@@ -105,15 +114,20 @@ namespace IxtaVel.Tests
 			Assert.Contains("\"500\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
 			Play.Tap("BtnLargeOK");
 
-			// the cleared quest comes last in the list: the first is the one of 5 seconds
+			// the cleared quest comes last in the list: the first is the one of 3 seconds
 			OpenQuests();
 			StartFirstStageQuest();
 			Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
+			// its boss can not be satisfied: the quest fails when the boss has eaten, or when its
+			// time has run out and the quest check (the quest menu) hears of it
 			var clock = Stopwatch.StartNew();
-			Until(() => clock.Elapsed.TotalSeconds > 6, "its time ran out");
-			OpenQuests();
-			Until(() => Play.Shown("QUESTS(Clone)/BtnToBossList"), "shown the quest list");
-			Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
+			Until(() => clock.Elapsed.TotalSeconds > 4 || Play.Shown("StageResult/Failure"), "its time ran out");
+			if (!Play.Shown("StageResult/Failure"))
+			{
+				OpenQuests();
+				Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list");
+				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
+			}
 			Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
 			Assert.Equal(0u, RestaurantManager.Instance.StageManager.CurrentQuestId);
 		}
@@ -127,8 +141,7 @@ namespace IxtaVel.Tests
 			Play.Tap("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON");
 			Until(() => !Play.Shown("THEME_COOKING_EVENT_INFO(Clone)"), "closed the event's info");
 
-			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "the theme boss came, ate and was beaten");
-			Assert.Contains("\"200\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			ThemeBossBeaten();
 			uint points = global::UserData.GetThemeCookingEventPointForDisp();
 			Assert.True(points > 0);
 			Assert.Contains("\"" + points + "\"", Shows("ThemeCookingInfo/m_eventPoint"));
