@@ -129,7 +129,8 @@ namespace IxtaVel.Tests
 				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
 			}
 			Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
-			Assert.Equal(0u, RestaurantManager.Instance.StageManager.CurrentQuestId);
+			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
+			Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
 		}
 
 		[Fact]
