@@ -21,6 +21,13 @@ namespace IxtaVel.Tests
 			Assert.True(Player.LastException == null, tap + ": " + Player.LastException);
 		}
 
+		/// Taps a HUD button until what it opens shows; a dialog that came up on its own (a
+		/// reward) is closed first, as a player does.
+		static void Open(string tap, System.Func<bool> shown, string what)
+		{
+			Play.Until(shown, what, () => { Program.Tap("BtnLargeOK"); Program.Tap(tap); });
+		}
+
 		static string Shows(string path)
 		{
 			return string.Join("\n", Program.Dump(path));
@@ -39,11 +46,8 @@ namespace IxtaVel.Tests
 				playerB.Name = "PB";
 				playerB.Layout = playerA.Layout;
 				playerB.Entries.Add(playerA.Uid);
-				Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-				Step("BtnLargeOK");
-
 				// A finds B under Receive and approves
-				Step("BtnMenu");
+				Open("BtnMenu", () => Play.Shown("BarFriend"), "opened the main menu");
 				Step("BarFriend");
 				Step("BtnFriend");
 				Step("PLAYER_RECEIVE");
@@ -58,8 +62,7 @@ namespace IxtaVel.Tests
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
 				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
-				Step("BtnVisit");
-				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
+				Open("BtnVisit", () => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
 				Step("m_prefabPlayerItem(Clone)");
 				Play.Until(() => Play.Shown("Characters/Player") && Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
 				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
@@ -67,7 +70,7 @@ namespace IxtaVel.Tests
 				Play.Until(() => Play.Shown("LowerPanelManager/MainButton/BtnVisit"), "came home");
 
 				// the ranking lists B
-				Step("BtnVisit");
+				Open("BtnVisit", () => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
 				Step("PLAYER_VISIT_RANKER");
 				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
 			}
