@@ -201,6 +201,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.CHANGE_COMMENT_GOODBY:
 			return ((ReqChangeProfileData)req).StartChangeGoodbyeCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
 
+		case RequestData.TYPE.CHANGE_SECURITYCODE:
+			return ((ReqChangePPSecurityCode)req).StartChangePPSecurityCodeAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangePPSecurityCodeCallback);
+
 		case RequestData.TYPE.RESTAURANT:
 			return ((ReqNotifyRestaurantEvent)req).StartNotifyAsync(LoginKey(), CRYPT, request.RestaurantEventCallback);
 		case RequestData.TYPE.RESTAURANT_COOK:

@@ -431,5 +431,25 @@ public class MenuMain : MenuBase
         // ShowManual set.
         UnblockTouchEvent();
         View.IsOpenedWebView = false;
+
+        // ページが登録コードの入力を求めて閉じたら登録コードメニューを開く
+        if ((ret & (uint)WebViewBehaviour.STATUS.ENTER_INVITECODE) != 0)
+        {
+            ShowRegistrationCode();
+        }
+    }
+
+    private MenuRegistrationCode m_registrationCode = null;
+
+    private void ShowRegistrationCode()
+    {
+        if (m_registrationCode == null)
+        {
+            GameObject go = Object.Instantiate(Resources.Load("UI/Menu/MenuRegistrationCode")) as GameObject;
+            GameObjectUtil.Attatch(go, Controller.MenuRoot, true);
+            go.SetActive(false);
+            m_registrationCode = go.GetComponent<MenuRegistrationCode>();
+        }
+        m_registrationCode.Show();
     }
 }

@@ -68,6 +68,11 @@ public class MenuNotification : MenuBase
 		if (!NotifyInfoWork.NotifyDataDictionary.TryGetValue(id, out data) || data == null) {
 			yield break;
 		}
+		// 開いたお知らせは既読にする（一覧の取り直しでNewが消える）
+		IxtaVel.NotifyInfo info;
+		if (NotifyInfoWork.NotifyInfoDictionary.TryGetValue(id, out info) && info.new_flg) {
+			yield return StartCoroutine(Send(NotifyInfoWork.CreateRequestReadData(new int[] { id }, null)));
+		}
 		if (m_details == null) {
 			m_details = Controller.CreateMenuView<MenuNotificationDetailsView>(Menu.TYPE.NOTIFICATION_DETAILS, DetailsEventHandler, id);
 		}
@@ -77,7 +82,15 @@ public class MenuNotification : MenuBase
 
 	private IEnumerator Delete(int id)
 	{
-		yield return StartCoroutine(Send(NotifyInfoWork.CreateRequestDeleteData(new int[] { id })));
+		RequestData request = NotifyInfoWork.CreateRequestDeleteData(new int[] { id });
+		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
+		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
+		while (HttpRequestManager.IsBusy()) { yield return 0; }
+		if (HttpRequestManager.IsError()) {
+			// 消せなかった（もう消えている）ときはゲームのエラーを見せる
+			ShowRequestError(() => false);
+			yield break;
+		}
 		m_reloadList = true;
 		if (m_details != null) {
 			m_details.Hide();

@@ -74,6 +74,16 @@ public class MenuProfile : MenuBase
 			NotifyMenuEvent(Menu.EVENT.CLOSE);
 			break;
 
+		case UI_EVENT.TAP_TAB_PROF_PROFILE:
+			m_view.SetTab(Menu.CATEGORY.PROF_PROFILE);
+			break;
+		case UI_EVENT.TAP_TAB_PROF_WORDS:
+			m_view.SetTab(Menu.CATEGORY.PROF_WORDS);
+			break;
+		case UI_EVENT.TAP_TAB_PROF_TREASURE:
+			m_view.SetTab(Menu.CATEGORY.PROF_TREASURE);
+			break;
+
 		case UI_EVENT.TAP_PROF_EDIT_USER_NAME:
 			ShowEditor(RequestData.TYPE.CHANGE_USERNAME, TextRes.TEXT_ID.TXT_UI_PROFILE_EDIT_NAME, USER_NAME_MAX_LENGTH, UserData.GetUserName());
 			break;

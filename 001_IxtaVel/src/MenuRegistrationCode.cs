@@ -55,6 +55,15 @@ public class MenuRegistrationCode : MenuBase
 	}
 
 
+	/// <summary>
+	/// メニュー非表示処理
+	/// </summary>
+	public override void Hide()
+	{
+		gameObject.SetActive( false );
+	}
+
+
 	// ========================================
 	// private function
 	// ========================================

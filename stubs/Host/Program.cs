@@ -7,6 +7,7 @@
 //   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts
+//   page MESSAGE      the message the web page shown (or the next one) sends the game, e.g. ENTER_INVITECODE
 //   quit
 // PATH is an object path from its root (as dump prints it) or its unique end.
 // The game's server is given by IXTAVEL_ENTRY_URL, the saved data folder by IXTAVEL_DATA_DIR.
@@ -65,6 +66,10 @@ namespace IxtaVelHost
 					break;
 				case "dump":
 					foreach (string s in Dump(w.Length > 1 ? w[1] : null)) Console.WriteLine(s);
+					break;
+				case "page":
+					WebViewKiwi.SendPageMessage(w[1] + (w.Length > 2 ? " " + w[2] : ""));
+					Console.WriteLine("host: the page sends " + w[1]);
 					break;
 				case "quit":
 					return false;

@@ -121,6 +121,7 @@ namespace IxtaVelServer
 			{ INFO_GET, InfoGet },
 			{ INFO_READ, InfoRead },
 			{ INFO_DELETE, InfoDelete },
+			{ GET_TELOP_LIST, TelopList },
 			{ GET_DOWNLOAD_DATA_TYPE, c => Pack.Write(new Dictionary<object, object>()) },	// nothing to download
 			{ GET_LAYOUT_DATA, GetLayout },
 			{ PUT_LAYOUT_DATA, PutLayout },

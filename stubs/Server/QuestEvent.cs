@@ -13,7 +13,7 @@ namespace IxtaVelServer
 	{
 		const uint LOCAL_QUEST_LIST = 0x0100, LOCAL_QUEST_LIST_ADD = 0x0101, LOCAL_QUEST_LIST_DEL = 0x0102,
 			LOCAL_QUEST_COMPLETION = 0x0103, INFO_READ = 0x0702, INFO_DELETE = 0x0703, CHECK_QUEST = 0x1102,
-			NOTIFY_IDOL_SUPPORT_POINT = 0x1310, GET_IDOL_EVENT_ALL = 0x1400;
+			NOTIFY_IDOL_SUPPORT_POINT = 0x1310, GET_IDOL_EVENT_ALL = 0x1400, GET_TELOP_LIST = 0x1501;
 		const uint ERROR_INFO_NOT_FOUND = 0x5000, ERROR_INFO_DELETED_DATA = 0x5002;
 
 		/// <summary>A quest: one local condition (ConditionWork's cid, first and second value), its
@@ -269,8 +269,40 @@ namespace IxtaVelServer
 			var ids = InfoIds(c);
 			if (ids == null) return c.Fail(ERROR_INFO_DELETED_DATA);
 			var d = new Dictionary<object, object>();
-			foreach (var id in ids) d[id] = new byte[0];
+			foreach (var id in ids) d[id] = NoticeBody(id);
 			return d;
+		}
+
+		/// <summary>A notice's body as MenuNotificationDetailsView composes it (ViewLyt.Factory): a
+		/// layout chunk (id "VLYT", little-endian id and length, as Chunk.Parser reads) of a root
+		/// (TAG.ROOT 9) holding the notice's number (TAG.NUMBER 6, KEY.NUMBER 14) and the game's
+		/// close button (TAG.EBUTTON 5, KEY.TYPE 26: EBUTTON_TYPE.CLOSE 1); KEY.TAG/ATTRS/CHILDREN
+		/// are 10001..10003. No text: the notices' texts are not here.</summary>
+		static byte[] NoticeBody(int id)
+		{
+			Func<int, int, int, object> element = (tag, key, value) => new Dictionary<object, object> { { 10001, tag }, { 10002, new Dictionary<object, object> { { key, value } } } };
+			var layout = Pack.Write(new Dictionary<object, object> {
+				{ 10001, 9 }, { 10002, new Dictionary<object, object>() }, { 10003, new[] { element(6, 14, id), element(5, 26, 1) } },
+			});
+			var chunk = new byte[8 + layout.Length];
+			BitConverter.GetBytes(0x54594c56u).CopyTo(chunk, 0);
+			BitConverter.GetBytes(layout.Length).CopyTo(chunk, 4);
+			layout.CopyTo(chunk, 8);
+			return chunk;
+		}
+
+		// IdolTV: the server has one broadcast the player has not watched (its page is not here,
+		// so nothing reports it watched).
+		const int IdolTvNew = 1;
+		const int TelopUpdateSeconds = 60;
+
+		/// <summary>GET_TELOP_LIST: no telops; the news marks: the unread notices and the IdolTV one,
+		/// asked again after update_time seconds.</summary>
+		static object TelopList(Ctx c)
+		{
+			return M("infos", new object[0], "loop_time", TelopUpdateSeconds, "update_time", TelopUpdateSeconds,
+				"message_num", Notices(c).Count(), "new_message_num", Notices(c).Count(i => !c.User.ReadInfos.Contains(i[0])),
+				"new_idoltv", IdolTvNew);
 		}
 
 		static object InfoRead(Ctx c)

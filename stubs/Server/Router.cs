@@ -67,6 +67,8 @@ namespace IxtaVelServer
 					return Communicate.CertRegistryCode(user, req);
 				case "CHANGE_PROFILE_DATA":
 					return Communicate.ChangeProfileData(user, req);
+				case "CHANGE_PP_SECURITY_CODE":
+					return Communicate.ChangeSecurityCode(user, req);
 				case "GET_OTHERS_USER_DATA":
 					return Communicate.OthersUserDataByCode(server.State, user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
@@ -91,6 +93,10 @@ namespace IxtaVelServer
 			return null;
 		}
 
+		// The version of the terms the game shows before ENTRY: the client keeps the one ENTRY
+		// answers as agreed (UserData.SetAgreementVersion), and shows the terms again while it has none.
+		public const uint TermsVersion = 1;
+
 		/// <summary>dm51.cs: error, record count, records (id, 128-byte URL), agreement_version,
 		/// enable_invite, flags, openurl_version.</summary>
 		static byte[] Entry(Program server)
@@ -100,7 +106,7 @@ namespace IxtaVelServer
 			{
 				b.U((uint)i).Str(server.BaseUrl + UrlIds[i], 128);
 			}
-			return b.U(0).U(0).U(0).U(0).ToArray();
+			return b.U(TermsVersion).U(0).U(0).U(0).ToArray();
 		}
 
 		/// <summary>ReqAuth.cs: error, plus_pass, fcode, login key, friend count (0), no reward id.

@@ -2,7 +2,9 @@
 // is asked to show is recorded in ShownUrls, and the page then closes itself as a page does from its
 // own close link: the next PollWebViewMessage answers "CLOSE", and the view then reports "Disappear"
 // to the caller's object and method, when the game closes it (CloseWebView) or else on the second
-// frame after the "CLOSE" was taken.
+// frame after the "CLOSE" was taken. A message that a page sends to the game (ENTER_INVITECODE,
+// SE/label/volume...) is given by SendPageMessage (the host's typed "page MESSAGE"): the open page,
+// or else the next one opened, sends it before its "CLOSE".
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,6 +18,12 @@ public static class WebViewKiwi
 	private static string s_gameObjectName;
 	private static string s_eventName;
 	private static GameObject s_ticker;
+	private static readonly Queue<string> s_pageMessages = new Queue<string>();
+
+	public static void SendPageMessage(string message)
+	{
+		s_pageMessages.Enqueue(message);
+	}
 
 	public static void OpenWebView(string url, string gameObjectName, string eventName)
 	{
@@ -37,6 +45,10 @@ public static class WebViewKiwi
 		if (!s_open || s_closeTaken)
 		{
 			return null;
+		}
+		if (s_pageMessages.Count > 0)
+		{
+			return s_pageMessages.Dequeue();
 		}
 		s_closeTaken = true;
 		return "CLOSE";

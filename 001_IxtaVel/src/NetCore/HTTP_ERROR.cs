@@ -257,7 +257,7 @@ namespace NetCore
 		USER_DATA_NOT_FOUND = ERROR_USER_NO_DATA,
 		NOT_POSSESSION = ERROR_COMP_ITEM_NOT_FOUND,	// Composition with a recipe not owned
 		REFUSE = 0x2101,							// Sign-in refused: the flow ends without a dialog
-		PLUS_PASS_NOT_FOUND = 0x2131,				// Unknown plus pass or security code
+		PLUS_PASS_NOT_FOUND = ERROR_AUTH_LPP_ID,	// Unknown plus pass or security code
 		PROFILE_ERROR = 0x2140,						// Profile information invalid
 		STUDIO_INFO_ERROR = 0x2141,					// Studio information invalid
 		ERROR_CERTIFICATE_REGISTERED_CODE = 0x3110,	// Registration code already used
