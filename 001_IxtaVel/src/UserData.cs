@@ -552,6 +552,7 @@ public static class UserData
 			s_user.m_SystemValidFlags = new SystemValidFlags();
 		}
 		s_nextAutoRecoveryTime = TimeUtil.GetNowTime() + ud.next_auto_recovery_sec;
+		s_pushNotificationFlags = ud.m_nPushNotificationFlags;	// サーバーが覚えているプッシュ通知の設定
 		SetDownloadLevel(ud.dl_level);
 		SyncThemeCookingDisp();
 	}
