@@ -30,6 +30,18 @@ namespace IxtaVel.Tests
 			Server.Stop();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
 			try { Directory.Delete(m_data, true); } catch (IOException) { }
+			try { Directory.Delete(m_data + "-new", true); } catch (IOException) { }
+		}
+
+		/// The host quit and started again against the same server on a new save folder (another
+		/// device): Boot up to the title.
+		public void StartOnNewDevice()
+		{
+			Player.Reset();
+			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data + "-new");
+			Scenes.Register();
+			Player.LoadScene("Boot");
+			Until(() => Application.loadedLevelName == "Title", "reached the title");
 		}
 
 		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.

@@ -1,0 +1,267 @@
+using System;
+using System.Linq;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The main menu's own jobs played from the Restaurant with the host's commands (Play), against
+	/// the server stand-in: notifications, options, BGM, web pages, the quit dialog, the profile and
+	/// PlusPass, and the registration code that a web page asks for.
+	/// </summary>
+	[Collection("Player")]
+	public class MenuJobTests : IDisposable
+	{
+		readonly Play m_play = new Play();
+
+		public void Dispose()
+		{
+			m_play.Dispose();
+		}
+
+		static void Until(Func<bool> done, string what, Action step = null)
+		{
+			Play.Until(done, what, step);
+		}
+
+		/// Taps the control once it is shown; its method runs on the next frame.
+		static void Tap(string path)
+		{
+			Until(() => Shown(path), "shown " + path);
+			Play.Tap(path);
+			Program.Frames(2);
+		}
+
+		static bool Shown(string path)
+		{
+			return Play.Shown(path);
+		}
+
+		/// The texts shown under the path, as dump prints them.
+		static string Dumped(string path)
+		{
+			return string.Join("\n", Program.Dump(path));
+		}
+
+		/// The main menu from the running restaurant (the news shown on entering closed first), with
+		/// the bar's buttons open.
+		static void OpenMenu(string bar)
+		{
+			Until(() => Shown("MAIN(Clone)/MainPanel/BarManager/" + bar), "opened the main menu", () => {
+				Program.Tap("BtnLargeOK");
+				Program.Tap("BtnMenu");
+			});
+			Tap(bar);
+			Program.Frames(10);
+		}
+
+		/// The dialog's text (an error shows its code) and its OK.
+		static void DialogSays(string text)
+		{
+			Until(() => Dumped("CustomDialogView").Contains("\"" + text + "\""), "the dialog " + text);
+			Until(() => !Shown("CustomDialogView"), "closed the dialog", () => Program.Tap("BtnLargeOK"));
+			Program.Frames(30);
+		}
+
+		[Fact]
+		public void A_notice_opened_shows_its_body_and_is_read_and_one_deleted_twice_shows_the_game_s_error()
+		{
+			m_play.ToRestaurant();
+			OpenMenu("BarMessage");
+			Assert.DoesNotContain("(hidden)", Dumped("BtnNotification/m_prefabNotificationMark(Clone)"));
+			Tap("BtnNotification");
+			Until(() => Shown("m_prefabItem(Clone)#2"), "listed the notices");
+			Assert.Contains("NewIcon", Dumped("m_prefabItem(Clone)"));
+
+			Tap("m_prefabItem(Clone)");
+			Until(() => Shown("ROOT/EBUTTON"), "opened the notice");
+			Assert.Contains("NUMBER \"1\"", Dumped("NOTIFICATION_DETAILS(Clone)"));
+			Tap("ROOT/EBUTTON");
+			Until(() => !Shown("NOTIFICATION_DETAILS(Clone)"), "closed the notice");
+			Tap("MenuCloseBtn");
+
+			// listed again: the one read has lost its New mark
+			OpenMenu("BarMessage");
+			Tap("BtnNotification");
+			Until(() => Shown("m_prefabItem(Clone)#2"), "listed the notices again");
+			Assert.DoesNotContain("NewIcon", Dumped("m_prefabItem(Clone)"));
+
+			// delete, and the same delete again before the list comes back
+			Tap("m_prefabItem(Clone)");
+			Until(() => Shown("BLANK/EBUTTON"), "opened the notice with its delete button");
+			Play.Tap("BLANK/EBUTTON");
+			Play.Tap("BLANK/EBUTTON");
+			Until(() => Dumped("CustomDialogView").Contains("\"5002\""), "the error of the notice already deleted");
+			Until(() => Shown("m_prefabItem(Clone)") && !Shown("m_prefabItem(Clone)#2"), "the list has shrunk to one");
+		}
+
+		[Fact]
+		public void Options_set_in_the_menu_read_back_after_a_restart()
+		{
+			m_play.ToRestaurant();
+			OpenMenu("BarOption");
+			Tap("BtnSettings");
+			Until(() => Shown("m_prefabPushNotification(Clone)/BtnOn#2"), "opened the options");
+			Tap("m_prefabVibration(Clone)/BtnOff");
+			Tap("BtnSpeed2");
+			Tap("m_prefabBGMOnOff(Clone)/BtnOff");
+			Tap("m_prefabPushNotification(Clone)/BtnOn");
+			Tap("m_prefabPushNotification(Clone)/BtnOn#2");
+			Tap("MenuCloseBtn");
+			Until(() => !Shown("OPTION(Clone)"), "closed the options");
+
+			// the player quits; the next start reads the saved options
+			Player.Reset();
+			Assert.True(global::UserData.Load());
+			Assert.False(global::UserData.GetVibrate());
+			Assert.Equal(255, global::UserData.GetMessageSpeed());
+			Assert.False(global::UserData.GetBGMOnOff());
+		}
+
+		[Fact]
+		public void The_BGM_picked_is_the_playlist_that_plays_and_the_last_track_cannot_be_unpicked()
+		{
+			m_play.ToRestaurant();
+			OpenMenu("BarOption");
+			Tap("BtnBgm");
+			Until(() => Shown("BtnToggle#3"), "listed the three tracks");
+			Tap("BtnToggle");
+			Tap("BtnToggle#2");
+			Tap("BtnToggle#2");
+			Tap("BtnToggle");		// the last one picked stays
+			Tap("MenuCloseBtn");
+			Until(() => !Shown("BGM(Clone)"), "closed the BGM menu");
+			Assert.Equal(new[] { 1, 0 }, global::UserData.GetSelectBGM());
+
+			// the restaurant loaded again (back from the IdolTV) plays the picked track
+			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
+			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
+			Tap("TV2");
+			Until(() => Application.loadedLevelName == "IdolTV", "went to the IdolTV");
+			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
+			SoundPlayer sound = GameObject.Find("SoundPlayer").GetComponent<SoundPlayer>();
+			Until(() => sound.GetCurrentIdFromBgmQueue() == 1, "played the picked track");
+		}
+
+		[Fact]
+		public void Web_pages_open_the_game_s_urls_and_the_game_goes_on_and_the_quit_asks_first()
+		{
+			WebViewKiwi.ShownUrls.Clear();
+			m_play.ToRestaurant();
+			Assert.Contains(WebViewKiwi.ShownUrls, u => u.Contains("/terms/"));
+			OpenMenu("BarHelp");
+			Tap("BtnManual");
+			Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_LINK?loginkey=")), "opened the manual");
+			Program.Frames(10);
+			Tap("BtnInquiry");
+			Until(() => Shown("BtnYes"), "asked before the inquiry page");
+			Tap("BtnYes");
+
+			// the quit asks first, and No stays
+			Tap("BarOption");
+			Program.Frames(10);
+			Tap("BtnQuit");
+			Until(() => Dumped("CustomDialogView").Contains("\"2097211\""), "asked before quitting");
+			Tap("BtnNo");
+			Program.Frames(30);
+			Assert.True(Shown("MAIN(Clone)/MainPanel/BarManager/BarOption/BtnRoot/BtnQuit"));
+			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
+			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
+
+			Tap("TV2");
+			Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_IDOLTV?loginkey=")), "opened the IdolTV page");
+			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
+
+			// the terms agreed are kept for the next start
+			Player.Reset();
+			Assert.True(global::UserData.Load());
+			Assert.True(global::UserData.IsAgreeToTerm());
+		}
+
+		[Fact]
+		public void The_profile_changed_reads_back_and_the_new_security_code_continues_the_player_elsewhere()
+		{
+			m_play.ToRestaurant();
+			OpenMenu("BarProfile");
+			Until(() => Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
+			foreach (var edit in new[] { new[] { "m_prefabLineEdit(Clone)/Button", "P2" }, new[] { "m_prefabLineEdit(Clone)/Button#2", "S2" }, new[] { "m_prefabLineEdit(Clone)/Button", "" } })
+			{
+				Tap(edit[0]);
+				Until(() => Shown("EDITOR(Clone)"), "opened the editor");
+				Play.Type("type EDITOR(Clone) " + edit[1]);
+				Tap("BtnYes");
+				Until(() => !Shown("EDITOR(Clone)") && !HttpRequestManager.IsBusy(), "sent the change");
+				Program.Frames(10);
+			}
+			Tap("PROF_WORDS");
+			Until(() => Shown("m_prefabWordsItem(Clone)/Button"), "showed the comments");
+			Tap("m_prefabWordsItem(Clone)/Button");
+			Until(() => Shown("EDITOR(Clone)"), "opened the comment's editor");
+			Play.Type("type EDITOR(Clone) C2");
+			Tap("BtnYes");
+			Until(() => Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "showed the new comment");
+			Tap("MenuCloseBtn");
+
+			OpenMenu("BarPlusPass");
+			Until(() => Shown("PlusPassWindow/BtnEdit"), "opened the PlusPass");
+			Tap("PlusPassWindow/BtnEdit");
+			Program.Frames(10);
+			Play.Type("type TextFieldSecurityCode 1234");
+			Tap("PlusPassEditor/BtnNext");
+			Until(() => global::UserData.GetSecurityCode() == "1234" && Shown("PlusPassWindow/BtnEdit"), "changed the security code");
+			string pass = global::UserData.GetPlusPass();
+
+			// another device: the old code is refused, the new one continues the player
+			m_play.StartOnNewDevice();
+			Program.Frames(900);
+			Tap("GameStart");
+			Tap("UsrMenuSelectPlusPass(Clone)/Btn1");
+			foreach (string code in new[] { "0000", "1234" })
+			{
+				Until(() => Shown("TextFieldSecurityCode"), "asked the PlusPass");
+				Play.Type("type TextFieldPlusPass " + pass);
+				Play.Type("type TextFieldSecurityCode " + code);
+				Tap("UsrMenuInputPlusPass(Clone)/BtnNext");
+				if (code == "0000")
+				{
+					Until(() => Dumped("CustomDialogView").Contains("\"2097227\""), "offered to start anew with the PlusPass");
+					Tap("BtnNo");
+					Until(() => !Shown("CustomDialogView"), "closed the dialog");
+					Program.Frames(10);
+				}
+			}
+			Until(() => Shown("UsrMenuNormal(Clone)/BtnNext"), "found the player");
+			Tap("UsrMenuNormal(Clone)/BtnNext");
+			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "continued into the restaurant");
+			OpenMenu("BarProfile");
+			Until(() => Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
+			string profile = Dumped("MY_PROFILE(Clone)");
+			Assert.Contains("\"P2\"", profile);
+			Assert.Contains("\"S2\"", profile);
+			Tap("PROF_WORDS");
+			Until(() => Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "read back the comment");
+		}
+
+		[Fact]
+		public void A_page_s_ENTER_INVITECODE_opens_the_registration_code_menu_whose_code_gives_once()
+		{
+			m_play.ToRestaurant();
+			OpenMenu("BarHelp");
+			Play.Type("page ENTER_INVITECODE");
+			Tap("BtnManual");
+			Until(() => Shown("MenuRegistrationCode(Clone)/Input/TextField2"), "opened the registration code menu");
+			foreach (string[] code in new[] { new[] { "1111", "BGM_04" }, new[] { "1111", "3110" }, new[] { "9999", "3115" } })
+			{
+				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField0 " + code[0]);
+				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField1 2222");
+				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField2 3333");
+				Tap("MenuRegistrationCode(Clone)/Input/BtnNext");
+				DialogSays(code[1]);
+			}
+			Tap("MenuRegistrationCode(Clone)/Input/BtnReturn");
+			Assert.False(Shown("Center/MenuRegistrationCode(Clone)"));
+		}
+	}
+}
