@@ -63,7 +63,9 @@ public class ApplilinkNetwork : MonoBehaviour
 		UNREADCOUNT              = 11,
 		INTERSTITIAL_STATUS      = 12,
 		// Named by the game's files; no callback of this version sets them.
-		AD_STATUS, CompletedLogin, RECOMMEND,
+		AD_STATUS, CompletedLogin,
+		// The offer wall (the recommend app list) is there: its status callback sets it.
+		RECOMMEND = RECOMMEND_APPLIST_STATUS,
 	}
 	/// <summary>
 	/// Set while a native request is outstanding; entry points drop repeat calls until the callback

@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): the Android Java bridge, answering as on a desktop
 // player: nothing is called; a call returns the type's default, except that a Java object asked
 // for (a static field such as currentActivity, or a call result) is a blank one whose calls do
-// nothing in turn, and that a plugin's later reply to a named object says it failed.
+// nothing in turn, and that a plugin's later reply to a named object says it failed, except the ad
+// network's offer wall (RecommendNetwork_*): its app list is there, and the wall opened appears and
+// is closed by its user a second later.
 using System;
 
 namespace UnityEngine
@@ -28,10 +30,25 @@ namespace UnityEngine
 				GameObject target = args[i] is string && method != null ? GameObject.Find((string)args[i]) : null;
 				if (target != null)
 				{
-					target.SendMessage(method, "FAILED", SendMessageOptions.DontRequireReceiver);
+					if (methodName == "RecommendNetwork_OpenAppList")
+					{
+						Debug.Log("applilink: offer wall " + args[0] + " shown");
+						target.SendMessage(method, "APPEAR", SendMessageOptions.DontRequireReceiver);
+						target.GetComponent<MonoBehaviour>().StartCoroutine(CloseWall(target, method));
+						return;
+					}
+					target.SendMessage(method, methodName == "RecommendNetwork_GetAppListStatus" ? "ENABLE" : "FAILED", SendMessageOptions.DontRequireReceiver);
 					return;
 				}
 			}
+		}
+
+		/// The offer wall's user closes it a second later.
+		static System.Collections.IEnumerator CloseWall(GameObject target, string method)
+		{
+			yield return new WaitForSeconds(1f);
+			Debug.Log("applilink: offer wall closed");
+			target.SendMessage(method, "CLOSE", SendMessageOptions.DontRequireReceiver);
 		}
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(); }

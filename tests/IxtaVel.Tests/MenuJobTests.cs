@@ -8,7 +8,7 @@ namespace IxtaVel.Tests
 {
 	/// <summary>
 	/// The main menu's own jobs played from the Restaurant with the host's commands (Play), against
-	/// the server stand-in: notifications, options, BGM, web pages, the quit dialog, the profile and
+	/// the server stand-in: notifications, options, BGM, web pages, the offer wall and the quit dialog, the profile and
 	/// PlusPass, and the registration code that a web page asks for.
 	/// </summary>
 	[Collection("Player")]
@@ -146,7 +146,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void Web_pages_open_the_game_s_urls_and_the_game_goes_on_and_the_quit_asks_first()
+		public void Web_pages_open_the_game_s_urls_and_the_game_goes_on_the_quit_asks_first_and_the_offer_wall_opens()
 		{
 			WebViewKiwi.ShownUrls.Clear();
 			m_play.ToRestaurant();
@@ -173,6 +173,11 @@ namespace IxtaVel.Tests
 			Tap("TV2");
 			Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_IDOLTV?loginkey=")), "opened the IdolTV page");
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
+
+			// the recommend bar opens the ad network's offer wall; its menu closes once the wall is closed
+			OpenMenu("BarRecommend");
+			Assert.True(ApplilinkNetwork.IsBusy(ApplilinkNetwork.Flags.OPEN_RECOMMEND_LIST), "the offer wall is open");
+			Until(() => !ApplilinkNetwork.IsBusy() && !Shown("MenuManager/MenuRecommend"), "closed the offer wall and its menu");
 
 			// the terms agreed are kept for the next start
 			Player.Reset();

@@ -17,7 +17,7 @@ namespace IxtaVel.Tests
 	/// The player's own jobs through the game's classes as the program joins them (MenuManager's
 	/// menus, CommunityWork's request coroutines, RestaurantLayoutSaveLoad, CommunicateManager and
 	/// RequestData) against the server stand-in (stubs/Server) started in-process on 127.0.0.1:
-	/// profile, options, registration code, recipe sort, layout slots, friends and visiting.
+	/// profile checks, the BGM list, recipe sort, layout slots, friends and visiting.
 	/// </summary>
 	[Collection("Player")]
 	public class PlayerJobTests : IDisposable
@@ -184,43 +184,6 @@ namespace IxtaVel.Tests
 		// ---- profile -------------------------------------------------------------------------
 
 		[Fact]
-		public void A_name_changed_in_the_profile_menu_is_shown_and_kept_on_the_server()
-		{
-			SignUp("ab");
-			m_menus.ShowMyProfileMenu();
-			Player.Frames(2);
-			Assert.Single(Shown<MenuProfileView>());
-			Assert.True(ShowsText("ab"), "the name is shown");
-
-			// the edit button under the name, the editor, its text, Yes
-			ProfileItem player = Shown<ProfileItem>().First();
-			Tap(player.GetComponentsInChildren<UIButton>().First());
-			Until(() => Shown<ModEditor>().Length > 0, "the editor");
-			Player.Frames(4);
-			UITextField field = Assert.Single(Shown<ModEditor>()).GetComponentInChildren<UITextField>();
-			Assert.Equal("ab", field.Text);
-			field.Text = "cd";
-			TapDialog("BtnYes", "OnTappedYes");
-			Until(() => global::UserData.GetUserName() == "cd", "the new name in the user data");
-			Player.Frames(2);
-			Assert.True(ShowsText("cd"), "the new name is shown");
-			Assert.False(ShowsText("ab"), "the old name is gone");
-			Assert.Equal("cd", LoadUser().user_name);
-
-			// the plus pass menu shows the account's pass (its prefab's two panels hold a script)
-			m_menus.HideCurrentMenu();
-			Player.Frames(3);
-			var prefab = (GameObject)Resources.Load(MenuParams.MenuViewPrefabPath(Menu.TYPE.PLUSPASS));
-			prefab.transform.FindChild("PlusPassWindow").gameObject.AddComponent<UIPanel>();
-			prefab.transform.FindChild("PlusPassEditor").gameObject.AddComponent<UIPanel>();
-			m_menus.ShowPlusPassMenu();
-			Player.Frames(2);
-			Assert.Single(Shown<MenuPlusPassView>());
-			Assert.True(ShowsText(global::UserData.GetPlusPass()), "the plus pass is shown");
-			Assert.True(Player.LastException == null, "" + Player.LastException);
-		}
-
-		[Fact]
 		public void A_name_change_out_of_length_is_not_sent_and_a_refused_one_changes_nothing()
 		{
 			SignUp("ab");
@@ -238,33 +201,7 @@ namespace IxtaVel.Tests
 			Assert.Equal("ab", global::UserData.GetUserName());
 		}
 
-		// ---- options and BGM -----------------------------------------------------------------
-
-		[Fact]
-		public void An_option_changed_in_the_menu_is_kept_after_a_restart_and_push_flags_reach_the_server()
-		{
-			SignUp("ab");
-			global::UserData.Save();
-			new GameObject("NativeNotificationManager").AddComponent<NativeNotificationManager>();
-			m_menus.ShowOptionMenu();
-			Player.Frames(2);
-			MenuOptionView view = Assert.Single(Shown<MenuOptionView>());
-			UIScrollList list = Assert.Single(view.GetComponentsInChildren<TabMenu>()).ScrollList;
-			// the rows: vibration, message speed, BGM, the two push notification types, a caution
-			Tap(list.GetItem(0).transform.FindChild("BtnOff").GetComponentInChildren<UIRadioBtn>());
-			Tap(list.GetItem(4).transform.FindChild("BtnOn").GetComponentInChildren<UIRadioBtn>());
-			int flags = 1 << (int)NativeNotificationManager.PUSH_NOTIFICATION_TYPE.HP_RECOVER;
-			Assert.Equal(flags, view.PushNotificationFlags);
-
-			view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Until(() => global::UserData.GetPushNotificationFlags() == flags, "push flags accepted");
-			Until(() => Shown<MenuOptionView>().Length == 0, "the menu closed");
-
-			// a restart reads the saved options; the server keeps the flags for the next download
-			global::UserData.Load();
-			Assert.False(global::UserData.GetVibrate());
-			Assert.Equal(flags, LoadUser().m_nPushNotificationFlags);
-		}
+		// ---- BGM list ------------------------------------------------------------------------
 
 		[Fact]
 		public void The_BGM_list_is_kept_in_id_order_and_found_by_id_as_the_playlist_needs()
@@ -284,48 +221,6 @@ namespace IxtaVel.Tests
 			int last = ids.Last();
 			Assert.Equal(ids.Length - 1, Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last));
 			Assert.True(Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last + 1) < 0);
-
-			// the BGM menu lists each, none picked yet: the pick is only the closing 0
-			m_menus.ShowBgmMenu();
-			Player.Frames(2);
-			MenuBgmView view = Assert.Single(Shown<MenuBgmView>());
-			UIStateToggleBtn[] rows = view.GetComponentsInChildren<UIStateToggleBtn>();
-			Assert.Equal(ids, rows.Select(r => (int)r.Data).ToArray());
-			Assert.All(rows, r => Assert.Equal("False", r.StateName));
-			Assert.Equal(new[] { 0 }, view.SelectedBGMs());
-
-			// one picked and the menu closed: the pick is the next playlist
-			rows[0].SetToggleState("True");
-			view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Assert.Equal(new[] { ids[0], 0 }, global::UserData.GetSelectBGM());
-		}
-
-		// ---- registration code ---------------------------------------------------------------
-
-		[Fact]
-		public void An_unknown_registration_code_is_refused_and_the_menu_shows_the_error_and_unlocks()
-		{
-			SignUp("ab");
-			// the menu's prefab: its input panel holds the fields and buttons
-			GameObject go = Player.Placeholder("MenuRegistrationCode");
-			go.SetActive(false);
-			Transform input = go.transform.FindChild("Input");
-			input.gameObject.AddComponent<UIPanel>();
-			var menu = go.AddComponent<MenuRegistrationCode>();
-			menu.Show();
-			for (int i = 0; i < 3; i++) input.FindChild("TextField" + i).GetComponent<UITextField>().Text = "123" + i;
-			// the prefab wires its Next button to the menu
-			UIButton next = input.FindChild("BtnNext").GetComponent<UIButton>();
-			next.scriptWithMethodToInvoke = menu;
-			next.methodToInvoke = "OnTappedInputNext";
-			Tap(next);
-
-			string code = ((uint)NetCore.HTTP_ERROR.ERROR_CERTIFICATE_WRONG_CODE).ToString("X4");
-			Until(() => ShowsText(code), "the error dialog");
-			Assert.False(HttpRequestManager.IsError());
-			// not fatal: OK unlocks the input instead of rebooting
-			TapDialogOK();
-			Assert.False((bool)typeof(MenuRegistrationCode).GetField("m_lock", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu));
 		}
 
 		// ---- recipe menu ---------------------------------------------------------------------

@@ -286,6 +286,9 @@ namespace IxtaVel.Tests
 			IxtaVel.UserData user = null;
 			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_USER_DATA); CommunicateManager.SetCallback(id, new CommunicateManager.GetUserDataCallback((e, res) => user = res)); }));
 			Assert.Equal(2, user.m_nPushNotificationFlags);
+			global::UserData.SetPushNotificationFlags(0);
+			global::UserData.SetDownloadUserData(user);		// the flags kept on the server are the player's again
+			Assert.Equal(2, global::UserData.GetPushNotificationFlags());
 
 			error = null;
 			NativeNotificationManager.StartSendPushNotificationFlags(4, e => error = e);

@@ -144,7 +144,33 @@ namespace IxtaVel.Tests
 			Assert.Equal(created.login_key, again.login_key);
 
 			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, "no-such-pass", "0000");
-			Assert.NotEqual(0u, error);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.PLUS_PASS_NOT_FOUND, error);	// UserAuth offers a new start then
+			HttpRequestManager.ClearError();
+		}
+
+		uint ChangeSecurityCode(string code)
+		{
+			uint error = 1;
+			var req = new RequestData(RequestData.TYPE.CHANGE_SECURITYCODE);
+			req.SetParam(code);
+			req.SetCallback(new ReqChangePPSecurityCode.CompCbFunc(e => error = e));
+			Send(req);
+			HttpRequestManager.ClearError();
+			return error;
+		}
+
+		[Fact]
+		public void A_changed_security_code_is_the_one_sign_in_takes_and_one_not_of_four_digits_is_refused()
+		{
+			var created = SignUp();
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_AUTH_UNUSABLE_PSWD, ChangeSecurityCode("12345"));
+			Assert.Equal(0u, ChangeSecurityCode(global::UserData.ConvertSecurityCode("42")));
+			uint error;
+			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, created.plus_pass, "0000");
+			Assert.Equal((uint)NetCore.HTTP_ERROR.PLUS_PASS_NOT_FOUND, error);
+			HttpRequestManager.ClearError();
+			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, created.plus_pass, "0042");
+			Assert.Equal(0u, error);
 		}
 
 		[Fact]

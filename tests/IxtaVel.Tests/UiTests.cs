@@ -234,7 +234,7 @@ namespace IxtaVel.Tests
 		{
 			Assert.Equal(UI_EVENT.TAP_TAB_PLAYER_FRIEND, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_FRIEND));
 			Assert.Equal(UI_EVENT.TAP_TAB_VISIT_RANKER, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_VISIT_RANKER));
-			Assert.Equal(UI_EVENT.EMPTY, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PROF_PROFILE));
+			Assert.Equal(UI_EVENT.EMPTY, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.NOTIFICATION));
 
 			// a dialog drops further touches after the first, but never the notices
 			Assert.True(UIParams.IsTouchEvent(UI_EVENT.TAP_OK));
