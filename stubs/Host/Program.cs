@@ -59,7 +59,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
-			Controls.Settle(false);
+			Controls.Settle();
 			switch (w[0])
 			{
 				case "frames":
@@ -110,7 +110,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
-				Controls.Settle(true);
+				Controls.Settle();
 				Thread.Sleep(1);
 			}
 		}
@@ -137,15 +137,16 @@ namespace IxtaVelHost
 
 		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
 		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
-		/// nearest script above the button that has one.
+		/// nearest script above the button that has one (of the script the code set, if it did).
 		static void Wire(UIButton button)
 		{
-			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			for (Transform t = button.transform; t != null; t = t.parent)
-				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
+			MonoBehaviour set = button.scriptWithMethodToInvoke;
+			for (Transform t = set != null ? set.transform : button.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>().Where(c => set == null || c == set))
 					foreach (string method in methods)
 						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
 							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
@@ -186,14 +187,26 @@ namespace IxtaVelHost
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
-		/// UINumber...) unless hidden; a control's label shows on its own SpriteText.
+		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
+				if (c is UIStateToggleBtn) s += " state " + ((UIStateToggleBtn)c).StateName;
+				if (c is UIRadioBtn) s += ((UIRadioBtn)c).Value ? " on" : " off";
 				UITextField field = c as UITextField;
 				if (field != null) s += " \"" + field.Content + "\"";
 				if (c is IUIObject || (c is SpriteText && ((SpriteText)c).IsHidden())) continue;
@@ -208,6 +221,7 @@ namespace IxtaVelHost
 		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			Controls.Settle();
 			int n = 1, hash = path.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');
