@@ -210,12 +210,12 @@ namespace IxtaVel.Tests
 			Tap("MenuCloseBtn");
 
 			OpenMenu("BarPlusPass");
-			Until(() => Shown("PlusPassWindow/BtnEdit"), "opened the PlusPass");
-			Tap("PlusPassWindow/BtnEdit");
+			Until(() => Shown("PlusPassWindow/TextButton"), "opened the PlusPass");
+			Tap("PlusPassWindow/TextButton");
 			Program.Frames(10);
 			Play.Type("type TextFieldSecurityCode 1234");
 			Tap("PlusPassEditor/BtnNext");
-			Until(() => global::UserData.GetSecurityCode() == "1234" && Shown("PlusPassWindow/BtnEdit"), "changed the security code");
+			Until(() => global::UserData.GetSecurityCode() == "1234" && Shown("PlusPassWindow/TextButton"), "changed the security code");
 			string pass = global::UserData.GetPlusPass();
 
 			// another device: the old code is refused, the new one continues the player
