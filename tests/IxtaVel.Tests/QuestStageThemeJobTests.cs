@@ -137,8 +137,8 @@ namespace IxtaVel.Tests
 		public void The_theme_cooking_event_s_info_opens_from_the_hud_serving_gains_points_shown_there_and_its_boss_is_beaten()
 		{
 			ToOpenRestaurant();
-			Play.Tap("ThemeCookingInfo/BtnInfo");
-			Until(() => Play.Shown("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON"), "opened the event's info");
+			Until(() => Play.Shown("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON"), "opened the event's info",
+				() => { Program.Tap("BtnLargeOK"); Program.Tap("ThemeCookingInfo/BtnInfo"); });
 			Play.Tap("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON");
 			Until(() => !Play.Shown("THEME_COOKING_EVENT_INFO(Clone)"), "closed the event's info");
 
