@@ -212,6 +212,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.RESTAURANT_LOGIN:
 			return ((ReqNotifyRestaurantEvent)req).StartLoginAsync(LoginKey(), CRYPT, request.RestaurantEventCallback);
 
+		case RequestData.TYPE.JEWELSHOP_PRODUCT_LIST:
+			return ((ReqGetJewelShopProductList)req).StartGetJewelShopProductListAsync(LoginKey(), CRYPT, request.GetJewelShopProductListCallback);
+
 		case RequestData.TYPE.PURCHASE_KIWISTORE_RESERVE:
 			return ((ReqPurchaseKiwiStoreReserve)req).StartPurchaseKiwiStoreReserveAsync(LoginKey(), Convert.ToUInt32(request.GetParam(0)), CRYPT, request.PurchaseKiwiStoreReserveCallback);
 		case RequestData.TYPE.PURCHASE_KIWISTORE_CONFIRM:

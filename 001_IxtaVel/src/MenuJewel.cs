@@ -8,6 +8,7 @@ public class MenuJewel : MenuBase
 {
 	private MenuJewelView m_view;
 	private JewelPurchase m_purchase;
+	private RequestData m_listRequest;	// 商品一覧の取得中
 
 	/// <summary>
 	/// 購入処理中か（JewelPurchaseが終わると戻す）
@@ -23,11 +24,44 @@ public class MenuJewel : MenuBase
 	{
 		base.Show(param);
 		Purchasing = false;
+		RequestProductList();
 		if (m_view == null) {
 			m_view = Controller.CreateMenuView<MenuJewelView>(Menu.TYPE.JEWEL, ViewEventHandler, null);
 		}
 		if (m_view != null) {
 			m_view.Show();
+		}
+	}
+
+	/// <summary>
+	/// 商品一覧をサーバから取り直す（届いたら一覧を作り直す）
+	/// </summary>
+	private void RequestProductList()
+	{
+		m_listRequest = new RequestData(RequestData.TYPE.JEWELSHOP_PRODUCT_LIST);
+		m_listRequest.SetCallback(new IxtaVel.ReqGetJewelShopProductList.CompCbFunc((uint error, IxtaVel.JewelShopProductList res) => {
+			if (error == 0) {
+				JewelWork.SetProductList(res);
+			}
+		}));
+		HttpRequestManager.AddRequest(m_listRequest);
+	}
+
+	void Update()
+	{
+		if (m_listRequest == null || !HttpRequestManager.IsStarted(m_listRequest.ID) || HttpRequestManager.IsBusy()) {
+			return;
+		}
+		m_listRequest = null;
+		if (HttpRequestManager.IsError()) {
+			ShowRequestError(() => {
+				if (m_view != null) {
+					m_view.Hide();
+				}
+				return false;
+			});
+		} else if (m_view != null) {
+			m_view.UpdateList();
 		}
 	}
 

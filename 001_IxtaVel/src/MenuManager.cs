@@ -122,6 +122,14 @@ public class MenuManager : MonoBehaviour
 		Show<MenuJewel>(Menu.TYPE.JEWEL, null, handler, arg);
 	}
 
+	/// <summary>
+	/// アイテムメニュー（持ち物とショップ）。typeは持ち物の表示の種類
+	/// </summary>
+	public void ShowItemsMenu(MenuItemsView.TYPE type, Menu.Handler handler)
+	{
+		Show<MenuItems>(Menu.TYPE.ITEMS, type, handler, null);
+	}
+
 	public void ShowGachaMenu(Menu.Handler handler, object arg)
 	{
 		Show<MenuGacha>(Menu.TYPE.GACHA, null, handler, arg);

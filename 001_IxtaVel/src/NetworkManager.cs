@@ -13,11 +13,17 @@ public static class NetworkManager
 
 	/// <summary>
 	/// False for errors after which the same step can be tried again (no connection, the request
-	/// or reply lost, a timeout, the server busy); true for every other error, after which the
-	/// game goes back to its title.
+	/// or reply lost, a timeout, the server busy) and for the server's refusals that come from the
+	/// player's own limits, stock, shop and store purchases (ERROR_USER_HP_ZERO to
+	/// ERROR_CLIENT_PURCHASE: the screens that meet them show them and go on, as the purchase
+	/// error check does for the store codes); true for every other error, after which the game
+	/// goes back to its title.
 	/// </summary>
 	public static bool IsFatalError(uint error)
 	{
+		if (error >= (uint)HTTP_ERROR.ERROR_USER_HP_ZERO && error <= (uint)HTTP_ERROR.ERROR_CLIENT_PURCHASE) {
+			return false;
+		}
 		switch ((HTTP_ERROR)error) {
 		case HTTP_ERROR.ERROR_NONE:
 		case HTTP_ERROR.ERROR_CONECCTION_DISABLE:

@@ -178,6 +178,7 @@ namespace IxtaVelServer
 			{ GET_GACHA_LOG, GachaLog },
 			{ SET_PUSH_NOTIFICATION_FLAGS, PushFlags },
 			{ GET_BGM_LIST, BgmList },
+			{ SYSTEM_INFO_RATE, c => ExchangeRates() },
 		};
 
 		// Expansion level -> price in rich (also sent as GET_SYSTEM_DATA shop_level_data).
@@ -244,7 +245,7 @@ namespace IxtaVelServer
 			var d = M(
 				"uid", u.Uid, "level", u.Level, "exp", u.Exp, "next_level_exp", u.Level * 100,
 				"hp_max", State.HpMax, "hp_now", u.Hp, "rich_now", u.Rich, "jewel_now", u.Jewel, "jewel_free_now", u.JewelFree,
-				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", 0,
+				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", WALLET_GOOGLE,
 				"friend_now", u.Friends.Count, "friend_max", 30, "expansion_level", u.ExpansionLevel,
 				"fever_count", 0, "employee_idol_id", 0, "employee_timer", 0,
 				"hp_auto_recovery_point", 1, "next_auto_recovery_sec", 60, "auto_recovery_interval_sec", 60,
@@ -341,7 +342,8 @@ namespace IxtaVelServer
 				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
 				"category_param", f[5], "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
 				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f[0],
-				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
+				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0,
+				"exchange_type", ExchangeType(f[0]), "idol_element", IdolElement(f[0]))).ToArray();
 		}
 
 		/// <summary>The one stage. Rates are in 1/10000 (FoodRater, CharacterFactory): every genre
@@ -518,7 +520,6 @@ namespace IxtaVelServer
 			var ex = c.Params != null && c.Params.TryGetValue("ex_data", out v) ? v as object[] : null;
 			if (ex == null || ex.Length == 0) return c.Fail(ERROR_ILLEGAL_PARAM);
 			long total = 0;
-			int count = 0;
 			var list = new List<object>();
 			var hold = new List<int> { (int)EXCHANGE_FURNITURE_RESERVE, 0, 0, 0 };
 			foreach (Dictionary<object, object> e in ex.OfType<Dictionary<object, object>>())
@@ -527,7 +528,6 @@ namespace IxtaVelServer
 				var f = State.FurnitureList.FirstOrDefault(x => x[0] == id);
 				if (f == null || num <= 0) return c.Fail(ERROR_SHOP_NO_ID);
 				total += (long)f[1] * num;
-				count += num;
 				hold.Add(id);
 				hold.Add(num);
 				list.Add(M("furniture_id", id, "num", num, "price", f[1], "type", 0));
@@ -535,7 +535,7 @@ namespace IxtaVelServer
 			if (c.User.Rich < total) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
 			hold[3] = (int)total;
 			c.User.Reserve = hold.ToArray();
-			return M("total_rich", total, "total_jewel", 0, "total_num", count, "list", list.ToArray());
+			return M("total_rich", total, "total_jewel", 0, "total_num", list.Count, "list", list.ToArray());
 		}
 
 		static object FurnitureConfirm(Ctx c)

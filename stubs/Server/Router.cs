@@ -1,6 +1,6 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
 // and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
-// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its
+// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs, ReqGetJewelShopProductList.cs), each in the byte layout its
 // CompCallback reads.
 using System;
 using System.Collections.Generic;
@@ -69,6 +69,8 @@ namespace IxtaVelServer
 					return Communicate.ChangeProfileData(user, req);
 				case "GET_OTHERS_USER_DATA":
 					return Communicate.OthersUserDataByCode(server.State, user, req);
+				case "GET_JEWEL_SHOP_PRODUCT_LIST":
+					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : JewelProducts();
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":
@@ -80,8 +82,10 @@ namespace IxtaVelServer
 						if (name == "PURCHASE_KIWI_STORE_RESERVE") b.Str("", 48).U(0);
 						return b.ToArray();
 					}
-				// The stand-in store took no payment, so no receipt verifies.
+				// The stand-in store took no payment, so no receipt verifies. A confirm that carries
+				// the client's own error code is its report of a purchase that failed: received.
 				case "PURCHASE_GOOGLE_STORE_CONFIRM":
+					if (req.UInt("error") != 0) return new Bin().U(OK).Str("", 48).ToArray();
 					return new Bin().U(ERROR_STORE_GOOGLE_INVALID_RECEIPT).ToArray();
 				case "PURCHASE_KIWI_STORE_CONFIRM":
 					return new Bin().U(ERROR_STORE_KIWI_NO_RECEIPT_DATA).ToArray();
@@ -89,6 +93,21 @@ namespace IxtaVelServer
 					return new Bin().U(ERROR_STORE_ITUNES_ERROR).ToArray();
 			}
 			return null;
+		}
+
+		/// <summary>Jewel products: id and price (the store's price tier); no name or text.</summary>
+		static readonly int[][] JewelProductList = {
+			new[] { 1, 120 },
+			new[] { 2, 480 },
+		};
+
+		/// <summary>ReqGetJewelShopProductList.cs: error, count, records (id, tex_id 0 for the
+		/// default jewel icon, 48-byte name, 204-byte text, price, one byte of SHOP_ITEM_STATS 0).</summary>
+		static byte[] JewelProducts()
+		{
+			var b = new Bin().U(OK).U((uint)JewelProductList.Length);
+			foreach (var p in JewelProductList) b.I(p[0]).I(0).Str("", 48).Str("", 204).I(p[1]).Raw(new byte[1], 1);
+			return b.ToArray();
 		}
 
 		/// <summary>dm51.cs: error, record count, records (id, 128-byte URL), agreement_version,

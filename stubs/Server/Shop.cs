@@ -54,6 +54,38 @@ namespace IxtaVelServer
 		const int FurnitureExchangeCost = 10;
 		const int ExchangeItemId = 1;
 
+		/// <summary>Idol goods: furniture id, the idol bits of idol_element (IDOL_ATTRIBUTE: 1 << n,
+		/// one idol each, so each lands on that idol's tab). They are exchanged by stamp
+		/// (Restaurant.FURNITURE_EXCHANGE_TYPE.EXCHANGE_STAMP 1); other furniture cannot be (0).</summary>
+		static readonly int[][] IdolGoods = {
+			new[] { 8, 1 << 0 },
+			new[] { 9, 1 << 1 },
+		};
+		const int EXCHANGE_IMPOSSIBLE = 0, EXCHANGE_STAMP = 1;
+
+		/// <summary>SYSTEM_INFO_RATE: rarity -> [pieces a unit, cost of a piece]. No rarity is
+		/// sent (SYSTEM_INFO_RARE is empty), so every piece has rarity 0.</summary>
+		static object ExchangeRates()
+		{
+			return new Dictionary<object, object> { { 0, new object[] { 1, FurnitureExchangeCost } } };
+		}
+
+		static int ExchangeType(int furnitureId)
+		{
+			return IdolGoods.Any(g => g[0] == furnitureId) ? EXCHANGE_STAMP : EXCHANGE_IMPOSSIBLE;
+		}
+
+		static int IdolElement(int furnitureId)
+		{
+			var g = IdolGoods.FirstOrDefault(x => x[0] == furnitureId);
+			return g == null ? 0 : g[1];
+		}
+
+		// SYSTEM_INFO_RATE (jalratra_comm_struct.cs); OTHER_WALLET_TYPE.GOOGLE, the wallet whose
+		// store stand-in is here (InAppBillingManager).
+		const uint SYSTEM_INFO_RATE = 0x0804;
+		const int WALLET_GOOGLE = 1;
+
 		const int GiftBoxMax = 100;
 		const int GachaLogMax = 10, GachaLogDays = 14;
 

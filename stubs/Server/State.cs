@@ -94,6 +94,9 @@ namespace IxtaVelServer
 			new[] { 5, 100, 1, 1, 5, 0, 2, 2, 0 },
 			new[] { 6, 300, 1, 1, 6, 0, 2, 2, 4 },
 			new[] { 7, 300, 1, 1, 7, 7, 2, 2, 0 },
+			// Idol goods (Communicate.IdolGoods): chairs that can be exchanged for items.
+			new[] { 8, 100, 1, 1, 5, 0, 2, 2, 0 },
+			new[] { 9, 100, 1, 1, 5, 0, 2, 2, 0 },
 		};
 		// finite item id, price in rich
 		public static readonly int[][] ItemList = {
@@ -101,6 +104,11 @@ namespace IxtaVelServer
 			new[] { 2, 300 },
 		};
 		public static readonly int[] IdolIds = { 1, 2, 3 };
+		// idol goods furniture id, pieces a new user holds
+		public static readonly int[][] IdolGoodsStart = {
+			new[] { 8, 3 },
+			new[] { 9, 3 },
+		};
 		public const int SlotMax = 5;
 		public const int ServingTables = 50;
 		public const int HpMax = 100;
@@ -129,6 +137,7 @@ namespace IxtaVelServer
 			};
 			u.PlusPass = "P" + u.Uid;
 			u.FCode = "F" + u.Uid;
+			foreach (var g in IdolGoodsStart) u.Furniture[g[0]] = g[1];
 			m_byKey[Hex(u.LoginKey)] = u;
 			m_users.Add(u);
 			return u;

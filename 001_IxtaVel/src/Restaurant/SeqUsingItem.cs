@@ -3,14 +3,12 @@ using UnityEngine;
 namespace Restaurant
 {
 	/// <summary>
-	/// アイテム使用メニュー: 一覧 (only_recover_tab なら回復タブだけ) から選んだアイテムを
-	/// 予約 → 確認ダイアログ → 確定 の順で使い, 効果はサーバのユーザデータを取り直して反映する.
-	/// 使うか閉じたら終わり.
+	/// アイテム使用メニュー: アイテムメニュー (MenuItems: 持ち物とショップ, only_recover_tab なら
+	/// 回復タブだけ) の持ち物から選んだアイテムを 予約 → 確認ダイアログ → 確定 の順で使い,
+	/// 効果はサーバのユーザデータを取り直して反映する. 使うか閉じたら終わり.
 	/// </summary>
 	public class SeqUsingItem : Sequence
 	{
-		private const string VIEW_PREFAB = "UI/View/MenuItemsView";
-
 		private enum STATE
 		{
 			OPEN,
@@ -26,7 +24,7 @@ namespace Restaurant
 
 		private bool m_only_recover_tab;
 		private STATE m_state = STATE.OPEN;
-		private MenuItemsView m_view;
+		private bool m_menu_open;
 		private uint m_item_id;
 		private Sequence m_sub_seq;
 
@@ -71,34 +69,28 @@ namespace Restaurant
 
 		private void Open()
 		{
-			Object prefab = Resources.Load(VIEW_PREFAB);
-			if (uiController == null || prefab == null) {
-				DebugUtil.LogError("SeqUsingItem: cannot open " + VIEW_PREFAB);
-				m_state = STATE.END;
-				return;
-			}
-			m_view = uiController.CreateDialogView<MenuItemsView>(prefab);
-			m_view.SetUIHandler(ViewHandler, null);
-			m_view.Show(m_only_recover_tab ? MenuItemsView.TYPE.POTION_ONLY : MenuItemsView.TYPE.ALL, true);
+			m_menu_open = true;
 			m_state = STATE.MENU;
+			RestaurantManager.Instance.Menus.ShowItemsMenu(m_only_recover_tab ? MenuItemsView.TYPE.POTION_ONLY : MenuItemsView.TYPE.ALL, MenuHandler);
 		}
 
-		private void ViewHandler(object sender, UI_EVENT ui_event, object arg)
+		private void MenuHandler(MenuBase sender, Menu.EVENT menu_event, object arg)
 		{
-			if (m_state != STATE.MENU) {
-				return;
-			}
-			switch (ui_event) {
-			case UI_EVENT.TAP_ITEM_MENU_ITEM:
-				m_item_id = m_view.LastSelectedItemID;
+			switch (menu_event) {
+			case Menu.EVENT.ITEMS_USE_ITEM:
+				if (m_state != STATE.MENU) {
+					return;
+				}
+				m_item_id = ((MenuItems)sender).LastSelectedItemID;
 				if (ItemWork.GetItemNum(m_item_id) == 0) {
 					return;
 				}
 				ItemWork.UseFiniteItemReserve(m_item_id);
 				m_state = STATE.RESERVE;
 				break;
-			case UI_EVENT.CLOSE:
-				m_state = STATE.CLOSE;
+			case Menu.EVENT.CLOSE:
+				m_menu_open = false;
+				m_state = STATE.END;
 				break;
 			}
 		}
@@ -165,14 +157,16 @@ namespace Restaurant
 			}, null);
 		}
 
+		/// <summary>
+		/// メニューを閉じる (閉じた通知で終わり)
+		/// </summary>
 		private void Close()
 		{
-			if (m_view != null) {
-				m_view.Hide();
-				Object.Destroy(m_view.gameObject);
-				m_view = null;
+			if (m_menu_open) {
+				RestaurantManager.Instance.Menus.HideCurrentMenu();
+			} else {
+				m_state = STATE.END;
 			}
-			m_state = STATE.END;
 		}
 	}
 }
