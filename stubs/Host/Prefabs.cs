@@ -17,6 +17,7 @@ namespace IxtaVelHost
 			Player.PlaceholderScripts[typeof(IUIListObject)] = typeof(UIListItemContainer);
 			Player.PlaceholderArrays["MenuFusionSelectAddView.m_add_recipes_anchors"] = 4;	// ADDITIONAL_RECIPE_MAX_NUM
 			Player.PlaceholderArrays["IdolSupportPointPanel.m_points"] = 6;	// the six idols' points
+			Player.PlaceholderArrays["IdolGoodsInfo.m_icons_for_idol"] = 6;	// one icon an idol (idol_flag's six bits)
 		}
 	}
 }

@@ -288,7 +288,7 @@ namespace IxtaVelServer
 		static object ItemList(Ctx c)
 		{
 			var list = State.ItemList.Select(i => (object)M("item_id", i[0], "tex_id", i[0], "tab", ITEM_RECOVERY,
-				"category", ITEM_RECOVERY, "zero_disp_flag", 1, "use_flag", 1,
+				"category", ITEM_RECOVERY, "zero_disp_flag", 0, "use_flag", 1,
 				"effect_data", M("param_a", 0, "param_b", Recovery(i[0]), "param_c", 0, "param_d", 0))).ToArray();
 			return M("total_num", list.Length, "list", list);
 		}
