@@ -6,7 +6,7 @@ using UnityEngine;
 /// 持ち物で選んだアイテム（LastSelectedItemID）は ITEMS_USE_ITEM で呼び出し元に使ってもらう。
 /// ショップで選んだ商品は 予約 → 確認ダイアログ → 確定 で買い、所持数とお金をサーバから取り直す。
 /// 切り替えるたびに ITEMS_SWITCH_TO_STORE / ITEMS_SWITCH_TO_INVENTORY を通知する。
-/// Showの引数は持ち物の表示の種類（MenuItemsView.TYPE、なければALL）。
+/// Showの引数は持ち物の表示の種類（MenuItemsView.TYPE、なければALL）。開くと所持数を取り直す。
 /// </summary>
 public class MenuItems : MenuBase
 {
@@ -39,7 +39,8 @@ public class MenuItems : MenuBase
 		if (param is MenuItemsView.TYPE) {
 			m_type = (MenuItemsView.TYPE)param;
 		}
-		ShowInventory(true);
+		m_state = STATE.LOADING;
+		StartCoroutine(OpenInventory());
 	}
 
 	public override void Hide()
@@ -166,6 +167,22 @@ public class MenuItems : MenuBase
 			}
 			break;
 		}
+	}
+
+	/// <summary>
+	/// 所持数をサーバから取り直してから持ち物を表示する（プレゼントで受け取ったアイテムも数える）
+	/// </summary>
+	private IEnumerator OpenInventory()
+	{
+		yield return StartCoroutine(ItemWork.RequestLoadItemNum());
+		if (HttpRequestManager.IsError()) {
+			ShowRequestError(() => {
+				Close();
+				return false;
+			});
+			yield break;
+		}
+		ShowInventory(true);
 	}
 
 	/// <summary>

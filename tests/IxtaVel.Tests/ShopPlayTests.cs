@@ -1,0 +1,237 @@
+using System;
+using System.Linq;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// The jewel shop, the item shop and inventory, the exchange and the gift box, each played from
+	/// the Restaurant with the host's own commands (stubs/Host) against the server stand-in, with
+	/// the refusals each job meets, which leave the player where they were; then which errors the
+	/// game goes on from.
+	/// </summary>
+	[Collection("Player")]
+	public class ShopPlayTests : IDisposable
+	{
+		const string Jewel = "JEWEL(Clone)/m_prefabTabMenu(Clone)/m_scrollList/Mover/m_prefabItem(Clone)";
+		const string Inventory = "INVENTORY(Clone)/m_anchorTabMenu/m_prefabTabMenuWithPageSwitchButton(Clone)/m_scrollList/Mover/m_prefabItem(Clone)";
+		const string Store = "STORE(Clone)/m_anchorTabMenu/m_prefabTabMenu(Clone)/m_scrollList/Mover/m_prefabItem(Clone)";
+		const string Goods = "IDOL_GOODS(Clone)/m_anchorTabMenu/m_prefabTabMenuWithPageSwitchButton(Clone)";
+		const string Gifts = "GIFTBOX(Clone)/m_prefabTabMenu(Clone)/root";
+		const string Money = "HUDCamera/Root/UIRoot/Header/Status/GameMoney";
+		const string ActionPoints = "HUDCamera/Root/UIRoot/Header/Status/ActionPoint/GaugeActionPointCurrent";
+
+		readonly Play m_play = new Play();
+
+		public void Dispose()
+		{
+			m_play.Dispose();
+		}
+
+		IxtaVelServer.User User
+		{
+			get { return m_play.Server.State.Users.Single(); }
+		}
+
+		/// The README's start, then the news shown on entering is closed and the screen settles.
+		void ToRestaurant()
+		{
+			m_play.ToRestaurant();
+			TapWhenShown("BtnLargeOK");
+			Settle();
+		}
+
+		/// Taps the control once it is shown and its screen has had a frame to settle.
+		static void TapWhenShown(string path)
+		{
+			Play.Until(() => Play.Shown(path), "shown " + path);
+			Play.Type("frames 2");
+			Play.Tap(path);
+		}
+
+		static string Shows(string path)
+		{
+			return Program.Dump(path).First();
+		}
+
+		/// Frames until the network is quiet and nothing more comes of the last tap.
+		static void Settle()
+		{
+			Play.Type("frames 150");
+		}
+
+		/// A dialog's Yes, then the OK of its result.
+		static void Confirm()
+		{
+			TapWhenShown("BtnYes");
+			TapWhenShown("BtnLargeOK");
+			Settle();
+		}
+
+		[Fact]
+		public void Jewel_shop_lists_the_server_s_products_and_a_purchase_ends_unpaid_in_the_restaurant()
+		{
+			ToRestaurant();
+			Play.Tap("BtnLayout");
+			Settle();
+			Play.Tap("BtnJewel");
+			TapWhenShown("PLUSPASS(Clone)/PlusPassWindow/BtnReturn");
+			Play.Until(() => Play.Shown(Jewel + "/Base#2"), "listed the products");
+			Assert.Equal(2, JewelWork.GetNum());
+
+			Play.Tap(Jewel + "/Base");
+			Play.Tap(Jewel + "/Base#2");
+			Play.Until(() => Play.Shown("CustomDialogView/root/DLG_BUTTON(Clone)/BtnLargeOK"), "shown the store's refusal");
+			// one purchase was tried: the second tap came while it ran
+			Assert.Equal(1, InAppBillingManager.Instance.GetLog().Split('\n').Count(l => l.StartsWith("StartPurchase")));
+			Play.Tap("CustomDialogView/root/DLG_BUTTON(Clone)/BtnLargeOK");
+			MenuJewel menu = GameObject.Find("MenuManager").GetComponentInChildren<MenuJewel>();
+			Play.Until(() => !menu.Purchasing, "ended the purchase");
+			Settle();
+
+			// its failure was reported, and no jewel came of it
+			Assert.False(HttpRequestManager.IsError());
+			Assert.Equal(0L, User.Jewel + User.JewelFree);
+			Assert.EndsWith("\"0\"", Shows("HUDCamera/Root/UIRoot/Header/Status/RealMoney"));
+			Assert.Equal("Restaurant", Application.loadedLevelName);
+			Assert.True(Play.Shown(Jewel + "/Base"));
+		}
+
+		[Fact]
+		public void Items_bought_in_the_store_are_in_the_inventory_and_one_used_restores_action_points()
+		{
+			ToRestaurant();
+			Play.Tap("BtnItem");
+			TapWhenShown("BtnSwitchToStore");
+			Play.Until(() => Play.Shown(Store + "/Base#2"), "listed the store");
+			TapWhenShown(Store + "/Base");
+			Confirm();
+			Assert.EndsWith("\"1000\"", Shows(Money));
+			TapWhenShown(Store + "/Base#2");
+			Confirm();
+			Assert.EndsWith("\"700\"", Shows(Money));
+			Assert.Equal(700L, User.Rich);
+
+			Play.Tap("BtnSwitchToItem");
+			Play.Until(() => Play.Shown(Inventory + "/Base#2"), "listed both items");
+			Assert.Equal(1u, ItemWork.GetItemNum(1));
+			Assert.Equal(1u, ItemWork.GetItemNum(2));
+
+			// full action points: the first item would have no effect, and the game says so
+			TapWhenShown(Inventory + "/Base");
+			TapWhenShown("BtnLargeOK");
+			Settle();
+			Assert.Equal(1u, ItemWork.GetItemNum(1));
+			Assert.Equal(1, User.Items[1]);
+
+			// the player has spent half the action points; the store brings the server's count
+			User.Hp = IxtaVelServer.State.HpMax / 2;
+			Play.Tap("BtnSwitchToStore");
+			TapWhenShown("BtnSwitchToItem");
+			Play.Until(() => Shows(ActionPoints).EndsWith("\"50\""), "shown the spent action points");
+
+			TapWhenShown(Inventory + "/Base#2");
+			Confirm();
+			Assert.EndsWith("\"100\"", Shows(ActionPoints));
+			Assert.Equal(0u, ItemWork.GetItemNum(2));
+			Assert.False(RestaurantManager.Instance.Menus.IsVisible);
+
+			// 700 buys two more at 300; with 100 left a third is refused with the game's error
+			Play.Tap("BtnItem");
+			TapWhenShown("BtnSwitchToStore");
+			for (int i = 0; i < 2; i++) {
+				TapWhenShown(Store + "/Base#2");
+				Confirm();
+			}
+			TapWhenShown(Store + "/Base#2");
+			TapWhenShown("BtnLargeOK");
+			Settle();
+			Assert.Equal(100L, User.Rich);
+			Assert.Equal(2, User.Items[2]);
+			Assert.EndsWith("\"100\"", Shows(Money));
+			Assert.True(Play.Shown(Store + "/Base"));
+		}
+
+		[Fact]
+		public void Idol_goods_exchanged_leave_the_goods_and_become_items()
+		{
+			ToRestaurant();
+			Play.Tap("BtnLayout");
+			Settle();
+			Play.Tap("LowerLayoutBasePanel/LowerPanelManager/LytEdit/BtnLytToExchange");
+
+			// the first idol's tab lists her goods: two of the three pieces are given up
+			TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
+			TapWhenShown("COUNTER_SET(Clone)/BtnUp");
+			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
+			Confirm();
+
+			// the second idol's: none is not an exchange, one is
+			TapWhenShown(Goods + "/m_tabRoot/IDOL_GOODS_KIRISHIMA");
+			TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
+			TapWhenShown("COUNTER_SET(Clone)/BtnDown");
+			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
+			Settle();
+			Assert.True(Play.Shown("ExchangeDialogView"));
+			Assert.Equal(3, User.Furniture[9]);
+			Play.Tap("COUNTER_SET(Clone)/BtnUp");
+			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
+			Confirm();
+
+			Assert.Equal(1, User.Furniture[8]);
+			Assert.Equal(2, User.Furniture[9]);
+			Assert.Equal(3, User.Items[1]);
+			Assert.Equal(1u, RestaurantWork.Instance.GetFurnitureData(8).num);
+			Assert.Equal(2u, RestaurantWork.Instance.GetFurnitureData(9).num);
+		}
+
+		[Fact]
+		public void Gift_box_shows_the_server_s_presents_one_is_received_then_all()
+		{
+			ToRestaurant();
+			uint rich = global::UserData.GetRich();
+			Play.Tap("BtnMenu");
+			TapWhenShown("BtnGift");
+			Play.Until(() => Play.Shown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base#2"), "listed the presents");
+			Assert.EndsWith("\"2\"", Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum"));
+
+			TapWhenShown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base");
+			TapWhenShown("GIFT_DETAILS(Clone)/BtnReceive");
+			Play.Until(() => Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"1\""), "received one");
+			TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
+			Play.Until(() => Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"0\""), "received all");
+			Settle();
+
+			// the new player's box: two of item 1 and 500 money
+			Assert.Equal(rich + 500, global::UserData.GetRich());
+			Assert.EndsWith("\"" + (rich + 500) + "\"", Shows(Money));
+			Assert.Equal(2, User.Items[1]);
+
+			// the empty box's receive-all does nothing
+			TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
+			Settle();
+			Assert.Equal(rich + 500, global::UserData.GetRich());
+			Assert.False(Play.Shown("CustomDialogView"));
+			Assert.Equal("Restaurant", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void Only_the_player_s_own_limits_and_the_store_s_refusals_let_the_game_go_on()
+		{
+			// the network failing for a moment, and the server refusing what the player asked
+			foreach (NetCore.HTTP_ERROR go_on in new[] { NetCore.HTTP_ERROR.ERROR_REQUEST_TIMEOOUT, NetCore.HTTP_ERROR.ERROR_USER_HP_MAX,
+				NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, NetCore.HTTP_ERROR.ERROR_SHOP_NOT_ENOUGH_RICH,
+				NetCore.HTTP_ERROR.ERROR_STORE_GOOGLE_INVALID_RECEIPT, NetCore.HTTP_ERROR.ERROR_CLIENT_PURCHASE }) {
+				Assert.False(NetworkManager.IsFatalError((uint)go_on), go_on.ToString());
+			}
+			// what the game cannot go on from: a broken login, request or reply
+			foreach (NetCore.HTTP_ERROR fatal in new[] { NetCore.HTTP_ERROR.ERROR_NO_LOGINKEY, NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM,
+				NetCore.HTTP_ERROR.ERROR_USER_NO_DATA, NetCore.HTTP_ERROR.ERROR_AUTH, NetCore.HTTP_ERROR.ERROR_PARSE_FAILED,
+				NetCore.HTTP_ERROR.ERROR_NULL_RESPONSE, NetCore.HTTP_ERROR.ERROR_MAINTENANCE }) {
+				Assert.True(NetworkManager.IsFatalError((uint)fatal), fatal.ToString());
+			}
+		}
+	}
+}
