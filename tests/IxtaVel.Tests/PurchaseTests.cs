@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -12,9 +11,10 @@ using Xunit;
 namespace IxtaVel.Tests
 {
 	/// <summary>
-	/// The jewel purchase and the receipt confirm, run by the game's JewelPurchase and JewelConfirm
-	/// in the frame loop against the billing stand-in and a listener on 127.0.0.1 that answers the
-	/// store requests in the binary layouts the Req classes read.
+	/// The paid jewel purchase and the receipt confirm, run by the game's JewelPurchase and
+	/// JewelConfirm in the frame loop against the billing stand-in (set paid by the test's own call)
+	/// and a listener on 127.0.0.1 that answers the store requests in the binary layouts the Req
+	/// classes read. The unpaid purchase from the jewel menu is played in ShopPlayTests.
 	/// </summary>
 	[Collection("Player")]
 	public class PurchaseTests : IDisposable
@@ -52,6 +52,7 @@ namespace IxtaVel.Tests
 			global::UserData.SetSimpleUserData(new SimpleUserData { wallet_type = (uint)OTHER_WALLET_TYPE.GOOGLE });
 			CommunicateManager.Initialize();
 			Player.Placeholder("HUDCamera");
+			Player.Placeholder("SoundPlayer");
 			new GameObject("PartyTrackLaunch").AddComponent<PartyTrackLaunch>();
 		}
 
@@ -67,39 +68,6 @@ namespace IxtaVel.Tests
 			Player.Reset();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
 			try { Directory.Delete(m_dataDir, true); } catch (IOException) { }
-		}
-
-		[Fact]
-		public void PurchaseOfAShownProductIsReservedRefusedByTheStoreAndReported()
-		{
-			JewelWork.SetProductList(new JewelShopProductList {
-				total_num = 1,
-				list = new[] { new JewelShopProductData { id = 7, price = 120 } },
-			});
-			JewelShopProductData product = JewelWork.GetProductList()[0];
-			new GameObject("JewelConfirm").AddComponent<JewelConfirm>();
-			MenuJewel menu = new GameObject("MenuJewel").AddComponent<MenuJewel>();
-			JewelPurchase purchase = menu.GetComponent<JewelPurchase>();
-			Player.Frame();
-
-			// what the menu does when the product is tapped in its MenuJewelView
-			menu.Purchasing = true;
-			purchase.StartPurchase((int)product.id, menu);
-			Assert.True(purchase.IsBusy());
-			RunUntil(() => Step(purchase) == "WAIT_DLG");
-
-			// reserved at the server, then the store answered unpaid: the game's error dialog is up
-			Assert.Equal(1, Hits("reserve"));
-			Assert.Equal(0, Hits("confirm"));
-			Assert.Contains("StartPurchase " + PREFIX + "sku" + product.id, InAppBillingManager.Instance.GetLog());
-
-			// OK on the dialog sends the error report through the confirm request and ends the run
-			Invoke(purchase, "ErrorDialogHandler", null, UI_EVENT.TAP_OK, null);
-			RunUntil(() => !purchase.IsBusy());
-			Assert.Equal(1, Hits("confirm"));
-			Assert.Equal("IDLE", Step(purchase));
-			Assert.False(menu.Purchasing);
-			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
 		}
 
 		[Fact]
@@ -138,8 +106,9 @@ namespace IxtaVel.Tests
 			Assert.True(confirm.IsBusy);
 
 			// OK on "an unregistered purchase is left": restore reserves a new ticket, then confirm
-			Invoke(confirm, "DefaultDialogHandler", null, UI_EVENT.TAP_OK, StepValue(confirm, "RESERVE_RESTORE"));
-			RunUntil(() => confirm.IsConfirmed && (Step(confirm) == "DLG" || confirm.IsFinished));
+			RunUntil(() => IxtaVelHost.Program.Find("BtnLargeOK") != null);
+			Assert.Null(IxtaVelHost.Program.Tap("BtnLargeOK"));
+			RunUntil(() => confirm.IsConfirmed && Hits("confirm") == 1);
 
 			Assert.Equal(1, Hits("reserve"));
 			Assert.Equal(1, Hits("confirm"));
@@ -205,7 +174,6 @@ namespace IxtaVel.Tests
 		[Fact]
 		public void WebPageClosedFromItsOwnLinkReportsCloseFromHtml()
 		{
-			Player.Placeholder("SoundPlayer");
 			WebViewBehaviour view = new GameObject("WebView").AddComponent<WebViewBehaviour>();
 			Player.Frame();
 
@@ -270,22 +238,6 @@ namespace IxtaVel.Tests
 				Player.Frame();
 				Thread.Sleep(5);
 			}
-		}
-
-		static string Step(object machine)
-		{
-			return machine.GetType().GetField("m_eStep", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(machine).ToString();
-		}
-
-		static object StepValue(object machine, string name)
-		{
-			return Enum.Parse(machine.GetType().GetNestedType("STEP", BindingFlags.NonPublic), name);
-		}
-
-		// a tap on the dialog the machine opened, delivered to the handler it gave the dialog
-		static void Invoke(object machine, string handler, params object[] args)
-		{
-			machine.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(machine, args);
 		}
 
 		static byte[] Bytes(int length, int first)

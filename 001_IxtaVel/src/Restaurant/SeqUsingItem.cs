@@ -69,6 +69,11 @@ namespace Restaurant
 
 		private void Open()
 		{
+			if (uiController == null) {
+				DebugUtil.LogError("SeqUsingItem: cannot open the item menu");
+				m_state = STATE.END;
+				return;
+			}
 			m_menu_open = true;
 			m_state = STATE.MENU;
 			RestaurantManager.Instance.Menus.ShowItemsMenu(m_only_recover_tab ? MenuItemsView.TYPE.POTION_ONLY : MenuItemsView.TYPE.ALL, MenuHandler);
