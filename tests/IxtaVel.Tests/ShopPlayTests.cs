@@ -193,6 +193,7 @@ namespace IxtaVel.Tests
 			ToRestaurant();
 			uint rich = global::UserData.GetRich();
 			Play.Tap("BtnMenu");
+			TapWhenShown("BarMessage");
 			TapWhenShown("BtnGift");
 			Play.Until(() => Play.Shown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base#2"), "listed the presents");
 			Assert.EndsWith("\"2\"", Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum"));
