@@ -139,18 +139,17 @@ namespace IxtaVelHost
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			var scripts = new List<MonoBehaviour>();
-			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
-			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
-			foreach (MonoBehaviour script in scripts)
-				foreach (string method in methods)
-					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-						{
-							button.scriptWithMethodToInvoke = script;
-							button.methodToInvoke = method;
-							return;
-						}
+			MonoBehaviour set = button.scriptWithMethodToInvoke;
+			for (Transform t = set != null ? set.transform : button.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>().Where(c => set == null || c == set))
+					foreach (string method in methods)
+						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+							{
+								button.scriptWithMethodToInvoke = script;
+								button.methodToInvoke = method;
+								return;
+							}
 		}
 
 		public static string Type(string path, string text)
@@ -184,11 +183,20 @@ namespace IxtaVelHost
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
 		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
-		/// button shows its state, a radio button on or off.
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
