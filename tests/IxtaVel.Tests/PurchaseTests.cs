@@ -108,7 +108,7 @@ namespace IxtaVel.Tests
 			// OK on "an unregistered purchase is left": restore reserves a new ticket, then confirm
 			RunUntil(() => IxtaVelHost.Program.Find("BtnLargeOK") != null);
 			Assert.Null(IxtaVelHost.Program.Tap("BtnLargeOK"));
-			RunUntil(() => confirm.IsConfirmed && Hits("confirm") == 1);
+			RunUntil(() => confirm.IsConfirmed && (IxtaVelHost.Program.Find("BtnLargeOK") != null || confirm.IsFinished));
 
 			Assert.Equal(1, Hits("reserve"));
 			Assert.Equal(1, Hits("confirm"));
