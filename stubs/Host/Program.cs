@@ -12,6 +12,7 @@
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
 //                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
+//   page MESSAGE      the message the web page shown (or the next one) sends the game, e.g. ENTER_INVITECODE
 //   quit
 // PATH is an object path from its root (as dump prints it) or its unique end. An exception that the
 // game throws during a command is printed with its stack.
@@ -84,6 +85,10 @@ namespace IxtaVelHost
 					break;
 				case "dump":
 					foreach (string s in Dump(w.Length > 1 ? w[1] : null)) Console.WriteLine(s);
+					break;
+				case "page":
+					WebViewKiwi.SendPageMessage(w[1] + (w.Length > 2 ? " " + w[2] : ""));
+					Console.WriteLine("host: the page sends " + w[1]);
 					break;
 				case "quit":
 					return false;
