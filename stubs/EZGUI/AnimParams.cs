@@ -11,5 +11,4 @@ public class AnimParams
 	public Vector3 vec;
 	public Vector3 vec2;
 	public Color color;
-	public Color color2;
 }

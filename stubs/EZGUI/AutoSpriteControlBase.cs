@@ -8,7 +8,6 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	public SpriteText spriteText;
 
 	protected EZInputDelegate inputDelegate;
-	protected EZValueChangedDelegate changeDelegate;
 	protected bool m_controlIsEnabled = true;
 	object m_data;
 	string m_text = "";
@@ -44,21 +43,6 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	public void SetInputDelegate(EZInputDelegate del)
 	{
 		inputDelegate = del;
-	}
-
-	public void AddInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate += del;
-	}
-
-	public void RemoveInputDelegate(EZInputDelegate del)
-	{
-		inputDelegate -= del;
-	}
-
-	public void SetValueChangedDelegate(EZValueChangedDelegate del)
-	{
-		changeDelegate = del;
 	}
 
 	/// <summary>A pointer event reaching this control. A disabled or hidden control takes none.</summary>

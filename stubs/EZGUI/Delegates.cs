@@ -1,6 +1,3 @@
-// Stand-in for EZ GUI's delegate types: the input delegate a control calls with each pointer
-// event, and the value-changed delegate it calls when it fires.
+// Stand-in for EZ GUI's delegate type: the input delegate a control calls with each pointer event.
 
 public delegate void EZInputDelegate(ref POINTER_INFO ptr);
-
-public delegate void EZValueChangedDelegate(IUIObject obj);

@@ -126,11 +126,6 @@ public abstract class SpriteRoot : MonoBehaviour
 		}
 	}
 
-	public bool Clipped
-	{
-		get { return m_clipped; }
-	}
-
 	public virtual void Unclip()
 	{
 		m_clipped = false;

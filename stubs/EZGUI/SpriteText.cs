@@ -88,15 +88,6 @@ public class SpriteText : MonoBehaviour
 		}
 	}
 
-	public float TotalHeight
-	{
-		get
-		{
-			int n = GetDisplayLineCount();
-			return characterSize * n + (LineSpan - characterSize) * (n - 1);
-		}
-	}
-
 	float LineWidth(string line)
 	{
 		return line.Length * characterSize * 0.5f * characterSpacing;

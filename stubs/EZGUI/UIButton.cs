@@ -72,9 +72,6 @@ public class UIButton : AutoSpriteControlBase
 			if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
 				scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
 			}
-			if (changeDelegate != null) {
-				changeDelegate(this);
-			}
 		}
 	}
 }

@@ -82,11 +82,6 @@ public abstract class UIPanelBase : MonoBehaviour
 		tempTransCompleteDel = null;
 	}
 
-	public void AddTransitionEndDelegate(TransitionCompleteDelegate del)
-	{
-		transCompleteDel += del;
-	}
-
 	protected virtual void Update()
 	{
 		if (m_pending != null) {

@@ -18,13 +18,9 @@ public class UIRadioBtn : AutoSpriteControlBase
 		get { return m_value; }
 		set
 		{
-			bool changed = m_value != value;
 			m_value = value;
 			if (value) {
 				PopOthers();
-			}
-			if (changed && changeDelegate != null) {
-				changeDelegate(this);
 			}
 		}
 	}

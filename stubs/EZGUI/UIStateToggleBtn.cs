@@ -11,11 +11,6 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 
 	int m_curState;
 
-	public int StateNum
-	{
-		get { return m_curState; }
-	}
-
 	public string StateName
 	{
 		get { return (m_curState >= 0 && m_curState < states.Count) ? states[m_curState] : null; }
@@ -47,9 +42,6 @@ public class UIStateToggleBtn : AutoSpriteControlBase
 		if (ptr.evt == whenToInvoke) {
 			if (states.Count > 0) {
 				m_curState = (m_curState + 1) % states.Count;
-			}
-			if (changeDelegate != null) {
-				changeDelegate(this);
 			}
 		}
 	}

@@ -22,7 +22,6 @@
 //     public static bool QuitRequested {get;}         // Application.Quit was called
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
-//     public static bool IsPlaceholder(GameObject go);
 //     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
 //                                                     // fields are filled and before it wakes (the host adds the
 //                                                     // prefab's controls for it)
@@ -209,8 +208,6 @@ namespace UnityEngine
 			go.m_placeholder = true;
 			return go;
 		}
-
-		public static bool IsPlaceholder(GameObject go) { return (object)go != null && go.m_placeholder; }
 
 		// ---- engine side ----
 
