@@ -212,6 +212,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.RESTAURANT_LOGIN:
 			return ((ReqNotifyRestaurantEvent)req).StartLoginAsync(LoginKey(), CRYPT, request.RestaurantEventCallback);
 
+		case RequestData.TYPE.END_SKINSHIP:
+			return ((ReqEndSkinship)req).StartAsync(LoginKey(), Convert.ToUInt32(request.GetParam(0)), Convert.ToUInt32(request.GetParam(1)), CRYPT, request.EndSkinshipCallback);
+
 		case RequestData.TYPE.PURCHASE_KIWISTORE_RESERVE:
 			return ((ReqPurchaseKiwiStoreReserve)req).StartPurchaseKiwiStoreReserveAsync(LoginKey(), Convert.ToUInt32(request.GetParam(0)), CRYPT, request.PurchaseKiwiStoreReserveCallback);
 		case RequestData.TYPE.PURCHASE_KIWISTORE_CONFIRM:

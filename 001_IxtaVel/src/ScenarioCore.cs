@@ -8,17 +8,9 @@ using ScenarioDefinition;
 /// (Scenario/Bin/NAME.scrprgbin, with its texts in NAME.scrtxtbin), runs its commands through the
 /// registered workers and goes back to the restaurant when the program ends.
 ///
-/// Program commands (mnemonic, operands):
-///   Nop
+/// Program commands (mnemonic, operands), the ones the shipped scripts use:
 ///   Push       op0 = statics index        push a static value
-///   PushRetVal                            push the return value of the last call
-///   LoadLocal  op0 = statics index (name) push a local value (null if unset)
-///   StoreLocal op0 = statics index (name) pop into a local value
-///   MakeArray  op0 = count                pop count values into an object[]
 ///   Call       op0 = Command, op1 = count pop count arguments and raise EventHandler
-///   Jump       op0 = command index
-///   JumpIfZero op0 = command index        pop, jump if 0, false or null
-///   Equal                                 pop two, push 1 if equal else 0
 ///   End
 /// A call whose worker answers IsBlockInterpret stops interpretation until it answers false.
 /// </summary>
@@ -26,17 +18,9 @@ public class ScenarioCore : MonoBehaviour
 {
 	public enum Mnemonic
 	{
-		Nop = 0,
-		Push,
-		PushRetVal,
-		LoadLocal,
-		StoreLocal,
-		MakeArray,
-		Call,
-		Jump,
-		JumpIfZero,
-		Equal,
-		End,
+		Push = 1,
+		Call = 6,
+		End = 10,
 	}
 
 	private enum State
@@ -207,45 +191,11 @@ public class ScenarioCore : MonoBehaviour
 			ScenarioProgramResource.Command cmd = m_program.m_commands[m_pc++];
 			int[] ops = cmd.operands;
 			switch ((Mnemonic)cmd.mnemonic) {
-			case Mnemonic.Nop:
-				break;
 			case Mnemonic.Push:
 				m_stack.Add(m_program.m_statics[ops[0]]);
 				break;
-			case Mnemonic.PushRetVal:
-				m_stack.Add(m_retValWorker != null ? m_retValWorker.GetRetValue() : null);
-				break;
-			case Mnemonic.LoadLocal:
-				{
-					string key = (string)m_program.m_statics[ops[0]];
-					m_stack.Add(LocalValuesExists(key) ? GetLocalValue(key) : null);
-				}
-				break;
-			case Mnemonic.StoreLocal:
-				SetLocalValue((string)m_program.m_statics[ops[0]], Pop(1)[0]);
-				break;
-			case Mnemonic.MakeArray:
-				m_stack.Add(Pop(ops[0]));
-				break;
 			case Mnemonic.Call:
 				Call((Command)ops[0], Pop(ops[1]));
-				break;
-			case Mnemonic.Jump:
-				m_pc = ops[0];
-				break;
-			case Mnemonic.JumpIfZero:
-				if (IsZero(Pop(1)[0])) {
-					m_pc = ops[0];
-				}
-				break;
-			case Mnemonic.Equal:
-				{
-					object[] pair = Pop(2);
-					bool equal = (IsNumber(pair[0]) && IsNumber(pair[1]))
-						? Convert.ToDouble(pair[0]) == Convert.ToDouble(pair[1])
-						: object.Equals(pair[0], pair[1]);
-					m_stack.Add(equal ? 1 : 0);
-				}
 				break;
 			case Mnemonic.End:
 				Finish();
@@ -292,30 +242,15 @@ public class ScenarioCore : MonoBehaviour
 		return values;
 	}
 
-	private static bool IsNumber(object value)
-	{
-		return value is int || value is float;
-	}
-
-	private static bool IsZero(object value)
-	{
-		if (value == null) {
-			return true;
-		}
-		if (value is bool) {
-			return !(bool)value;
-		}
-		if (IsNumber(value)) {
-			return Convert.ToDouble(value) == 0;
-		}
-		return false;
-	}
-
 	/// <summary>
-	/// The program has ended: every worker is released and the game goes back to the restaurant.
+	/// The program has ended: a program that ran tells the server what was played, every worker
+	/// is released and the game goes back to the restaurant.
 	/// </summary>
 	private void Finish()
 	{
+		if (m_state == State.Run) {
+			SendPlayed();
+		}
 		m_state = State.Finish;
 		Term();
 
@@ -323,6 +258,31 @@ public class ScenarioCore : MonoBehaviour
 		if (sceneManager != null) {
 			sceneManager.GetComponent<SceneManager>().StartRestaurant();
 		}
+	}
+
+	/// <summary>
+	/// A skinship sends its result (END_SKINSHIP); an event script marks its event read
+	/// (READ_EVENT) unless its starter skips that.
+	/// </summary>
+	private void SendPlayed()
+	{
+		if (GameWork.GetScriptType() == GameWork.ScriptType.Skinship) {
+			if (m_controller.SSResult != null) {
+				RequestData request = new RequestData(RequestData.TYPE.END_SKINSHIP);
+				request.SetParam((uint)GameWork.GetScriptParamForSkinship().idolId, (uint)m_controller.SSResult.lastMode);
+				HttpRequestManager.AddRequest(request);
+			}
+			return;
+		}
+		GameWork.ScriptParamForBoot param = GameWork.GetScriptParamForBoot();
+		if (param.skipReqReadEvent || param.eventId == 0) {
+			return;
+		}
+		int handle = CommunicateManager.StartCreateRequest();
+		Dictionary<string, object> reqdata = new Dictionary<string, object>();
+		reqdata.Add("evid", param.eventId);
+		CommunicateManager.AddRequest(handle, IxtaVel.Communicate.READ_EVENT, reqdata);
+		HttpRequestManager.AddRequest(CommunicateManager.FinishCreateRequest(handle));
 	}
 
 	private void Term()

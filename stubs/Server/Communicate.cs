@@ -112,6 +112,7 @@ namespace IxtaVelServer
 			{ GET_EVENT_LIST_V2, EventListV2 },
 			{ GET_IDOL_EVENT_ALL, IdolEventAll },
 			{ READ_EVENT, ReadEvent },
+			{ START_SKINSHIP, StartSkinship },
 			{ GET_QUEST_LIST, QuestList },
 			{ GET_QUEST_PROGRESS, QuestProgressList },
 			{ CHECK_QUEST, CheckQuest },
@@ -341,7 +342,8 @@ namespace IxtaVelServer
 				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
 				"category_param", f[5], "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
 				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f[0],
-				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
+				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0,
+				"support_params", FurnitureSupportParams(f[0]))).ToArray();
 		}
 
 		/// <summary>The one stage. Rates are in 1/10000 (FoodRater, CharacterFactory): every genre
@@ -369,7 +371,7 @@ namespace IxtaVelServer
 		{
 			// NPC_PARAM_KIND: guest intervals (normal, many, fever), eat time, idol intervals (six),
 			// player, bonus and idol-event intervals: value and random extra.
-			var bias = new[] { 5, 3, 2, 10, 20, 15, 10, 30, 20, 15, 10, 10, 30 }
+			var bias = new[] { 5, 3, 2, 10, 2, 15, 10, 30, 20, 15, 10, 10, 30 }
 				.Select(v => (object)M("value", v, "bias", Math.Max(1, v / 2))).ToArray();
 			// NPC_PARAM_RATE_KIND: idle favor, idol event, vogue/random choice, idol choices, fever discount.
 			var rate = Enumerable.Range(0, 10).Select(i => (object)M("value", 5000)).ToArray();

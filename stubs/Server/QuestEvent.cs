@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text;
 
 namespace IxtaVelServer
 {
@@ -13,7 +14,7 @@ namespace IxtaVelServer
 	{
 		const uint LOCAL_QUEST_LIST = 0x0100, LOCAL_QUEST_LIST_ADD = 0x0101, LOCAL_QUEST_LIST_DEL = 0x0102,
 			LOCAL_QUEST_COMPLETION = 0x0103, INFO_READ = 0x0702, INFO_DELETE = 0x0703, CHECK_QUEST = 0x1102,
-			NOTIFY_IDOL_SUPPORT_POINT = 0x1310, GET_IDOL_EVENT_ALL = 0x1400;
+			NOTIFY_IDOL_SUPPORT_POINT = 0x1310, GET_IDOL_EVENT_ALL = 0x1400, START_SKINSHIP = 0x1405;
 		const uint ERROR_INFO_NOT_FOUND = 0x5000, ERROR_INFO_DELETED_DATA = 0x5002;
 
 		/// <summary>A quest: one local condition (ConditionWork's cid, first and second value), its
@@ -36,6 +37,16 @@ namespace IxtaVelServer
 		// Support point ranks (1..3): the points each needs. Each idol has one event a rank, id
 		// cid * 10 + rank, open once the idol's points reach the rank.
 		static readonly int[] RankPoints = { 10, 30, 60 };
+		// Support params of the furniture (id -> points for idols 1..6) as GET_FURNITURE_LIST sends
+		// them: the layout's tables and chairs support idol 1. Others give none.
+		static readonly Dictionary<int, int[]> FurnitureSupport = new Dictionary<int, int[]> {
+			{ 4, new[] { 3, 0, 0, 0, 0, 0 } }, { 5, new[] { 1, 0, 0, 0, 0, 0 } },
+		};
+		// The scripts the client ships under Resources/Scenario/Bin: every story event plays
+		// EventScript; a skinship (IDOL_EVENT_TYPE.SKINSHIP, id cid * 10) plays SkinshipScript.
+		const string EventScript = "event_01", SkinshipScript = "skinship_01";
+		const int EventOnce = 1, EventSkinship = 2;
+		const int SkinshipBest = 3;	// ScenarioController.SkinshipResultParam.lastMode: 0..3
 		// Notifications: id, important.
 		static readonly int[][] Infos = { new[] { 1, 0 }, new[] { 2, 1 } };
 		const int InfoStamp = 1500000000;
@@ -53,6 +64,7 @@ namespace IxtaVelServer
 			public readonly HashSet<int> DeletedInfos = new HashSet<int>();
 			public int StampDay;
 			public DateTime LastLogin;
+			public readonly HashSet<int> SkinshipStarted = new HashSet<int>();	// idols
 		}
 
 		static readonly ConditionalWeakTable<User, Progress> s_progress = new ConditionalWeakTable<User, Progress>();
@@ -222,15 +234,47 @@ namespace IxtaVelServer
 		static object EventListV2(Ctx c)
 		{
 			return Events(c).Select(e => (object)M("id", e[0], "cid", e[1], "count", c.User.ReadEvents.Contains(e[0]) ? 1 : 0,
-				"isOpend", e[2] == 1, "isLimited", false, "name", new byte[0], "script", new byte[0])).ToArray();
+				"isOpend", e[2] == 1, "isLimited", false, "name", new byte[0], "script", Encoding.UTF8.GetBytes(EventScript))).ToArray();
 		}
 
-		/// <summary>The open events not yet seen, as events that happen once (IDOL_EVENT_TYPE.ONCE).</summary>
+		/// <summary>One event an idol: her first open event not yet seen, as an event that happens
+		/// once (IDOL_EVENT_TYPE.ONCE); with none, a skinship.</summary>
 		static object IdolEventAll(Ctx c)
 		{
-			var infos = Events(c).Where(e => e[2] == 1 && !c.User.ReadEvents.Contains(e[0]))
-				.Select(e => (object)M("id", e[0], "cid", e[1], "timing", 0, "type", 1, "count", 0, "name", new byte[0], "script", new byte[0])).ToArray();
+			var infos = State.IdolIds.Select(cid => Events(c).FirstOrDefault(e => e[1] == cid && e[2] == 1 && !c.User.ReadEvents.Contains(e[0])))
+				.Select((e, i) => e != null
+					? M("id", e[0], "cid", e[1], "timing", 0, "type", EventOnce, "count", 0, "name", new byte[0], "script", Encoding.UTF8.GetBytes(EventScript))
+					: M("id", State.IdolIds[i] * 10, "cid", State.IdolIds[i], "timing", 0, "type", EventSkinship, "count", 0, "name", new byte[0], "script", Encoding.UTF8.GetBytes(SkinshipScript)))
+				.Cast<object>().ToArray();
 			return M("infos", infos, "auto_infos", new object[0], "add_list", new object[0]);
+		}
+
+		static object FurnitureSupportParams(int furnitureId)
+		{
+			int[] points;
+			return (FurnitureSupport.TryGetValue(furnitureId, out points) ? points : new int[6]).Cast<object>().ToArray();
+		}
+
+		/// <summary>START_SKINSHIP: an idol's skinship begins; END_SKINSHIP takes its result.</summary>
+		static object StartSkinship(Ctx c)
+		{
+			int cid = (int)c.Long("cid");
+			if (!State.IdolIds.Contains(cid)) return c.Fail(ERROR_ILLEGAL_PARAM);
+			P(c).SkinshipStarted.Add(cid);
+			return M();
+		}
+
+		/// <summary>END_SKINSHIP (ReqEndSkinship.cs): error, then a 256-byte message (empty). The
+		/// result of a started skinship is kept, once; any other is refused.</summary>
+		public static byte[] EndSkinship(User user, Request req)
+		{
+			if (user == null) return new Bin().U(Router.ERROR_NO_LOGINKEY).ToArray();
+			int cid = (int)req.UInt("cid");
+			uint result = req.UInt("sk_result");
+			var p = s_progress.GetOrCreateValue(user);
+			if (result > SkinshipBest || !p.SkinshipStarted.Remove(cid)) return new Bin().U(ERROR_ILLEGAL_PARAM).ToArray();
+			user.SkinshipResults.Add(new[] { cid, (int)result });
+			return new Bin().U(Router.OK).Str("", 256).ToArray();
 		}
 
 		static object ReadEvent(Ctx c)

@@ -1,6 +1,6 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
 // and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
-// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs), each in the byte layout its
+// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs, ReqEndSkinship.cs), each in the byte layout its
 // CompCallback reads.
 using System;
 using System.Collections.Generic;
@@ -69,6 +69,8 @@ namespace IxtaVelServer
 					return Communicate.ChangeProfileData(user, req);
 				case "GET_OTHERS_USER_DATA":
 					return Communicate.OthersUserDataByCode(server.State, user, req);
+				case "END_SKINSHIP":
+					return Communicate.EndSkinship(user, req);
 				case "NOTIFY_RESTAURANT_EVENT":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : RestaurantEvent(server.State, user, req);
 				case "PURCHASE_GOOGLE_STORE_RESERVE":

@@ -46,6 +46,7 @@ namespace IxtaVelServer
 		public readonly List<uint> Footprints = new List<uint>();
 		public readonly Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
 		public readonly HashSet<int> ReadEvents = new HashSet<int>();
+		public readonly List<int[]> SkinshipResults = new List<int[]>();	// END_SKINSHIP: idol, result
 		public readonly HashSet<int> ReadInfos = new HashSet<int>();
 		public int PushFlags;
 		public int[] Reserve;			// the pending reserve of a reserve/confirm pair: code, id, num, price

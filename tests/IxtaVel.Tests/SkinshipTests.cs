@@ -19,15 +19,9 @@ namespace IxtaVel.Tests
 			Player.RegisterScene("ScriptSequence", BuildScriptSequence);
 		}
 
-		private string m_scriptRoot;
-
 		public void Dispose()
 		{
-			Player.ResourcesRoot = null;
 			Player.Reset();
-			if (m_scriptRoot != null) {
-				Directory.Delete(m_scriptRoot, true);
-			}
 		}
 
 		// The scene's root objects, as the ScriptSequence scene holds them.
@@ -144,111 +138,6 @@ namespace IxtaVel.Tests
 			ScenarioController.SkinshipResultParam result = RunSkinship(core, touchFields);
 			Assert.NotNull(result);
 			Assert.Equal(expectedLastMode, result.lastMode);
-		}
-
-		//****************************************
-		// scenario program
-		//****************************************
-
-		private static int[] Op(ScenarioCore.Mnemonic mnemonic, params int[] operands)
-		{
-			int[] command = new int[4];
-			command[0] = (int)mnemonic;
-			operands.CopyTo(command, 1);
-			return command;
-		}
-
-		/// <summary>
-		/// A program file as ScenarioProgramResource reads it: header, commands, statics.
-		/// </summary>
-		private static byte[] Program(int[][] commands, object[] statics)
-		{
-			var ms = new MemoryStream();
-			var w = new BinaryWriter(ms);
-			w.Write(Encoding.ASCII.GetBytes("SCRP"));
-			w.Write(6);
-			foreach (int v in new[] { 0, 40, 0, 40, commands.Length, 40, statics.Length, 40 + 16 * commands.Length }) {
-				w.Write(v);
-			}
-			foreach (int[] c in commands) {
-				foreach (int v in c) {
-					w.Write(v);
-				}
-			}
-			foreach (object s in statics) {
-				if (s is string) {
-					byte[] b = Encoding.UTF8.GetBytes((string)s);
-					w.Write(0x02000000u | (uint)b.Length);
-					w.Write(b);
-				} else {
-					w.Write(0u);
-					w.Write((int)s);
-				}
-			}
-			return ms.ToArray();
-		}
-
-		/// <summary>
-		/// A text table with one entry (id 0, no speaker, no voice) as ScenarioTextResource reads it.
-		/// </summary>
-		private static byte[] Texts(string message)
-		{
-			var ms = new MemoryStream();
-			var w = new BinaryWriter(ms);
-			byte[] msg = Encoding.UTF8.GetBytes(message);
-			int pool = 16 + 36;
-			w.Write(Encoding.ASCII.GetBytes("SCRT"));
-			foreach (int v in new[] { 1, 1, 16, 0, 0, pool, -1, 0, msg.Length, pool, 0, pool }) {
-				w.Write(v);
-			}
-			w.Write(msg);
-			return ms.ToArray();
-		}
-
-		/// <summary>
-		/// Resources for a script of the test's own: a folder with the script and the model index.
-		/// </summary>
-		private void PlaceScript(string name, byte[] program, byte[] texts)
-		{
-			string root = m_scriptRoot = Path.Combine(Path.GetTempPath(), "skinship-tests-" + Guid.NewGuid().ToString("N"));
-			string real = Player.ResourcesRoot;
-			Directory.CreateDirectory(Path.Combine(root, "Live2d/Models"));
-			File.Copy(Path.Combine(real, "Live2d/Models/model_res_info.bin.bytes"), Path.Combine(root, "Live2d/Models/model_res_info.bin.bytes"));
-			Directory.CreateDirectory(Path.Combine(root, "Scenario/Bin"));
-			File.WriteAllBytes(Path.Combine(root, "Scenario/Bin/" + name + ".scrprgbin.bytes"), program);
-			File.WriteAllBytes(Path.Combine(root, "Scenario/Bin/" + name + ".scrtxtbin.bytes"), texts);
-			Player.ResourcesRoot = root;
-		}
-
-		[Fact]
-		public void ScenarioProgramRunsThroughItsWorkersToItsEnd()
-		{
-			int getValue = (int)ScenarioDefinition.Command.GetValueInArray;
-			int setText = (int)ScenarioDefinition.Command.SetTalkWindowText;
-			// picked = [10, 20, 30][1]; if picked == 20 show text 0, else branch = "else"; end
-			PlaceScript("test", Program(new[] {
-				Op(ScenarioCore.Mnemonic.Push, 0), Op(ScenarioCore.Mnemonic.Push, 1), Op(ScenarioCore.Mnemonic.Push, 2), Op(ScenarioCore.Mnemonic.MakeArray, 3),
-				Op(ScenarioCore.Mnemonic.Push, 3), Op(ScenarioCore.Mnemonic.Call, getValue, 2), Op(ScenarioCore.Mnemonic.PushRetVal), Op(ScenarioCore.Mnemonic.StoreLocal, 4),
-				Op(ScenarioCore.Mnemonic.LoadLocal, 4), Op(ScenarioCore.Mnemonic.Push, 1), Op(ScenarioCore.Mnemonic.Equal), Op(ScenarioCore.Mnemonic.JumpIfZero, 15),
-				Op(ScenarioCore.Mnemonic.Push, 5), Op(ScenarioCore.Mnemonic.Call, setText, 1), Op(ScenarioCore.Mnemonic.Jump, 17),
-				Op(ScenarioCore.Mnemonic.Push, 6), Op(ScenarioCore.Mnemonic.StoreLocal, 7),
-				Op(ScenarioCore.Mnemonic.End),
-			}, new object[] { 10, 20, 30, 1, "picked", 0, "else", "branch" }), Texts("0"));
-			GameWork.SetScriptType(GameWork.ScriptType.Boot);
-			GameWork.SetScriptParamForBoot(new GameWork.ScriptParamForBoot { scriptName = "test" });
-			Player.LoadScene("ScriptSequence");
-			ScenarioCore core = ScenarioCore.GetInstance();
-
-			// The talk window holds the program until it is tapped.
-			Player.Frames(60);
-			Assert.True(core.IsRegistered(TalkManager.SCENARIO_WORKER_KEY));
-			Assert.True(TalkManager.GetRegisteredInstance().IsBlockInterpret());
-			Assert.Equal(20, core.GetLocalValue("picked"));
-
-			Tap(new Vector2(320, 40));
-			RunToEnd(core, TalkManager.SCENARIO_WORKER_KEY);
-			Assert.False(core.IsRegistered(TalkManager.SCENARIO_WORKER_KEY));
-			Assert.False(core.LocalValuesExists("branch"));
 		}
 
 		//****************************************

@@ -421,8 +421,12 @@ namespace Restaurant
 					enterCmds.Add(new CustomerCommand{
 						type = CustomerCommand.Type.PlaySound,
 						arg = new Dictionary<uint, object> {
-							{ (uint)StringCRC.Calc("Name"), string.Format("V_COMM_{0:D2}_010", c.IdolID) },
-							{ (uint)StringCRC.Calc("Type"), (uint)StringCRC.Calc("Voice") },
+							{ (uint)StringCRC.Calc("Setting"), new Dictionary<uint, object> {
+								{ ActionBase.IdolIdToCrc[c.IdolID], new Dictionary<uint, object> {
+									{ (uint)StringCRC.Calc("Name"), string.Format("V_COMM_{0:D2}_010", c.IdolID) },
+									{ (uint)StringCRC.Calc("Type"), (uint)StringCRC.Calc("Voice") },
+								} },
+							} },
 							{ (uint)StringCRC.Calc("WaitMS"), 0u },
 						},
 					});
@@ -896,7 +900,7 @@ namespace Restaurant
 			#endregion
 
 			#region IdolID変換テーブル
-			protected static readonly Dictionary<int, uint> IdolIdToCrc = new Dictionary<int, uint>() {
+			internal static readonly Dictionary<int, uint> IdolIdToCrc = new Dictionary<int, uint>() {
 				{1, (uint)StringCRC.Calc("Otowa")},
 				{2, (uint)StringCRC.Calc("Kirishima")},
 				{3, (uint)StringCRC.Calc("Tsuji")},
