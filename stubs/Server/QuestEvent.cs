@@ -40,7 +40,7 @@ namespace IxtaVelServer
 		// Support params of the furniture (id -> points for idols 1..6) as GET_FURNITURE_LIST sends
 		// them: the layout's tables and chairs support idol 1. Others give none.
 		static readonly Dictionary<int, int[]> FurnitureSupport = new Dictionary<int, int[]> {
-			{ 4, new[] { 3, 0, 0, 0, 0, 0 } }, { 5, new[] { 1, 0, 0, 0, 0, 0 } },
+			{ 4, new[] { 6, 0, 0, 0, 0, 0 } }, { 5, new[] { 2, 0, 0, 0, 0, 0 } },
 		};
 		// The scripts the client ships under Resources/Scenario/Bin: every story event plays
 		// EventScript; a skinship (IDOL_EVENT_TYPE.SKINSHIP, id cid * 10) plays SkinshipScript.

@@ -39,6 +39,7 @@ namespace IxtaVel.Tests
 				Restaurant.CustomerBase idol = null;
 				Play.Until(() => (idol = IdolWithIcon(id => id == -1)) != null, "an idol came for a skinship");
 				int cid = idol.CustomerInfo.idolId;
+				Camera cam = Camera.main; Console.WriteLine("cam " + cam.name + " o=" + cam.orthographic + " size=" + cam.orthographicSize + " aspect=" + cam.aspect + " pos=" + cam.transform.position + " rot=" + cam.transform.rotation + " scale=" + cam.transform.localScale + " fov=" + cam.fieldOfView + " screen=" + Screen.width + "x" + Screen.height);
 				Console.WriteLine("idol " + cid + " at " + idol.transform.position + " screen " + Camera.main.WorldToScreenPoint(idol.transform.position));
 				Touch(idol.transform.position);
 				Play.Until(() => Application.loadedLevelName == "ScriptSequence", "started the skinship");
