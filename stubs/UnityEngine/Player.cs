@@ -23,13 +23,13 @@
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
 //     public static bool IsPlaceholder(GameObject go);
-//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
-//                                                     // fields are filled and before it wakes (the host adds the
-//                                                     // prefab's controls for it)
 //     public static Dictionary<Type, Type> PlaceholderScripts; // the script a placeholder makes when asked for an
 //                                                     // abstract type or interface (MonoBehaviour...), as the prefabs held
 //     public static Dictionary<string, int> PlaceholderArrays; // "Script.field": the length a placeholder's
 //                                                     // serialized array of that field gets, as the prefabs held
+//     public static System.Action<Component> Placed; // called when a component is added to a placeholder, after its
+//                                                     // fields are filled and before it wakes (the host adds the
+//                                                     // prefab's controls for it)
 //   }
 //
 // Input is simulated through Input.SimulateTouch / SimulateTap / SimulateKey (Input.cs).
