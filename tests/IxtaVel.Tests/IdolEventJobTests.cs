@@ -7,19 +7,15 @@ using Xunit;
 namespace IxtaVel.Tests
 {
 	/// <summary>
-	/// Idols' support points, events and their scenarios, and skinship, played from the Restaurant
-	/// with the host's typed commands against the server stand-in.
+	/// Idols' support points, their events and the event scenario, and skinship, played from the
+	/// Restaurant with the host's typed commands against the server stand-in.
 	/// </summary>
 	[Collection("Player")]
 	public class IdolEventJobTests
 	{
-		/// The idol guest showing her icon for an event of this kind (-1 a skinship), if any.
-		static Restaurant.CustomerBase IdolWithIcon(Func<int, bool> eventId)
-		{
-			GameObject guests = GameObject.Find("Characters");
-			return guests == null ? null : guests.GetComponentsInChildren<Restaurant.CustomerBase>().FirstOrDefault(c => c.CustomerInfo != null
-				&& c.CustomerInfo.pop_icon && c.CustomerInfo.idolId > 0 && eventId(c.CustomerInfo.eventId));
-		}
+		const string Support = "IdolSupportPointPanel/Panel/";
+		const string Album = "ALBUM(Clone)/m_prefabTabMenu(Clone)/m_scrollList/Mover/m_prefabIdolItem(Clone)";
+		const string Events = "EVENTS_V2(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/m_scrollList/Mover/";
 
 		/// A touch typed at the object's place on the screen.
 		static void Touch(Vector3 world)
@@ -28,22 +24,112 @@ namespace IxtaVel.Tests
 			Play.Type("touch " + p.x + " " + p.y);
 		}
 
+		/// Taps the control once it is shown.
+		static void TapShown(string path)
+		{
+			Play.Until(() => Play.Shown(path), "shown " + path);
+			Program.Frames(30);
+			Play.Tap(path);
+		}
+
+		static string Shows(string path)
+		{
+			return Program.Dump(path).First();
+		}
+
+		static void ToRestaurant(Play play)
+		{
+			// As a new process has them: no idol left a moment ago (their wait is in real time), no
+			// stage quest going on.
+			global::UserData.Initialize();
+			Stage.Manager.SharedData.Instance.TermQuestData();
+			play.ToRestaurant();
+			TapShown("BtnLargeOK");		// the news
+		}
+
 		[Fact]
-		public void Touching_an_idol_with_a_skinship_and_her_lit_fields_ends_it_with_the_best_result_sent()
+		public void Support_points_open_an_event_that_the_album_plays_to_its_end_and_marks_read()
 		{
 			using (var play = new Play())
 			{
-				play.ToRestaurant();
-				Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-				Play.Tap("BtnLargeOK");
-				Restaurant.CustomerBase idol = null;
-				Play.Until(() => (idol = IdolWithIcon(id => id == -1)) != null, "an idol came for a skinship");
-				int cid = idol.CustomerInfo.idolId;
-				Camera cam = Camera.main; Console.WriteLine("cam " + cam.name + " o=" + cam.orthographic + " size=" + cam.orthographicSize + " aspect=" + cam.aspect + " pos=" + cam.transform.position + " rot=" + cam.transform.rotation + " scale=" + cam.transform.localScale + " fov=" + cam.fieldOfView + " screen=" + Screen.width + "x" + Screen.height);
-				Console.WriteLine("idol " + cid + " at " + idol.transform.position + " screen " + Camera.main.WorldToScreenPoint(idol.transform.position));
-				Touch(idol.transform.position);
-				Play.Until(() => Application.loadedLevelName == "ScriptSequence", "started the skinship");
+				ToRestaurant(play);
+
+				// The layout's tables and chairs give idol 1 ten points: her first event opens.
+				Play.Until(() => Play.Shown("LytEdit/BtnReturn"), "opened the layout edit", () => Program.Tap("MainButton/BtnLayout"));
+				Assert.EndsWith("\"10\"", Shows(Support + "m_points[0]"));
+				Play.Tap(Support + "BtnDetail");
+				TapShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/BtnClose");
+				TapShown("LytEdit/BtnReturn");
+
+				// The heroine walks about: touched where she stands until the album opens.
+				Play.Until(() => Play.Shown(Album), "opened the album", () => Touch(GameObject.Find("Characters/Heroine").transform.position));
+				Assert.EndsWith("\"1/3\"", Shows(Album + "/IdolInfo/EventProgress"));
+				Play.Tap(Album);
+				Play.Until(() => Play.Shown(Events + "m_prefabEventItem(Clone)#2"), "listed her events");
+
+				// Her second event needs 30 points: locked, it starts nothing.
+				Play.Tap(Events + "m_prefabEventItem(Clone)#2");
+				Program.Frames(60);
+				Assert.Equal("Restaurant", Application.loadedLevelName);
+
+				Play.Tap(Events + "m_prefabEventItem(Clone)");
+				Play.Until(() => Application.loadedLevelName == "ScriptSequence", "started her event");
+				Play.Until(() => Play.Shown(Events + "m_prefabEventItem(Clone)/NewIcon"), "back in her events", () => Play.Type("touch 320 40"));
+				Assert.Contains(11, play.Server.State.Users.Single().ReadEvents);
+				Assert.Equal(Vector3.zero, Program.Find(Events + "m_prefabEventItem(Clone)/NewIcon").transform.localScale);
 			}
+		}
+
+		/// An idol come for a skinship is touched, then in the skinship each field that lights up
+		/// is touched (or none is); elsewhere a touch goes past the opening and the talk window.
+		/// The result the server took for her.
+		static int[] Skinship(bool touchFields)
+		{
+			using (var play = new Play())
+			{
+				ToRestaurant(play);
+				Restaurant.CustomerBase idol = null;
+				Play.Until(() => (idol = IdolWithSkinship()) != null, "an idol came for a skinship");
+				int cid = idol.CustomerInfo.idolId;
+				Play.Until(() => Application.loadedLevelName == "ScriptSequence", "started the skinship", () => Touch(idol.transform.position));
+
+				Play.Until(() => Application.loadedLevelName == "Restaurant", "went back to the restaurant", () => {
+					TouchField[] fields = Fields();
+					TouchField lit = fields == null ? null : fields.FirstOrDefault(f => f.IsActive);
+					if (fields == null) Play.Type("touch 320 40");
+					else if (lit != null && touchFields) Touch(lit.Mark.transform.position);
+				});
+				Play.Until(() => play.Server.State.Users.Single().SkinshipResults.Count > 0, "sent the result");
+				int[] result = play.Server.State.Users.Single().SkinshipResults.Single();
+				Assert.Equal(cid, result[0]);
+				return result;
+			}
+		}
+
+		static Restaurant.CustomerBase IdolWithSkinship()
+		{
+			GameObject guests = GameObject.Find("Characters");
+			return guests == null ? null : guests.GetComponentsInChildren<Restaurant.CustomerBase>().FirstOrDefault(c => c.CustomerInfo != null
+				&& c.CustomerInfo.idolId > 0 && c.CustomerInfo.pop_icon && c.CustomerInfo.eventId == -1);
+		}
+
+		static TouchField[] Fields()
+		{
+			ScenarioCore core = ScenarioCore.GetInstance();
+			SkinshipBackstage backstage = core == null || !core.IsRegistered(SkinshipCore.SCENARIO_WORKER_KEY) ? null : SkinshipCore.GetRegisteredInstance().Backstage;
+			return backstage == null ? null : backstage.TouchFields;
+		}
+
+		[Fact]
+		public void Touching_an_idol_come_for_a_skinship_and_her_lit_fields_sends_the_best_result()
+		{
+			Assert.Equal(3, Skinship(true)[1]);		// heaven
+		}
+
+		[Fact]
+		public void A_skinship_without_touches_ends_after_its_normal_stage_with_the_lowest_result()
+		{
+			Assert.Equal(1, Skinship(false)[1]);
 		}
 	}
 }

@@ -218,10 +218,11 @@ namespace IxtaVel.Tests
 			Assert.Equal(2, IdolWork.CountNewEvent());
 			Assert.Equal(2, IdolWork.GetStoryEventInfo(1).m_nOpendEventNum);
 
-			// the restaurant's load takes the open events not yet seen
+			// the restaurant's load takes one event an idol: her first open one not yet seen, else a skinship
 			IdolEventInfoList all = null;
 			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.GET_IDOL_EVENT_ALL); CommunicateManager.SetCallback(id, new CommunicateManager.GetIdolEventAllCallback((uint e, ref IdolEventInfoList r) => all = r)); }));
-			Assert.Equal(new[] { 11, 12 }, all.infos.Select(i => i.id).ToArray());
+			Assert.Equal(new[] { 11, 20, 30 }, all.infos.Select(i => i.id).ToArray());
+			Assert.Equal(new[] { (int)IDOL_EVENT_TYPE.ONCE, (int)IDOL_EVENT_TYPE.SKINSHIP, (int)IDOL_EVENT_TYPE.SKINSHIP }, all.infos.Select(i => i.type).ToArray());
 		}
 
 		[Fact]
@@ -369,51 +370,33 @@ namespace IxtaVel.Tests
 			Assert.True(Player.LastException == null, "" + Player.LastException);
 		}
 
-		// --- event menu
+		// --- skinship
 
-		/// A finger down and up on the control, as EZ GUI's UIManager sends them.
-		static void Tap(UIButton btn)
+		static uint EndSkinship(uint cid, uint result)
 		{
-			POINTER_INFO ptr = new POINTER_INFO();
-			ptr.type = POINTER_INFO.POINTER_TYPE.TOUCHPAD;
-			ptr.evt = POINTER_INFO.INPUT_EVENT.PRESS;
-			btn.OnInput(ref ptr);
-			ptr.evt = POINTER_INFO.INPUT_EVENT.TAP;
-			ptr.isTap = true;
-			btn.OnInput(ref ptr);
-		}
-
-		/// The list item of a menu view (made from its prefab under the menu root).
-		static UIButton ListButton(string view, int index)
-		{
-			GameObject go = null;
-			Until(() => (go = GameObject.Find(view + "(Clone)")) != null && go.GetComponentsInChildren<TabMenu>().Length == 1 && go.GetComponentInChildren<TabMenu>().ScrollList.Count > index);
-			return go.GetComponentInChildren<TabMenu>().ScrollList.GetItem(index).transform.GetComponentInChildren<UIButton>();
+			uint? error = null;
+			var request = new RequestData(RequestData.TYPE.END_SKINSHIP);
+			request.SetParam(cid, result);
+			request.SetCallback(new ReqEndSkinship.CompCbFunc((uint e, ref EndSkinshipInfo info) => error = e));
+			Send(request);
+			HttpRequestManager.ClearError();
+			return error.Value;
 		}
 
 		[Fact]
-		public void The_event_menu_opened_from_the_main_menu_leads_from_an_idol_to_her_open_event_and_leaves_for_its_script()
+		public void A_skinship_result_is_taken_once_for_a_started_skinship_only_and_a_locked_event_is_not_read()
 		{
-			Assert.Equal(0u, NotifySupportPoints(35));
-			GameWork.SystemData = LoadSystemData();
-			IxtaVelHost.Scenes.Register();
-			Player.LoadScene("Restaurant");
-			// the scene's objects; the restaurant's start, which needs the title's loads, is not run
-			RestaurantManager.Instance.enabled = false;
+			uint illegal = (uint)NetCore.HTTP_ERROR.ERROR_ILLEGAL_PARAM;
+			Assert.Equal(illegal, EndSkinship(2, 1));		// never started
+			Assert.Equal(0u, Batch(id => { CommunicateManager.AddRequest(id, Communicate.START_SKINSHIP, new Dictionary<string, object> { { "cid", 2 } }); CommunicateManager.SetCallback(id, new CommunicateManager.StartSkinshipCallback(e => { })); }));
+			Assert.Equal(illegal, EndSkinship(2, 4));		// no such result
+			Assert.Equal(0u, EndSkinship(2, 1));
+			Assert.Equal(illegal, EndSkinship(2, 3));		// taken once
+			Assert.Equal(new[] { 2, 1 }, m_server.State.Users.Single().SkinshipResults.Single());
 
-			RestaurantManager.Instance.Menus.ShowEventMenu(true);
-			Tap(ListButton("ALBUM", 0));			// idol 1
-			Tap(ListButton("EVENTS_V2", 0));		// her event 11, open at rank 1
-			Assert.True(Player.LastException == null, "" + Player.LastException);
-			GameWork.ScriptParamFromAlbum album = GameWork.GetScriptParamFromAlbum();
-			Assert.True(album.isFromAlbum && album.isFromMenu);
-			Assert.Equal(11, album.eventId);
-
-			// (the map, never set up without the start, fails as the restaurant is left)
-			Until(() => Application.loadedLevelName == "ScriptSequence" && ScenarioCore.GetInstance() != null);
-			Assert.Equal(11u, GameWork.GetScriptParamForBoot().eventId);
-			Assert.Equal(1, GameWork.GetScriptParamForBoot().idolId);
-			GameWork.Clear();
+			// idol 1 has no points: her first event is locked
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_INFO_NOT_FOUND, Batch(id => { CommunicateManager.AddRequest(id, Communicate.READ_EVENT, new Dictionary<string, object> { { "evid", 11u } }); CommunicateManager.SetCallback(id, new CommunicateManager.ReadEventCallback((uint e, ref ReadEventInfo r) => { })); }));
+			Assert.Empty(m_server.State.Users.Single().ReadEvents);
 		}
 	}
 }
