@@ -132,23 +132,25 @@ namespace IxtaVelHost
 
 		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
 		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
-		/// nearest script above the button that has one.
+		/// nearest script above the button that has one (of the script the code set, if it did).
 		static void Wire(UIButton button)
 		{
-			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			for (Transform t = button.transform; t != null; t = t.parent)
-				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
-					foreach (string method in methods)
-						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-							{
-								button.scriptWithMethodToInvoke = script;
-								button.methodToInvoke = method;
-								return;
-							}
+			var scripts = new List<MonoBehaviour>();
+			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
+			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
+			foreach (MonoBehaviour script in scripts)
+				foreach (string method in methods)
+					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+						{
+							button.scriptWithMethodToInvoke = script;
+							button.methodToInvoke = method;
+							return;
+						}
 		}
 
 		public static string Type(string path, string text)
@@ -181,14 +183,26 @@ namespace IxtaVelHost
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
-		/// UINumber...) unless hidden; a control's label shows on its own SpriteText.
+		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
+				if (c is UIStateToggleBtn) s += " state " + ((UIStateToggleBtn)c).StateName;
+				if (c is UIRadioBtn) s += ((UIRadioBtn)c).Value ? " on" : " off";
 				UITextField field = c as UITextField;
 				if (field != null) s += " \"" + field.Content + "\"";
 				if (c is IUIObject || (c is SpriteText && ((SpriteText)c).IsHidden())) continue;
