@@ -58,7 +58,7 @@ namespace IxtaVel.Tests
 				Play.Until(() => Play.Shown("LytEdit/BtnReturn"), "opened the layout edit", () => Program.Tap("MainButton/BtnLayout"));
 				Assert.EndsWith("\"10\"", Shows(Support + "m_points[0]"));
 				Play.Tap(Support + "BtnDetail");
-				TapShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/BtnClose");
+				TapShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/MenuCloseBtn");
 				TapShown("LytEdit/BtnReturn");
 
 				// The heroine walks about: touched where she stands until the album opens.
