@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's server (see Program.cs): quests and their local conditions,
-// idols' support points and events, notifications, push flags and the login stamp, each reply in
+// idols' support points, events and skinship, notifications, push flags and the login stamp, each reply in
 // the shape its reader in the client reads (CommunicateManager*.cs, RestaurantWork, NotifyInfoWork).
 // Master data is ids and numbers; text fields are empty.
 using System;
