@@ -21,6 +21,13 @@ namespace IxtaVel.Tests
 			Assert.True(Player.LastException == null, tap + ": " + Player.LastException);
 		}
 
+		/// Taps a HUD button until what it opens shows; a dialog that came up on its own (a
+		/// reward) is closed first, as a player does.
+		static void Open(string tap, System.Func<bool> shown, string what)
+		{
+			Play.Until(shown, what, () => { Program.Tap("BtnLargeOK"); Program.Tap(tap); });
+		}
+
 		static string Shows(string path)
 		{
 			return string.Join("\n", Program.Dump(path));
@@ -39,15 +46,12 @@ namespace IxtaVel.Tests
 				playerB.Name = "PB";
 				playerB.Layout = playerA.Layout;
 				playerB.Entries.Add(playerA.Uid);
-				Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-				Step("BtnLargeOK");
-
 				// A finds B under Receive and approves
-				Step("BtnMenu");
+				Open("BtnMenu", () => Play.Shown("BarFriend"), "opened the main menu");
 				Step("BarFriend");
-				Step("BtnFriend", 300);
+				Step("BtnFriend");
 				Step("PLAYER_RECEIVE");
-				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B's request");
 				Step("m_prefabPlayerItem(Clone)");
 				Step("TEXT_BUTTON(Clone)#2");
 				Step("BtnYes", 90);
@@ -58,17 +62,17 @@ namespace IxtaVel.Tests
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
 				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
-				Step("BtnVisit", 300);
+				Open("BtnVisit", () => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
 				Step("m_prefabPlayerItem(Clone)");
-				Play.Until(() => Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
+				Play.Until(() => Play.Shown("Characters/Player") && Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
 				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
 				Step("VisitFriendEntryPanel/BtnReturn");
 				Play.Until(() => Play.Shown("LowerPanelManager/MainButton/BtnVisit"), "came home");
 
 				// the ranking lists B
-				Step("BtnVisit", 300);
+				Open("BtnVisit", () => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
 				Step("PLAYER_VISIT_RANKER");
-				Assert.Contains("\"PB\"", Shows("m_scrollList/Mover"));
+				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
 			}
 		}
 	}
