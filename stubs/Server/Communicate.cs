@@ -382,7 +382,7 @@ namespace IxtaVelServer
 		{
 			// NPC_PARAM_KIND: guest intervals (normal, many, fever), eat time, idol intervals (six),
 			// player, bonus and idol-event intervals: value and random extra.
-			var bias = new[] { 5, 3, 2, 10, 2, 15, 10, 30, 20, 15, 10, 10, 30 }
+			var bias = new[] { 5, 3, 2, 10, 6, 15, 10, 30, 20, 15, 10, 10, 30 }
 				.Select(v => (object)M("value", v, "bias", Math.Max(1, v / 2))).ToArray();
 			// NPC_PARAM_RATE_KIND: idle favor, idol event, vogue/random choice, idol choices, fever discount.
 			var rate = Enumerable.Range(0, 10).Select(i => (object)M("value", 5000)).ToArray();

@@ -44,7 +44,9 @@ namespace IxtaVel.Tests
 			global::UserData.Initialize();
 			Stage.Manager.SharedData.Instance.TermQuestData();
 			play.ToRestaurant();
-			TapShown("BtnLargeOK");		// the news
+			// the news, and the dialogs that follow it
+			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			Play.Until(() => !Play.Shown("BtnLargeOK"), "closed the dialogs", () => Program.Tap("BtnLargeOK"));
 		}
 
 		[Fact]
@@ -89,7 +91,8 @@ namespace IxtaVel.Tests
 			{
 				ToRestaurant(play);
 				Restaurant.CustomerBase idol = null;
-				Play.Until(() => (idol = IdolWithSkinship()) != null, "an idol came for a skinship");
+				// (the dialogs the theme event brings up meanwhile are closed)
+				Play.Until(() => (idol = IdolWithSkinship()) != null, "an idol came for a skinship", () => Program.Tap("BtnLargeOK"));
 				int cid = idol.CustomerInfo.idolId;
 				Play.Until(() => Application.loadedLevelName == "ScriptSequence", "started the skinship", () => Touch(idol.transform.position));
 
