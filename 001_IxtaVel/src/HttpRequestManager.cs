@@ -221,6 +221,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.END_SKINSHIP:
 			return ((ReqEndSkinship)req).StartAsync(LoginKey(), Convert.ToUInt32(request.GetParam(0)), Convert.ToUInt32(request.GetParam(1)), CRYPT, request.EndSkinshipCallback);
 
+		case RequestData.TYPE.JEWELSHOP_PRODUCT_LIST:
+			return ((ReqGetJewelShopProductList)req).StartGetJewelShopProductListAsync(LoginKey(), CRYPT, request.GetJewelShopProductListCallback);
+
 		case RequestData.TYPE.PURCHASE_KIWISTORE_RESERVE:
 			return ((ReqPurchaseKiwiStoreReserve)req).StartPurchaseKiwiStoreReserveAsync(LoginKey(), Convert.ToUInt32(request.GetParam(0)), CRYPT, request.PurchaseKiwiStoreReserveCallback);
 		case RequestData.TYPE.PURCHASE_KIWISTORE_CONFIRM:
