@@ -1,7 +1,7 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
 // and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
-// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs, ReqGetJewelShopProductList.cs), each in the byte layout its
-// CompCallback reads.
+// ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs, ReqGetJewelShopProductList.cs,
+// ReqEndSkinship.cs), each in the byte layout its CompCallback reads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,6 +71,8 @@ namespace IxtaVelServer
 					return Communicate.ChangeSecurityCode(user, req);
 				case "GET_OTHERS_USER_DATA":
 					return Communicate.OthersUserDataByCode(server.State, user, req);
+				case "END_SKINSHIP":
+					return Communicate.EndSkinship(user, req);
 				case "GET_JEWEL_SHOP_PRODUCT_LIST":
 					return user == null ? new Bin().U(ERROR_NO_LOGINKEY).ToArray() : JewelProducts();
 				case "NOTIFY_EAT_FOOD":

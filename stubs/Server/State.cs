@@ -48,6 +48,7 @@ namespace IxtaVelServer
 		public readonly Dictionary<uint, uint> FootprintTime = new Dictionary<uint, uint>();	// visitor -> when (unix s)
 		public readonly Dictionary<int, int> QuestProgress = new Dictionary<int, int>();
 		public readonly HashSet<int> ReadEvents = new HashSet<int>();
+		public readonly List<int[]> SkinshipResults = new List<int[]>();	// END_SKINSHIP: idol, result
 		public readonly HashSet<int> ReadInfos = new HashSet<int>();
 		public int PushFlags;
 		public int[] Reserve;			// the pending reserve of a reserve/confirm pair: code, id, num, price
