@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -113,6 +114,16 @@ public abstract class MenuBase : MonoBehaviour
 		Type menu = go.AddComponent<Type>();
 		menu.SetMenuHandler(handler, null);
 		return menu;
+	}
+
+	/// <summary>
+	/// リクエストを送って終わるまで待つ
+	/// </summary>
+	protected static IEnumerator Send(RequestData request)
+	{
+		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
+		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
+		while (HttpRequestManager.IsBusy()) { yield return 0; }
 	}
 
 	/// <summary>

@@ -124,16 +124,6 @@ public class MenuFriendCode : MenuBase
 		}
 	}
 
-	private IEnumerator Send(RequestData request)
-	{
-		while (!HttpRequestManager.AddRequest(request)) {
-			yield return 0;
-		}
-		while (!HttpRequestManager.IsStarted(request.ID) || HttpRequestManager.IsBusy()) {
-			yield return 0;
-		}
-	}
-
 	/// <summary>
 	/// 通信エラーならダイアログを出してtrue。見つからないコードやフレンド申請の断りでは今の画面のまま、
 	/// それ以外の致命的なものは再起動

@@ -38,16 +38,6 @@ public class MenuGiftBox : MenuBase
 	}
 
 	/// <summary>
-	/// リクエストを送って終わるまで待つ
-	/// </summary>
-	private static IEnumerator Send(RequestData request)
-	{
-		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
-		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
-		while (HttpRequestManager.IsBusy()) { yield return 0; }
-	}
-
-	/// <summary>
 	/// 一覧を取り直して見せる
 	/// </summary>
 	private IEnumerator ShowList()

@@ -220,12 +220,7 @@ public class MenuItems : MenuBase
 			}
 		}));
 		RequestData request = CommunicateManager.FinishCreateRequest(index, false);
-		while (!HttpRequestManager.AddRequest(request)) {
-			yield return 0;
-		}
-		while (!HttpRequestManager.IsStarted(request.ID) || HttpRequestManager.IsBusy()) {
-			yield return 0;
-		}
+		yield return StartCoroutine(Send(request));
 		if (CheckError()) {
 			yield break;
 		}

@@ -83,9 +83,7 @@ public class MenuNotification : MenuBase
 	private IEnumerator Delete(int id)
 	{
 		RequestData request = NotifyInfoWork.CreateRequestDeleteData(new int[] { id });
-		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
-		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
-		while (HttpRequestManager.IsBusy()) { yield return 0; }
+		yield return StartCoroutine(MenuBase.Send(request));
 		if (HttpRequestManager.IsError()) {
 			// 消せなかった（もう消えている）ときはゲームのエラーを見せる
 			ShowRequestError(() => false);

@@ -40,9 +40,7 @@ public class MenuPlusPass : MenuBase
 	{
 		RequestData request = new RequestData(RequestData.TYPE.CHANGE_SECURITYCODE);
 		request.SetParam(code);
-		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
-		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
-		while (HttpRequestManager.IsBusy()) { yield return 0; }
+		yield return StartCoroutine(Send(request));
 		if (HttpRequestManager.IsError()) {
 			ShowRequestError(() => false);
 			yield break;
