@@ -7,11 +7,6 @@ public class CookerMarker : MonoBehaviour
 {
 	private Restaurant.CookerInfo[] m_cookers = new Restaurant.CookerInfo[0];
 
-	public Restaurant.CookerInfo[] Cookers
-	{
-		get { return m_cookers; }
-	}
-
 	public void SetCookerInfo(Restaurant.CookerInfo[] cookers)
 	{
 		m_cookers = cookers ?? new Restaurant.CookerInfo[0];

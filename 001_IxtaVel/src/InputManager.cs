@@ -37,11 +37,6 @@ public class InputManager : MonoBehaviour
 		}
 	}
 
-	public void RemoveListener(Listener listener)
-	{
-		m_listeners.Remove(listener);
-	}
-
 	public void Lock()
 	{
 		++m_lockCount;

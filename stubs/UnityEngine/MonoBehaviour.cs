@@ -26,9 +26,5 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Routine.Stop(this, null); }
 
 		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time); }
-
-		public void CancelInvoke() { Player.CancelInvoke(this, null); }
-
-		public void CancelInvoke(string methodName) { Player.CancelInvoke(this, methodName); }
 	}
 }

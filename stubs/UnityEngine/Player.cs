@@ -487,11 +487,6 @@ namespace UnityEngine
 			s_invokes.Add(new InvokeEntry { owner = mb, method = method, at = Time.s_time + time });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour mb, string method)
-		{
-			s_invokes.RemoveAll(e => (object)e.owner == mb && (method == null || e.method == method));
-		}
-
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_invokes.ToArray())
