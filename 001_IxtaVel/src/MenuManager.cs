@@ -26,11 +26,18 @@ public class MenuManager : MonoBehaviour
 	private MenuItemCache m_itemCache;
 
 	/// <summary>
-	/// メニューを表示中か
+	/// メニューを表示中か。レイアウト編集のタブだけの表示（MenuLayout.TYPE.TABS）は数えない
 	/// </summary>
 	public bool IsVisible
 	{
-		get { return m_current != null; }
+		get
+		{
+			if (m_current == null) {
+				return false;
+			}
+			MenuLayout layout = m_current.menu as MenuLayout;
+			return layout == null || layout.Type != MenuLayout.TYPE.TABS;
+		}
 	}
 
 	/// <summary>
@@ -154,6 +161,12 @@ public class MenuManager : MonoBehaviour
 
 	public void ShowLayoutMenu(MenuLayout.TYPE type, Menu.Handler handler)
 	{
+		// 表示中のレイアウトメニューは作り直さず、タブと一覧の表示を切り替える
+		if (m_current != null && m_current.type == Menu.TYPE.LAYOUT) {
+			m_current.handler = handler;
+			((MenuLayout)m_current.menu).Show(type);
+			return;
+		}
 		MenuLayout.Params param = new MenuLayout.Params();
 		param.type = type;
 		Show<MenuLayout>(Menu.TYPE.LAYOUT, param, handler, null);

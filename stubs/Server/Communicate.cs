@@ -180,9 +180,10 @@ namespace IxtaVelServer
 			{ GET_BGM_LIST, BgmList },
 		};
 
-		// Expansion level -> price in rich (also sent as GET_SYSTEM_DATA shop_level_data).
+		// Expansion level n (1..3, a new player at 1) -> price in rich and the floor's grid side, at
+		// index n - 1 (also sent as GET_SYSTEM_DATA shop_level_data; Data/defaultLayout is 8 x 8).
 		static readonly int[] ExpansionPrice = { 0, 500, 1000 };
-		static readonly int[] ExpansionArea = { 0, 1, 2 };
+		static readonly int[] ExpansionArea = { 8, 10, 12 };
 
 		public static byte[] Answer(State state, Request req)
 		{
@@ -282,7 +283,7 @@ namespace IxtaVelServer
 		static object SystemData()
 		{
 			return M(
-				"ex_level_limit", ExpansionPrice.Length - 1,
+				"ex_level_limit", ExpansionPrice.Length,
 				"shop_level_data", M("num", ExpansionPrice.Length, "price", ExpansionPrice.Cast<object>().ToArray(), "area", ExpansionArea.Cast<object>().ToArray()),
 				"recipe_num_max", State.Recipes.Length,
 				"retry_ticket_cost", 1, "rapid_order_ticket_cost", 1, "retry_jewel_cost", 1, "rapid_order_jewel_cost", 1,
@@ -339,7 +340,7 @@ namespace IxtaVelServer
 		{
 			return State.FurnitureList.Select(f => (object)M(
 				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
-				"category_param", f[5], "business", 0, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
+				"category_param", f[5], "business", 1, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
 				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f[0],
 				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
 		}
@@ -407,9 +408,34 @@ namespace IxtaVelServer
 			var layout = c.Bytes("layout");
 			if (layout == null) return c.Fail(ERROR_ILLEGAL_PARAM);
 			int size = c.Params.ContainsKey("size") ? (int)c.Long("size") : layout.Length;
+			// The first layout a new player stores is the default one the title registers: the
+			// player is given its pieces.
+			if (c.User.Layout == null) foreach (int id in LayoutPieces(layout)) Add(c.User.Furniture, id, 1);
 			c.User.Layout = layout.Take(Math.Min(size, layout.Length)).ToArray();
 			c.User.ReadServingTables(c.User.Layout);
 			return M();
+		}
+
+		/// <summary>Each piece of a layout as the client packs it (RestaurantLayoutSaveLoad), once per
+		/// piece: 50 serving tables of 9 bytes (furniture id at 4), grid sides x and y, the count and
+		/// 5-byte entries of the furniture (id first), then a floor or wall id per cell of the
+		/// (x + 1) by (y + 1) grid (0 where none).</summary>
+		static IEnumerable<int> LayoutPieces(byte[] layout)
+		{
+			const int tables = State.ServingTables * 9;
+			for (int i = 0; i < tables; i += 9)
+			{
+				int id = BitConverter.ToUInt16(layout, i + 4);
+				if (id != 0) yield return id;
+			}
+			int x = layout[tables], y = layout[tables + 1], n = BitConverter.ToUInt16(layout, tables + 2);
+			int p = tables + 4;
+			for (int i = 0; i < n; i++, p += 5) yield return BitConverter.ToUInt16(layout, p);
+			for (int i = 0; i < (x + 1) * (y + 1); i++, p += 2)
+			{
+				int id = BitConverter.ToUInt16(layout, p);
+				if (id != 0) yield return id;
+			}
 		}
 
 		static object GetSlots(Ctx c)
@@ -551,11 +577,14 @@ namespace IxtaVelServer
 		static object Expansion(Ctx c, bool buy)
 		{
 			int level = (int)c.Long("ex_level");
-			if (level <= c.User.ExpansionLevel || level >= ExpansionPrice.Length) return c.Fail(ERROR_SHOP_EX_LEVEL_OVER);
-			if (c.User.Rich < ExpansionPrice[level]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
+			if (level <= c.User.ExpansionLevel || level > ExpansionPrice.Length) return c.Fail(ERROR_SHOP_EX_LEVEL_OVER);
+			// Every level passed is paid, as the client's floor bill adds them up.
+			int price = 0;
+			for (int l = c.User.ExpansionLevel + 1; l <= level; l++) price += ExpansionPrice[l - 1];
+			if (c.User.Rich < price) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
 			if (buy)
 			{
-				c.User.Rich -= ExpansionPrice[level];
+				c.User.Rich -= price;
 				c.User.ExpansionLevel = level;
 			}
 			return M();

@@ -32,7 +32,7 @@ namespace IxtaVelServer
 		public long Rich = 1000;
 		public int Hp = State.HpMax;	// action points
 		public long Jewel, JewelFree;
-		public int ExpansionLevel;
+		public int ExpansionLevel = 1;
 		public byte[] Layout;			// PUT_LAYOUT_DATA
 		public uint StageId;
 		public readonly Dictionary<int, Slot> Slots = new Dictionary<int, Slot>();
