@@ -4,11 +4,17 @@
 // in place of the touch screen:
 //   frames N          run N frames (1/30 s of game time each)
 //   tap PATH          press the EZ GUI control at the object path (a finger down and up on it)
+//   tap PATH#N        the same on the Nth object (from 1, in dump's order) that PATH names, when
+//                     several have that path (dump marks the 2nd and later ones so: list rows...)
 //   touch X Y         a screen tap at X Y (pixels, origin bottom left), seen by the next frames' Input
+//   hold X Y N        a finger resting at X Y for N frames, then lifted (a long press)
+//   drag X1 Y1 X2 Y2 N  a finger put down at X1 Y1, moved to X2 Y2 over N frames, then lifted
 //   type PATH TEXT    put TEXT into the text field at PATH
-//   dump [PATH]       the active objects (under PATH) with their controls and shown texts
+//   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
+//                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
 //   quit
-// PATH is an object path from its root (as dump prints it) or its unique end.
+// PATH is an object path from its root (as dump prints it) or its unique end. An exception that the
+// game throws during a command is printed with its stack.
 // The game's server is given by IXTAVEL_ENTRY_URL, the saved data folder by IXTAVEL_DATA_DIR.
 using System;
 using System.Collections.Generic;
@@ -27,7 +33,7 @@ namespace IxtaVelHost
 			catch (System.IO.IOException) { }	// the game may be compiled into this assembly
 			Scenes.Register();
 			Player.LoadScene("Boot");
-			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, type PATH TEXT, dump [PATH], quit");
+			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, hold X Y N, drag X1 Y1 X2 Y2 N, type PATH TEXT, dump [PATH], quit");
 			string line;
 			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -35,9 +41,13 @@ namespace IxtaVelHost
 				{
 					if (!Command(line)) break;
 				}
-				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException && e.TargetSite != null && e.TargetSite.DeclaringType == typeof(Program))
 				{
 					Console.WriteLine("host: ? " + line);
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("host: " + line + ": " + e);
 				}
 			}
 			return 0;
@@ -48,6 +58,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
+			Controls.Settle(false);
 			switch (w[0])
 			{
 				case "frames":
@@ -59,6 +70,14 @@ namespace IxtaVelHost
 					break;
 				case "touch":
 					Input.SimulateTap(new Vector2(float.Parse(w[1]), float.Parse(w[2])));
+					break;
+				case "hold":
+				case "drag":
+					{
+						float[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(float.Parse).ToArray();
+						if (w[0] == "hold") Input.SimulateHold(new Vector2(a[0], a[1]), (int)a[2]);
+						else Input.SimulateDrag(new Vector2(a[0], a[1]), new Vector2(a[2], a[3]), (int)a[4]);
+					}
 					break;
 				case "type":
 					Report(Type(w[1], w.Length > 2 ? w[2] : ""), "typed into " + w[1]);
@@ -86,6 +105,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
+				Controls.Settle(true);
 				Thread.Sleep(1);
 			}
 		}
@@ -112,23 +132,25 @@ namespace IxtaVelHost
 
 		/// A button that its (missing) prefab wired to a script gets that wiring, as the prefab
 		/// had it: the game's prefabs send "BtnX" to the method OnTappedX (or OnTapX) of the
-		/// nearest script above the button that has one.
+		/// nearest script above the button that has one (of the script the code set, if it did).
 		static void Wire(UIButton button)
 		{
-			if (button.scriptWithMethodToInvoke != null || !string.IsNullOrEmpty(button.methodToInvoke)) return;
+			if (!string.IsNullOrEmpty(button.methodToInvoke)) return;
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
-			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", "") };
-			for (Transform t = button.transform; t != null; t = t.parent)
-				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>())
-					foreach (string method in methods)
-						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-							{
-								button.scriptWithMethodToInvoke = script;
-								button.methodToInvoke = method;
-								return;
-							}
+			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
+			var scripts = new List<MonoBehaviour>();
+			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
+			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
+			foreach (MonoBehaviour script in scripts)
+				foreach (string method in methods)
+					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+						{
+							button.scriptWithMethodToInvoke = script;
+							button.methodToInvoke = method;
+							return;
+						}
 		}
 
 		public static string Type(string path, string text)
@@ -145,7 +167,19 @@ namespace IxtaVelHost
 		{
 			GameObject top = path == null ? null : Find(path);
 			if (path != null && top == null) return new[] { "host: no active object " + path };
-			return Walk(top).Select(p => p.Key + Shown(p.Value));
+			return Numbered(Walk(top)).Select(p => p.Key + Shown(p.Value));
+		}
+
+		/// The paths with "#N" on the Nth (from 2) object of the same path.
+		static IEnumerable<KeyValuePair<string, GameObject>> Numbered(IEnumerable<KeyValuePair<string, GameObject>> list)
+		{
+			var seen = new Dictionary<string, int>();
+			foreach (var p in list)
+			{
+				int n;
+				seen[p.Key] = n = seen.TryGetValue(p.Key, out n) ? n + 1 : 1;
+				yield return new KeyValuePair<string, GameObject>(n == 1 ? p.Key : p.Key + "#" + n, p.Value);
+			}
 		}
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
@@ -153,6 +187,7 @@ namespace IxtaVelHost
 		static string Shown(GameObject go)
 		{
 			string s = "";
+			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
@@ -166,13 +201,16 @@ namespace IxtaVelHost
 			return s;
 		}
 
-		/// The active object at the path from its root, or else the one whose path ends so.
+		/// The active object at the path from its root, or else the first whose path ends so;
+		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			int n = 1, hash = path.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');
 			var all = Walk(null).ToList();
-			return all.Where(p => p.Key == path).Select(p => p.Value).FirstOrDefault()
-				?? all.Where(p => p.Key.EndsWith("/" + path)).Select(p => p.Value).FirstOrDefault();
+			var exact = all.Where(p => p.Key == path).ToList();
+			return (exact.Count > 0 ? exact : all.Where(p => p.Key.EndsWith("/" + path))).Select(p => p.Value).Skip(n - 1).FirstOrDefault();
 		}
 
 		/// The active objects with their paths, depth first, under top (all roots when null).
