@@ -42,6 +42,14 @@ public abstract class UIPanelBase : MonoBehaviour
 		bool dismiss = mode == UIPanelManager.SHOW_MODE.DismissForward || mode == UIPanelManager.SHOW_MODE.DismissBack;
 		if (!dismiss) {
 			gameObject.SetActive(true);
+			// A panel that is deactivated whole on dismiss comes in with all its parts active
+			// again (LowerPanel hides its undo/redo buttons once at Start, and the buttons it
+			// does not use after each bring-in).
+			if (deactivateAllOnDismiss) {
+				foreach (Transform t in GetComponentsInChildren<Transform>(true)) {
+					t.gameObject.SetActive(true);
+				}
+			}
 		}
 		m_pending = GetTransition(mode);
 		m_pendingDismiss = dismiss;

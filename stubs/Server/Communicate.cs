@@ -532,7 +532,11 @@ namespace IxtaVelServer
 
 		static object Stacks(Dictionary<int, int> stacks, bool furniture)
 		{
-			var list = stacks.Where(kv => kv.Value > 0).Select(kv => (object)(furniture
+			// Furniture: each piece of the master data is listed as for sale (buy_flag), owned or not.
+			var rows = furniture
+				? State.FurnitureList.Select(f => f[0]).Union(stacks.Keys).Select(id => new KeyValuePair<int, int>(id, stacks.ContainsKey(id) ? stacks[id] : 0))
+				: stacks.Where(kv => kv.Value > 0);
+			var list = rows.Select(kv => (object)(furniture
 				? M("item_id", kv.Key, "stack", kv.Value, "buy_flag", 1, "get_time", 0)
 				: M("item_id", kv.Key, "stack", kv.Value))).ToArray();
 			return M("total_num", list.Length, "list", list);
