@@ -341,7 +341,7 @@ namespace IxtaVelServer
 			return State.FurnitureList.Select(f => (object)M(
 				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
 				"category_param", f[5], "business", 1, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
-				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f[0],
+				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f.Length > 9 ? f[9] : f[0],
 				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0)).ToArray();
 		}
 

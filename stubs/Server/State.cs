@@ -86,7 +86,7 @@ namespace IxtaVelServer
 		// bits: 1 stove, 2 oven, 4 worktop), display_type (1 billboard: data_id is a texture id, as
 		// floors and walls need; 2 model: data_id is a model id), height_type (2 middle), lug (a
 		// cart's servings per cell). Ids 1..7 are the kinds the client's Data/defaultLayout places;
-		// 8 is a table that a new player cannot afford.
+		// 8 is a table that a new player cannot afford, drawn with table 4's model (its data_id).
 		public static readonly int[][] FurnitureList = {
 			new[] { 1, 100, 1, 1, 2, 0, 1, 0, 0 },
 			new[] { 2, 100, 1, 1, 3, 0, 1, 0, 0 },
@@ -95,7 +95,7 @@ namespace IxtaVelServer
 			new[] { 5, 100, 1, 1, 5, 0, 2, 2, 0 },
 			new[] { 6, 300, 1, 1, 6, 0, 2, 2, 4 },
 			new[] { 7, 300, 1, 1, 7, 7, 2, 2, 0 },
-			new[] { 8, 5000, 1, 1, 4, 0, 2, 2, 0 },
+			new[] { 8, 5000, 1, 1, 4, 0, 2, 2, 0, 4 },
 		};
 		// finite item id, price in rich
 		public static readonly int[][] ItemList = {

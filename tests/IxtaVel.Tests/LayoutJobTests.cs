@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using IxtaVelHost;
+using UnityEngine;
+using Xunit;
+
+namespace IxtaVel.Tests
+{
+	/// <summary>
+	/// Layout edit and its save slots as a player plays them with the host's typed commands from the
+	/// Restaurant (README, Jobs), against the server stand-in in-process: pieces picked from the
+	/// furniture tabs, placed, turned, moved, stored, bought and saved (PUT_LAYOUT_DATA), the saved
+	/// layout back after a restart; a layout saved to a slot and loaded back; and the refusals the
+	/// edit rests on.
+	/// </summary>
+	[Collection("Player")]
+	public class LayoutJobTests : IDisposable
+	{
+		readonly Play m_play = new Play();
+
+		public void Dispose()
+		{
+			m_play.Dispose();
+		}
+
+		/// Typed commands, one a line.
+		static void Do(params string[] lines)
+		{
+			foreach (string line in lines) Play.Type(line);
+		}
+
+		/// The screen point of a floor cell (x, y), as a player finds it on the map.
+		static string Cell(int x, int y)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(new Vector3(y + 0.5f, 0f, x + 0.5f));
+			return p.x.ToString("0.0") + " " + p.y.ToString("0.0");
+		}
+
+		/// The pieces of a layout as "id@x,y".
+		static string[] Pieces(MapSystem.LayoutData layout)
+		{
+			return layout.Furnitures.Select(f => f.FurnitureID + "@" + f.X + "," + f.Y).ToArray();
+		}
+
+		/// The layout the server holds for the player.
+		MapSystem.LayoutData ServerLayout()
+		{
+			return new RestaurantLayoutSaveLoad().RestoreBinaryData(m_play.Server.State.Users[0].Layout);
+		}
+
+		/// Into layout edit's furniture tabs, and a piece of a tab placed at a free cell.
+		static void Place(string tab, int item, int x, int y)
+		{
+			Do("tap " + tab, "frames 30", "tap m_prefabItemWithSupportParam(Clone)/BaseInfo/Base" + (item > 1 ? "#" + item : ""), "frames 60",
+				"touch " + Cell(x, y), "frames 5", "tap Hit", "frames 30");
+		}
+
+		static void ToFurnitureEdit()
+		{
+			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout", "frames 60");
+			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 60");	// guests in the shop
+			Do("tap BtnEditFurniture", "frames 60");
+		}
+
+		[Fact]
+		public void Pieces_placed_and_bought_in_layout_edit_are_saved_and_come_back_after_a_restart()
+		{
+			m_play.ToRestaurant();
+			ToFurnitureEdit();
+			// the tab strip leaves the restaurant running, so the edit goes on
+			Assert.False(RestaurantManager.IsPaused);
+			Place("LAYOUT_CHAIR", 1, 1, 1);
+			Do("tap BtnRotate", "frames 30");
+			Place("LAYOUT_TABLE", 1, 2, 1);
+			// a long press on the chair at (3, 3) picks it up, the drag takes it to (6, 1)
+			Do("drag " + Cell(3, 3) + " " + Cell(6, 1) + " 60", "frames 70", "tap BtnStore", "frames 30",
+				"tap BtnUndo", "frames 30", "tap BtnRedo", "frames 30");
+			uint rich = global::UserData.GetRich();
+			Do("tap LytEditFurnitureExt/BtnOK", "frames 60", "tap BtnYes", "frames 90", "tap BtnYes", "frames 120");
+			Assert.Equal(rich - 200, global::UserData.GetRich());	// the second table; the chair stored
+			Do("tap BtnLargeOK", "frames 60");
+			string[] saved = Pieces(ServerLayout());
+			Assert.Contains("4@2,1", saved);
+			Assert.Contains("5@1,1", saved);
+			Assert.DoesNotContain("5@3,3", saved);
+
+			// the host started again on the same save folder, against the same server
+			Player.Reset();
+			Scenes.Register();
+			Player.LoadScene("Boot");
+			Play.Until(() => Application.loadedLevelName == "Title", "reached the title");
+			Do("frames 960", "tap GameStart");
+			Play.Until(() => Application.loadedLevelName == "Restaurant" && Models("shop_table_001") > 0, "came back to the restaurant");
+			Assert.Equal(2, Models("shop_table_001"));
+			Assert.Equal(2, Models("shop_chair_000"));
+		}
+
+		/// The pieces of that model on the restaurant's map.
+		static int Models(string model)
+		{
+			return Program.Dump("Map").Count(line => line.Contains("/" + model + "(Clone)"));
+		}
+
+		[Fact]
+		public void A_piece_dropped_on_another_a_floor_at_its_smallest_and_a_piece_beyond_the_money_are_refused()
+		{
+			m_play.ToRestaurant();
+			ToFurnitureEdit();
+			// the table dragged onto the chair at (3, 3) goes back to its cell: nothing to save
+			Do("drag " + Cell(4, 3) + " " + Cell(3, 3) + " 60", "frames 70", "tap LytEditFurnitureExt/BtnOK", "frames 60");
+			Assert.Contains("4@4,3", Pieces(ServerLayout()));
+			Assert.DoesNotContain("4@3,3", Pieces(ServerLayout()));
+
+			// the table of 5000 rich: its purchase is refused with the game's dialog, nothing bought
+			uint rich = global::UserData.GetRich();
+			Do("tap BtnEditFurniture", "frames 60");
+			Place("LAYOUT_TABLE", 2, 6, 1);
+			Do("tap LytEditFurnitureExt/BtnOK", "frames 60");
+			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 90");	// the layout's warning
+			string shown = string.Join("\n", Program.Dump("HUDCamera/Root/UIRoot/Center").Where(l => l.Contains("DLG_")));
+			Assert.True(shown.Contains("\"2162690\""), shown);
+			Do("tap BtnLargeOK", "frames 30");
+			Assert.Equal(rich, global::UserData.GetRich());
+			Assert.False(m_play.Server.State.Users[0].Furniture.ContainsKey(8));
+			Do("tap LytEditFurnitureExt/BtnCancel", "frames 30", "tap BtnYes", "frames 90");
+
+			// the floor of the default layout is the smallest: the second shrink is refused, so the
+			// floor is as it was and nothing is saved
+			Do("tap BtnEditFloor", "frames 30", "tap BtnExtendX", "frames 30", "tap BtnShrinkX", "frames 30", "tap BtnShrinkX", "frames 30",
+				"tap LytEditFloor/BtnOK", "frames 60");
+			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 60");
+			Assert.Equal(8, ServerLayout().NumGridsX);
+			Assert.Equal(8, ServerLayout().NumGridsY);
+		}
+	}
+}
