@@ -188,6 +188,9 @@ public static class HttpRequestManager
 		case RequestData.TYPE.OTHER_USER_FCODE:
 			return ((ReqGetOthersUserData)req).StartGetOthersUserDataAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.GetOtherUserDataCallback);
 
+		case RequestData.TYPE.EATFOOD:
+			return ((ReqNotifyEatFood)req).StartAsync(LoginKey(), Convert.ToInt32(request.GetParam(0)), Convert.ToInt32(request.GetParam(1)), CRYPT, request.NotifyEatFoodCallback);
+
 		case RequestData.TYPE.CHANGE_USERNAME:
 			return ((ReqChangeProfileData)req).StartChangeUserNameAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
 		case RequestData.TYPE.CHANGE_SHOPNAME:
@@ -200,6 +203,9 @@ public static class HttpRequestManager
 			return ((ReqChangeProfileData)req).StartChangeWelComeCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
 		case RequestData.TYPE.CHANGE_COMMENT_GOODBY:
 			return ((ReqChangeProfileData)req).StartChangeGoodbyeCommentAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangeProfileDataCallback);
+
+		case RequestData.TYPE.CHANGE_SECURITYCODE:
+			return ((ReqChangePPSecurityCode)req).StartChangePPSecurityCodeAsync(LoginKey(), (string)request.GetParam(0), CRYPT, request.ChangePPSecurityCodeCallback);
 
 		case RequestData.TYPE.RESTAURANT:
 			return ((ReqNotifyRestaurantEvent)req).StartNotifyAsync(LoginKey(), CRYPT, request.RestaurantEventCallback);

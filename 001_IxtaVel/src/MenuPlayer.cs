@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -25,6 +26,24 @@ public class MenuPlayer : MenuBase
 		}
 		if (m_view != null) {
 			m_view.Show(m_type, false);
+		}
+		StartCoroutine(Reload());
+	}
+
+	/// <summary>
+	/// 一覧をサーバーから読み直して見せ直す（申請・承認待ち・足あと・ランキングは開くたびに変わる）
+	/// </summary>
+	private IEnumerator Reload()
+	{
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendList(true));
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendPendingList());
+		yield return StartCoroutine(CommunityWork.RequestLoadFriendEntryList());
+		yield return StartCoroutine(CommunityWork.RequestLoadBlackList());
+		yield return StartCoroutine(CommunityWork.RequestLoadTrackerList());
+		yield return StartCoroutine(CommunityWork.RequestLoadRankerList());
+		CommunityWork.UpdatePlayerListStatus();
+		if (m_view != null && m_view.gameObject.activeSelf) {
+			m_view.UpdateList();
 		}
 	}
 

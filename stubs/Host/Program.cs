@@ -12,6 +12,7 @@
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
 //                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
+//   page MESSAGE      the message the web page shown (or the next one) sends the game, e.g. ENTER_INVITECODE
 //   quit
 // PATH is an object path from its root (as dump prints it) or its unique end. An exception that the
 // game throws during a command is printed with its stack.
@@ -58,7 +59,7 @@ namespace IxtaVelHost
 		{
 			string[] w = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 			if (w.Length == 0) return true;
-			Controls.Settle(false);
+			Controls.Settle();
 			switch (w[0])
 			{
 				case "frames":
@@ -85,6 +86,10 @@ namespace IxtaVelHost
 				case "dump":
 					foreach (string s in Dump(w.Length > 1 ? w[1] : null)) Console.WriteLine(s);
 					break;
+				case "page":
+					WebViewKiwi.SendPageMessage(w[1] + (w.Length > 2 ? " " + w[2] : ""));
+					Console.WriteLine("host: the page sends " + w[1]);
+					break;
 				case "quit":
 					return false;
 				default:
@@ -105,7 +110,7 @@ namespace IxtaVelHost
 			for (int i = 0; i < n && !Player.QuitRequested; i++)
 			{
 				Player.Frame();
-				Controls.Settle(true);
+				Controls.Settle();
 				Thread.Sleep(1);
 			}
 		}
@@ -139,18 +144,17 @@ namespace IxtaVelHost
 			string name = button.name.Replace("(Clone)", "");
 			if (name.StartsWith("Btn")) name = name.Substring(3);
 			string[] methods = { "OnTapped" + name, "OnTap" + name, "OnTapped" + name.Replace("Large", ""), "OnTappedLyt" + name, "OnTappedLytTo" + name };
-			var scripts = new List<MonoBehaviour>();
-			for (Transform t = button.transform; t != null; t = t.parent) scripts.AddRange(t.GetComponents<MonoBehaviour>());
-			if (button.scriptWithMethodToInvoke != null) scripts = new List<MonoBehaviour> { button.scriptWithMethodToInvoke };
-			foreach (MonoBehaviour script in scripts)
-				foreach (string method in methods)
-					for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-						if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
-						{
-							button.scriptWithMethodToInvoke = script;
-							button.methodToInvoke = method;
-							return;
-						}
+			MonoBehaviour set = button.scriptWithMethodToInvoke;
+			for (Transform t = set != null ? set.transform : button.transform; t != null; t = t.parent)
+				foreach (MonoBehaviour script in t.GetComponents<MonoBehaviour>().Where(c => set == null || c == set))
+					foreach (string method in methods)
+						for (System.Type type = script.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+							if (type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null) != null)
+							{
+								button.scriptWithMethodToInvoke = script;
+								button.methodToInvoke = method;
+								return;
+							}
 		}
 
 		public static string Type(string path, string text)
@@ -184,11 +188,20 @@ namespace IxtaVelHost
 
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
 		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
-		/// button shows its state, a radio button on or off.
+		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
+		/// collider or a model) its screen point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
 			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			Camera cam = Camera.main;
+			Transform root = go.transform;
+			while (root.parent != null) root = root.parent;
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			{
+				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+			}
 			foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
 			{
 				if (c is IUIObject) s += " [" + c.GetType().Name + "]";
@@ -208,6 +221,7 @@ namespace IxtaVelHost
 		/// PATH#N: the Nth of them (from 1).
 		public static GameObject Find(string path)
 		{
+			Controls.Settle();
 			int n = 1, hash = path.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 			path = path.Trim('/');

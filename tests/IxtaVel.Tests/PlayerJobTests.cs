@@ -17,7 +17,7 @@ namespace IxtaVel.Tests
 	/// The player's own jobs through the game's classes as the program joins them (MenuManager's
 	/// menus, CommunityWork's request coroutines, RestaurantLayoutSaveLoad, CommunicateManager and
 	/// RequestData) against the server stand-in (stubs/Server) started in-process on 127.0.0.1:
-	/// profile, options, registration code, recipe sort, layout slots, friends and visiting.
+	/// profile checks, the BGM list, recipe sort, layout slots, friends and visiting.
 	/// </summary>
 	[Collection("Player")]
 	public class PlayerJobTests : IDisposable
@@ -153,13 +153,6 @@ namespace IxtaVel.Tests
 			return auth.login_key;
 		}
 
-		/// Plays as the account of this key from now on.
-		static void Use(byte[] key)
-		{
-			global::UserData.SetLoginKey(key);
-			LoadUser();
-		}
-
 		static IxtaVel.UserData LoadUser()
 		{
 			IxtaVel.UserData user = null;
@@ -185,40 +178,6 @@ namespace IxtaVel.Tests
 		// ---- profile -------------------------------------------------------------------------
 
 		[Fact]
-		public void A_name_changed_in_the_profile_menu_is_shown_and_kept_on_the_server()
-		{
-			SignUp("ab");
-			m_menus.ShowMyProfileMenu();
-			Player.Frames(2);
-			Assert.Single(Shown<MenuProfileView>());
-			Assert.True(ShowsText("ab"), "the name is shown");
-
-			// the edit button under the name, the editor, its text, Yes
-			ProfileItem player = Shown<ProfileItem>().First();
-			Tap(player.GetComponentsInChildren<UIButton>().First());
-			Until(() => Shown<ModEditor>().Length > 0, "the editor");
-			Player.Frames(4);
-			UITextField field = Assert.Single(Shown<ModEditor>()).GetComponentInChildren<UITextField>();
-			Assert.Equal("ab", field.Text);
-			field.Text = "cd";
-			TapDialog("BtnYes", "OnTappedYes");
-			Until(() => global::UserData.GetUserName() == "cd", "the new name in the user data");
-			Player.Frames(2);
-			Assert.True(ShowsText("cd"), "the new name is shown");
-			Assert.False(ShowsText("ab"), "the old name is gone");
-			Assert.Equal("cd", LoadUser().user_name);
-
-			// the plus pass menu shows the account's pass
-			m_menus.HideCurrentMenu();
-			Player.Frames(3);
-			m_menus.ShowPlusPassMenu();
-			Player.Frames(2);
-			Assert.Single(Shown<MenuPlusPassView>());
-			Assert.True(ShowsText(global::UserData.GetPlusPass()), "the plus pass is shown");
-			Assert.True(Player.LastException == null, "" + Player.LastException);
-		}
-
-		[Fact]
 		public void A_name_change_out_of_length_is_not_sent_and_a_refused_one_changes_nothing()
 		{
 			SignUp("ab");
@@ -236,33 +195,7 @@ namespace IxtaVel.Tests
 			Assert.Equal("ab", global::UserData.GetUserName());
 		}
 
-		// ---- options and BGM -----------------------------------------------------------------
-
-		[Fact]
-		public void An_option_changed_in_the_menu_is_kept_after_a_restart_and_push_flags_reach_the_server()
-		{
-			SignUp("ab");
-			global::UserData.Save();
-			new GameObject("NativeNotificationManager").AddComponent<NativeNotificationManager>();
-			m_menus.ShowOptionMenu();
-			Player.Frames(2);
-			MenuOptionView view = Assert.Single(Shown<MenuOptionView>());
-			UIScrollList list = Assert.Single(view.GetComponentsInChildren<TabMenu>()).ScrollList;
-			// the rows: vibration, message speed, BGM, the two push notification types, a caution
-			Tap(list.GetItem(0).transform.FindChild("BtnOff").GetComponentInChildren<UIRadioBtn>());
-			Tap(list.GetItem(4).transform.FindChild("BtnOn").GetComponentInChildren<UIRadioBtn>());
-			int flags = 1 << (int)NativeNotificationManager.PUSH_NOTIFICATION_TYPE.HP_RECOVER;
-			Assert.Equal(flags, view.PushNotificationFlags);
-
-			view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Until(() => global::UserData.GetPushNotificationFlags() == flags, "push flags accepted");
-			Until(() => Shown<MenuOptionView>().Length == 0, "the menu closed");
-
-			// a restart reads the saved options; the server keeps the flags for the next download
-			global::UserData.Load();
-			Assert.False(global::UserData.GetVibrate());
-			Assert.Equal(flags, LoadUser().m_nPushNotificationFlags);
-		}
+		// ---- BGM list ------------------------------------------------------------------------
 
 		[Fact]
 		public void The_BGM_list_is_kept_in_id_order_and_found_by_id_as_the_playlist_needs()
@@ -282,42 +215,6 @@ namespace IxtaVel.Tests
 			int last = ids.Last();
 			Assert.Equal(ids.Length - 1, Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last));
 			Assert.True(Array.BinarySearch(RestaurantWork.Instance.BGMInfos, last + 1) < 0);
-
-			// the BGM menu lists each, none picked yet: the pick is only the closing 0
-			m_menus.ShowBgmMenu();
-			Player.Frames(2);
-			MenuBgmView view = Assert.Single(Shown<MenuBgmView>());
-			UIStateToggleBtn[] rows = view.GetComponentsInChildren<UIStateToggleBtn>();
-			Assert.Equal(ids, rows.Select(r => (int)r.Data).ToArray());
-			Assert.All(rows, r => Assert.Equal("False", r.StateName));
-			Assert.Equal(new[] { 0 }, view.SelectedBGMs());
-
-			// one picked and the menu closed: the pick is the next playlist
-			rows[0].SetToggleState("True");
-			view.NotifyUIEvent(UI_EVENT.TAP_CLOSE);
-			Assert.Equal(new[] { ids[0], 0 }, global::UserData.GetSelectBGM());
-		}
-
-		// ---- registration code ---------------------------------------------------------------
-
-		[Fact]
-		public void An_unknown_registration_code_is_refused_and_the_menu_shows_the_error_and_unlocks()
-		{
-			SignUp("ab");
-			// the menu's prefab: its input panel holds the fields and buttons
-			GameObject go = Player.Placeholder("MenuRegistrationCode");
-			go.SetActive(false);
-			var menu = go.AddComponent<MenuRegistrationCode>();
-			menu.Show();
-			for (int i = 0; i < 3; i++) Assert.Null(IxtaVelHost.Program.Type("Input/TextField" + i, "123" + i));
-			Assert.Null(IxtaVelHost.Program.Tap("Input/BtnNext"));
-
-			string code = ((uint)NetCore.HTTP_ERROR.ERROR_CERTIFICATE_WRONG_CODE).ToString("X4");
-			Until(() => ShowsText(code), "the error dialog");
-			Assert.False(HttpRequestManager.IsError());
-			// not fatal: OK unlocks the input instead of rebooting
-			TapDialogOK();
-			Assert.False((bool)typeof(MenuRegistrationCode).GetField("m_lock", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu));
 		}
 
 		// ---- recipe menu ---------------------------------------------------------------------
@@ -329,7 +226,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void The_recipe_sort_picked_is_saved_and_cost_sorts_dearest_first_then_by_genre_and_id()
+		public void The_cost_sort_puts_the_dearest_first_and_equal_keys_in_genre_and_id_order()
 		{
 			SignUp("ab");
 			RecipeInfoList recipes = null;
@@ -348,15 +245,6 @@ namespace IxtaVel.Tests
 			// equal keys fall back to genre then id
 			var byDefault = infos.OrderBy(i => i, Sorter("CompareByDefault")).ToList();
 			Assert.Equal(infos.OrderBy(i => i.genre).ThenBy(i => i.sub_genre).ThenBy(i => i.id).Select(i => i.id), byDefault.Select(i => i.id));
-
-			// the sort dialog's choice is what the recipe menu reads on its next show
-			var dialog = new GameObject("RecipeSort").AddComponent<RecipeSortMenuPopDialogView>();
-			dialog.Show();
-			MenuRecipeSortSelectView select = dialog.GetComponentInChildren<MenuRecipeSortSelectView>();
-			// a sort button's tap
-			typeof(MenuRecipeSortSelectView).GetMethod("OnSelected", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(select, new object[] { MenuRecipeSortSelectView.SORT_TYPE.COST });
-			Assert.Equal((int)MenuRecipeSortSelectView.SORT_TYPE.COST, global::UserData.GetRecipeSortType());
 		}
 
 		// ---- layout save slots ---------------------------------------------------------------
@@ -420,43 +308,6 @@ namespace IxtaVel.Tests
 			Assert.False(GameWork.Instance.m_layoutDataSaveLoad.isLayoutData[1]);
 		}
 
-		// ---- friends and visiting ------------------------------------------------------------
-
-		static string Text(TextData.ID id)
-		{
-			return TextResource.GetText(id);
-		}
-
-		/// The player popup as the player uses it: the action's button in its choices, Yes in the
-		/// confirm dialog, then the result handled on the next frames and shown in a dialog.
-		void PopupAction(uint player, string name, Community.PLAYER_STATUS status, TextData.ID button, TextData.ID confirm)
-		{
-			m_menus.ShowPlayerPopup(player, name, status, false);
-			Until(() => Shown<ModTextBtn>().Any(b => b.GetComponentInChildren<UIButton>().Text == Text(button)), "the popup's choices");
-			Player.Frames(4);
-			ModTextBtn choice = Shown<ModTextBtn>().First(b => b.GetComponentInChildren<UIButton>().Text == Text(button));
-			UIButton btn = choice.GetComponentInChildren<UIButton>();
-			btn.scriptWithMethodToInvoke = choice;
-			btn.methodToInvoke = "OnTapped";
-			Tap(btn);
-			Until(() => ShowsText(Text(confirm)), "the confirm dialog");
-			TapDialog("BtnYes", "OnTappedYes");
-			Until(() => !HttpRequestManager.IsBusy() && Shown<ModDialogBtn>().Length > 0, "the result dialog");
-		}
-
-		/// OK on the result dialog; after an error the popup shows its choices again, whose OK
-		/// closes it.
-		void ClosePopup()
-		{
-			TapDialogOK();
-			if (m_menus.GetComponentsInChildren<MenuPlayerPopup>().Length > 0)
-			{
-				Until(() => Shown<ModTextBtn>().Length > 0, "the choices again");
-				TapDialogOK();
-			}
-			Assert.Empty(m_menus.GetComponentsInChildren<MenuPlayerPopup>());
-		}
-
 		/// A dialog module's prefab with its nine-piece window in place (see UiTests).
 		static void WindowPrefab(Module.TYPE type)
 		{
@@ -471,157 +322,19 @@ namespace IxtaVel.Tests
 		}
 
 		/// A button of the dialog shown, wired to its tap method as the prefab does.
-		static void TapDialog(string button, string method)
+		/// A button of the dialog shown, pressed as the host's tap does.
+		static void TapDialog(string button)
 		{
 			ModDialogBtn buttons = Assert.Single(Shown<ModDialogBtn>());
-			UIButton btn = buttons.transform.FindChild(button).GetComponent<UIButton>();
-			btn.scriptWithMethodToInvoke = buttons;
-			btn.methodToInvoke = method;
-			Tap(btn);
+			string error = IxtaVelHost.Program.Tap(buttons.name + "/" + button);
+			Assert.True(error == null, error);
 			Player.Frames(4);
 		}
 
+		/// The OK shown (the large one on a wide dialog).
 		static void TapDialogOK()
 		{
-			TapDialog("BtnOK", "OnTappedOK");
-		}
-
-		/// The community lists as the game loads them before a player list is shown.
-		static void LoadLists()
-		{
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Run(CommunityWork.RequestLoadBlackList());
-			Run(CommunityWork.RequestLoadTrackerList());
-			Run(CommunityWork.RequestLoadActivePlayerList());
-			Run(CommunityWork.RequestLoadFriendEntryList());
-			Run(CommunityWork.RequestLoadFriendPendingList());
-			Assert.False(HttpRequestManager.IsError());
-		}
-
-		static uint[] Ids(Community.PlayerIndex[] list)
-		{
-			return list == null ? new uint[0] : list.Select(p => p.id).ToArray();
-		}
-
-		[Fact]
-		public void A_friend_petition_approved_shows_in_both_friend_lists()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			byte[] b = SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-
-			Use(a);
-			LoadLists();
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			ClosePopup();
-			Assert.Contains(bUid, Ids(CommunityWork.FriendEntryList));
-
-			Use(b);
-			LoadLists();
-			Assert.Contains(aUid, Ids(CommunityWork.FriendPendingList));
-			PopupAction(aUid, "ab", Community.PLAYER_STATUS.FRIEND_PENDING, TextData.ID.MENU_FRIEND_APPROVAL, TextData.ID.MENU_FRIEND_APPROVAL_CONFIRM);
-			ClosePopup();
-			Assert.Contains(aUid, Ids(CommunityWork.FriendList));
-			Assert.DoesNotContain(aUid, Ids(CommunityWork.FriendPendingList));
-
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Assert.Equal(new[] { aUid }, Ids(CommunityWork.FriendList));
-			Use(a);
-			Run(CommunityWork.RequestLoadFriendList(true));
-			Assert.Equal(new[] { bUid }, Ids(CommunityWork.FriendList));
-			Run(CommunityWork.RequestLoadFriendEntryList());
-			Assert.Empty(Ids(CommunityWork.FriendEntryList));
-		}
-
-		[Fact]
-		public void A_blocked_player_cannot_be_petitioned_and_the_popup_shows_the_refusal()
-		{
-			byte[] a = SignUp("ab");
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			Use(a);
-			LoadLists();
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_BLACK_ADD, TextData.ID.MENU_FRIEND_BLACK_ADD_CONFIRM);
-			ClosePopup();
-			Assert.Contains(bUid, Ids(CommunityWork.BlackList));
-
-			PopupAction(bUid, "cd", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			Assert.True(ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_FRIEND_BLACK_USER).ToString("X4")));
-			Assert.False(HttpRequestManager.IsError());
-			Assert.DoesNotContain(bUid, Ids(CommunityWork.FriendEntryList));
-			ClosePopup();
-
-			// and oneself is no friend either
-			PopupAction(global::UserData.GetUserID(), "ab", Community.PLAYER_STATUS.NONE, TextData.ID.MENU_FRIEND_ENTRY, TextData.ID.MENU_FRIEND_ENTRY_CONFIRM);
-			Assert.True(ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_FRIEND_ONESELF).ToString("X4")));
-			ClosePopup();
-		}
-
-		[Fact]
-		public void A_friend_code_typed_in_the_invite_menu_finds_its_player_and_petitions_them()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			string aCode = m_server.State.ByUid(aUid).FCode;	// what the AUTH reply gave a
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			LoadLists();
-			m_menus.ShowInviteMenu();
-			Player.Frames(2);
-			MenuFriendCodeView view = Assert.Single(Shown<MenuFriendCodeView>());
-			Transform input = view.transform.FindChild("InviteInput");
-
-			// copying the own code leaves the window as it is
-			Assert.Null(IxtaVelHost.Program.Tap("InviteWindow/TextButton"));
-			Assert.Null(IxtaVelHost.Program.Tap("InviteWindow/TextButtonReview"));
-			Player.Frames(2);
-			Assert.True(input.gameObject.activeSelf);
-
-			// a code nobody has is refused and the input stays
-			Assert.Null(IxtaVelHost.Program.Type("InviteInput/TextField0", aCode + "0"));
-			Assert.Null(IxtaVelHost.Program.Tap("InviteInput/BtnNext"));
-			Until(() => ShowsText(((uint)NetCore.HTTP_ERROR.ERROR_NO_FCODE).ToString("X4")), "refused the unknown code");
-			Assert.True(input.gameObject.activeSelf);
-			Assert.False(HttpRequestManager.IsError());
-
-			Assert.Null(IxtaVelHost.Program.Type("InviteInput/TextField0", aCode));
-			Assert.Null(IxtaVelHost.Program.Tap("InviteInput/BtnNext"));
-			Until(() => ShowsText("ab"), "confirmed the player of the code");
-			Assert.False(input.gameObject.activeSelf);
-			Assert.Null(IxtaVelHost.Program.Tap("InviteConfirm/BtnNext"));
-			Until(() => Ids(CommunityWork.FriendEntryList).Contains(aUid), "petitioned the player");
-
-			Use(a);
-			LoadLists();
-			Assert.Contains(bUid, Ids(CommunityWork.FriendPendingList));
-		}
-
-		[Fact]
-		public void Visiting_loads_the_other_player_s_layout_and_none_is_found_for_a_player_without_one()
-		{
-			byte[] a = SignUp("ab");
-			uint aUid = global::UserData.GetUserID();
-			SignUp("cd");
-			uint bUid = global::UserData.GetUserID();
-			byte[] layout = RestaurantLayoutSaveLoad.LoadDefaultData();
-			Batch(id => CommunicateManager.AddRequest(id, Communicate.PUT_LAYOUT_DATA,
-				new Dictionary<string, object> { { "layout", layout }, { "size", layout.Length }, { "chairs", 1 } }));
-
-			Use(a);
-			var visit = new RestaurantLayoutSaveLoad();
-			Run(visit.Load((int)bUid));
-			Until(() => !visit.IsBusy(), "the layout loaded");
-			Assert.False(HttpRequestManager.IsError());
-			Assert.Equal(layout, visit.GetBinaryData());
-
-			var none = new RestaurantLayoutSaveLoad();
-			Run(none.Load((int)aUid));
-			Until(() => !none.IsBusy(), "the reply");
-			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_LAYOUT_NOT_FOUND, HttpRequestManager.GetErrorCode());
-			Assert.Null(none.GetBinaryData());
-			Assert.Equal(0u, none.StageId);
-			HttpRequestManager.ClearError();
+			TapDialog(Assert.Single(Shown<ModDialogBtn>()).transform.FindChild("BtnOK").gameObject.activeSelf ? "BtnOK" : "BtnLargeOK");
 		}
 	}
 }

@@ -144,7 +144,33 @@ namespace IxtaVel.Tests
 			Assert.Equal(created.login_key, again.login_key);
 
 			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, "no-such-pass", "0000");
-			Assert.NotEqual(0u, error);
+			Assert.Equal((uint)NetCore.HTTP_ERROR.PLUS_PASS_NOT_FOUND, error);	// UserAuth offers a new start then
+			HttpRequestManager.ClearError();
+		}
+
+		uint ChangeSecurityCode(string code)
+		{
+			uint error = 1;
+			var req = new RequestData(RequestData.TYPE.CHANGE_SECURITYCODE);
+			req.SetParam(code);
+			req.SetCallback(new ReqChangePPSecurityCode.CompCbFunc(e => error = e));
+			Send(req);
+			HttpRequestManager.ClearError();
+			return error;
+		}
+
+		[Fact]
+		public void A_changed_security_code_is_the_one_sign_in_takes_and_one_not_of_four_digits_is_refused()
+		{
+			var created = SignUp();
+			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_AUTH_UNUSABLE_PSWD, ChangeSecurityCode("12345"));
+			Assert.Equal(0u, ChangeSecurityCode(global::UserData.ConvertSecurityCode("42")));
+			uint error;
+			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, created.plus_pass, "0000");
+			Assert.Equal((uint)NetCore.HTTP_ERROR.PLUS_PASS_NOT_FOUND, error);
+			HttpRequestManager.ClearError();
+			Auth(RequestData.TYPE.AUTH_CONTINUE, out error, created.plus_pass, "0042");
+			Assert.Equal(0u, error);
 		}
 
 		[Fact]
@@ -217,6 +243,29 @@ namespace IxtaVel.Tests
 			Assert.Equal((uint)cook.rich, Rich());
 			Assert.Equal(login.cost, cook.cost);
 			Assert.Equal(2, cook.food_nums[0]);
+		}
+
+		[Fact]
+		public void Each_cooking_gives_its_recipe_exp_and_the_one_reaching_the_next_level_tells_the_old_and_new_level()
+		{
+			SignUp();
+			Assert.Equal(0u, CreateUser("ab"));
+			uint error;
+			RestaurantEvent(RequestData.TYPE.RESTAURANT_LOGIN, out error);
+			var cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			Assert.Equal(0u, error);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			int next = cook.next_recipes_exp;
+			for (int i = 2; i < next; i++) {
+				cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			}
+			Assert.Equal(new[] { 1, 1, next - 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 1, 1, 1, 1, 0);
+			Assert.Equal(new[] { 2, 1, 0 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
+			Assert.True(cook.next_recipes_exp > next);
+			// another recipe's cooking leaves it be
+			cook = RestaurantEvent(RequestData.TYPE.RESTAURANT_COOK, out error, 2, 1, 1, 2, 0);
+			Assert.Equal(new[] { 1, 1, 1 }, new[] { cook.recipe_level, cook.recipe_level_old, cook.now_recipes_exp });
 		}
 
 		[Fact]

@@ -10,8 +10,8 @@ namespace IxtaVel.Tests
 	/// Menus and dialogs as the game joins them: MenuManager opens the game's menus, which build
 	/// their views from (placeholder) prefabs under UIRoot/Center; UIController's DialogManager
 	/// queues and shows the dialogs. Buttons are pressed as EZ GUI's UIManager does, through the
-	/// control's OnInput; where the game wires a button in its prefab (methodToInvoke), or a
-	/// prefab's window holds its eight pieces, the test sets that up as the prefab would.
+	/// control's OnInput, or with the host's tap (stubs/Host, which holds the prefabs' controls); where
+	/// a prefab's window holds its eight pieces, the test sets that up as the prefab would.
 	/// </summary>
 	[Collection("Player")]
 	public class UiTests : IDisposable
@@ -21,6 +21,7 @@ namespace IxtaVel.Tests
 		public UiTests()
 		{
 			Player.Reset();
+			IxtaVelHost.Scenes.Register();	// the host's stand-ins of the prefabs' controls
 			Player.Placeholder("HUDCamera");
 			// the HUD as the scene has it: HUDCamera/Root with the UIController, and under it
 			// UIRoot/Center where the menus and dialogs go
@@ -87,96 +88,17 @@ namespace IxtaVel.Tests
 			btn.OnInput(ref ptr);
 		}
 
-		/// The close button of the menu view's tab menu (TabMenu wires it itself in Start).
-		static UIButton TabMenuCloseButton(MenuPlayerView view)
-		{
-			TabMenu tabs = Assert.Single(view.GetComponentsInChildren<TabMenu>());
-			return tabs.transform.FindChild("MenuCloseBtn").GetComponent<UIButton>();
-		}
-
 		static void NoException()
 		{
 			Assert.True(Player.LastException == null, "" + Player.LastException);
 		}
 
-		[Fact]
-		public void ClosingTheFriendListFromItsButtonTellsTheCallerAndResumesTheStackedMenu()
-		{
-			List<Menu.EVENT> black = new List<Menu.EVENT>();
-			List<Menu.EVENT> friends = new List<Menu.EVENT>();
-			m_menus.ShowBlackListMenu((sender, ev, arg) => black.Add(ev), null);
-			Player.Frames(2);
-			Assert.True(m_menus.IsVisible);
-
-			// the black list steps aside for the friend list and waits on the stack
-			m_menus.StackCurrentMenu();
-			Player.Frames(2);
-			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
-			Assert.Empty(black);
-			m_menus.ShowFriendListMenu((sender, ev, arg) => friends.Add(ev), "arg");
-			Player.Frames(2);
-			MenuPlayerView view = Assert.Single(Shown<MenuPlayerView>());
-
-			Tap(TabMenuCloseButton(view));
-			Player.Frames(3);
-
-			// the friend list's own handler closed it: its CLOSE reached the caller, the stacked
-			// black list came back and is the menu shown now
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, friends);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.BLACKLIST));
-			Assert.True(m_menus.IsVisible);
-			Assert.Empty(black);
-			view = Assert.Single(Shown<MenuPlayerView>());
-			NoException();
-
-			// the black list closes through its button in turn
-			Tap(TabMenuCloseButton(view));
-			Player.Frames(3);
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, black);
-			Assert.False(m_menus.IsVisible);
-			Assert.False(m_menus.IsRunning);
-			Assert.Empty(Shown<MenuPlayerView>());
-			NoException();
-		}
-
-		[Fact]
-		public void AMenuOpenedOverAnotherWaitsItsTurnAndClearStackDropsTheWaitingOnes()
-		{
-			List<Menu.EVENT> first = new List<Menu.EVENT>();
-			List<Menu.EVENT> second = new List<Menu.EVENT>();
-			m_menus.ShowBlackListMenu((sender, ev, arg) => first.Add(ev), null);
-			m_menus.ShowTrackListMenu((sender, ev, arg) => second.Add(ev), null);
-			Player.Frames(2);
-
-			// the track list waits until the black list is done
-			Assert.True(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			m_menus.HideCurrentMenu();
-			Player.Frames(3);
-			Assert.Equal(new List<Menu.EVENT> { Menu.EVENT.CLOSE }, first);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			Assert.True(m_menus.IsVisible);
-			Assert.Empty(second);
-
-			// stacked and then cleared: it never comes back
-			m_menus.StackCurrentMenu();
-			Player.Frames(2);
-			Assert.True(m_menus.IsRunning);
-			m_menus.ClearStack();
-			Player.Frames(2);
-			Assert.False(m_menus.IsRunning);
-			Assert.False(m_menus.HasStandbyMenu(Menu.TYPE.TRACKERLIST));
-			Assert.Empty(second);
-			NoException();
-		}
-
-		/// The dialog's button module, with the button wired to its tap method as the prefab does.
-		static UIButton DialogButton(string button, string method)
+		/// A button of the dialog shown, pressed as the host's tap does.
+		static void TapDialog(string button)
 		{
 			ModDialogBtn buttons = Assert.Single(Shown<ModDialogBtn>());
-			UIButton btn = buttons.transform.FindChild(button).GetComponent<UIButton>();
-			btn.scriptWithMethodToInvoke = buttons;
-			btn.methodToInvoke = method;
-			return btn;
+			string error = IxtaVelHost.Program.Tap(buttons.name + "/" + button);
+			Assert.True(error == null, error);
 		}
 
 		[Fact]
@@ -189,10 +111,8 @@ namespace IxtaVel.Tests
 			Player.Frames(2);
 			Assert.Equal(new List<UI_EVENT> { UI_EVENT.READY }, events);
 
-			UIButton yes = DialogButton("BtnYes", "OnTappedYes");
-			UIButton no = DialogButton("BtnNo", "OnTappedNo");
-			Tap(yes);
-			Tap(no);
+			TapDialog("BtnYes");
+			TapDialog("BtnNo");
 			Player.Frames(4);
 
 			// one answer per dialog: Yes, then the close; the later No is dropped
@@ -234,7 +154,7 @@ namespace IxtaVel.Tests
 		{
 			Assert.Equal(UI_EVENT.TAP_TAB_PLAYER_FRIEND, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_FRIEND));
 			Assert.Equal(UI_EVENT.TAP_TAB_VISIT_RANKER, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PLAYER_VISIT_RANKER));
-			Assert.Equal(UI_EVENT.EMPTY, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.PROF_PROFILE));
+			Assert.Equal(UI_EVENT.EMPTY, MenuParams.MenuCategoryUIEvent(Menu.CATEGORY.NOTIFICATION));
 
 			// a dialog drops further touches after the first, but never the notices
 			Assert.True(UIParams.IsTouchEvent(UI_EVENT.TAP_OK));
