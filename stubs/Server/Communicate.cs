@@ -441,6 +441,7 @@ namespace IxtaVelServer
 		static IEnumerable<int> LayoutPieces(byte[] layout)
 		{
 			const int tables = State.ServingTables * 9;
+			if (layout.Length < tables + 4) yield break;	// not a layout the client packs
 			for (int i = 0; i < tables; i += 9)
 			{
 				int id = BitConverter.ToUInt16(layout, i + 4);
@@ -448,8 +449,8 @@ namespace IxtaVelServer
 			}
 			int x = layout[tables], y = layout[tables + 1], n = BitConverter.ToUInt16(layout, tables + 2);
 			int p = tables + 4;
-			for (int i = 0; i < n; i++, p += 5) yield return BitConverter.ToUInt16(layout, p);
-			for (int i = 0; i < (x + 1) * (y + 1); i++, p += 2)
+			for (int i = 0; i < n && p + 5 <= layout.Length; i++, p += 5) yield return BitConverter.ToUInt16(layout, p);
+			for (int i = 0; i < (x + 1) * (y + 1) && p + 2 <= layout.Length; i++, p += 2)
 			{
 				int id = BitConverter.ToUInt16(layout, p);
 				if (id != 0) yield return id;

@@ -95,13 +95,15 @@ namespace IxtaVel.Tests
 			return error;
 		}
 
-		/// The recipes and system data (the cap on a recipe's count) as the title loads them.
+		/// The recipes, furniture and system data (the cap on a recipe's count) as the title loads them.
 		static void LoadRecipes()
 		{
 			Assert.Equal(0u, Batch(Communicate.GET_SYSTEM_DATA, null, id => CommunicateManager.SetCallback(id,
 				new CommunicateManager.GetSystemDataCallback((e, res) => GameWork.SystemData = res))));
 			Assert.Equal(0u, Batch(Communicate.GET_RECIPE_LIST, null, id => CommunicateManager.SetCallback(id,
 				new CommunicateManager.GetRecipeListCallback((e, res) => RestaurantWork.Instance.SetRecipeList(res)))));
+			Assert.Equal(0u, Batch(Communicate.GET_FURNITURE_LIST, null, id => CommunicateManager.SetCallback(id,
+				new CommunicateManager.GetFurnitureListCallback((e, res) => RestaurantWork.Instance.SetFurnitureList(res)))));
 		}
 
 		static SimpleUserData User()
