@@ -67,7 +67,7 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			ToFurnitureEdit();
 			// the tab strip leaves the restaurant running, so the edit goes on
-			Assert.False(RestaurantManager.IsPaused);
+			Play.Until(() => Play.Shown("LAYOUT_CHAIR") && !RestaurantManager.IsPaused, "shown the furniture tabs, not paused");
 			Place("LAYOUT_CHAIR", 1, 1, 1);
 			Do("tap BtnRotate", "frames 30");
 			Place("LAYOUT_TABLE", 1, 2, 1);
