@@ -56,9 +56,11 @@ namespace IxtaVel.Tests
 		static void ToFurnitureEdit()
 		{
 			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout", "frames 60");
-			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 60");	// guests in the shop
-			Do("tap BtnEditFurniture", "frames 60");
+			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout");
+			// Yes when asked to leave the guests in the shop
+			Play.Until(() => Play.Shown("LowerLayoutBasePanel/LowerPanelManager/LytEdit/BtnEditFurniture"), "entered layout edit",
+				() => Program.Tap("BtnYes"));
+			Do("frames 30", "tap BtnEditFurniture", "frames 60");
 		}
 
 		[Fact]
