@@ -32,7 +32,7 @@ namespace IxtaVelServer
 		public long Rich = 1000;
 		public int Hp = State.HpMax;	// action points
 		public long Jewel, JewelFree;
-		public int ExpansionLevel;
+		public int ExpansionLevel = 1;
 		public byte[] Layout;			// PUT_LAYOUT_DATA
 		public uint StageId;
 		public readonly Dictionary<int, Slot> Slots = new Dictionary<int, Slot>();
@@ -130,7 +130,8 @@ namespace IxtaVelServer
 		// 2 floor, 3 wall, 4 table, 5 chair, 6 cart, 7 counter), category_param (a counter's cookware
 		// bits: 1 stove, 2 oven, 4 worktop), display_type (1 billboard: data_id is a texture id, as
 		// floors and walls need; 2 model: data_id is a model id), height_type (2 middle), lug (a
-		// cart's servings per cell). Ids 1..7 are the kinds the client's Data/defaultLayout places.
+		// cart's servings per cell). Ids 1..7 are the kinds the client's Data/defaultLayout places;
+		// 8 is a table that a new player cannot afford, drawn with table 4's model (its data_id).
 		public static readonly int[][] FurnitureList = {
 			new[] { 1, 100, 1, 1, 2, 0, 1, 0, 0 },
 			new[] { 2, 100, 1, 1, 3, 0, 1, 0, 0 },
@@ -142,6 +143,7 @@ namespace IxtaVelServer
 			// Idol goods (Communicate.IdolGoods): chairs that can be exchanged for items.
 			new[] { 8, 100, 1, 1, 5, 0, 2, 2, 0 },
 			new[] { 9, 100, 1, 1, 5, 0, 2, 2, 0 },
+			new[] { 10, 5000, 1, 1, 4, 0, 2, 2, 0, 4 },
 		};
 		// finite item id, price in rich
 		public static readonly int[][] ItemList = {

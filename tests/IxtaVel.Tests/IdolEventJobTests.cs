@@ -39,10 +39,6 @@ namespace IxtaVel.Tests
 
 		static void ToRestaurant(Play play)
 		{
-			// As a new process has them: no idol left a moment ago (their wait is in real time), no
-			// stage quest going on.
-			global::UserData.Initialize();
-			Stage.Manager.SharedData.Instance.TermQuestData();
 			play.ToRestaurant();
 			// the news, and the dialogs that follow it
 			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");

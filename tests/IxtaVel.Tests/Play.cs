@@ -76,6 +76,10 @@ namespace IxtaVel.Tests
 		/// The README's "A new player" commands up to the running Restaurant.
 		public void ToRestaurant()
 		{
+			// As a new process has them: no user data of an earlier player (no idol left a moment
+			// ago, their wait is in real time), no stage quest going on.
+			global::UserData.Initialize();
+			Stage.Manager.SharedData.Instance.TermQuestData();
 			Player.LoadScene("Boot");
 			Until(() => Application.loadedLevelName == "Title", "reached the title");
 
