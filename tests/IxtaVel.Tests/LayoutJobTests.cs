@@ -88,6 +88,38 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void A_layout_saved_into_a_slot_under_a_name_loads_back_and_a_locked_slot_opens()
+		{
+			m_play.ToRestaurant();
+			var user = m_play.Server.State.Users[0];
+			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout");
+			Play.Until(() => Play.Shown("LytEdit/BtnEditFurniture"), "entered layout edit", () => Program.Tap("BtnYes"));
+
+			// slot 1 under a name: an empty name is refused, "n1" is saved
+			Do("frames 30", "tap BtnChangeLayout", "frames 30", "tap BtnStartLayoutSave", "frames 30", "tap BtnLayout1", "frames 30", "tap BtnSaveLayout");
+			Play.Until(() => Play.Shown("EDITOR(Clone)"), "asked the slot's name");
+			Do("type EDITOR(Clone)", "tap BtnYes", "frames 60");
+			Assert.Empty(user.Slots);
+			Play.Until(() => Play.Shown("EDITOR(Clone)"), "asked the name again", () => Program.Tap("BtnLargeOK"));
+			Do("type EDITOR(Clone) n1", "tap BtnYes");
+			Play.Until(() => user.Slots.ContainsKey(0), "saved slot 1", () => Program.Tap("BtnLargeOK"));
+			Assert.Equal("n1", user.Slots[0].Name);
+
+			// loaded back: the map takes slot 1's pieces and the server stores them as the layout
+			byte[] before = user.Layout;
+			Play.Until(() => Play.Shown("DLG_BUTTON(Clone)/BtnLargeOK"), "told it is saved");
+			Do("tap BtnLargeOK", "frames 30", "tap BtnStartLayoutLoad", "frames 30", "tap BtnLayoutLoad1", "frames 30", "tap BtnLoadLayout", "frames 30");
+			Play.Until(() => user.Layout != before, "loaded slot 1", () => { Program.Tap("BtnYes"); Program.Tap("BtnLargeOK"); });
+			Assert.Equal(Pieces(new RestaurantLayoutSaveLoad().RestoreBinaryData(user.Slots[0].Layout)), Pieces(ServerLayout()));
+
+			// the locked slot 2 opens
+			Play.Until(() => Play.Shown("LytEdit/BtnStartLayoutSave") && !Play.Shown("BtnLargeOK"), "back in layout edit", () => Program.Tap("BtnLargeOK"));
+			Do("tap BtnStartLayoutSave", "frames 30", "tap BtnLayoutLocked2", "frames 30");
+			Play.Until(() => user.SlotsUnlocked == 2, "opened slot 2", () => { Program.Tap("BtnYes"); Program.Tap("BtnLargeOK"); });
+		}
+
+		[Fact]
 		public void A_piece_dropped_on_another_a_floor_at_its_smallest_and_a_piece_beyond_the_money_are_refused()
 		{
 			m_play.ToRestaurant();

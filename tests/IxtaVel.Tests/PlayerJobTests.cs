@@ -247,67 +247,6 @@ namespace IxtaVel.Tests
 			Assert.Equal(infos.OrderBy(i => i.genre).ThenBy(i => i.sub_genre).ThenBy(i => i.id).Select(i => i.id), byDefault.Select(i => i.id));
 		}
 
-		// ---- layout save slots ---------------------------------------------------------------
-
-		[Fact]
-		public void A_layout_saved_to_a_slot_is_loaded_back_from_it_and_a_new_slot_is_unlocked()
-		{
-			SignUp("ab");
-			Assert.True(global::UserData.GetSystemValidFlags().m_isLayoutSaveLoadFlagValid);
-			var saveLoad = new RestaurantLayoutSaveLoad();
-			// the default layout with its last furniture taken away
-			MapSystem.LayoutData data = saveLoad.RestoreBinaryData(RestaurantLayoutSaveLoad.LoadDefaultData());
-			data.Furnitures.RemoveAt(data.Furnitures.Count - 1);
-			byte[] layout = saveLoad.MakeBinaryData(data);
-
-			// slot 1, as LayoutEdit saves it (RestaurantLayoutSaveLoad.SaveLayoutSaveLoad's fields)
-			uint error = 1;
-			Batch(id => {
-				CommunicateManager.AddRequest(id, Communicate.PUT_LAYOUT_DATA_SAVE_LOAD, new Dictionary<string, object> {
-					{ "layout_id", 1 }, { "layout_name", "n1" }, { "layout", layout }, { "size", layout.Length }, { "chairs", 1 } });
-				CommunicateManager.SetCallback(id, new CommunicateManager.PutLayoutDataSaveLoadCallback((e, res) => error = e));
-			});
-			Assert.Equal(0u, error);
-
-			saveLoad.RestoreBinaryData(RestaurantLayoutSaveLoad.LoadDefaultData());
-			saveLoad.LoadLayoutSaveLoad((int)global::UserData.GetUserID());
-			Until(() => !saveLoad.IsBusy(), "slots loaded");
-			Assert.False(HttpRequestManager.IsError());
-			ResGetLayoutDataSaveLoad slots = GameWork.Instance.m_layoutDataSaveLoad;
-			Assert.Equal(1, slots.iLayoutUserUseNum);
-			Assert.Equal("n1", slots.layoutName[0]);
-			saveLoad.SetLayoutDataToNowLayout(1);
-			Assert.Equal(layout, saveLoad.GetBinaryData());
-			Assert.Equal(data.Furnitures.Count, saveLoad.RestoreBinaryData().Furnitures.Count);
-
-			// slot 2 is locked: choosing it changes nothing, saving to it is refused
-			saveLoad.RestoreBinaryData(RestaurantLayoutSaveLoad.LoadDefaultData());
-			byte[] before = saveLoad.GetBinaryData();
-			saveLoad.SetLayoutDataToNowLayout(2);
-			Assert.Same(before, saveLoad.GetBinaryData());
-			Batch(id => CommunicateManager.AddRequest(id, Communicate.PUT_LAYOUT_DATA_SAVE_LOAD, new Dictionary<string, object> {
-				{ "layout_id", 2 }, { "layout_name", "n2" }, { "layout", layout }, { "size", layout.Length }, { "chairs", 1 } }));
-			Assert.True(HttpRequestManager.IsError());
-			HttpRequestManager.ClearError();
-
-			// unlocking it, as LayoutEdit does: reserve, then confirm
-			Restaurant.LayoutEdit.UnlockLayoutSaveSlotStatus reserve = Restaurant.LayoutEdit.UnlockLayoutSaveSlotStatus.ALL_UNLOCKED, confirm = reserve;
-			Batch(id => {
-				CommunicateManager.AddRequest(id, Communicate.RESERVE_UNLOCK_LAYOUT_SAVE_SLOT);
-				CommunicateManager.SetCallback(id, new CommunicateManager.ReserveUnlockLayoutSaveSlotCallback((e, res) => reserve = res.m_eStats));
-			});
-			Batch(id => {
-				CommunicateManager.AddRequest(id, Communicate.CONFIRM_UNLOCK_LAYOUT_SAVE_SLOT);
-				CommunicateManager.SetCallback(id, new CommunicateManager.ConfirmUnlockLayoutSaveSlotCallback((e, res) => confirm = res.m_eStats));
-			});
-			Assert.Equal(Restaurant.LayoutEdit.UnlockLayoutSaveSlotStatus.ENABLE, reserve);
-			Assert.Equal(Restaurant.LayoutEdit.UnlockLayoutSaveSlotStatus.ENABLE, confirm);
-			saveLoad.LoadLayoutSaveLoad((int)global::UserData.GetUserID());
-			Until(() => !saveLoad.IsBusy(), "slots loaded again");
-			Assert.Equal(2, GameWork.Instance.m_layoutDataSaveLoad.iLayoutUserUseNum);
-			Assert.False(GameWork.Instance.m_layoutDataSaveLoad.isLayoutData[1]);
-		}
-
 		/// A dialog module's prefab with its nine-piece window in place (see UiTests).
 		static void WindowPrefab(Module.TYPE type)
 		{

@@ -129,7 +129,7 @@ namespace IxtaVel.Tests
 			Draw(Banner + "#3", "GACHA_RESULT_MANY(Clone)");
 			Play.Until(() => Program.Dump("GACHA_RESULT_MANY(Clone)").Count(l => l.Contains("RecipeIconButton(Clone)") && l.Contains("[UIButton]")) == 3, "shown the three recipes");
 			Assert.Equal(worth - 500, Worth());
-			Assert.Equal(held + 5, Held());
+			Play.Until(() => Held() == held + 5, "counted the five drawn");
 			Play.Type("tap GACHA_RESULT_MANY(Clone)/BtnReturn");
 			Until(Banner + "#3", "back at the gacha list");
 
