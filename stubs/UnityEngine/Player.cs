@@ -45,6 +45,12 @@ namespace UnityEngine
 
 		static readonly List<GameObject> s_all = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+
+		/// The scripts as they are now; a script may be made on a network callback's thread.
+		static MonoBehaviour[] Behaviours()
+		{
+			lock (s_behaviours) return s_behaviours.ToArray();
+		}
 		static readonly List<MonoBehaviour> s_pendingStart = new List<MonoBehaviour>();
 		static List<Component> s_deferred = new List<Component>();
 		static bool s_building;
@@ -127,7 +133,7 @@ namespace UnityEngine
 			foreach (Component c in built)
 				if (!c.m_destroyed && c.m_gameObject.activeInHierarchy) Wake(c);
 			int index = s_sceneOrder.IndexOf(name);
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in Behaviours())
 				if (Active(mb) && mb.m_awoken) CallWithArg(mb, "OnLevelWasLoaded", index);
 		}
 
@@ -173,7 +179,7 @@ namespace UnityEngine
 				foreach (Component c in go.m_components) c.m_destroyed = true;
 			}
 			s_all.Clear();
-			s_behaviours.Clear();
+			lock (s_behaviours) s_behaviours.Clear();
 			s_pendingStart.Clear();
 			s_deferred.Clear();
 			s_building = false;
@@ -198,7 +204,7 @@ namespace UnityEngine
 
 		public static void Pause(bool paused)
 		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in Behaviours())
 				if (Active(mb) && mb.m_awoken) CallWithArg(mb, "OnApplicationPause", paused);
 		}
 
@@ -245,7 +251,7 @@ namespace UnityEngine
 
 		internal static void Quit()
 		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in Behaviours())
 				if (Active(mb) && mb.m_awoken) Messages.Invoke(mb, "OnApplicationQuit");
 			PlayerPrefs.Save();
 			QuitRequested = true;
@@ -258,7 +264,7 @@ namespace UnityEngine
 
 		static void CallAll(string message)
 		{
-			foreach (MonoBehaviour mb in s_behaviours.ToArray())
+			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.m_started && Active(mb)) Messages.Invoke(mb, message);
 		}
 
@@ -293,7 +299,7 @@ namespace UnityEngine
 		internal static void Attached(Component c)
 		{
 			MonoBehaviour mb = c as MonoBehaviour;
-			if ((object)mb != null) s_behaviours.Add(mb);
+			if ((object)mb != null) lock (s_behaviours) s_behaviours.Add(mb);
 		}
 
 		internal static Component AddComponent(GameObject go, Type type)
@@ -475,7 +481,7 @@ namespace UnityEngine
 			c.m_gameObject.m_components.Remove(c);
 			if ((object)mb != null)
 			{
-				s_behaviours.Remove(mb);
+				lock (s_behaviours) s_behaviours.Remove(mb);
 				s_pendingStart.Remove(mb);
 				s_invokes.RemoveAll(e => (object)e.owner == mb);
 			}
