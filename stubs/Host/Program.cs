@@ -189,7 +189,8 @@ namespace IxtaVelHost
 		/// The texts an object shows: its text field's, else each script's Text (SpriteText,
 		/// UINumber...) unless hidden; a control's label shows on its own SpriteText; a toggle
 		/// button shows its state, a radio button on or off; a scene object that a touch can hit (a
-		/// collider or a model) its screen point (for touch X Y).
+		/// collider or a model) or an animated mark on the scene (a skinship's lit field) its screen
+		/// point (for touch X Y).
 		static string Shown(GameObject go)
 		{
 			string s = "";
@@ -197,7 +198,7 @@ namespace IxtaVelHost
 			Camera cam = Camera.main;
 			Transform root = go.transform;
 			while (root.parent != null) root = root.parent;
-			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0))
+			if (cam != null && root.GetComponents<Camera>().Length == 0 && (go.GetComponents<Collider>().Length > 0 || go.GetComponents<MeshRenderer>().Length > 0 || go.GetComponents<Animation>().Length > 0))
 			{
 				Vector3 p = cam.WorldToScreenPoint(go.transform.position);
 				s += " at " + Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
