@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -8,7 +9,6 @@ public class MenuJewel : MenuBase
 {
 	private MenuJewelView m_view;
 	private JewelPurchase m_purchase;
-	private RequestData m_listRequest;	// 商品一覧の取得中
 
 	/// <summary>
 	/// 購入処理中か（JewelPurchaseが終わると戻す）
@@ -24,7 +24,7 @@ public class MenuJewel : MenuBase
 	{
 		base.Show(param);
 		Purchasing = false;
-		RequestProductList();
+		StartCoroutine(LoadProductList());
 		if (m_view == null) {
 			m_view = Controller.CreateMenuView<MenuJewelView>(Menu.TYPE.JEWEL, ViewEventHandler, null);
 		}
@@ -36,23 +36,15 @@ public class MenuJewel : MenuBase
 	/// <summary>
 	/// 商品一覧をサーバから取り直す（届いたら一覧を作り直す）
 	/// </summary>
-	private void RequestProductList()
+	private IEnumerator LoadProductList()
 	{
-		m_listRequest = new RequestData(RequestData.TYPE.JEWELSHOP_PRODUCT_LIST);
-		m_listRequest.SetCallback(new IxtaVel.ReqGetJewelShopProductList.CompCbFunc((uint error, IxtaVel.JewelShopProductList res) => {
+		RequestData request = new RequestData(RequestData.TYPE.JEWELSHOP_PRODUCT_LIST);
+		request.SetCallback(new IxtaVel.ReqGetJewelShopProductList.CompCbFunc((uint error, IxtaVel.JewelShopProductList res) => {
 			if (error == 0) {
 				JewelWork.SetProductList(res);
 			}
 		}));
-		HttpRequestManager.AddRequest(m_listRequest);
-	}
-
-	void Update()
-	{
-		if (m_listRequest == null || !HttpRequestManager.IsStarted(m_listRequest.ID) || HttpRequestManager.IsBusy()) {
-			return;
-		}
-		m_listRequest = null;
+		yield return StartCoroutine(Send(request));
 		if (HttpRequestManager.IsError()) {
 			ShowRequestError(() => {
 				if (m_view != null) {
