@@ -28,11 +28,6 @@ namespace IxtaVel.Tests
 			Play.Until(shown, what, () => { Program.Tap("BtnLargeOK"); Program.Tap(tap); });
 		}
 
-		static string Shows(string path)
-		{
-			return string.Join("\n", Program.Dump(path));
-		}
-
 		[Fact]
 		public void A_friend_request_is_approved_and_the_friend_s_restaurant_visited()
 		{
@@ -51,7 +46,7 @@ namespace IxtaVel.Tests
 				Step("BarFriend");
 				Step("BtnFriend");
 				Step("PLAYER_RECEIVE");
-				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B's request");
+				Play.Until(() => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B's request");
 				Step("m_prefabPlayerItem(Clone)");
 				Step("TEXT_BUTTON(Clone)#2");
 				Step("BtnYes", 90);
@@ -62,7 +57,7 @@ namespace IxtaVel.Tests
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
 				// A visits B: B's layout is asked for, A's footprint stays with B, B's chef waits
-				Open("BtnVisit", () => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
+				Open("BtnVisit", () => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B to visit");
 				Step("m_prefabPlayerItem(Clone)");
 				Play.Until(() => Play.Shown("Characters/Player") && Play.Shown("VisitFriendEntryPanel/BtnEntry"), "arrived at B's restaurant");
 				Assert.Equal(new[] { playerA.Uid }, playerB.Footprints);
@@ -72,7 +67,7 @@ namespace IxtaVel.Tests
 				// the ranking lists B
 				Open("BtnVisit", () => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
 				Step("PLAYER_VISIT_RANKER");
-				Play.Until(() => Shows("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
+				Play.Until(() => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
 			}
 		}
 	}

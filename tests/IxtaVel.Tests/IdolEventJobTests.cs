@@ -32,11 +32,6 @@ namespace IxtaVel.Tests
 			Play.Tap(path);
 		}
 
-		static string Shows(string path)
-		{
-			return Program.Dump(path).First();
-		}
-
 		static void ToRestaurant(Play play)
 		{
 			play.ToRestaurant();
@@ -54,14 +49,14 @@ namespace IxtaVel.Tests
 
 				// The layout's tables and chairs give idol 1 ten points: her first event opens.
 				Play.Until(() => Play.Shown("LytEdit/BtnReturn"), "opened the layout edit", () => Program.Tap("MainButton/BtnLayout"));
-				Assert.EndsWith("\"10\"", Shows(Support + "m_points[0]"));
+				Assert.EndsWith("\"10\"", Play.Shows(Support + "m_points[0]"));
 				Play.Tap(Support + "BtnDetail");
 				TapShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/MenuCloseBtn");
 				TapShown("LytEdit/BtnReturn");
 
 				// The heroine walks about: touched where she stands until the album opens.
 				Play.Until(() => Play.Shown(Album), "opened the album", () => Touch(GameObject.Find("Characters/Heroine").transform.position));
-				Assert.EndsWith("\"1/3\"", Shows(Album + "/IdolInfo/EventProgress"));
+				Assert.EndsWith("\"1/3\"", Play.Shows(Album + "/IdolInfo/EventProgress"));
 				Play.Tap(Album);
 				Play.Until(() => Play.Shown(Events + "m_prefabEventItem(Clone)#2"), "listed her events");
 

@@ -21,35 +21,19 @@ namespace IxtaVel.Tests
 			m_play.Dispose();
 		}
 
-		static void Until(Func<bool> done, string what, Action step = null)
-		{
-			Play.Until(done, what, step);
-		}
-
 		/// Taps the control once it is shown; its method runs on the next frame.
 		static void Tap(string path)
 		{
-			Until(() => Shown(path), "shown " + path);
+			Play.Until(() => Play.Shown(path), "shown " + path);
 			Play.Tap(path);
 			Program.Frames(2);
-		}
-
-		static bool Shown(string path)
-		{
-			return Play.Shown(path);
-		}
-
-		/// The texts shown under the path, as dump prints them.
-		static string Dumped(string path)
-		{
-			return string.Join("\n", Program.Dump(path));
 		}
 
 		/// The main menu from the running restaurant (the news shown on entering closed first), with
 		/// the bar's buttons open.
 		static void OpenMenu(string bar)
 		{
-			Until(() => Shown("MAIN(Clone)/MainPanel/BarManager/" + bar), "opened the main menu", () => {
+			Play.Until(() => Play.Shown("MAIN(Clone)/MainPanel/BarManager/" + bar), "opened the main menu", () => {
 				Program.Tap("BtnLargeOK");
 				Program.Tap("BtnMenu");
 			});
@@ -60,8 +44,8 @@ namespace IxtaVel.Tests
 		/// The dialog's text (an error shows its code) and its OK.
 		static void DialogSays(string text)
 		{
-			Until(() => Dumped("CustomDialogView").Contains("\"" + text + "\""), "the dialog " + text);
-			Until(() => !Shown("CustomDialogView"), "closed the dialog", () => Program.Tap("BtnLargeOK"));
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"" + text + "\""), "the dialog " + text);
+			Play.Until(() => !Play.Shown("CustomDialogView"), "closed the dialog", () => Program.Tap("BtnLargeOK"));
 			Program.Frames(30);
 		}
 
@@ -70,31 +54,31 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			OpenMenu("BarMessage");
-			Assert.DoesNotContain("(hidden)", Dumped("BtnNotification/m_prefabNotificationMark(Clone)"));
+			Assert.DoesNotContain("(hidden)", Play.Dumped("BtnNotification/m_prefabNotificationMark(Clone)"));
 			Tap("BtnNotification");
-			Until(() => Shown("m_prefabItem(Clone)#2"), "listed the notices");
-			Assert.Contains("NewIcon", Dumped("m_prefabItem(Clone)"));
+			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices");
+			Assert.Contains("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
 
 			Tap("m_prefabItem(Clone)");
-			Until(() => Shown("ROOT/EBUTTON"), "opened the notice");
-			Assert.Contains("NUMBER \"1\"", Dumped("NOTIFICATION_DETAILS(Clone)"));
+			Play.Until(() => Play.Shown("ROOT/EBUTTON"), "opened the notice");
+			Assert.Contains("NUMBER \"1\"", Play.Dumped("NOTIFICATION_DETAILS(Clone)"));
 			Tap("ROOT/EBUTTON");
-			Until(() => !Shown("NOTIFICATION_DETAILS(Clone)"), "closed the notice");
+			Play.Until(() => !Play.Shown("NOTIFICATION_DETAILS(Clone)"), "closed the notice");
 			Tap("MenuCloseBtn");
 
 			// listed again: the one read has lost its New mark
 			OpenMenu("BarMessage");
 			Tap("BtnNotification");
-			Until(() => Shown("m_prefabItem(Clone)#2"), "listed the notices again");
-			Assert.DoesNotContain("NewIcon", Dumped("m_prefabItem(Clone)"));
+			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices again");
+			Assert.DoesNotContain("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
 
 			// delete, and the same delete again before the list comes back
 			Tap("m_prefabItem(Clone)");
-			Until(() => Shown("BLANK/EBUTTON"), "opened the notice with its delete button");
+			Play.Until(() => Play.Shown("BLANK/EBUTTON"), "opened the notice with its delete button");
 			Play.Tap("BLANK/EBUTTON");
 			Play.Tap("BLANK/EBUTTON");
-			Until(() => Dumped("CustomDialogView").Contains("\"5002\""), "the error of the notice already deleted");
-			Until(() => Shown("m_prefabItem(Clone)") && !Shown("m_prefabItem(Clone)#2"), "the list has shrunk to one");
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"5002\""), "the error of the notice already deleted");
+			Play.Until(() => Play.Shown("m_prefabItem(Clone)") && !Play.Shown("m_prefabItem(Clone)#2"), "the list has shrunk to one");
 		}
 
 		[Fact]
@@ -103,14 +87,14 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			OpenMenu("BarOption");
 			Tap("BtnSettings");
-			Until(() => Shown("m_prefabPushNotification(Clone)/BtnOn#2"), "opened the options");
+			Play.Until(() => Play.Shown("m_prefabPushNotification(Clone)/BtnOn#2"), "opened the options");
 			Tap("m_prefabVibration(Clone)/BtnOff");
 			Tap("BtnSpeed2");
 			Tap("m_prefabBGMOnOff(Clone)/BtnOff");
 			Tap("m_prefabPushNotification(Clone)/BtnOn");
 			Tap("m_prefabPushNotification(Clone)/BtnOn#2");
 			Tap("MenuCloseBtn");
-			Until(() => !Shown("OPTION(Clone)"), "closed the options");
+			Play.Until(() => !Play.Shown("OPTION(Clone)"), "closed the options");
 
 			// the player quits; the next start reads the saved options
 			Player.Reset();
@@ -126,23 +110,23 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			OpenMenu("BarOption");
 			Tap("BtnBgm");
-			Until(() => Shown("BtnToggle#3"), "listed the three tracks");
+			Play.Until(() => Play.Shown("BtnToggle#3"), "listed the three tracks");
 			Tap("BtnToggle");
 			Tap("BtnToggle#2");
 			Tap("BtnToggle#2");
 			Tap("BtnToggle");		// the last one picked stays
 			Tap("MenuCloseBtn");
-			Until(() => !Shown("BGM(Clone)"), "closed the BGM menu");
+			Play.Until(() => !Play.Shown("BGM(Clone)"), "closed the BGM menu");
 			Assert.Equal(new[] { 1, 0 }, global::UserData.GetSelectBGM());
 
 			// the restaurant loaded again (back from the IdolTV) plays the picked track
 			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
-			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
+			Play.Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
 			Tap("TV2");
-			Until(() => Application.loadedLevelName == "IdolTV", "went to the IdolTV");
-			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
+			Play.Until(() => Application.loadedLevelName == "IdolTV", "went to the IdolTV");
+			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
 			SoundPlayer sound = GameObject.Find("SoundPlayer").GetComponent<SoundPlayer>();
-			Until(() => sound.GetCurrentIdFromBgmQueue() == 1, "played the picked track");
+			Play.Until(() => sound.GetCurrentIdFromBgmQueue() == 1, "played the picked track");
 		}
 
 		[Fact]
@@ -153,31 +137,31 @@ namespace IxtaVel.Tests
 			Assert.Contains(WebViewKiwi.ShownUrls, u => u.Contains("/terms/"));
 			OpenMenu("BarHelp");
 			Tap("BtnManual");
-			Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_LINK?loginkey=")), "opened the manual");
+			Play.Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_LINK?loginkey=")), "opened the manual");
 			Program.Frames(10);
 			Tap("BtnInquiry");
-			Until(() => Shown("BtnYes"), "asked before the inquiry page");
+			Play.Until(() => Play.Shown("BtnYes"), "asked before the inquiry page");
 			Tap("BtnYes");
 
 			// the quit asks first, and No stays
 			Tap("BarOption");
 			Program.Frames(10);
 			Tap("BtnQuit");
-			Until(() => Dumped("CustomDialogView").Contains("\"2097211\""), "asked before quitting");
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2097211\""), "asked before quitting");
 			Tap("BtnNo");
 			Program.Frames(30);
-			Assert.True(Shown("MAIN(Clone)/MainPanel/BarManager/BarOption/BtnRoot/BtnQuit"));
+			Assert.True(Play.Shown("MAIN(Clone)/MainPanel/BarManager/BarOption/BtnRoot/BtnQuit"));
 			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
-			Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
+			Play.Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
 
 			Tap("TV2");
-			Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_IDOLTV?loginkey=")), "opened the IdolTV page");
-			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
+			Play.Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_IDOLTV?loginkey=")), "opened the IdolTV page");
+			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
 
 			// the recommend bar opens the ad network's offer wall; its menu closes once the wall is closed
 			OpenMenu("BarRecommend");
 			Assert.True(ApplilinkNetwork.IsBusy(ApplilinkNetwork.Flags.OPEN_RECOMMEND_LIST), "the offer wall is open");
-			Until(() => !ApplilinkNetwork.IsBusy() && !Shown("MenuManager/MenuRecommend"), "closed the offer wall and its menu");
+			Play.Until(() => !ApplilinkNetwork.IsBusy() && !Play.Shown("MenuManager/MenuRecommend"), "closed the offer wall and its menu");
 
 			// the terms agreed are kept for the next start
 			Player.Reset();
@@ -190,32 +174,32 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			OpenMenu("BarProfile");
-			Until(() => Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
+			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
 			foreach (var edit in new[] { new[] { "m_prefabLineEdit(Clone)/Button", "P2" }, new[] { "m_prefabLineEdit(Clone)/Button#2", "S2" }, new[] { "m_prefabLineEdit(Clone)/Button", "" } })
 			{
 				Tap(edit[0]);
-				Until(() => Shown("EDITOR(Clone)"), "opened the editor");
+				Play.Until(() => Play.Shown("EDITOR(Clone)"), "opened the editor");
 				Play.Type("type EDITOR(Clone) " + edit[1]);
 				Tap("BtnYes");
-				Until(() => !Shown("EDITOR(Clone)") && !HttpRequestManager.IsBusy(), "sent the change");
+				Play.Until(() => !Play.Shown("EDITOR(Clone)") && !HttpRequestManager.IsBusy(), "sent the change");
 				Program.Frames(10);
 			}
 			Tap("PROF_WORDS");
-			Until(() => Shown("m_prefabWordsItem(Clone)/Button"), "showed the comments");
+			Play.Until(() => Play.Shown("m_prefabWordsItem(Clone)/Button"), "showed the comments");
 			Tap("m_prefabWordsItem(Clone)/Button");
-			Until(() => Shown("EDITOR(Clone)"), "opened the comment's editor");
+			Play.Until(() => Play.Shown("EDITOR(Clone)"), "opened the comment's editor");
 			Play.Type("type EDITOR(Clone) C2");
 			Tap("BtnYes");
-			Until(() => Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "showed the new comment");
+			Play.Until(() => Play.Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "showed the new comment");
 			Tap("MenuCloseBtn");
 
 			OpenMenu("BarPlusPass");
-			Until(() => Shown("PlusPassWindow/TextButton"), "opened the PlusPass");
+			Play.Until(() => Play.Shown("PlusPassWindow/TextButton"), "opened the PlusPass");
 			Tap("PlusPassWindow/TextButton");
 			Program.Frames(10);
 			Play.Type("type TextFieldSecurityCode 1234");
 			Tap("PlusPassEditor/BtnNext");
-			Until(() => global::UserData.GetSecurityCode() == "1234" && Shown("PlusPassWindow/TextButton"), "changed the security code");
+			Play.Until(() => global::UserData.GetSecurityCode() == "1234" && Play.Shown("PlusPassWindow/TextButton"), "changed the security code");
 			string pass = global::UserData.GetPlusPass();
 
 			// another device: the old code is refused, the new one continues the player
@@ -225,28 +209,28 @@ namespace IxtaVel.Tests
 			Tap("UsrMenuSelectPlusPass(Clone)/Btn1");
 			foreach (string code in new[] { "0000", "1234" })
 			{
-				Until(() => Shown("TextFieldSecurityCode"), "asked the PlusPass");
+				Play.Until(() => Play.Shown("TextFieldSecurityCode"), "asked the PlusPass");
 				Play.Type("type TextFieldPlusPass " + pass);
 				Play.Type("type TextFieldSecurityCode " + code);
 				Tap("UsrMenuInputPlusPass(Clone)/BtnNext");
 				if (code == "0000")
 				{
-					Until(() => Dumped("CustomDialogView").Contains("\"2097227\""), "offered to start anew with the PlusPass");
+					Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2097227\""), "offered to start anew with the PlusPass");
 					Tap("BtnNo");
-					Until(() => !Shown("CustomDialogView"), "closed the dialog");
+					Play.Until(() => !Play.Shown("CustomDialogView"), "closed the dialog");
 					Program.Frames(10);
 				}
 			}
-			Until(() => Shown("UsrMenuNormal(Clone)/BtnNext"), "found the player");
+			Play.Until(() => Play.Shown("UsrMenuNormal(Clone)/BtnNext"), "found the player");
 			Tap("UsrMenuNormal(Clone)/BtnNext");
-			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "continued into the restaurant");
+			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "continued into the restaurant");
 			OpenMenu("BarProfile");
-			Until(() => Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
-			string profile = Dumped("MY_PROFILE(Clone)");
+			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
+			string profile = Play.Dumped("MY_PROFILE(Clone)");
 			Assert.Contains("\"P2\"", profile);
 			Assert.Contains("\"S2\"", profile);
 			Tap("PROF_WORDS");
-			Until(() => Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "read back the comment");
+			Play.Until(() => Play.Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "read back the comment");
 		}
 
 		[Fact]
@@ -256,7 +240,7 @@ namespace IxtaVel.Tests
 			OpenMenu("BarHelp");
 			Play.Type("page ENTER_INVITECODE");
 			Tap("BtnManual");
-			Until(() => Shown("MenuRegistrationCode(Clone)/Input/TextField2"), "opened the registration code menu");
+			Play.Until(() => Play.Shown("MenuRegistrationCode(Clone)/Input/TextField2"), "opened the registration code menu");
 			foreach (string[] code in new[] { new[] { "1111", "BGM_04" }, new[] { "1111", "3110" }, new[] { "9999", "3115" } })
 			{
 				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField0 " + code[0]);
@@ -266,7 +250,7 @@ namespace IxtaVel.Tests
 				DialogSays(code[1]);
 			}
 			Tap("MenuRegistrationCode(Clone)/Input/BtnReturn");
-			Assert.False(Shown("Center/MenuRegistrationCode(Clone)"));
+			Assert.False(Play.Shown("Center/MenuRegistrationCode(Clone)"));
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using IxtaVelHost;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,18 @@ namespace IxtaVel.Tests
 		public static bool Shown(string path)
 		{
 			return Program.Find(path) != null;
+		}
+
+		/// The line dump prints for the object at the path: its controls and shown texts.
+		public static string Shows(string path)
+		{
+			return Program.Dump(path).First();
+		}
+
+		/// All that dump prints under the path (the object and what is in it).
+		public static string Dumped(string path)
+		{
+			return string.Join("\n", Program.Dump(path));
 		}
 
 		/// A typed host command, as a user types it.

@@ -21,17 +21,6 @@ namespace IxtaVel.Tests
 			m_play.Dispose();
 		}
 
-		static void Until(Func<bool> done, string what, Action step = null)
-		{
-			Play.Until(done, what, step);
-		}
-
-		/// The texts the object shows, as dump prints them.
-		static string Shows(string path)
-		{
-			return Program.Dump(path).First();
-		}
-
 		long Rich()
 		{
 			return m_play.Server.State.Users.Single().Rich;
@@ -40,21 +29,21 @@ namespace IxtaVel.Tests
 		/// Closes the dialogs shown (the news, a theme boss's reward) with their OK.
 		static void CloseDialogs()
 		{
-			Until(() => !Play.Shown("BtnLargeOK"), "closed the dialogs", () => Program.Tap("BtnLargeOK"));
+			Play.Until(() => !Play.Shown("BtnLargeOK"), "closed the dialogs", () => Program.Tap("BtnLargeOK"));
 		}
 
 		/// The Restaurant open: the news shown on entering closed.
 		void ToOpenRestaurant()
 		{
 			m_play.ToRestaurant();
-			Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
 			CloseDialogs();
 		}
 
 		/// The main menu's quest bar: the quest check runs, then the quest list opens.
 		static void OpenQuests()
 		{
-			Until(() => Play.Shown("BarQuest"), "opened the main menu", () => Program.Tap("BtnMenu"));
+			Play.Until(() => Play.Shown("BarQuest"), "opened the main menu", () => Program.Tap("BtnMenu"));
 			Play.Tap("BarQuest");
 		}
 
@@ -62,39 +51,39 @@ namespace IxtaVel.Tests
 		public void Serving_the_asked_recipe_clears_the_quest_with_its_result_and_reward_and_the_next_quest_appears()
 		{
 			m_play.ToRestaurant();
-			Until(() => ConditionWork.Instance.IsComp(), "served recipe 1", () => Program.Tap("BtnLargeOK"));
+			Play.Until(() => ConditionWork.Instance.IsComp(), "served recipe 1", () => Program.Tap("BtnLargeOK"));
 			CloseDialogs();
 			uint before = global::UserData.GetRich();
 			OpenQuests();
-			Until(() => Play.Shown("DLG_TITLE(Clone)/QuestResult"), "shown the quest's result");
+			Play.Until(() => Play.Shown("DLG_TITLE(Clone)/QuestResult"), "shown the quest's result");
 			Play.Tap("BtnLargeOK");
-			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
-			Assert.Contains("\"100\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
+			Assert.Contains("\"100\"", Play.Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
 			Assert.True(global::UserData.GetRich() >= before + 100);
 			Play.Tap("BtnLargeOK");
-			Until(() => Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"), "shown the next quest");
+			Play.Until(() => Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"), "shown the next quest");
 			Play.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose");
-			Until(() => Play.Shown("Mover/m_prefabQuestItem(Clone)/Name"), "shown the quest list");
-			Assert.Contains("\"335544323\"", Shows("Mover/m_prefabQuestItem(Clone)/Name"));
+			Play.Until(() => Play.Shown("Mover/m_prefabQuestItem(Clone)/Name"), "shown the quest list");
+			Assert.Contains("\"335544323\"", Play.Shows("Mover/m_prefabQuestItem(Clone)/Name"));
 		}
 
 		/// From the quest list: the boss list's first quest, applied for.
 		static void StartFirstStageQuest()
 		{
-			Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list",
+			Play.Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list",
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
 			Play.Tap("QUESTS(Clone)/ToBossBtn");
-			Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
+			Play.Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
 			Play.Tap("Mover/m_prefabListItem(Clone)");
-			Until(() => Play.Shown("BtnApply"), "shown the quest's details");
+			Play.Until(() => Play.Shown("BtnApply"), "shown the quest's details");
 			Play.Tap("BtnApply");
 		}
 
 		/// The theme cooking boss came, ate and was beaten: its reward is shown.
 		static void ThemeBossBeaten()
 		{
-			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "the theme boss came, ate and was beaten");
-			Assert.Contains("\"200\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "the theme boss came, ate and was beaten");
+			Assert.Contains("\"200\"", Play.Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
 		}
 
 		[Fact]
@@ -105,47 +94,47 @@ namespace IxtaVel.Tests
 			CloseDialogs();
 			OpenQuests();
 			StartFirstStageQuest();
-			Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
+			Play.Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
 			long rich = Rich();
-			Until(() => Play.Shown("StageResult/Success"), "the boss ate and the quest was cleared");
+			Play.Until(() => Play.Shown("StageResult/Success"), "the boss ate and the quest was cleared");
 			Assert.True(Rich() >= rich + 500);
 			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
-			Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
-			Assert.Contains("\"500\"", Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
+			Assert.Contains("\"500\"", Play.Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
 			Play.Tap("BtnLargeOK");
 
 			// the cleared quest comes last in the list: the first is the one of 3 seconds
 			OpenQuests();
 			StartFirstStageQuest();
-			Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
+			Play.Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
 			// its boss can not be satisfied: the quest fails when the boss has eaten, or when its
 			// time has run out and the quest check (the quest menu) hears of it
 			var clock = Stopwatch.StartNew();
-			Until(() => clock.Elapsed.TotalSeconds > 4 || Play.Shown("StageResult/Failure"), "its time ran out");
+			Play.Until(() => clock.Elapsed.TotalSeconds > 4 || Play.Shown("StageResult/Failure"), "its time ran out");
 			if (!Play.Shown("StageResult/Failure"))
 			{
 				OpenQuests();
-				Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list");
+				Play.Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list");
 				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
 			}
-			Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
+			Play.Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
 			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
-			Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
+			Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
 		}
 
 		[Fact]
 		public void The_theme_cooking_event_s_info_opens_from_the_hud_serving_gains_points_shown_there_and_its_boss_is_beaten()
 		{
 			ToOpenRestaurant();
-			Until(() => Play.Shown("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON"), "opened the event's info",
+			Play.Until(() => Play.Shown("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON"), "opened the event's info",
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("ThemeCookingInfo/BtnInfo"); });
 			Play.Tap("THEME_COOKING_EVENT_INFO(Clone)/composer/root/ROOT/EBUTTON");
-			Until(() => !Play.Shown("THEME_COOKING_EVENT_INFO(Clone)"), "closed the event's info");
+			Play.Until(() => !Play.Shown("THEME_COOKING_EVENT_INFO(Clone)"), "closed the event's info");
 
 			ThemeBossBeaten();
 			uint points = global::UserData.GetThemeCookingEventPointForDisp();
 			Assert.True(points > 0);
-			Assert.Contains("\"" + points + "\"", Shows("ThemeCookingInfo/m_eventPoint"));
+			Assert.Contains("\"" + points + "\"", Play.Shows("ThemeCookingInfo/m_eventPoint"));
 		}
 	}
 }

@@ -51,11 +51,6 @@ namespace IxtaVel.Tests
 			Play.Tap(path);
 		}
 
-		static string Shows(string path)
-		{
-			return Program.Dump(path).First();
-		}
-
 		/// Frames until the network is quiet and nothing more comes of the last tap.
 		static void Settle()
 		{
@@ -94,7 +89,7 @@ namespace IxtaVel.Tests
 			// its failure was reported, and no jewel came of it
 			Assert.False(HttpRequestManager.IsError());
 			Assert.Equal(0L, User.Jewel + User.JewelFree);
-			Assert.EndsWith("\"0\"", Shows("HUDCamera/Root/UIRoot/Header/Status/RealMoney"));
+			Assert.EndsWith("\"0\"", Play.Shows("HUDCamera/Root/UIRoot/Header/Status/RealMoney"));
 			Assert.Equal("Restaurant", Application.loadedLevelName);
 			Assert.True(Play.Shown(Jewel + "/Base"));
 		}
@@ -108,10 +103,10 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown(Store + "/Base#2"), "listed the store");
 			TapWhenShown(Store + "/Base");
 			Confirm();
-			Assert.EndsWith("\"1000\"", Shows(Money));
+			Assert.EndsWith("\"1000\"", Play.Shows(Money));
 			TapWhenShown(Store + "/Base#2");
 			Confirm();
-			Assert.EndsWith("\"700\"", Shows(Money));
+			Assert.EndsWith("\"700\"", Play.Shows(Money));
 			Assert.Equal(700L, User.Rich);
 
 			Play.Tap("BtnSwitchToItem");
@@ -130,11 +125,11 @@ namespace IxtaVel.Tests
 			User.Hp = IxtaVelServer.State.HpMax / 2;
 			Play.Tap("BtnSwitchToStore");
 			TapWhenShown("BtnSwitchToItem");
-			Play.Until(() => Shows(ActionPoints).EndsWith("\"50\""), "shown the spent action points");
+			Play.Until(() => Play.Shows(ActionPoints).EndsWith("\"50\""), "shown the spent action points");
 
 			TapWhenShown(Inventory + "/Base#2");
 			Confirm();
-			Assert.EndsWith("\"100\"", Shows(ActionPoints));
+			Assert.EndsWith("\"100\"", Play.Shows(ActionPoints));
 			Assert.Equal(0u, ItemWork.GetItemNum(2));
 			Assert.False(RestaurantManager.Instance.Menus.IsVisible);
 
@@ -150,7 +145,7 @@ namespace IxtaVel.Tests
 			Settle();
 			Assert.Equal(100L, User.Rich);
 			Assert.Equal(2, User.Items[2]);
-			Assert.EndsWith("\"100\"", Shows(Money));
+			Assert.EndsWith("\"100\"", Play.Shows(Money));
 			Assert.True(Play.Shown(Store + "/Base"));
 		}
 
@@ -196,18 +191,18 @@ namespace IxtaVel.Tests
 			TapWhenShown("BarMessage");
 			TapWhenShown("BtnGift");
 			Play.Until(() => Play.Shown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base#2"), "listed the presents");
-			Assert.EndsWith("\"2\"", Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum"));
+			Assert.EndsWith("\"2\"", Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum"));
 
 			TapWhenShown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base");
 			TapWhenShown("GIFT_DETAILS(Clone)/BtnReceive");
-			Play.Until(() => Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"1\""), "received one");
+			Play.Until(() => Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"1\""), "received one");
 			TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
-			Play.Until(() => Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"0\""), "received all");
+			Play.Until(() => Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"0\""), "received all");
 			Settle();
 
 			// the new player's box: two of item 1 and 500 money
 			Assert.Equal(rich + 500, global::UserData.GetRich());
-			Assert.EndsWith("\"" + (rich + 500) + "\"", Shows(Money));
+			Assert.EndsWith("\"" + (rich + 500) + "\"", Play.Shows(Money));
 			Assert.Equal(2, User.Items[1]);
 
 			// the empty box's receive-all does nothing

@@ -24,11 +24,6 @@ namespace IxtaVel.Tests
 			m_play.Dispose();
 		}
 
-		static void Until(Func<bool> done, string what, Action step = null)
-		{
-			Play.Until(done, what, step);
-		}
-
 		[Fact]
 		public void A_new_player_boots_through_the_title_into_the_restaurant()
 		{
@@ -44,7 +39,7 @@ namespace IxtaVel.Tests
 			uint before = global::UserData.GetRich();
 			bool came = false;
 			// The news shown on entering is closed with its OK button.
-			Until(() => (came |= GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Length > 0)
+			Play.Until(() => (came |= GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Length > 0)
 				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
 		}
 
