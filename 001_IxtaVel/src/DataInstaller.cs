@@ -281,6 +281,8 @@ public class DataInstaller : MonoBehaviour
             case MainStep.INIT_FADE:
                 if (GameWork.IsBooted())
                 {
+                    // A reboot reads back the saved user data that Start initialized, as the install path does.
+                    loadUserData();
                     m_LogoRenderer.Enable(false);
                     m_bgRenderer.Enable(true);
                     // If the ad status is still pending, fade in and show the access icon while

@@ -43,6 +43,28 @@ namespace IxtaVel.Tests
 				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
 		}
 
+		[Fact]
+		public void The_reboot_keeps_the_player()
+		{
+			ToRestaurant();
+			string pass = global::UserData.GetPlusPass();
+			Play.Until(() => Play.Shown("MAIN(Clone)/MainPanel/BarManager/BarOption"), "opened the main menu", () => {
+				Program.Tap("BtnLargeOK");
+				Program.Tap("BtnMenu");
+			});
+			foreach (string path in new[] { "BarOption", "BtnQuit", "BtnYes" })
+			{
+				Play.Until(() => Play.Shown(path), "shown " + path);
+				Play.Tap(path);
+				Program.Frames(10);
+			}
+			Play.Until(() => Application.loadedLevelName == "Title", "rebooted to the title");
+			// a new player would be asked the terms and new or continue, and never reach the restaurant
+			Play.Until(() => Application.loadedLevelName == "Restaurant", "came back to the restaurant", () => Program.Tap("GameStart"));
+			Assert.Equal(pass, global::UserData.GetPlusPass());
+			Assert.Single(m_play.Server.State.Users);
+		}
+
 		void ToRestaurant()
 		{
 			m_play.ToRestaurant();
