@@ -88,7 +88,8 @@ namespace IxtaVelServer
 			return new Bin().U(0).Str("BGM_0" + bgm, CodeMessageSize).ToArray();
 		}
 
-		// NetCore.HTTP_ERROR.ERROR_AUTH_UNUSABLE_PSWD: a security code other than four digits.
+		// NetCore.HTTP_ERROR.ERROR_AUTH_UNUSABLE_PSWD: a security code other than four digits, or
+		// all zeros as every account starts with (an empty input padded by ConvertSecurityCode).
 		const uint ERROR_AUTH_UNUSABLE_PSWD = 0x2142;
 
 		/// <summary>CHANGE_PP_SECURITY_CODE: the account's new security code (pswd, four digits as
@@ -97,7 +98,7 @@ namespace IxtaVelServer
 		{
 			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
 			var code = req.Str("pswd") ?? "";
-			if (code.Length != 4 || !code.All(char.IsDigit)) return new Bin().U(ERROR_AUTH_UNUSABLE_PSWD).ToArray();
+			if (code.Length != 4 || !code.All(char.IsDigit) || code == "0000") return new Bin().U(ERROR_AUTH_UNUSABLE_PSWD).ToArray();
 			user.SecurityCode = code;
 			return new Bin().U(0).ToArray();
 		}

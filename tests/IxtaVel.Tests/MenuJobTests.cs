@@ -9,7 +9,7 @@ namespace IxtaVel.Tests
 	/// <summary>
 	/// The main menu's own jobs played from the Restaurant with the host's commands (Play), against
 	/// the server stand-in: notifications, options, BGM, web pages, the offer wall and the quit dialog, the profile and
-	/// PlusPass, and the registration code that a web page asks for.
+	/// PlusPass, the registration code that a web page asks for, and the menus' own refusals.
 	/// </summary>
 	[Collection("Player")]
 	public class MenuJobTests : IDisposable
@@ -50,7 +50,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void A_notice_opened_shows_its_body_and_is_read_and_one_deleted_twice_shows_the_game_s_error()
+		public void A_notice_opened_shows_its_body_and_is_read()
 		{
 			m_play.ToRestaurant();
 			OpenMenu("BarMessage");
@@ -71,14 +71,41 @@ namespace IxtaVel.Tests
 			Tap("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices again");
 			Assert.DoesNotContain("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
+		}
 
-			// delete, and the same delete again before the list comes back
+		[Fact]
+		public void A_menu_s_own_refusal_shows_the_game_s_error_and_the_menu_stays()
+		{
+			m_play.ToRestaurant();
+			// the jewel gacha with no jewels
+			Play.Until(() => Play.Shown("Mover/m_prefabBannerItem(Clone)#2"), "listed the gachas", () => {
+				Program.Tap("BtnLargeOK");
+				Program.Tap("BtnGacha");
+			});
+			Tap("Mover/m_prefabBannerItem(Clone)#2");
+			DialogSays("6005");
+			Program.Frames(60);
+			Tap("GACHA_SELECT(Clone)/BtnClose");
+
+			// a notice deleted, and deleted again before the list comes back
+			OpenMenu("BarMessage");
+			Tap("BtnNotification");
+			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices");
 			Tap("m_prefabItem(Clone)");
 			Play.Until(() => Play.Shown("BLANK/EBUTTON"), "opened the notice with its delete button");
 			Play.Tap("BLANK/EBUTTON");
 			Play.Tap("BLANK/EBUTTON");
-			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"5002\""), "the error of the notice already deleted");
+			DialogSays("5002");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)") && !Play.Shown("m_prefabItem(Clone)#2"), "the list has shrunk to one");
+			Tap("MenuCloseBtn");
+
+			// an empty security code, which the server can't use
+			OpenMenu("BarPlusPass");
+			Tap("PlusPassWindow/TextButton");
+			Tap("PlusPassEditor/BtnNext");
+			DialogSays("2142");
+			Program.Frames(60);
+			Assert.True(Play.Shown("PlusPassEditor/TextFieldSecurityCode"));
 		}
 
 		[Fact]
