@@ -41,7 +41,7 @@ public static class UserData
 
 	private const string KEY = "UserData.";
 	private const uint DEFAULT_PURCHASE_LIMIT = 0;
-	private const byte DEFAULT_MESSAGE_SPEED = 128;
+	private const byte DEFAULT_MESSAGE_SPEED = 127;
 
 	//---- 端末に保存する値 ----
 	private static string s_plusPass;
