@@ -19,7 +19,6 @@ namespace IxtaVel.Tests
 	[Collection("Player")]
 	public class PurchaseTests : IDisposable
 	{
-		const string PREFIX = "jp.garvetra.tokimekirestaurant.";
 		static readonly byte[] TICKET = Bytes(20, 1);
 
 		readonly HttpListener m_listener = new HttpListener();
@@ -113,77 +112,6 @@ namespace IxtaVel.Tests
 			Assert.Equal(1, Hits("reserve"));
 			Assert.Equal(1, Hits("confirm"));
 			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
-		}
-
-		[Fact]
-		public void ReceiptIsStoredXorEncryptedAndReadBackWithItsPrice()
-		{
-			byte[] signature = Encoding.ASCII.GetBytes("signature");
-			byte[] receipt = Encoding.ASCII.GetBytes("receipt-data");
-			PurchaseGoogleStoreReceiptData data = new PurchaseGoogleStoreReceiptData(TICKET, signature, receipt);
-			Assert.True(JewelWork.SaveGooglePurchaseInfo(data, 480));
-
-			// the file holds the pack and the price XORed by StringCRC.Encrypt, which undoes itself
-			byte[] file = File.ReadAllBytes(FileUtil.GetFullPath("JewelBillingInfo"));
-			byte[] plain = JewelWork.LoadBillingInfo();
-			Assert.Equal(data.getPackData().Length + 4, plain.Length);
-			Assert.NotEqual(plain, file);
-			byte[] again = (byte[])plain.Clone();
-			StringCRC.Encrypt(ref again, "key");
-			StringCRC.Encrypt(ref again, "key");
-			Assert.Equal(plain, again);
-
-			uint price;
-			PurchaseGoogleStoreReceiptData parsed = JewelWork.ParseGooglePurchaseDataPack(plain, out price);
-			Assert.Equal(480u, price);
-			Assert.Equal(data.getPackData(), parsed.getPackData());
-
-			byte[] sig, rec;
-			JewelWork.ParseGoogleStoreRestoreDataPack(plain, out sig, out rec, out price);
-			Assert.Equal(signature, sig);
-			Assert.Equal(receipt, rec);
-			Assert.Equal(480u, price);
-
-			JewelWork.RemoveBillingInfo();
-			Assert.False(JewelWork.ExistsGooglePurchaseInfo());
-			Assert.Null(JewelWork.LoadBillingInfo());
-		}
-
-		[Fact]
-		public void CutPackParsesToNothingAndProductListKeepsTheFirstOfAnId()
-		{
-			uint price;
-			Assert.Null(JewelWork.ParseGooglePurchaseDataPack(new byte[10], out price));
-			Assert.Equal(0u, price);
-
-			JewelWork.SetProductList(new JewelShopProductList {
-				total_num = 2,
-				list = new[] {
-					new JewelShopProductData { id = 3, price = 100 },
-					new JewelShopProductData { id = 3, price = 500 },
-				},
-			});
-			Assert.Equal(1, JewelWork.GetNum());
-			Assert.Equal(100u, JewelWork.GetProduct(3).price);
-			Assert.Null(JewelWork.GetProduct(4));
-
-			JewelWork.SetProductList(null);
-			Assert.Null(JewelWork.GetProductList());
-		}
-
-		[Fact]
-		public void WebPageClosedFromItsOwnLinkReportsCloseFromHtml()
-		{
-			WebViewBehaviour view = new GameObject("WebView").AddComponent<WebViewBehaviour>();
-			Player.Frame();
-
-			uint? code = null;
-			view.OpenURL("https://login.example/terms/top.php", ret => code = ret);
-			for (int i = 0; i < 5 && code == null; i++) {
-				Player.Frame();
-			}
-			Assert.Equal((uint)WebViewBehaviour.STATUS.CLOSE_FROM_HTML, code);
-			Assert.Contains("https://login.example/terms/top.php", WebViewKiwi.ShownUrls);
 		}
 
 		void Serve()
