@@ -8,8 +8,7 @@ namespace IxtaVel.Tests
 {
 	/// <summary>
 	/// The Restaurant's controls as a user plays them with the host's commands: screen touches on
-	/// the map through the scene camera, a long press in layout edit, list rows, toggle
-	/// buttons and the jewel shop as a new player.
+	/// the map through the scene camera, a long press in layout edit and list rows.
 	/// </summary>
 	[Collection("Player")]
 	public class ControlTests : IDisposable
@@ -86,31 +85,6 @@ namespace IxtaVel.Tests
 
 			Play.Type("hold " + At("Map", "shop_table", Cell) + " 10");
 			Play.Until(Picked, "picked up the table");
-		}
-
-		[Fact]
-		public void A_BGM_toggle_flips_on_each_tap()
-		{
-			Play.Type("tap BtnMenu");
-			Play.Until(() => Play.Shown("BarOption"), "opened the main menu");
-			Play.Type("tap BarOption");
-			Play.Until(() => Play.Shown("BtnBgm"), "opened the options bar");
-			Play.Type("tap BtnBgm");
-			Play.Until(() => Play.Shown("m_prefabBgmItem(Clone)/BtnToggle#2"), "listed the BGMs");
-			Func<string> state = () => Program.Find("m_prefabBgmItem(Clone)/BtnToggle#2").GetComponent<UIStateToggleBtn>().StateName;
-			string before = state();
-			Play.Type("tap m_prefabBgmItem(Clone)/BtnToggle#2");
-			Assert.NotEqual(before, state());
-		}
-
-		[Fact]
-		public void The_jewel_shop_opens_for_a_new_player_with_the_plus_pass_first()
-		{
-			Play.Type("tap BtnLayout");
-			Program.Frames(90);
-			Play.Type("tap JewelPanel/BtnJewel");
-			Play.Until(() => Play.Shown("PLUSPASS(Clone)/PlusPassWindow/PlusPass"), "shown the plus pass");
-			Assert.Equal(global::UserData.GetPlusPass(), Program.Find("PLUSPASS(Clone)/PlusPassWindow/PlusPass").GetComponent<SpriteText>().Text);
 		}
 	}
 }

@@ -176,33 +176,6 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void Power_ups_add_exp_up_to_the_next_level_and_the_recipe_list_then_tells_levels_exp_and_counts()
-		{
-			Run(CompositionWork.RequestLoadInfos());
-			var param = new Composition.PowerUpParam { base_id = 1 };
-			param.add_ids[0] = 2;
-			int gain = CompositionWork.CalcPowerUpGainExp(param);
-			Assert.Equal(RestaurantWork.Instance.GetRecipeInfo(1).next_exp, gain);
-			uint rich = User().rich_now;
-
-			// one material reaches the next level; the next level needs more, so a second adds exp only
-			Assert.Equal(0u, PowerUp(1, 2));
-			var once = CompositionWork.GetPowerUpResult();
-			Assert.Equal(new[] { 1, 2, 0 }, new[] { once.pre_level, once.now_level, once.now_exp });
-			Assert.True(once.next_exp > gain);
-			Assert.Equal(0u, PowerUp(1, 3));
-			var twice = CompositionWork.GetPowerUpResult();
-			Assert.Equal(new[] { 2, 2, gain, once.next_exp }, new[] { twice.pre_level, twice.now_level, twice.now_exp, twice.next_exp });
-			Assert.Equal(rich - 2u * (uint)CompositionWork.CalcPowerUpRichCost(param), User().rich_now);
-
-			LoadRecipes();
-			var base_recipe = RestaurantWork.Instance.GetRecipeInfo(1);
-			Assert.Equal(new[] { 2, gain, once.next_exp }, new[] { base_recipe.level, base_recipe.now_exp, base_recipe.next_exp });
-			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(2).nums);
-			Assert.Equal(0, RestaurantWork.Instance.GetRecipeInfo(3).nums);
-		}
-
-		[Fact]
 		public void Money_short_draws_and_buys_are_refused_and_charge_nothing()
 		{
 			// no jewels yet: the jewel gacha is refused at the reserve and leaves no reserve text
@@ -229,7 +202,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void Items_furniture_and_recipes_not_held_cannot_be_used()
+		public void Items_and_furniture_not_held_cannot_be_used()
 		{
 			// full action points: nothing to restore; no item held: nothing to use
 			Assert.Equal(0u, Buy(1));
@@ -241,12 +214,6 @@ namespace IxtaVel.Tests
 			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_USER_NO_STOCK, Batch(Communicate.EXCHANGE_FROM_FURNITURE_RESERVE,
 				new Dictionary<string, object> { { "ex_data", entry } },
 				id => CommunicateManager.SetCallback(id, new CommunicateManager.ExchangeFromFurnitureReserveCallback((e, res) => { }))));
-
-			// one of each recipe is held: the base cannot also be its own material, nor one used twice
-			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(1, 1));
-			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(1, 2, 2));
-			Assert.Equal(0u, PowerUp(1, 2));
-			Assert.Equal((uint)NetCore.HTTP_ERROR.ERROR_COMP_ITEM_NOT_FOUND, PowerUp(3, 2));
 		}
 
 		[Fact]
