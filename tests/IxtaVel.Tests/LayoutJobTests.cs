@@ -124,8 +124,10 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			ToFurnitureEdit();
-			// the table dragged onto the chair at (3, 3) goes back to its cell: nothing to save
+			// the table dragged onto the chair at (3, 3) goes back to its cell, where it is saved
 			Do("drag " + Cell(4, 3) + " " + Cell(3, 3) + " 60", "frames 70", "tap LytEditFurnitureExt/BtnOK", "frames 60");
+			Assert.Contains("\"2097218\"", Play.Dumped("CustomDialogView"));	// the layout's warning
+			Do("tap BtnYes", "frames 90");
 			Assert.Contains("4@4,3", Pieces(ServerLayout()));
 			Assert.DoesNotContain("4@3,3", Pieces(ServerLayout()));
 
@@ -134,8 +136,10 @@ namespace IxtaVel.Tests
 			Do("tap BtnEditFurniture", "frames 60");
 			Place("LAYOUT_TABLE", 2, 6, 1);
 			Do("tap LytEditFurnitureExt/BtnOK", "frames 60");
-			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 90");	// the layout's warning
-			if (Play.Shown("BtnLargeOK")) Do("tap BtnLargeOK", "frames 30");
+			Assert.Contains("\"2097218\"", Play.Dumped("CustomDialogView"));
+			Do("tap BtnYes");
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2162690\""), "refused for too little money");
+			Do("tap BtnLargeOK", "frames 30");
 			Assert.Equal(rich, global::UserData.GetRich());
 			Assert.False(m_play.Server.State.Users[0].Furniture.ContainsKey(10));
 			Do("tap LytEditFurnitureExt/BtnCancel", "frames 30", "tap BtnYes", "frames 90");
@@ -144,7 +148,8 @@ namespace IxtaVel.Tests
 			// floor is as it was and nothing is saved
 			Do("tap BtnEditFloor", "frames 30", "tap BtnExtendX", "frames 30", "tap BtnShrinkX", "frames 30", "tap BtnShrinkX", "frames 30",
 				"tap LytEditFloor/BtnOK", "frames 60");
-			if (Play.Shown("BtnYes")) Do("tap BtnYes", "frames 60");
+			Assert.Contains("\"2097218\"", Play.Dumped("CustomDialogView"));
+			Do("tap BtnYes", "frames 60");
 			Assert.Equal(8, ServerLayout().NumGridsX);
 			Assert.Equal(8, ServerLayout().NumGridsY);
 		}
