@@ -24,14 +24,6 @@ namespace IxtaVel.Tests
 			Play.Type("touch " + p.x + " " + p.y);
 		}
 
-		/// Taps the control once it is shown.
-		static void TapShown(string path)
-		{
-			Play.Until(() => Play.Shown(path), "shown " + path);
-			Program.Frames(30);
-			Play.Tap(path);
-		}
-
 		static void ToRestaurant(Play play)
 		{
 			play.ToRestaurant();
@@ -51,8 +43,8 @@ namespace IxtaVel.Tests
 				Play.Until(() => Play.Shown("LytEdit/BtnReturn"), "opened the layout edit", () => Program.Tap("MainButton/BtnLayout"));
 				Assert.EndsWith("\"10\"", Play.Shows(Support + "m_points[0]"));
 				Play.Tap(Support + "BtnDetail");
-				TapShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/MenuCloseBtn");
-				TapShown("LytEdit/BtnReturn");
+				Play.TapWhenShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/MenuCloseBtn");
+				Play.TapWhenShown("LytEdit/BtnReturn");
 
 				// The heroine walks about: touched where she stands until the album opens.
 				Play.Until(() => Play.Shown(Album), "opened the album", () => Touch(GameObject.Find("Characters/Heroine").transform.position));

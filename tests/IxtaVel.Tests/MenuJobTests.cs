@@ -21,14 +21,6 @@ namespace IxtaVel.Tests
 			m_play.Dispose();
 		}
 
-		/// Taps the control once it is shown; its method runs on the next frame.
-		static void Tap(string path)
-		{
-			Play.Until(() => Play.Shown(path), "shown " + path);
-			Play.Tap(path);
-			Program.Frames(2);
-		}
-
 		/// The main menu from the running restaurant (the news shown on entering closed first), with
 		/// the bar's buttons open.
 		static void OpenMenu(string bar)
@@ -37,7 +29,7 @@ namespace IxtaVel.Tests
 				Program.Tap("BtnLargeOK");
 				Program.Tap("BtnMenu");
 			});
-			Tap(bar);
+			Play.TapWhenShown(bar);
 			Program.Frames(10);
 		}
 
@@ -55,25 +47,25 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			OpenMenu("BarMessage");
 			Assert.DoesNotContain("(hidden)", Play.Dumped("BtnNotification/m_prefabNotificationMark(Clone)"));
-			Tap("BtnNotification");
+			Play.TapWhenShown("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices");
 			Assert.Contains("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
 
-			Tap("m_prefabItem(Clone)");
+			Play.TapWhenShown("m_prefabItem(Clone)");
 			Play.Until(() => Play.Shown("ROOT/EBUTTON"), "opened the notice");
 			Assert.Contains("NUMBER \"1\"", Play.Dumped("NOTIFICATION_DETAILS(Clone)"));
-			Tap("ROOT/EBUTTON");
+			Play.TapWhenShown("ROOT/EBUTTON");
 			Play.Until(() => !Play.Shown("NOTIFICATION_DETAILS(Clone)"), "closed the notice");
-			Tap("MenuCloseBtn");
+			Play.TapWhenShown("MenuCloseBtn");
 
 			// listed again: the one read has lost its New mark
 			OpenMenu("BarMessage");
-			Tap("BtnNotification");
+			Play.TapWhenShown("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices again");
 			Assert.DoesNotContain("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
 
 			// delete, and the same delete again before the list comes back
-			Tap("m_prefabItem(Clone)");
+			Play.TapWhenShown("m_prefabItem(Clone)");
 			Play.Until(() => Play.Shown("BLANK/EBUTTON"), "opened the notice with its delete button");
 			Play.Tap("BLANK/EBUTTON");
 			Play.Tap("BLANK/EBUTTON");
@@ -86,14 +78,14 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			OpenMenu("BarOption");
-			Tap("BtnSettings");
+			Play.TapWhenShown("BtnSettings");
 			Play.Until(() => Play.Shown("m_prefabPushNotification(Clone)/BtnOn#2"), "opened the options");
-			Tap("m_prefabVibration(Clone)/BtnOff");
-			Tap("BtnSpeed2");
-			Tap("m_prefabBGMOnOff(Clone)/BtnOff");
-			Tap("m_prefabPushNotification(Clone)/BtnOn");
-			Tap("m_prefabPushNotification(Clone)/BtnOn#2");
-			Tap("MenuCloseBtn");
+			Play.TapWhenShown("m_prefabVibration(Clone)/BtnOff");
+			Play.TapWhenShown("BtnSpeed2");
+			Play.TapWhenShown("m_prefabBGMOnOff(Clone)/BtnOff");
+			Play.TapWhenShown("m_prefabPushNotification(Clone)/BtnOn");
+			Play.TapWhenShown("m_prefabPushNotification(Clone)/BtnOn#2");
+			Play.TapWhenShown("MenuCloseBtn");
 			Play.Until(() => !Play.Shown("OPTION(Clone)"), "closed the options");
 
 			// the player quits; the next start reads the saved options
@@ -109,20 +101,20 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			OpenMenu("BarOption");
-			Tap("BtnBgm");
+			Play.TapWhenShown("BtnBgm");
 			Play.Until(() => Play.Shown("BtnToggle#3"), "listed the three tracks");
-			Tap("BtnToggle");
-			Tap("BtnToggle#2");
-			Tap("BtnToggle#2");
-			Tap("BtnToggle");		// the last one picked stays
-			Tap("MenuCloseBtn");
+			Play.TapWhenShown("BtnToggle");
+			Play.TapWhenShown("BtnToggle#2");
+			Play.TapWhenShown("BtnToggle#2");
+			Play.TapWhenShown("BtnToggle");		// the last one picked stays
+			Play.TapWhenShown("MenuCloseBtn");
 			Play.Until(() => !Play.Shown("BGM(Clone)"), "closed the BGM menu");
 			Assert.Equal(new[] { 1, 0 }, global::UserData.GetSelectBGM());
 
 			// the restaurant loaded again (back from the IdolTV) plays the picked track
-			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
+			Play.TapWhenShown("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 			Play.Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
-			Tap("TV2");
+			Play.TapWhenShown("TV2");
 			Play.Until(() => Application.loadedLevelName == "IdolTV", "went to the IdolTV");
 			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
 			SoundPlayer sound = GameObject.Find("SoundPlayer").GetComponent<SoundPlayer>();
@@ -136,25 +128,25 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			Assert.Contains(WebViewKiwi.ShownUrls, u => u.Contains("/terms/"));
 			OpenMenu("BarHelp");
-			Tap("BtnManual");
+			Play.TapWhenShown("BtnManual");
 			Play.Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_LINK?loginkey=")), "opened the manual");
 			Program.Frames(10);
-			Tap("BtnInquiry");
+			Play.TapWhenShown("BtnInquiry");
 			Play.Until(() => Play.Shown("BtnYes"), "asked before the inquiry page");
-			Tap("BtnYes");
+			Play.TapWhenShown("BtnYes");
 
 			// the quit asks first, and No stays
-			Tap("BarOption");
+			Play.TapWhenShown("BarOption");
 			Program.Frames(10);
-			Tap("BtnQuit");
+			Play.TapWhenShown("BtnQuit");
 			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2097211\""), "asked before quitting");
-			Tap("BtnNo");
+			Play.TapWhenShown("BtnNo");
 			Program.Frames(30);
 			Assert.True(Play.Shown("MAIN(Clone)/MainPanel/BarManager/BarOption/BtnRoot/BtnQuit"));
-			Tap("MAIN(Clone)/MainPanel/BarManager/BtnClose");
+			Play.TapWhenShown("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 			Play.Until(() => !RestaurantManager.Instance.Menus.IsVisible, "closed the main menu");
 
-			Tap("TV2");
+			Play.TapWhenShown("TV2");
 			Play.Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_IDOLTV?loginkey=")), "opened the IdolTV page");
 			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
 
@@ -177,59 +169,59 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
 			foreach (var edit in new[] { new[] { "m_prefabLineEdit(Clone)/Button", "P2" }, new[] { "m_prefabLineEdit(Clone)/Button#2", "S2" }, new[] { "m_prefabLineEdit(Clone)/Button", "" } })
 			{
-				Tap(edit[0]);
+				Play.TapWhenShown(edit[0]);
 				Play.Until(() => Play.Shown("EDITOR(Clone)"), "opened the editor");
 				Play.Type("type EDITOR(Clone) " + edit[1]);
-				Tap("BtnYes");
+				Play.TapWhenShown("BtnYes");
 				Play.Until(() => !Play.Shown("EDITOR(Clone)") && !HttpRequestManager.IsBusy(), "sent the change");
 				Program.Frames(10);
 			}
-			Tap("PROF_WORDS");
+			Play.TapWhenShown("PROF_WORDS");
 			Play.Until(() => Play.Shown("m_prefabWordsItem(Clone)/Button"), "showed the comments");
-			Tap("m_prefabWordsItem(Clone)/Button");
+			Play.TapWhenShown("m_prefabWordsItem(Clone)/Button");
 			Play.Until(() => Play.Shown("EDITOR(Clone)"), "opened the comment's editor");
 			Play.Type("type EDITOR(Clone) C2");
-			Tap("BtnYes");
+			Play.TapWhenShown("BtnYes");
 			Play.Until(() => Play.Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "showed the new comment");
-			Tap("MenuCloseBtn");
+			Play.TapWhenShown("MenuCloseBtn");
 
 			OpenMenu("BarPlusPass");
 			Play.Until(() => Play.Shown("PlusPassWindow/TextButton"), "opened the PlusPass");
-			Tap("PlusPassWindow/TextButton");
+			Play.TapWhenShown("PlusPassWindow/TextButton");
 			Program.Frames(10);
 			Play.Type("type TextFieldSecurityCode 1234");
-			Tap("PlusPassEditor/BtnNext");
+			Play.TapWhenShown("PlusPassEditor/BtnNext");
 			Play.Until(() => global::UserData.GetSecurityCode() == "1234" && Play.Shown("PlusPassWindow/TextButton"), "changed the security code");
 			string pass = global::UserData.GetPlusPass();
 
 			// another device: the old code is refused, the new one continues the player
 			m_play.StartOnNewDevice();
 			Program.Frames(900);
-			Tap("GameStart");
-			Tap("UsrMenuSelectPlusPass(Clone)/Btn1");
+			Play.TapWhenShown("GameStart");
+			Play.TapWhenShown("UsrMenuSelectPlusPass(Clone)/Btn1");
 			foreach (string code in new[] { "0000", "1234" })
 			{
 				Play.Until(() => Play.Shown("TextFieldSecurityCode"), "asked the PlusPass");
 				Play.Type("type TextFieldPlusPass " + pass);
 				Play.Type("type TextFieldSecurityCode " + code);
-				Tap("UsrMenuInputPlusPass(Clone)/BtnNext");
+				Play.TapWhenShown("UsrMenuInputPlusPass(Clone)/BtnNext");
 				if (code == "0000")
 				{
 					Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2097227\""), "offered to start anew with the PlusPass");
-					Tap("BtnNo");
+					Play.TapWhenShown("BtnNo");
 					Play.Until(() => !Play.Shown("CustomDialogView"), "closed the dialog");
 					Program.Frames(10);
 				}
 			}
 			Play.Until(() => Play.Shown("UsrMenuNormal(Clone)/BtnNext"), "found the player");
-			Tap("UsrMenuNormal(Clone)/BtnNext");
+			Play.TapWhenShown("UsrMenuNormal(Clone)/BtnNext");
 			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "continued into the restaurant");
 			OpenMenu("BarProfile");
 			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
 			string profile = Play.Dumped("MY_PROFILE(Clone)");
 			Assert.Contains("\"P2\"", profile);
 			Assert.Contains("\"S2\"", profile);
-			Tap("PROF_WORDS");
+			Play.TapWhenShown("PROF_WORDS");
 			Play.Until(() => Play.Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "read back the comment");
 		}
 
@@ -239,17 +231,17 @@ namespace IxtaVel.Tests
 			m_play.ToRestaurant();
 			OpenMenu("BarHelp");
 			Play.Type("page ENTER_INVITECODE");
-			Tap("BtnManual");
+			Play.TapWhenShown("BtnManual");
 			Play.Until(() => Play.Shown("MenuRegistrationCode(Clone)/Input/TextField2"), "opened the registration code menu");
 			foreach (string[] code in new[] { new[] { "1111", "BGM_04" }, new[] { "1111", "3110" }, new[] { "9999", "3115" } })
 			{
 				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField0 " + code[0]);
 				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField1 2222");
 				Play.Type("type MenuRegistrationCode(Clone)/Input/TextField2 3333");
-				Tap("MenuRegistrationCode(Clone)/Input/BtnNext");
+				Play.TapWhenShown("MenuRegistrationCode(Clone)/Input/BtnNext");
 				DialogSays(code[1]);
 			}
-			Tap("MenuRegistrationCode(Clone)/Input/BtnReturn");
+			Play.TapWhenShown("MenuRegistrationCode(Clone)/Input/BtnReturn");
 			Assert.False(Play.Shown("Center/MenuRegistrationCode(Clone)"));
 		}
 	}

@@ -86,6 +86,16 @@ namespace IxtaVel.Tests
 			Assert.Null(Program.Tap(path));
 		}
 
+		/// Taps the control once it is shown and its screen has had a frame to settle; its method
+		/// runs on the next frame.
+		public static void TapWhenShown(string path)
+		{
+			Until(() => Shown(path), "shown " + path);
+			Program.Frames(2);
+			Tap(path);
+			Program.Frames(2);
+		}
+
 		/// The README's "A new player" commands up to the running Restaurant.
 		public void ToRestaurant()
 		{

@@ -39,16 +39,8 @@ namespace IxtaVel.Tests
 		void ToRestaurant()
 		{
 			m_play.ToRestaurant();
-			TapWhenShown("BtnLargeOK");
+			Play.TapWhenShown("BtnLargeOK");
 			Settle();
-		}
-
-		/// Taps the control once it is shown and its screen has had a frame to settle.
-		static void TapWhenShown(string path)
-		{
-			Play.Until(() => Play.Shown(path), "shown " + path);
-			Play.Type("frames 2");
-			Play.Tap(path);
 		}
 
 		/// Frames until the network is quiet and nothing more comes of the last tap.
@@ -60,8 +52,8 @@ namespace IxtaVel.Tests
 		/// A dialog's Yes, then the OK of its result.
 		static void Confirm()
 		{
-			TapWhenShown("BtnYes");
-			TapWhenShown("BtnLargeOK");
+			Play.TapWhenShown("BtnYes");
+			Play.TapWhenShown("BtnLargeOK");
 			Settle();
 		}
 
@@ -72,7 +64,7 @@ namespace IxtaVel.Tests
 			Play.Tap("BtnLayout");
 			Settle();
 			Play.Tap("BtnJewel");
-			TapWhenShown("PLUSPASS(Clone)/PlusPassWindow/BtnReturn");
+			Play.TapWhenShown("PLUSPASS(Clone)/PlusPassWindow/BtnReturn");
 			Play.Until(() => Play.Shown(Jewel + "/Base#2"), "listed the products");
 			Assert.Equal(2, JewelWork.GetNum());
 
@@ -99,12 +91,12 @@ namespace IxtaVel.Tests
 		{
 			ToRestaurant();
 			Play.Tap("BtnItem");
-			TapWhenShown("BtnSwitchToStore");
+			Play.TapWhenShown("BtnSwitchToStore");
 			Play.Until(() => Play.Shown(Store + "/Base#2"), "listed the store");
-			TapWhenShown(Store + "/Base");
+			Play.TapWhenShown(Store + "/Base");
 			Confirm();
 			Assert.EndsWith("\"1000\"", Play.Shows(Money));
-			TapWhenShown(Store + "/Base#2");
+			Play.TapWhenShown(Store + "/Base#2");
 			Confirm();
 			Assert.EndsWith("\"700\"", Play.Shows(Money));
 			Assert.Equal(700L, User.Rich);
@@ -115,8 +107,8 @@ namespace IxtaVel.Tests
 			Assert.Equal(1u, ItemWork.GetItemNum(2));
 
 			// full action points: the first item would have no effect, and the game says so
-			TapWhenShown(Inventory + "/Base");
-			TapWhenShown("BtnLargeOK");
+			Play.TapWhenShown(Inventory + "/Base");
+			Play.TapWhenShown("BtnLargeOK");
 			Settle();
 			Assert.Equal(1u, ItemWork.GetItemNum(1));
 			Assert.Equal(1, User.Items[1]);
@@ -124,10 +116,10 @@ namespace IxtaVel.Tests
 			// the player has spent half the action points; the store brings the server's count
 			User.Hp = IxtaVelServer.State.HpMax / 2;
 			Play.Tap("BtnSwitchToStore");
-			TapWhenShown("BtnSwitchToItem");
+			Play.TapWhenShown("BtnSwitchToItem");
 			Play.Until(() => Play.Shows(ActionPoints).EndsWith("\"50\""), "shown the spent action points");
 
-			TapWhenShown(Inventory + "/Base#2");
+			Play.TapWhenShown(Inventory + "/Base#2");
 			Confirm();
 			Assert.EndsWith("\"100\"", Play.Shows(ActionPoints));
 			Assert.Equal(0u, ItemWork.GetItemNum(2));
@@ -135,13 +127,13 @@ namespace IxtaVel.Tests
 
 			// 700 buys two more at 300; with 100 left a third is refused with the game's error
 			Play.Tap("BtnItem");
-			TapWhenShown("BtnSwitchToStore");
+			Play.TapWhenShown("BtnSwitchToStore");
 			for (int i = 0; i < 2; i++) {
-				TapWhenShown(Store + "/Base#2");
+				Play.TapWhenShown(Store + "/Base#2");
 				Confirm();
 			}
-			TapWhenShown(Store + "/Base#2");
-			TapWhenShown("BtnLargeOK");
+			Play.TapWhenShown(Store + "/Base#2");
+			Play.TapWhenShown("BtnLargeOK");
 			Settle();
 			Assert.Equal(100L, User.Rich);
 			Assert.Equal(2, User.Items[2]);
@@ -158,15 +150,15 @@ namespace IxtaVel.Tests
 			Play.Tap("LowerLayoutBasePanel/LowerPanelManager/LytEdit/BtnLytToExchange");
 
 			// the first idol's tab lists her goods: two of the three pieces are given up
-			TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
-			TapWhenShown("COUNTER_SET(Clone)/BtnUp");
+			Play.TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
+			Play.TapWhenShown("COUNTER_SET(Clone)/BtnUp");
 			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
 			Confirm();
 
 			// the second idol's: none is not an exchange, one is
-			TapWhenShown(Goods + "/m_tabRoot/IDOL_GOODS_KIRISHIMA");
-			TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
-			TapWhenShown("COUNTER_SET(Clone)/BtnDown");
+			Play.TapWhenShown(Goods + "/m_tabRoot/IDOL_GOODS_KIRISHIMA");
+			Play.TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
+			Play.TapWhenShown("COUNTER_SET(Clone)/BtnDown");
 			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
 			Settle();
 			Assert.True(Play.Shown("ExchangeDialogView"));
@@ -188,15 +180,15 @@ namespace IxtaVel.Tests
 			ToRestaurant();
 			uint rich = global::UserData.GetRich();
 			Play.Tap("BtnMenu");
-			TapWhenShown("BarMessage");
-			TapWhenShown("BtnGift");
+			Play.TapWhenShown("BarMessage");
+			Play.TapWhenShown("BtnGift");
 			Play.Until(() => Play.Shown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base#2"), "listed the presents");
 			Assert.EndsWith("\"2\"", Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum"));
 
-			TapWhenShown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base");
-			TapWhenShown("GIFT_DETAILS(Clone)/BtnReceive");
+			Play.TapWhenShown(Gifts + "/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base");
+			Play.TapWhenShown("GIFT_DETAILS(Clone)/BtnReceive");
 			Play.Until(() => Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"1\""), "received one");
-			TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
+			Play.TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
 			Play.Until(() => Play.Shows(Gifts + "/giftbox/m_prefabInfo(Clone)/Info/ItemNum").EndsWith("\"0\""), "received all");
 			Settle();
 
@@ -206,7 +198,7 @@ namespace IxtaVel.Tests
 			Assert.Equal(2, User.Items[1]);
 
 			// the empty box's receive-all does nothing
-			TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
+			Play.TapWhenShown(Gifts + "/giftbox/m_prefabInfo(Clone)");
 			Settle();
 			Assert.Equal(rich + 500, global::UserData.GetRich());
 			Assert.False(Play.Shown("CustomDialogView"));
