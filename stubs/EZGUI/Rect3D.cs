@@ -9,9 +9,7 @@ public struct Rect3D
 	Vector3 m_bl;
 
 	public Vector3 topLeft { get { return m_tl; } }
-	public Vector3 topRight { get { return m_tr; } }
 	public Vector3 bottomRight { get { return m_br; } }
-	public Vector3 bottomLeft { get { return m_bl; } }
 
 	public void FromPoints(Vector3 tl, Vector3 tr, Vector3 bl)
 	{

@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's UIButton: a push button. On the event named by whenToInvoke it invokes
-// methodToInvoke on scriptWithMethodToInvoke (after delay seconds) and calls its value-changed
-// delegate, as the real one does; its input delegate sees every event first.
+// methodToInvoke on scriptWithMethodToInvoke, as the real one does; its input delegate sees every
+// event first.
 using UnityEngine;
 
 public class UIButton : AutoSpriteControlBase
@@ -16,7 +16,6 @@ public class UIButton : AutoSpriteControlBase
 	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
-	public float delay;
 
 	protected CONTROL_STATE m_ctrlState = CONTROL_STATE.NORMAL;
 
@@ -70,7 +69,7 @@ public class UIButton : AutoSpriteControlBase
 		}
 		if (ptr.evt == whenToInvoke) {
 			if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
-				scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
+				scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 			}
 		}
 	}

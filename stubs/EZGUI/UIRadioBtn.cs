@@ -1,6 +1,6 @@
 // Stand-in for EZ GUI's UIRadioBtn: a button that is on or off; turning one on turns off the
 // others of its group under the same parent. On the event named by whenToInvoke it invokes
-// methodToInvoke on scriptWithMethodToInvoke (after delay seconds), as a UIButton does.
+// methodToInvoke on scriptWithMethodToInvoke, as a UIButton does.
 using UnityEngine;
 
 public class UIRadioBtn : AutoSpriteControlBase
@@ -9,7 +9,6 @@ public class UIRadioBtn : AutoSpriteControlBase
 	public int radioGroup;
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
-	public float delay;
 
 	protected bool m_value;
 
@@ -48,7 +47,7 @@ public class UIRadioBtn : AutoSpriteControlBase
 		if (ptr.evt == whenToInvoke) {
 			Value = true;
 			if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
-				scriptWithMethodToInvoke.Invoke(methodToInvoke, delay);
+				scriptWithMethodToInvoke.Invoke(methodToInvoke, 0f);
 			}
 		}
 	}

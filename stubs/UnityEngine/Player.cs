@@ -232,13 +232,6 @@ namespace UnityEngine
 			s_pendingOp = op;
 		}
 
-		internal static string SceneName(int index)
-		{
-			return index >= 0 && index < s_sceneOrder.Count ? s_sceneOrder[index] : null;
-		}
-
-		internal static int SceneIndex(string name) { return s_sceneOrder.IndexOf(name); }
-
 		internal static void Report(Exception ex)
 		{
 			LastException = ex;
