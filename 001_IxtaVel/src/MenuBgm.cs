@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +11,28 @@ public class MenuBgm : MenuBase
 	public override void Show(object param)
 	{
 		base.Show(param);
+		StartCoroutine(ShowList());
+	}
+
+	/// <summary>
+	/// 報酬で曲が増えていれば一覧を取り直してから見せる
+	/// </summary>
+	private IEnumerator ShowList()
+	{
+		if (RestaurantWork.Instance.BGMListUpdateFlag) {
+			int index = CommunicateManager.StartCreateRequest();
+			CommunicateManager.AddRequest(index, IxtaVel.Communicate.GET_BGM_LIST);
+			CommunicateManager.SetCallback(index, new CommunicateManager.GetBGMListCallback((uint error, IxtaVel.ResGetBGMList list) => {
+				if (error == 0) {
+					RestaurantWork.Instance.SetBGMList(list);
+				}
+			}));
+			yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
+			if (HttpRequestManager.IsError()) {
+				ShowRequestError(() => m_view == null);
+				yield break;
+			}
+		}
 		if (m_view == null) {
 			m_view = Controller.CreateMenuView<MenuBgmView>(Menu.TYPE.BGM, ViewEventHandler, null);
 		}

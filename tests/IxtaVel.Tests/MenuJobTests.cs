@@ -251,6 +251,14 @@ namespace IxtaVel.Tests
 			}
 			Tap("MenuRegistrationCode(Clone)/Input/BtnReturn");
 			Assert.False(Play.Shown("Center/MenuRegistrationCode(Clone)"));
+
+			// the BGM menu lists the track the code gave, without a restart, and it can be picked
+			Tap("BarOption");
+			Tap("BtnBgm");
+			Tap("BtnToggle#4");
+			Tap("MenuCloseBtn");
+			Play.Until(() => !Play.Shown("BGM(Clone)"), "closed the BGM menu");
+			Assert.Contains(4, global::UserData.GetSelectBGM());
 		}
 	}
 }
