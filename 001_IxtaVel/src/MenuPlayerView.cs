@@ -131,8 +131,8 @@ public partial class MenuPlayerView : ViewBase
 			m_bookmark.tracerlist_pos = m_helper.LastPos();
 			break;
 		}
-		// TRACK and BLACK also overwrite friend_tab here with their own tab value.
-		m_bookmark.friend_tab = m_currentTab;
+		if (m_type == TYPE.FRIEND)
+			m_bookmark.friend_tab = m_currentTab;
 	}
 
 	void SetupTabMenu( TYPE type )

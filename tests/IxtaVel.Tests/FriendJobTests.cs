@@ -9,7 +9,8 @@ namespace IxtaVel.Tests
 	/// Friends and visiting at the host, against one server that holds a second player B (as B's
 	/// own device leaves B there: a layout, and a friend request to A): A finds B's request under
 	/// Receive in the friend menu, approves it, visits B's restaurant (B's layout comes from the
-	/// server, A's footprint stays with B), returns home, and finds B in the ranking.
+	/// server, A's footprint stays with B), returns home, finds B in the ranking, and after the
+	/// ranking and the footprints the friend menu opens again on its friend tab.
 	/// </summary>
 	[Collection("Player")]
 	public class FriendJobTests
@@ -53,6 +54,8 @@ namespace IxtaVel.Tests
 				Assert.Contains(playerB.Uid, playerA.Friends);
 				Assert.Contains(playerA.Uid, playerB.Friends);
 				Step("BtnLargeOK");
+				Step("PLAYER_FRIEND");
+				Play.Until(() => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B as a friend");
 				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/MenuCloseBtn");
 				Step("MAIN(Clone)/MainPanel/BarManager/BtnClose");
 
@@ -68,6 +71,17 @@ namespace IxtaVel.Tests
 				Open("BtnVisit", () => Play.Shown("PLAYER_VISIT_RANKER"), "opened the visit list");
 				Step("PLAYER_VISIT_RANKER");
 				Play.Until(() => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "ranked B");
+
+				// after the ranking and the footprints, the friend menu opens again on its friend tab
+				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/MenuCloseBtn");
+				Open("BtnMenu", () => Play.Shown("BarFriend"), "opened the main menu");
+				Step("BarFriend");
+				Step("BtnTrack", 300);
+				Step("PLAYER(Clone)/m_prefabTabMenu(Clone)/MenuCloseBtn");
+				Step("BarFriend");
+				Step("BtnFriend");
+				Play.Until(() => Play.Dumped("PLAYER(Clone)/m_prefabTabMenu(Clone)/m_scrollList").Contains("\"PB\""), "listed B as a friend again");
+				Assert.EndsWith("[UIPanelTab] on", Play.Shows("PLAYER_FRIEND"));
 			}
 		}
 	}
