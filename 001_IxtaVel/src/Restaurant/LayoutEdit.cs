@@ -598,8 +598,8 @@ namespace Restaurant
 					movingFurniture = null;
 				}
 				DeleteMultiOperationFurnitures();	// 複数配置中なら、中断する
-				ShowFurnitureBill();
 				m_map.Undo();
+				ShowFurnitureBill();
 				uiLowerPanel.SetVisibleButtonsRotStore(false);
 				ChangeMode(MODE.LAYOUT);
 				UpdateUndoRedoBtnStatus();
@@ -614,8 +614,8 @@ namespace Restaurant
 					movingFurniture = null;
 				}
 				DeleteMultiOperationFurnitures();	// 複数配置中なら、中断する
-				ShowFurnitureBill();
 				m_map.Redo();
+				ShowFurnitureBill();
 				uiLowerPanel.SetVisibleButtonsRotStore(false);
 				ChangeMode(MODE.LAYOUT);
 				UpdateUndoRedoBtnStatus();
