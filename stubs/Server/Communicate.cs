@@ -349,13 +349,15 @@ namespace IxtaVelServer
 			return names.Select(kv => (object)M("id", kv.Key, "name", kv.Value)).ToArray();
 		}
 
+		// The default floor and wall (ids 1 and 2), which a floor extension lays on its new row, are
+		// of infinite stock: a layout never bills them.
 		static object FurnitureList()
 		{
 			return State.FurnitureList.Select(f => (object)M(
 				"id", f[0], "genre", 1, "sub_genre", 0, "genre_param", 0, "category", f[4], "sub_category", 0,
 				"category_param", f[5], "business", 1, "rich", f[1], "m_point", 0, "width", f[2], "depth", f[3], "height", 1,
 				"rotate", 1, "overlap", 0, "lug", f[8], "height_type", f[7], "display_type", f[6], "shadow", 0x63, "data_id", f.Length > 9 ? f[9] : f[0],
-				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", 0, "new_flg", 0,
+				"limit_level", 1, "limit_quest", 0, "ui_tex_id", f[0], "infinity", f[0] == 1 || f[0] == 2 ? 1 : 0, "new_flg", 0,
 				"exchange_type", ExchangeType(f[0]), "idol_element", IdolElement(f[0]),
 				"support_params", FurnitureSupportParams(f[0]))).ToArray();
 		}

@@ -73,9 +73,14 @@ namespace IxtaVel.Tests
 			Place("LAYOUT_CHAIR", 1, 1, 1);
 			Do("tap BtnRotate", "frames 30");
 			Place("LAYOUT_TABLE", 1, 2, 1);
-			// a long press on the chair at (3, 3) picks it up, the drag takes it to (6, 1)
-			Do("drag " + Cell(3, 3) + " " + Cell(6, 1) + " 60", "frames 70", "tap BtnStore", "frames 30",
-				"tap BtnUndo", "frames 30", "tap BtnRedo", "frames 30");
+			// a long press on the chair at (3, 3) picks it up, the drag takes it to (6, 1); Store,
+			// Undo and Redo each show the bill of the map as it is after the tap
+			Do("drag " + Cell(3, 3) + " " + Cell(6, 1) + " 60", "frames 70");
+			foreach (string[] tap in new[] { new[] { "BtnStore", "200" }, new[] { "BtnUndo", "300" }, new[] { "BtnRedo", "200" } })
+			{
+				Do("tap " + tap[0], "frames 30");
+				Assert.Contains("\"" + tap[1] + "\"", Play.Shows("FurniturePanel/RichNum"));
+			}
 			uint rich = global::UserData.GetRich();
 			Do("tap LytEditFurnitureExt/BtnOK", "frames 60", "tap BtnYes", "frames 90", "tap BtnYes", "frames 120");
 			Assert.Equal(rich - 200, global::UserData.GetRich());	// the second table; the chair stored
@@ -85,6 +90,16 @@ namespace IxtaVel.Tests
 			Assert.Contains("5@1,1", saved);
 			Assert.DoesNotContain("5@3,3", saved);
 
+			// the floor extended by a row and bought, then one chair more: its bill is the chair's
+			// alone, as the new row's floor and wall are the default ones
+			Do("tap BtnEditFloor", "frames 30", "tap BtnExtendX", "frames 30", "tap LytEditFloor/BtnOK", "frames 60",
+				"tap BtnYes", "frames 90", "tap BtnYes", "frames 120", "tap BtnLargeOK", "frames 60", "tap BtnEditFurniture", "frames 60");
+			Assert.Equal(2, m_play.Server.State.Users[0].ExpansionLevel);
+			Place("LAYOUT_CHAIR", 1, 6, 6);
+			Assert.Contains("\"100\"", Play.Shows("FurniturePanel/RichNum"));
+			rich = global::UserData.GetRich();
+			Do("tap LytEditFurnitureExt/BtnOK", "frames 60", "tap BtnYes", "frames 90", "tap BtnYes", "frames 120");
+			Assert.Equal(rich - 100, global::UserData.GetRich());
 		}
 
 		[Fact]
