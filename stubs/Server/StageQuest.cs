@@ -13,9 +13,13 @@ namespace IxtaVelServer
 	{
 		// NetCore.HTTP_ERROR: an unknown stage or quest, and the end of a quest not being played.
 		const uint ERROR_STAGE_NOT_FOUND = 0x7000, ERROR_STAGE_QUEST_NOT_FOUND = 0x7001, ERROR_STAGE_NOT_HAVING = 0x7007;
+		// NetCore.HTTP_ERROR: too few jewels.
+		const uint ERROR_SHOP_NOT_ENOUGH_JEWEL = 0x2068;
 
 		// Stage.STAGE_QUEST_ACTION and STAGE_QUEST_REWARD values, SRAGE_QUEST_CONDITION ids.
-		const int ActionSuccess = 2, RewardStageRich = 4, CondBossSatisfy = 51;
+		const int ActionSuccess = 2, ActionRetry = 6, RewardStageRich = 4, CondBossSatisfy = 51;
+		// The jewels a retry costs (SystemData retry_jewel_cost).
+		const int RetryJewelCost = 1;
 
 		/// <summary>A stage quest: its stage, its one clear condition (a goal: validate_flg bit 0) with
 		/// its parameters (the third unused: 0), the boss it calls (0 for none), the seconds it may be
@@ -155,11 +159,22 @@ namespace IxtaVelServer
 				"retry_data", M("jewel", 0, "item_nums", 0, "item_datas", new object[0], "retry_wait", 0), "use_item_box", false);
 		}
 
-		/// <summary>RESERVE_STAGE_QUEST_START (a retry): the quest named, nothing spent.</summary>
+		/// <summary>RESERVE_STAGE_QUEST_START: a retry of the quest named is paid with RetryJewelCost
+		/// jewels (the free ones first, as a gacha's), or refused with too few; the reply holds the
+		/// jewels before and after. The master has no retry tickets, so one named by item id is not held.</summary>
 		static object StageQuestReserve(Ctx c)
 		{
 			if (StageQuest(c) == null) return c.Fail(ERROR_STAGE_QUEST_NOT_FOUND);
-			return M("item_init", 0, "item_result", 0, "jewel_init", c.User.Jewel, "jewel_result", c.User.Jewel, "item_id", 0);
+			if (c.Long("itemId") != 0) return c.Fail(ERROR_USER_NO_STOCK);
+			long init = c.User.Jewel + c.User.JewelFree;
+			if (c.Long("action") == ActionRetry)
+			{
+				if (c.User.Jewel + c.User.JewelFree < RetryJewelCost) return c.Fail(ERROR_SHOP_NOT_ENOUGH_JEWEL);
+				long free = Math.Min(c.User.JewelFree, RetryJewelCost);
+				c.User.JewelFree -= free;
+				c.User.Jewel -= RetryJewelCost - free;
+			}
+			return M("item_init", 0, "item_result", 0, "jewel_init", init, "jewel_result", c.User.Jewel + c.User.JewelFree, "item_id", 0);
 		}
 
 		/// <summary>The stage_quest part of CHECK_QUEST: [new quests, the quest whose time ran out (0

@@ -118,8 +118,14 @@ namespace IxtaVel.Tests
 				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
 			}
 			Play.Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
-			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
+			// its retry costs a jewel: with none the game's error shows and the quest is not retried
+			Play.Until(() => Play.Shown("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry"), "shown the retry");
+			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry");
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2068\""), "refused the retry");
+			Play.Tap("BtnLargeOK");
 			Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
+			Program.Frames(300);
+			Assert.False(RestaurantManager.Instance.IsBossMode);
 		}
 
 		[Fact]

@@ -224,6 +224,9 @@ namespace Stage
 			UIController ctrl = global::RestaurantManager.Instance.UIController;
 			int open = 1;
 			UIHandler closed = (object sender, UI_EVENT ui_event, object arg) => {
+				if(ui_event == UI_EVENT.TAP_RETRY) {
+					Retry(questId);
+				}
 				if(ui_event == UI_EVENT.CLOSE && --open == 0) {
 					m_state = STATE.ENDED;
 				}
@@ -258,6 +261,19 @@ namespace Stage
 						break;
 				}
 			}
+		}
+
+		/// <summary>
+		/// A lost quest tried again: the server takes the retry's jewels (SystemData retry_jewel_cost)
+		/// or refuses, and its error is shown; once paid the quest starts anew.
+		/// </summary>
+		private void Retry(uint questId) {
+			m_manager.ReserveStageQuestStart(m_manager.CommunicateHandler, questId, STAGE_QUEST_ACTION.STAGE_QUEST_ACTION_RETRY, 0,
+				(object arg) => {
+					UserData.SetJewel(m_manager.GetReservedRetryData().jewel_result, 0);
+					m_manager.ClearReservedRetryData();
+					global::RestaurantManager.Instance.StartBossBattle(questId);
+				}, null, null);
 		}
 
 		public bool CanTerminate {
