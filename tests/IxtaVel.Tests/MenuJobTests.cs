@@ -272,10 +272,10 @@ namespace IxtaVel.Tests
 			Assert.False(Play.Shown("Center/MenuRegistrationCode(Clone)"));
 
 			// the BGM menu lists the track the code gave, without a restart, and it can be picked
-			Tap("BarOption");
-			Tap("BtnBgm");
-			Tap("BtnToggle#4");
-			Tap("MenuCloseBtn");
+			Play.TapWhenShown("BarOption");
+			Play.TapWhenShown("BtnBgm");
+			Play.TapWhenShown("BtnToggle#4");
+			Play.TapWhenShown("MenuCloseBtn");
 			Play.Until(() => !Play.Shown("BGM(Clone)"), "closed the BGM menu");
 			Assert.Contains(4, global::UserData.GetSelectBGM());
 		}
