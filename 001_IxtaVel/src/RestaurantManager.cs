@@ -625,6 +625,13 @@ public class RestaurantManager : MonoBehaviour
 						postStart();
 					}
 					break;
+				case Menu.EVENT.CLOSE:
+					// おもてなし係から開いた時は下のボタンを戻す
+					if (m_isTapButler)
+					{
+						uiLowerPanel.ShowMainButtonPanel();
+					}
+					break;
 				}
 			},
 			null

@@ -69,6 +69,13 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("m_prefabQuestItem(Clone)"), "listed the quests");
 			Play.Type("tap m_prefabQuestItem(Clone)");
 			Play.Until(() => Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)"), "opened the quest's details");
+
+			// the quest list closed, the main buttons are back
+			Play.Until(() => !Play.Shown("QuestPopDialogView/MenuQuestDetailsView(Clone)"), "closed the quest's details",
+				() => Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"));
+			Play.Type("tap QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
+			Play.Until(() => Play.Shown("BtnMenu"), "the main buttons back");
+			Play.Until(() => Play.Shown("BarQuest"), "opened the main menu", () => Program.Tap("BtnMenu"));
 		}
 
 		[Fact]
