@@ -26,10 +26,10 @@ namespace IxtaVelServer
 		}
 
 		// Quest 1: serve recipe 1 (ConditionWork EAT_RESULT, rating at least 1); it opens quest 3:
-		// be on stage 1 (STAGE_CHANGED).
+		// a guest comes in (CUSTOMER_ACTION, ACTION_TYPE.ENTER + 1).
 		static readonly QuestDef[] Quests = {
 			new QuestDef { Id = 1, Key = 101, Cid = 268, Param1 = 1, Param2 = 1, Rich = 100, Next = 3 },
-			new QuestDef { Id = 3, Key = 103, Cid = 264, Param1 = 1, Param2 = 0, Rich = 200, Next = 0 },
+			new QuestDef { Id = 3, Key = 103, Cid = 267, Param1 = 1, Param2 = 0, Rich = 200, Next = 0 },
 		};
 		const int QuestFirst = 1;
 		const int RewardRich = 6;		// Quest.RewardType.Rich

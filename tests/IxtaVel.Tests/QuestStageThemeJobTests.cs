@@ -65,6 +65,17 @@ namespace IxtaVel.Tests
 			Play.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose");
 			Play.Until(() => Play.Shown("Mover/m_prefabQuestItem(Clone)/Name"), "shown the quest list");
 			Assert.Contains("\"335544323\"", Play.Shows("Mover/m_prefabQuestItem(Clone)/Name"));
+
+			// the next quest: a guest comes in
+			Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
+			Play.Until(() => ConditionWork.Instance.IsComp(), "a guest came in");
+			long rich = Rich();
+			OpenQuests();
+			Play.Until(() => Play.Shown("DLG_TITLE(Clone)/QuestResult"), "shown the next quest's result");
+			Play.Tap("BtnLargeOK");
+			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
+			Assert.Contains("\"200\"", Play.Shows("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"));
+			Assert.True(Rich() >= rich + 200);
 		}
 
 		/// From the quest list: the boss list's first quest, applied for.
