@@ -38,6 +38,12 @@ namespace UnityEngine
 	{
 		internal static readonly List<Routine> s_all = new List<Routine>();
 
+		/// The routines as they are now; a routine may be started on a network callback's thread.
+		static Routine[] All()
+		{
+			lock (s_all) return s_all.ToArray();
+		}
+
 		internal readonly MonoBehaviour m_owner;
 		readonly IEnumerator m_enum;
 		readonly string m_method;
@@ -64,14 +70,14 @@ namespace UnityEngine
 				return null;
 			}
 			Routine r = new Routine(owner, e, method);
-			s_all.Add(r);
 			r.Advance();
+			lock (s_all) s_all.Add(r);	// after its first step, which the frame loop must not run at once from another thread
 			return new Coroutine { m_routine = r };
 		}
 
 		internal static void Stop(MonoBehaviour owner, string method)
 		{
-			foreach (Routine r in s_all)
+			foreach (Routine r in All())
 				if ((object)r.m_owner == owner && (method == null || r.m_method == method)) r.StopTree();
 		}
 
@@ -97,7 +103,7 @@ namespace UnityEngine
 			{
 				m_done = true;
 				// a routine waiting for this one goes on in the same frame, as in Unity
-				foreach (Routine r in s_all.ToArray())
+				foreach (Routine r in All())
 					if (r.m_child == this && !r.m_done && !(r.m_wait is WaitForEndOfFrame)) r.Advance();
 				return;
 			}
@@ -132,7 +138,7 @@ namespace UnityEngine
 		/// Resumes every live routine whose wait is over (endOfFrame: those waiting for the end of frame).
 		internal static void Step(bool endOfFrame)
 		{
-			foreach (Routine r in s_all.ToArray())
+			foreach (Routine r in All())
 			{
 				if (r.m_done) continue;
 				if (Object.IsNull(r.m_owner) || !r.m_owner.m_gameObject.activeInHierarchy)
@@ -142,7 +148,7 @@ namespace UnityEngine
 				}
 				if (r.Ready(endOfFrame)) r.Advance();
 			}
-			s_all.RemoveAll(r => r.m_done);
+			lock (s_all) s_all.RemoveAll(r => r.m_done);
 		}
 	}
 }

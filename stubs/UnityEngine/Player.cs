@@ -187,7 +187,7 @@ namespace UnityEngine
 			s_fillWake.Clear();
 			s_destroyQueue.Clear();
 			s_invokes.Clear();
-			Routine.s_all.Clear();
+			lock (Routine.s_all) Routine.s_all.Clear();
 			s_scenes.Clear();
 			s_sceneOrder.Clear();
 			s_pendingLoad = null;
