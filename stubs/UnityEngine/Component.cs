@@ -10,7 +10,9 @@ namespace UnityEngine
 		internal bool m_awoken;
 		internal bool m_started;
 
-		public GameObject gameObject { get { return m_gameObject; } }
+		/// A destroyed component's object is not there any more: asking for it on the frame loop's
+		/// thread throws, as in Unity (a network callback's thread goes on, see Player.FrameThread).
+		public GameObject gameObject { get { if (m_destroyed && System.Threading.Thread.CurrentThread == Player.FrameThread) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it."); return m_gameObject; } }
 		public Transform transform { get { return (object)m_gameObject == null ? null : m_gameObject.m_transform; } }
 
 		public Renderer renderer { get { return m_gameObject.renderer; } }
@@ -62,6 +64,11 @@ namespace UnityEngine
 		}
 
 		internal void SetEnabledQuiet(bool value) { m_enabled = value; }
+	}
+
+	public class MissingReferenceException : SystemException
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 
 	public enum SendMessageOptions

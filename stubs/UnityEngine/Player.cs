@@ -142,8 +142,12 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) Frame();
 		}
 
+		/// The thread that runs the frames (Unity's main thread).
+		internal static System.Threading.Thread FrameThread;
+
 		public static void Frame()
 		{
+			FrameThread = System.Threading.Thread.CurrentThread;
 			Input.BeginFrame();
 			RunStarts();
 			CallAll("FixedUpdate");

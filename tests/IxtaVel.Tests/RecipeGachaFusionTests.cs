@@ -181,8 +181,15 @@ namespace IxtaVel.Tests
 			}
 			Play.Type("tap item/m_prefabRecipeIcon(Clone)");
 			Play.Type("tap RecipeAdd/BtnStart");
-			Play.Until(() => RestaurantWork.Instance.GetRecipeInfo(base_id).level == 2, "powered up the base",
-				() => Program.Tap("COMPOSITION_PW_RESULT(Clone)/BtnClose"));
+			Play.Until(() => Play.Shown("COMPOSITION_PW_ANIMATION(Clone)"), "shown the fusion's animation");
+			// its view's Hide, run again after the animation, stops at the animation it destroyed
+			// (MissingReferenceException, as in Unity): frames without Until's check of exceptions
+			Program.Frames(300);
+			Assert.Contains("\"2\"", Play.Shows("COMPOSITION_PW_RESULT(Clone)/Root/ResultBase/AnchorRecipeInfo/RECIPE_INFO(Clone)/m_anchor_status_up/m_prefabStatusUp(Clone)/Level"));
+			Play.Tap("COMPOSITION_PW_RESULT(Clone)/BtnClose");
+			Program.Frames(30);
+			Assert.False(Play.Shown("COMPOSITION_PW_RESULT(Clone)"));
+			Assert.Equal(2, RestaurantWork.Instance.GetRecipeInfo(base_id).level);
 			Assert.Equal(2, User.RecipeLevel(base_id));
 			Assert.Equal(worth - 100, Worth());
 		}
