@@ -5,7 +5,7 @@
 // bytes. A path with no file gives a blank placeholder: a Texture2D (64x64) when the path lies in a
 // textures folder ("Textures/...", ".../texture/...") or a texture type is asked for, else a
 // placeholder prefab (GameObject, see Placeholder.cs) for GameObject/Object loads (one in a models
-// folder, "Models/...", is a blank model: it holds its one mesh and renderer, as a model does); TextAsset loads
+// folder, "Models/...", is a blank model: it holds its one mesh, renderer and animation, as a model does); TextAsset loads
 // of a missing file, Object loads of a missing name with an extension of its own (x.bin, x.json:
 // data), and any load of a missing file in a folder here that holds data files (such as Data/ or
 // Scenario/Bin/), give null. An asset is loaded once and then handed out again.
@@ -107,6 +107,7 @@ namespace UnityEngine
 					{
 						go.AddComponent<MeshFilter>();
 						go.AddComponent<MeshRenderer>();
+						go.AddComponent<Animation>();
 					}
 					return go;
 				default:

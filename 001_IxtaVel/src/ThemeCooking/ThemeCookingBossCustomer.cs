@@ -22,11 +22,6 @@ namespace ThemeCooking
 			StartCoroutine(ThemeCookingManager.Instance.NotifyThemeCookingBossEnter(this));
 		}
 
-		protected override CustomerSpeaker CreateSpeaker()
-		{
-			return BossCustomerSpeaker.Create(this, (int)m_bossData.message_id);
-		}
-
 		protected override float DeliciousnessAttenuationCoeff
 		{
 			get { return (float)m_bossData.boredom_rate / 10000f; }
