@@ -142,8 +142,12 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) Frame();
 		}
 
+		/// The thread that runs the frames (Unity's main thread).
+		internal static System.Threading.Thread FrameThread;
+
 		public static void Frame()
 		{
+			FrameThread = System.Threading.Thread.CurrentThread;
 			Input.BeginFrame();
 			RunStarts();
 			CallAll("FixedUpdate");
@@ -187,7 +191,7 @@ namespace UnityEngine
 			s_fillWake.Clear();
 			s_destroyQueue.Clear();
 			s_invokes.Clear();
-			Routine.s_all.Clear();
+			lock (Routine.s_all) Routine.s_all.Clear();
 			s_scenes.Clear();
 			s_sceneOrder.Clear();
 			s_pendingLoad = null;
