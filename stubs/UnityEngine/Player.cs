@@ -549,7 +549,7 @@ namespace UnityEngine
 		{
 			if (!go.m_activeSelf) return;
 			list.Add(go);
-			foreach (Transform t in go.m_transform.m_children) AddActive(t.m_gameObject, list);
+			foreach (Transform t in go.m_transform.m_children.ToArray()) AddActive(t.m_gameObject, list);
 		}
 	}
 }
