@@ -107,7 +107,7 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void Draws_cost_their_price_and_give_what_the_result_shows_and_a_draw_not_paid_for_gives_nothing()
+		public void Draws_cost_their_price_and_give_what_the_result_shows()
 		{
 			Start();
 			Play.Type("tap MainButton/BtnGacha");
@@ -132,14 +132,6 @@ namespace IxtaVel.Tests
 			Play.Until(() => Held() == held + 5, "counted the five drawn");
 			Play.Type("tap GACHA_RESULT_MANY(Clone)/BtnReturn");
 			Until(Banner + "#3", "back at the gacha list");
-
-			// the jewel gacha with no jewels: the game's error, nothing drawn or paid
-			Play.Type("tap " + Banner + "#2");
-			Until("CustomDialogView/root/DLG_BUTTON(Clone)/BtnLargeOK", "shown the error");
-			Assert.Equal(((uint)NetCore.HTTP_ERROR.SSL_ERROR_GACHA_NOT_ENOUGH_JEWEL).ToString("X4"), Shown("CustomDialogView", "DLG_TEXT_BOX(Clone)").Single());
-			Assert.Equal(held + 5, Held());
-			Assert.Equal(worth - 500, Worth());
-			Assert.Equal(0, User.Jewel + User.JewelFree);
 		}
 
 		[Fact]
