@@ -21,18 +21,6 @@ namespace IxtaVel.Tests
 			m_play.Dispose();
 		}
 
-		/// The main menu from the running restaurant (the news shown on entering closed first), with
-		/// the bar's buttons open.
-		static void OpenMenu(string bar)
-		{
-			Play.Until(() => Play.Shown("MAIN(Clone)/MainPanel/BarManager/" + bar), "opened the main menu", () => {
-				Program.Tap("BtnLargeOK");
-				Program.Tap("BtnMenu");
-			});
-			Play.TapWhenShown(bar);
-			Program.Frames(10);
-		}
-
 		/// The dialog's text (an error shows its code) and its OK.
 		static void DialogSays(string text)
 		{
@@ -45,7 +33,7 @@ namespace IxtaVel.Tests
 		public void A_notice_opened_shows_its_body_and_is_read()
 		{
 			m_play.ToRestaurant();
-			OpenMenu("BarMessage");
+			Play.OpenMenu("BarMessage");
 			Assert.DoesNotContain("(hidden)", Play.Dumped("BtnNotification/m_prefabNotificationMark(Clone)"));
 			Play.TapWhenShown("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices");
@@ -59,7 +47,7 @@ namespace IxtaVel.Tests
 			Play.TapWhenShown("MenuCloseBtn");
 
 			// listed again: the one read has lost its New mark
-			OpenMenu("BarMessage");
+			Play.OpenMenu("BarMessage");
 			Play.TapWhenShown("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices again");
 			Assert.DoesNotContain("NewIcon", Play.Dumped("m_prefabItem(Clone)"));
@@ -80,7 +68,7 @@ namespace IxtaVel.Tests
 			Play.TapWhenShown("GACHA_SELECT(Clone)/BtnClose");
 
 			// a notice deleted, and deleted again before the list comes back
-			OpenMenu("BarMessage");
+			Play.OpenMenu("BarMessage");
 			Play.TapWhenShown("BtnNotification");
 			Play.Until(() => Play.Shown("m_prefabItem(Clone)#2"), "listed the notices");
 			Play.TapWhenShown("m_prefabItem(Clone)");
@@ -92,7 +80,7 @@ namespace IxtaVel.Tests
 			Play.TapWhenShown("MenuCloseBtn");
 
 			// an empty security code, which the server can't use
-			OpenMenu("BarPlusPass");
+			Play.OpenMenu("BarPlusPass");
 			Play.TapWhenShown("PlusPassWindow/TextButton");
 			Play.TapWhenShown("PlusPassEditor/BtnNext");
 			DialogSays("2142");
@@ -104,7 +92,7 @@ namespace IxtaVel.Tests
 		public void Options_set_in_the_menu_read_back_after_a_restart()
 		{
 			m_play.ToRestaurant();
-			OpenMenu("BarOption");
+			Play.OpenMenu("BarOption");
 			Play.TapWhenShown("BtnSettings");
 			Play.Until(() => Play.Shown("m_prefabPushNotification(Clone)/BtnOn#2"), "opened the options");
 			Play.TapWhenShown("m_prefabVibration(Clone)/BtnOff");
@@ -127,7 +115,7 @@ namespace IxtaVel.Tests
 		public void The_BGM_picked_is_the_playlist_that_plays_and_the_last_track_cannot_be_unpicked()
 		{
 			m_play.ToRestaurant();
-			OpenMenu("BarOption");
+			Play.OpenMenu("BarOption");
 			Play.TapWhenShown("BtnBgm");
 			Play.Until(() => Play.Shown("BtnToggle#3"), "listed the three tracks");
 			Play.TapWhenShown("BtnToggle");
@@ -154,7 +142,7 @@ namespace IxtaVel.Tests
 			WebViewKiwi.ShownUrls.Clear();
 			m_play.ToRestaurant();
 			Assert.Contains(WebViewKiwi.ShownUrls, u => u.Contains("/terms/"));
-			OpenMenu("BarHelp");
+			Play.OpenMenu("BarHelp");
 			Play.TapWhenShown("BtnManual");
 			Play.Until(() => WebViewKiwi.ShownUrls.Any(u => u.Contains("/GET_WEB_LINK?loginkey=")), "opened the manual");
 			Program.Frames(10);
@@ -178,7 +166,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "came back from the IdolTV");
 
 			// the recommend bar opens the ad network's offer wall; its menu closes once the wall is closed
-			OpenMenu("BarRecommend");
+			Play.OpenMenu("BarRecommend");
 			Assert.True(ApplilinkNetwork.IsBusy(ApplilinkNetwork.Flags.OPEN_RECOMMEND_LIST), "the offer wall is open");
 			Play.Until(() => !ApplilinkNetwork.IsBusy() && !Play.Shown("MenuManager/MenuRecommend"), "closed the offer wall and its menu");
 
@@ -192,7 +180,7 @@ namespace IxtaVel.Tests
 		public void The_profile_changed_reads_back_and_the_new_security_code_continues_the_player_elsewhere()
 		{
 			m_play.ToRestaurant();
-			OpenMenu("BarProfile");
+			Play.OpenMenu("BarProfile");
 			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
 			foreach (var edit in new[] { new[] { "m_prefabLineEdit(Clone)/Button", "P2" }, new[] { "m_prefabLineEdit(Clone)/Button#2", "S2" }, new[] { "m_prefabLineEdit(Clone)/Button", "" } })
 			{
@@ -212,7 +200,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Dumped("m_prefabWordsItem(Clone)/Text").Contains("\"C2\""), "showed the new comment");
 			Play.TapWhenShown("MenuCloseBtn");
 
-			OpenMenu("BarPlusPass");
+			Play.OpenMenu("BarPlusPass");
 			Play.Until(() => Play.Shown("PlusPassWindow/TextButton"), "opened the PlusPass");
 			Play.TapWhenShown("PlusPassWindow/TextButton");
 			Program.Frames(10);
@@ -243,7 +231,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("UsrMenuNormal(Clone)/BtnNext"), "found the player");
 			Play.TapWhenShown("UsrMenuNormal(Clone)/BtnNext");
 			Play.Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "continued into the restaurant");
-			OpenMenu("BarProfile");
+			Play.OpenMenu("BarProfile");
 			Play.Until(() => Play.Shown("m_prefabLineEdit(Clone)/Button#2"), "opened the profile");
 			string profile = Play.Dumped("MY_PROFILE(Clone)");
 			Assert.Contains("\"P2\"", profile);
@@ -256,7 +244,7 @@ namespace IxtaVel.Tests
 		public void A_page_s_ENTER_INVITECODE_opens_the_registration_code_menu_whose_code_gives_once()
 		{
 			m_play.ToRestaurant();
-			OpenMenu("BarHelp");
+			Play.OpenMenu("BarHelp");
 			Play.Type("page ENTER_INVITECODE");
 			Play.TapWhenShown("BtnManual");
 			Play.Until(() => Play.Shown("MenuRegistrationCode(Clone)/Input/TextField2"), "opened the registration code menu");

@@ -96,6 +96,18 @@ namespace IxtaVel.Tests
 			Program.Frames(2);
 		}
 
+		/// The main menu from the running restaurant (the news shown on entering closed first), with
+		/// the bar's buttons open.
+		public static void OpenMenu(string bar)
+		{
+			Until(() => Shown("MAIN(Clone)/MainPanel/BarManager/" + bar), "opened the main menu", () => {
+				Program.Tap("BtnLargeOK");
+				Program.Tap("BtnMenu");
+			});
+			TapWhenShown(bar);
+			Program.Frames(10);
+		}
+
 		/// The README's "A new player" commands up to the running Restaurant.
 		public void ToRestaurant()
 		{

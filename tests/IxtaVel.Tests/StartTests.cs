@@ -48,16 +48,9 @@ namespace IxtaVel.Tests
 		{
 			ToRestaurant();
 			string pass = global::UserData.GetPlusPass();
-			Play.Until(() => Play.Shown("MAIN(Clone)/MainPanel/BarManager/BarOption"), "opened the main menu", () => {
-				Program.Tap("BtnLargeOK");
-				Program.Tap("BtnMenu");
-			});
-			foreach (string path in new[] { "BarOption", "BtnQuit", "BtnYes" })
-			{
-				Play.Until(() => Play.Shown(path), "shown " + path);
-				Play.Tap(path);
-				Program.Frames(10);
-			}
+			Play.OpenMenu("BarOption");
+			Play.TapWhenShown("BtnQuit");
+			Play.TapWhenShown("BtnYes");
 			Play.Until(() => Application.loadedLevelName == "Title", "rebooted to the title");
 			// a new player would be asked the terms and new or continue, and never reach the restaurant
 			Play.Until(() => Application.loadedLevelName == "Restaurant", "came back to the restaurant", () => Program.Tap("GameStart"));
