@@ -37,13 +37,11 @@ public class MenuNotification : MenuBase
 	}
 
 	/// <summary>
-	/// リクエストを送って終わるまで待つ
+	/// リクエストを送って終わるまで待つ（エラーはログに残して消す）
 	/// </summary>
-	private static IEnumerator Send(RequestData request)
+	private IEnumerator SendQuietly(RequestData request)
 	{
-		while (HttpRequestManager.AddRequest(request) == false) { yield return 0; }
-		while (HttpRequestManager.IsStarted(request.ID) == false) { yield return 0; }
-		while (HttpRequestManager.IsBusy()) { yield return 0; }
+		yield return StartCoroutine(Send(request));
 		if (HttpRequestManager.IsError()) {
 			DebugUtil.LogWarning(string.Format("MenuNotification: ErrorCode: 0x{0:x8}", HttpRequestManager.GetErrorCode()));
 			HttpRequestManager.ClearError();
@@ -52,7 +50,7 @@ public class MenuNotification : MenuBase
 
 	private IEnumerator ShowList()
 	{
-		yield return StartCoroutine(Send(NotifyInfoWork.CreateRequestNotifyInfoList()));
+		yield return StartCoroutine(SendQuietly(NotifyInfoWork.CreateRequestNotifyInfoList()));
 		if (m_list == null) {
 			m_list = Controller.CreateMenuView<MenuNotificationView>(Menu.TYPE.NOTIFICATIONS, ListEventHandler, null);
 		}
@@ -63,7 +61,7 @@ public class MenuNotification : MenuBase
 
 	private IEnumerator ShowDetails(int id)
 	{
-		yield return StartCoroutine(Send(NotifyInfoWork.CreateRequestNotifyInfoData(new int[] { id })));
+		yield return StartCoroutine(SendQuietly(NotifyInfoWork.CreateRequestNotifyInfoData(new int[] { id })));
 		IxtaVel.ResGetNotifyInfoData data;
 		if (!NotifyInfoWork.NotifyDataDictionary.TryGetValue(id, out data) || data == null) {
 			yield break;
@@ -71,7 +69,7 @@ public class MenuNotification : MenuBase
 		// 開いたお知らせは既読にする（一覧の取り直しでNewが消える）
 		IxtaVel.NotifyInfo info;
 		if (NotifyInfoWork.NotifyInfoDictionary.TryGetValue(id, out info) && info.new_flg) {
-			yield return StartCoroutine(Send(NotifyInfoWork.CreateRequestReadData(new int[] { id }, null)));
+			yield return StartCoroutine(SendQuietly(NotifyInfoWork.CreateRequestReadData(new int[] { id }, null)));
 		}
 		if (m_details == null) {
 			m_details = Controller.CreateMenuView<MenuNotificationDetailsView>(Menu.TYPE.NOTIFICATION_DETAILS, DetailsEventHandler, id);
@@ -83,7 +81,7 @@ public class MenuNotification : MenuBase
 	private IEnumerator Delete(int id)
 	{
 		RequestData request = NotifyInfoWork.CreateRequestDeleteData(new int[] { id });
-		yield return StartCoroutine(MenuBase.Send(request));
+		yield return StartCoroutine(Send(request));
 		if (HttpRequestManager.IsError()) {
 			// 消せなかった（もう消えている）ときはゲームのエラーを見せる
 			ShowRequestError(() => false);

@@ -169,7 +169,7 @@ namespace IxtaVelServer
 			long init = c.User.Jewel + c.User.JewelFree;
 			if (c.Long("action") == ActionRetry)
 			{
-				if (c.User.Jewel + c.User.JewelFree < RetryJewelCost) return c.Fail(ERROR_SHOP_NOT_ENOUGH_JEWEL);
+				if (init < RetryJewelCost) return c.Fail(ERROR_SHOP_NOT_ENOUGH_JEWEL);
 				long free = Math.Min(c.User.JewelFree, RetryJewelCost);
 				c.User.JewelFree -= free;
 				c.User.Jewel -= RetryJewelCost - free;
