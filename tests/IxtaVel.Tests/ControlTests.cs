@@ -18,8 +18,6 @@ namespace IxtaVel.Tests
 		public ControlTests()
 		{
 			m_play.ToRestaurant();
-			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news on entering");
-			Play.Type("tap BtnLargeOK");
 			Play.Until(() => Play.Shown("Map/ModelFurniture") && !Play.Shown("BtnLargeOK"), "the map is laid out");
 		}
 

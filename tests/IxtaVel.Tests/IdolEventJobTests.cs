@@ -27,8 +27,7 @@ namespace IxtaVel.Tests
 		static void ToRestaurant(Play play)
 		{
 			play.ToRestaurant();
-			// the news, and the dialogs that follow it
-			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
+			// the dialogs that follow the news
 			Play.Until(() => !Play.Shown("BtnLargeOK"), "closed the dialogs", () => Program.Tap("BtnLargeOK"));
 		}
 

@@ -55,8 +55,7 @@ namespace IxtaVel.Tests
 
 		static void ToFurnitureEdit()
 		{
-			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout");
+			Do("frames 60", "tap BtnLayout");
 			// Yes when asked to leave the guests in the shop
 			Play.Until(() => Play.Shown("LowerLayoutBasePanel/LowerPanelManager/LytEdit/BtnEditFurniture"), "entered layout edit",
 				() => Program.Tap("BtnYes"));
@@ -107,8 +106,7 @@ namespace IxtaVel.Tests
 		{
 			m_play.ToRestaurant();
 			var user = m_play.Server.State.Users[0];
-			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
-			Do("tap BtnLargeOK", "frames 60", "tap BtnLayout");
+			Do("frames 60", "tap BtnLayout");
 			Play.Until(() => Play.Shown("LytEdit/BtnEditFurniture"), "entered layout edit", () => Program.Tap("BtnYes"));
 
 			// slot 1 under a name: an empty name is refused, "n1" is saved

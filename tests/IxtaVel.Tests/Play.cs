@@ -96,7 +96,7 @@ namespace IxtaVel.Tests
 			Program.Frames(2);
 		}
 
-		/// The main menu from the running restaurant (the news shown on entering closed first), with
+		/// The main menu from the running restaurant (a dialog that came up on its own closed first), with
 		/// the bar's buttons open.
 		public static void OpenMenu(string bar)
 		{
@@ -108,7 +108,7 @@ namespace IxtaVel.Tests
 			Program.Frames(10);
 		}
 
-		/// The README's "A new player" commands up to the running Restaurant.
+		/// The README's "A new player" commands up to the running Restaurant, its news closed.
 		public void ToRestaurant()
 		{
 			// As a new process has them: no user data of an earlier player (no idol left a moment
@@ -136,6 +136,8 @@ namespace IxtaVel.Tests
 			Tap("BtnLargeOK");
 
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
+			Until(() => Shown("BtnLargeOK"), "shown the news on entering");
+			Tap("BtnLargeOK");
 		}
 	}
 }

@@ -36,7 +36,6 @@ namespace IxtaVel.Tests
 		void ToOpenRestaurant()
 		{
 			m_play.ToRestaurant();
-			Play.Until(() => Play.Shown("BtnLargeOK"), "shown the news");
 			CloseDialogs();
 		}
 

@@ -32,8 +32,6 @@ namespace IxtaVel.Tests
 		void Start()
 		{
 			m_play.ToRestaurant();
-			Until("BtnLargeOK", "shown the news");
-			Play.Tap("BtnLargeOK");
 			Play.Until(() => !RestaurantManager.IsPaused, "the restaurant running");
 		}
 

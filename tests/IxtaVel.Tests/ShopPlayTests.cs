@@ -39,7 +39,6 @@ namespace IxtaVel.Tests
 		void ToRestaurant()
 		{
 			m_play.ToRestaurant();
-			Play.TapWhenShown("BtnLargeOK");
 			Settle();
 		}
 

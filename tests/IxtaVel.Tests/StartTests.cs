@@ -38,7 +38,7 @@ namespace IxtaVel.Tests
 			ToRestaurant();
 			uint before = global::UserData.GetRich();
 			bool came = false;
-			// The news shown on entering is closed with its OK button.
+			// A dialog that comes up on its own is closed with its OK button.
 			Play.Until(() => (came |= GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Length > 0)
 				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
 		}
