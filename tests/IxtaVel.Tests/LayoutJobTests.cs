@@ -116,7 +116,7 @@ namespace IxtaVel.Tests
 			Assert.Empty(user.Slots);
 			Play.Until(() => Play.Shown("EDITOR(Clone)"), "asked the name again", () => Program.Tap("BtnLargeOK"));
 			Do("type EDITOR(Clone) n1", "tap BtnYes");
-			Play.Until(() => user.Slots.ContainsKey(0), "saved slot 1", () => Program.Tap("BtnLargeOK"));
+			Play.Until(() => { lock (m_play.Server.State) return user.Slots.ContainsKey(0); }, "saved slot 1", () => Program.Tap("BtnLargeOK"));
 			Assert.Equal("n1", user.Slots[0].Name);
 
 			// loaded back: the map takes slot 1's pieces and the server stores them as the layout
