@@ -77,7 +77,8 @@ public class MenuRecipe : MenuBase
 
 		case UI_EVENT.TAP_RECIPE_COMPOSITION:
 			if (m_fusion == null) {
-				m_view.gameObject.SetActive(false);
+				Object.Destroy(m_view.gameObject);
+				m_view = null;
 				m_fusion = CreateChildMenu<MenuFusion>(FusionMenuHandler);
 				m_fusion.Show(null);
 			}

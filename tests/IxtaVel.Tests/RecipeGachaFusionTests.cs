@@ -182,6 +182,16 @@ namespace IxtaVel.Tests
 			Assert.Equal(2, RestaurantWork.Instance.GetRecipeInfo(base_id).level);
 			Assert.Equal(2, User.RecipeLevel(base_id));
 			Assert.Equal(worth - 100, Worth());
+
+			// back to the recipe list (frames without Until's check, as above): one tab menu, whose tabs list their genre
+			Play.Tap("COMPOSITION_PW_SELECTADD(Clone)/BtnClose");
+			Program.Frames(30);
+			Play.Tap("COMPOSITION_PW_SELECTBASE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnReturn");
+			for (int i = 0; i < 9000 && !Play.Shown("MY_RECIPE(Clone)/BtnComposition"); i++) Program.Frames(1);
+			Assert.False(Play.Shown("MY_RECIPE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)#2"));
+			Play.Tap("MENU_TABS(Clone)/RECIPE_EUROPEAN");
+			Program.Frames(30);
+			Assert.Equal(Names(2), Shown(RecipeList, "Name"));
 		}
 	}
 }
