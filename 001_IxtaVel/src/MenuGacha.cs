@@ -136,6 +136,17 @@ public class MenuGacha : MenuBase
 	private IEnumerator Draw(int gacha_id)
 	{
 		yield return StartCoroutine(GachaWork.RequestDrawGacha(gacha_id));
+		if (!HttpRequestManager.IsError()) {
+			// 払ったお金・ジュエルは家具の購入と同じくサーバから取り直す
+			int index = CommunicateManager.StartCreateRequest();
+			CommunicateManager.AddRequest(index, IxtaVel.Communicate.GET_SIMPLE_USER_DATA);
+			CommunicateManager.SetCallback(index, (uint error, IxtaVel.SimpleUserData res) => {
+				if (error == 0 && res != null) {
+					UserData.SetSimpleUserData(res);
+				}
+			});
+			yield return StartCoroutine(Send(CommunicateManager.FinishCreateRequest(index, false)));
+		}
 		if (HttpRequestManager.IsError()) {
 			m_busy = false;
 			ShowRequestError(() => m_select == null);

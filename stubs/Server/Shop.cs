@@ -53,8 +53,9 @@ namespace IxtaVelServer
 		const int RecipePowerUpCost = 100;
 		const int RecipePowerUpExp = 10;
 
-		/// <summary>Furniture exchange: each piece given up costs this much rich and becomes one of
-		/// finite item ExchangeItemId.</summary>
+		/// <summary>Furniture exchange: each piece given up becomes one of finite item ExchangeItemId.
+		/// The rate table and the reserve's list name this cost a piece; no money is charged (the
+		/// exchange, MenuExchange, names no price and reads no total_rich).</summary>
 		const int FurnitureExchangeCost = 10;
 		const int ExchangeItemId = 1;
 
@@ -365,7 +366,6 @@ namespace IxtaVelServer
 			if (ex == null || ex.Count == 0) return c.Fail(ERROR_ILLEGAL_PARAM);
 			var hold = new List<int> { (int)EXCHANGE_FROM_FURNITURE_RESERVE, 0, 0, 0 };
 			var list = new List<object>();
-			long total = 0;
 			int count = 0;
 			foreach (var e in ex)
 			{
@@ -373,17 +373,14 @@ namespace IxtaVelServer
 				if (State.FurnitureList.All(f => f[0] != id) || num <= 0) return c.Fail(ERROR_SHOP_NO_ID);
 				int have;
 				if (!c.User.Furniture.TryGetValue(id, out have) || have < num) return c.Fail(ERROR_USER_NO_STOCK);
-				total += (long)FurnitureExchangeCost * num;
 				count += num;
 				hold.Add(id);
 				hold.Add(num);
 				list.Add(M("furniture_id", id, "num", num, "point", FurnitureExchangeCost, "type", 0));
 			}
-			if (c.User.Rich < total) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
 			hold[2] = count;
-			hold[3] = (int)total;
 			c.User.Reserve = hold.ToArray();
-			return M("total_rich", total, "total_point", 0, "total_num", list.Count, "list", list.ToArray(),
+			return M("total_rich", 0, "total_point", 0, "total_num", list.Count, "list", list.ToArray(),
 				"layout_remove_furniture_num", 0);
 		}
 
@@ -396,8 +393,6 @@ namespace IxtaVelServer
 				int have;
 				if (!c.User.Furniture.TryGetValue(r[i], out have) || have < r[i + 1]) return c.Fail(ERROR_USER_NO_STOCK);
 			}
-			if (c.User.Rich < r[3]) return c.Fail(ERROR_SHOP_NOT_ENOUGH_RICH);
-			c.User.Rich -= r[3];
 			for (int i = 4; i + 1 < r.Length; i += 2) Add(c.User.Furniture, r[i], -r[i + 1]);
 			Add(c.User.Items, ExchangeItemId, r[2]);
 			return M();

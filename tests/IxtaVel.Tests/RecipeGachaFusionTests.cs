@@ -15,6 +15,7 @@ namespace IxtaVel.Tests
 		const string Kitchen = "touch 65 259";	// the kitchen's screen point, as dump Map prints it
 		const string RecipeList = "MY_RECIPE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover";
 		const string Banner = "Mover/m_prefabBannerItem(Clone)";	// #1 money gacha, #2 jewel gacha, #3 money gacha of three
+		const string Money = "HUDCamera/Root/UIRoot/Header/Status/GameMoney";
 
 		readonly Play m_play = new Play();
 
@@ -117,6 +118,7 @@ namespace IxtaVel.Tests
 			var drawn = RestaurantWork.Instance.GetRecipeDictionary().Values.Single(r => r.nums == 2);
 			Assert.Equal(Names(drawn.id), Shown("GACHA_RESULT_SINGLE(Clone)", "m_recipe_name").Take(1));
 			Assert.Equal(worth - 100, Worth());
+			Assert.EndsWith("\"" + User.Rich + "\"", Play.Shows(Money));	// the money shown is the server's at once
 			Play.Type("tap GACHA_RESULT_SINGLE(Clone)/BtnReturn");
 			Until(Banner + "#3", "back at the gacha list");
 			Draw(Banner, "GACHA_RESULT_SINGLE(Clone)");

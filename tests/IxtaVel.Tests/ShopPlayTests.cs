@@ -171,6 +171,7 @@ namespace IxtaVel.Tests
 			Assert.Equal(3, User.Items[1]);
 			Assert.Equal(1u, RestaurantWork.Instance.GetFurnitureData(8).num);
 			Assert.Equal(2u, RestaurantWork.Instance.GetFurnitureData(9).num);
+			Assert.EndsWith("\"" + User.Rich + "\"", Play.Shows(Money));	// the exchange takes no money
 		}
 
 		[Fact]
