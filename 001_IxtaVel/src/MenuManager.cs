@@ -118,6 +118,20 @@ public class MenuManager : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// ハードキーのバックを表示中のメニューへ渡す。UIControllerのUsrMenuと同じく、入力がロック
+	/// されておらずダイアログ（システムダイアログ）が出ていないときだけ。DialogManagerと同じく
+	/// Updateの後に渡すので、同じフレームのRestaurantManagerはメニューを表示中（IsPaused）と見て
+	/// 再起動を尋ねない
+	/// </summary>
+	void LateUpdate()
+	{
+		if (HardwareButton.OnPushBack() && IsVisible && !GameObject.Find("InputManager").GetComponent<InputManager>().IsLocked()
+			&& !GameObject.Find("HUDCamera/Root").GetComponent<UIController>().IsVisible) {
+			m_current.menu.OnPushBack();
+		}
+	}
+
 	#region 各メニューの表示
 	public void ShowMainMenu(Menu.Handler handler, object arg)
 	{

@@ -10,6 +10,7 @@
 //   hold X Y N        a finger resting at X Y for N frames, then lifted (a long press)
 //   drag X1 Y1 X2 Y2 N  a finger put down at X1 Y1, moved to X2 Y2 over N frames, then lifted
 //   type PATH TEXT    put TEXT into the text field at PATH
+//   back              the device's back key (Escape), seen by the next frame's Input.GetKeyDown
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
 //                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
 //   page MESSAGE      the message the web page shown (or the next one) sends the game, e.g. ENTER_INVITECODE
@@ -34,7 +35,7 @@ namespace IxtaVelHost
 			catch (System.IO.IOException) { }	// the game may be compiled into this assembly
 			Scenes.Register();
 			Player.LoadScene("Boot");
-			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, hold X Y N, drag X1 Y1 X2 Y2 N, type PATH TEXT, dump [PATH], quit");
+			Console.WriteLine("host: scene Boot loaded; commands: frames N, tap PATH, touch X Y, hold X Y N, drag X1 Y1 X2 Y2 N, type PATH TEXT, back, dump [PATH], quit");
 			string line;
 			while (!Player.QuitRequested && (line = Console.ReadLine()) != null)
 			{
@@ -79,6 +80,9 @@ namespace IxtaVelHost
 						if (w[0] == "hold") Input.SimulateHold(new Vector2(a[0], a[1]), (int)a[2]);
 						else Input.SimulateDrag(new Vector2(a[0], a[1]), new Vector2(a[2], a[3]), (int)a[4]);
 					}
+					break;
+				case "back":
+					Input.SimulateKey(KeyCode.Escape);
 					break;
 				case "type":
 					Report(Type(w[1], w.Length > 2 ? w[2] : ""), "typed into " + w[1]);

@@ -137,7 +137,7 @@ namespace IxtaVel.Tests
 
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
 			Until(() => Shown("BtnLargeOK"), "shown the news on entering");
-			Tap("BtnLargeOK");
+			TapWhenShown("BtnLargeOK");
 		}
 	}
 }

@@ -58,6 +58,32 @@ namespace IxtaVel.Tests
 			Assert.Single(m_play.Server.State.Users);
 		}
 
+		[Fact]
+		public void The_back_key_asks_on_the_title_and_in_the_restaurant_and_closes_a_menu()
+		{
+			Player.LoadScene("Boot");
+			Play.Until(() => Play.Shown("DLG_TEXT_BOX(Clone)"), "asked to quit", () => Play.Type("back"));
+			Assert.Contains("2097212", Play.Shows("DLG_TEXT_BOX(Clone)"));
+			Play.TapWhenShown("BtnNo");
+			Play.Until(() => !Play.Shown("DLG_TEXT_BOX(Clone)"), "closed the question");
+			Assert.True(Play.Shown("GameStart") && Application.loadedLevelName == "Title");
+
+			ToRestaurant();
+			Play.Type("back");
+			Play.Until(() => Play.Shown("DLG_TEXT_BOX(Clone)"), "asked to reboot");
+			Assert.Contains("2097211", Play.Shows("DLG_TEXT_BOX(Clone)"));
+			Play.Type("back");
+			Play.Until(() => !Play.Shown("DLG_TEXT_BOX(Clone)"), "closed the question");
+
+			// the gacha closes at once: the same key must not ask to reboot too
+			Play.Type("tap BtnGacha");
+			Play.Until(() => Play.Shown("Mover/m_prefabBannerItem(Clone)#3"), "listed the gachas");
+			Play.Type("back");
+			Play.Type("frames 30");
+			Assert.False(Play.Shown("GACHA_SELECT(Clone)") || Play.Shown("DLG_TEXT_BOX(Clone)"));
+			Assert.Equal("Restaurant", Application.loadedLevelName);
+		}
+
 		void ToRestaurant()
 		{
 			m_play.ToRestaurant();
