@@ -289,7 +289,7 @@ namespace IxtaVelServer
 			return M(
 				"ex_level_limit", ExpansionPrice.Length,
 				"shop_level_data", M("num", ExpansionPrice.Length, "price", ExpansionPrice.Cast<object>().ToArray(), "area", ExpansionArea.Cast<object>().ToArray()),
-				"recipe_num_max", State.Recipes.Length,
+				"recipe_num_max", RecipeNumMax,
 				"retry_ticket_cost", 1, "rapid_order_ticket_cost", 1, "retry_jewel_cost", RetryJewelCost, "rapid_order_jewel_cost", 1,
 				"master_tap_interval", 1, "door_movable_flag", 0, "enable_invite", 0, "update_date_interval", 60,
 				"remitting_permission_flag", 0,

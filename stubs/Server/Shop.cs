@@ -96,6 +96,9 @@ namespace IxtaVelServer
 
 		const int GiftBoxMax = 100;
 		const int GachaLogMax = 10, GachaLogDays = 14;
+		/// <summary>How many of one recipe a player holds at most (SystemData recipe_num_max, as
+		/// RestaurantWork.AddRecipe caps it); a draw past it adds none.</summary>
+		const int RecipeNumMax = 99;
 
 		class Present
 		{
@@ -204,7 +207,7 @@ namespace IxtaVelServer
 				lock (Rng) drawn[i] = State.Recipes[Rng.Next(State.Recipes.Length)].Id;
 				int had;
 				shop.RecipeNums.TryGetValue(drawn[i], out had);
-				shop.RecipeNums[drawn[i]] = had + 1;
+				shop.RecipeNums[drawn[i]] = Math.Min(had + 1, RecipeNumMax);
 				rewards[i] = new object[] { REWARD_RECIPE, drawn[i], 1, 1, had == 0 ? 1 : 0, 0 };
 			}
 			shop.Log.Insert(0, new GachaDraw { Time = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Recipes = drawn });
