@@ -121,9 +121,11 @@ namespace IxtaVel.Tests
 			// time has run out and the quest check (the quest menu) hears of it
 			var clock = Stopwatch.StartNew();
 			Play.Until(() => clock.Elapsed.TotalSeconds > 4 || Play.Shown("StageResult/Failure"), "its time ran out");
+			// (the failure may still come up meanwhile: the menu does not open under it)
+			Play.Until(() => Play.Shown("BarQuest") || Play.Shown("StageResult/Failure"), "opened the main menu", () => Program.Tap("BtnMenu"));
 			if (!Play.Shown("StageResult/Failure"))
 			{
-				OpenQuests();
+				Play.Tap("BarQuest");
 				Play.Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list");
 				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
 			}
