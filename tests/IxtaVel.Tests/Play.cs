@@ -136,8 +136,7 @@ namespace IxtaVel.Tests
 			Tap("BtnLargeOK");
 
 			Until(() => Application.loadedLevelName == "Restaurant" && RestaurantManager.Instance != null, "reached the restaurant");
-			Until(() => Shown("BtnLargeOK"), "shown the news on entering");
-			TapWhenShown("BtnLargeOK");
+			TapWhenShown("BtnLargeOK");	// the news shown on entering
 		}
 	}
 }
