@@ -166,12 +166,13 @@ namespace IxtaVelServer
 		/// <summary>The confirm dialog MenuGacha shows (DialogViewLyt): a layout chunk (id "VLYT",
 		/// little-endian id and length, as Chunk.Parser reads) holding a root with the game's own
 		/// OK and cancel buttons (ViewLyt TAG.ROOT 9, TAG.EBUTTON 5, KEY.TYPE 26: EBUTTON_TYPE OK 2,
-		/// CANCEL 3; KEY.TAG/ATTRS/CHILDREN 10001..10003) and no text.</summary>
+		/// CANCEL 3; KEY.TAG/ATTRS/CHILDREN 10001..10003), the root's back event that of the cancel
+		/// button (KEY.BACK_EVENT 31: EVENT.TAP_NO 3) and no text.</summary>
 		static byte[] ConfirmDialog()
 		{
 			Func<int, object> button = type => new Dictionary<object, object> { { 10001, 5 }, { 10002, new Dictionary<object, object> { { 26, type } } } };
 			var layout = Pack.Write(new Dictionary<object, object> {
-				{ 10001, 9 }, { 10002, new Dictionary<object, object>() }, { 10003, new[] { button(2), button(3) } },
+				{ 10001, 9 }, { 10002, new Dictionary<object, object> { { 31, 3 } } }, { 10003, new[] { button(2), button(3) } },
 			});
 			var chunk = new byte[8 + layout.Length];
 			BitConverter.GetBytes(0x54594c56u).CopyTo(chunk, 0);

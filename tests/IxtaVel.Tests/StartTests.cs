@@ -78,6 +78,12 @@ namespace IxtaVel.Tests
 			// the gacha closes at once: the same key must not ask to reboot too
 			Play.Type("tap BtnGacha");
 			Play.Until(() => Play.Shown("Mover/m_prefabBannerItem(Clone)#3"), "listed the gachas");
+			// back answers the draw's question No, and the gacha then takes the key again
+			Play.Type("tap Mover/m_prefabBannerItem(Clone)");
+			Play.Until(() => Play.Shown("DialogViewLyt/composer/root/ROOT/EBUTTON"), "asked to confirm the draw");
+			Play.Type("frames 30");
+			Play.Type("back");
+			Play.Until(() => !Play.Shown("DialogViewLyt/composer/root/ROOT/EBUTTON"), "answered the question");
 			Play.Type("back");
 			Play.Type("frames 30");
 			Assert.False(Play.Shown("GACHA_SELECT(Clone)") || Play.Shown("DLG_TEXT_BOX(Clone)"));
