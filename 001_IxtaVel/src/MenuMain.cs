@@ -69,6 +69,13 @@ public class MenuMain : MenuBase
     /// </summary>
     public override void OnPushBack()
     {
+        // 登録コードメニューが開いていれば、その戻るボタンと同じく閉じる（送信中は閉じない）
+        if (m_registrationCode != null && m_registrationCode.gameObject.activeSelf)
+        {
+            m_registrationCode.SendMessage("OnTappedInputBack");
+            return;
+        }
+
         // webが開かれている時・・・WebView、バックボタンで外部ブラウザ使う感じで
         if (!View.IsOpenedWebView)
         {
