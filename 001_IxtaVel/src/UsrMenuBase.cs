@@ -113,7 +113,7 @@ public class UsrMenuBase : MonoBehaviour
 	/// <summary>
 	/// ハードキーのバック：戻るボタンがあれば押したことにする
 	/// </summary>
-	public void OnPushBack()
+	public virtual void OnPushBack()
 	{
 		if (ButtonType == BUTTON_TYPE.NEXT_RETURN) {
 			Notify(UI_EVENT.TAP_RETURN);
