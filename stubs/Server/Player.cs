@@ -78,8 +78,7 @@ namespace IxtaVelServer
 		public static byte[] CertRegistryCode(User user, Request req)
 		{
 			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
-			var code = req.Str("code");
-			if (string.IsNullOrEmpty(code)) return new Bin().U(ERROR_ILLEGAL_PARAM).ToArray();
+			var code = req.Str("code") ?? "";
 			int bgm;
 			if (!RegistrationCodes.TryGetValue(code, out bgm)) return new Bin().U(ERROR_CERTIFICATE_WRONG_CODE).ToArray();
 			var taken = Codes.GetOrCreateValue(user);
