@@ -54,9 +54,9 @@ namespace IxtaVelServer
 		const int RecipePowerUpExp = 10;
 
 		/// <summary>Furniture exchange: each piece given up becomes one of finite item ExchangeItemId.
-		/// The rate table and the reserve's list name this cost a piece; no money is charged (the
-		/// exchange, MenuExchange, names no price and reads no total_rich).</summary>
-		const int FurnitureExchangeCost = 10;
+		/// The rate table and the reserve's list name this cost a piece: none, as no money is charged
+		/// (the exchange, MenuExchange, names no price and reads no total_rich).</summary>
+		const int FurnitureExchangeCost = 0;
 		const int ExchangeItemId = 1;
 
 		/// <summary>Idol goods: furniture id, the idol bits of idol_element (IDOL_ATTRIBUTE: 1 << n,

@@ -151,8 +151,11 @@ namespace IxtaVel.Tests
 			// the first idol's tab lists her goods: two of the three pieces are given up
 			Play.TapWhenShown(Goods + "/m_scrollList/Mover/m_prefabItemWithSupportParam(Clone)/m_btn");
 			Play.TapWhenShown("COUNTER_SET(Clone)/BtnUp");
+			long rich = User.Rich;
+			string total = Play.Shows("DLG_EXCHANGE(Clone)/m_total");
 			Play.Tap("DLG_BUTTON(Clone)/BtnExchange");
 			Confirm();
+			Assert.EndsWith("\"" + (rich - User.Rich) + "\"", total);	// the total shown is what the money went down by
 
 			// the second idol's: none is not an exchange, one is
 			Play.TapWhenShown(Goods + "/m_tabRoot/IDOL_GOODS_KIRISHIMA");
