@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ public class MenuManager : MonoBehaviour
 	private Entry m_current;
 	private List<Entry> m_stack = new List<Entry>();	// 末尾が上
 	private MenuItemCache m_itemCache;
+	private Queue m_openQueue = Queue.Synchronized(new Queue());	// フレームで開くもの（System.Action）。通信の応答はワーカースレッドで来る
 
 	/// <summary>
 	/// メニューを表示中か。レイアウト編集のタブだけの表示（MenuLayout.TYPE.TABS）は数えない
@@ -116,6 +118,16 @@ public class MenuManager : MonoBehaviour
 			}
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// 通信の応答から頼まれた表示をフレームで行う（PlayerPopupと同じく、この時点までに来た分だけ）
+	/// </summary>
+	void Update()
+	{
+		for (int i = m_openQueue.Count; i > 0; i--) {
+			((System.Action)m_openQueue.Dequeue())();
+		}
 	}
 
 	/// <summary>
@@ -307,7 +319,7 @@ public class MenuManager : MonoBehaviour
 
 	public void ShowThemeCookingEventInfoMenu(byte[] chunk)
 	{
-		Show<MenuThemeCookingEventInfo>(Menu.TYPE.THEME_COOKING_EVENT_INFO, chunk, null, null);
+		m_openQueue.Enqueue((System.Action)delegate { Show<MenuThemeCookingEventInfo>(Menu.TYPE.THEME_COOKING_EVENT_INFO, chunk, null, null); });
 	}
 	#endregion
 
@@ -350,7 +362,7 @@ public class MenuManager : MonoBehaviour
 	/// </summary>
 	private void OpenNext()
 	{
-		if (m_stack.Count == 0) {
+		if (m_stack.Count == 0 || m_current != null) {
 			return;
 		}
 		Entry next = m_stack[m_stack.Count - 1];
@@ -359,7 +371,7 @@ public class MenuManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 各メニューからのイベント。呼び出し元へ渡し、閉じたなら破棄して積んでいるものを開く。
+	/// 各メニューからのイベント。呼び出し元へ渡し、閉じたなら破棄して積んでいるものをUpdateで開く。
 	/// 積まれている間のメニューが閉じても、積んだままにして呼び出し元へは渡さない
 	/// </summary>
 	private void MenuEventHandler(MenuBase sender, Menu.EVENT menu_event, object arg)
@@ -382,7 +394,7 @@ public class MenuManager : MonoBehaviour
 			entry.handler(sender, menu_event, entry.arg);
 		}
 		if (closed && m_current == null) {
-			OpenNext();
+			m_openQueue.Enqueue((System.Action)OpenNext);
 		}
 	}
 }
