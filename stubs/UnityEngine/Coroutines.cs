@@ -64,6 +64,7 @@ namespace UnityEngine
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator e, string method)
 		{
 			if (e == null) return null;
+			Player.OffFrame("StartCoroutine");
 			if (!owner.m_gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");

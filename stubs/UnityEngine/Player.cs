@@ -18,7 +18,9 @@
 //     public static IEnumerable<GameObject> Roots {get;}
 //     public static System.Action<string> Log;        // where Debug.Log goes (default Console.WriteLine)
 //     public static System.Exception LastException {get;}  // the last exception a message or coroutine threw
-//                                                     // (logged through Log and swallowed, as Unity does)
+//                                                     // (logged through Log and swallowed, as Unity does), or a
+//                                                     // GameObject made, component added or coroutine started off
+//                                                     // the frame thread (which Unity refuses)
 //     public static bool QuitRequested {get;}         // Application.Quit was called
 //     public static void Pause(bool paused);          // sends OnApplicationPause(paused) to every active script
 //     public static GameObject Placeholder(string name); // a blank scene object that makes missing parts on ask
@@ -192,6 +194,7 @@ namespace UnityEngine
 			s_destroyQueue.Clear();
 			s_invokes.Clear();
 			lock (Routine.s_all) Routine.s_all.Clear();
+			FrameThread = System.Threading.Thread.CurrentThread;
 			s_scenes.Clear();
 			s_sceneOrder.Clear();
 			s_pendingLoad = null;
@@ -290,11 +293,19 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Register(GameObject go) { s_all.Add(go); }
+		internal static void Register(GameObject go) { OffFrame("new GameObject"); s_all.Add(go); }
+
+		/// Unity refuses these off its main thread: the stand-in reports it (as LastException) and goes on.
+		internal static void OffFrame(string what)
+		{
+			if (FrameThread != null && System.Threading.Thread.CurrentThread != FrameThread)
+				Report(new InvalidOperationException(what + " can only be called from the main thread.\n" + Environment.StackTrace));
+		}
 
 		/// A component joined a GameObject (AddComponent or Instantiate).
 		internal static void Attached(Component c)
 		{
+			OffFrame("AddComponent");
 			MonoBehaviour mb = c as MonoBehaviour;
 			if ((object)mb != null) lock (s_behaviours) s_behaviours.Add(mb);
 		}
