@@ -22,11 +22,6 @@ public class UsrMenuBase : MonoBehaviour
 	private bool m_visible;
 	private SoundPlayer m_sound;
 
-	/// <summary>
-	/// 表示中のボタンの種類
-	/// </summary>
-	public BUTTON_TYPE ButtonType { get; private set; }
-
 	protected SoundPlayer Sound
 	{
 		get
@@ -77,7 +72,6 @@ public class UsrMenuBase : MonoBehaviour
 	/// </summary>
 	public void Show(BUTTON_TYPE btn_type)
 	{
-		ButtonType = btn_type;
 		m_locked = false;
 		m_visible = true;
 		gameObject.SetActive(true);
@@ -113,9 +107,10 @@ public class UsrMenuBase : MonoBehaviour
 	/// <summary>
 	/// ハードキーのバック：戻るボタンがあれば押したことにする
 	/// </summary>
-	public virtual void OnPushBack()
+	public void OnPushBack()
 	{
-		if (ButtonType == BUTTON_TYPE.NEXT_RETURN) {
+		Transform t = transform.FindChild("BtnReturn");
+		if (t != null && t.gameObject.activeSelf) {
 			Notify(UI_EVENT.TAP_RETURN);
 		}
 	}

@@ -10,9 +10,4 @@ public class UsrMenuSelectPlusPass : UsrMenu
 		base.ShowMultiButton(param0, param1);
 		SetupButton("BtnReturn", UI_EVENT.TAP_RETURN, true);
 	}
-
-	public override void OnPushBack()
-	{
-		Notify(UI_EVENT.TAP_RETURN);
-	}
 }
