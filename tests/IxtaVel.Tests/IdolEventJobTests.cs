@@ -17,9 +17,10 @@ namespace IxtaVel.Tests
 		const string Album = "ALBUM(Clone)/m_prefabTabMenu(Clone)/m_scrollList/Mover/m_prefabIdolItem(Clone)";
 		const string Events = "EVENTS_V2(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/m_scrollList/Mover/";
 
-		/// A touch typed at the object's place on the screen.
+		/// A touch typed at the object's place on the screen (none while no camera shows it).
 		static void Touch(Vector3 world)
 		{
+			if (Camera.main == null) return;
 			Vector3 p = Camera.main.WorldToScreenPoint(world);
 			Play.Type("touch " + p.x + " " + p.y);
 		}
