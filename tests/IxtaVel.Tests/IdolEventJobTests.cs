@@ -41,10 +41,15 @@ namespace IxtaVel.Tests
 
 				// The layout's tables and chairs give idol 1 ten points: her first event opens.
 				Play.Until(() => Play.Shown("LytEdit/BtnReturn"), "opened the layout edit", () => Program.Tap("MainButton/BtnLayout"));
+				Program.Frames(2);	// the points panel, brought in with the edit, counts them from its first frame
 				Assert.EndsWith("\"10\"", Play.Shows(Support + "m_points[0]"));
 				Play.Tap(Support + "BtnDetail");
 				Play.TapWhenShown("MenuIdolSupportPointDetailView(Clone)/TabMenu/MenuCloseBtn");
 				Play.TapWhenShown("LytEdit/BtnReturn");
+				// back in the Restaurant the edit's panels are gone: their buttons take no tap
+				Play.Until(() => Play.Shown("MainButton/BtnLayout"), "left the layout edit");
+				Program.Frames(30);
+				Assert.False(Play.Shown(Support + "BtnDetail") || Play.Shown("LytEdit/BtnEditFurniture"), "the layout edit's panels stayed");
 
 				// The heroine walks about: touched where she stands until the album opens.
 				Play.Until(() => Play.Shown(Album), "opened the album", () => Touch(GameObject.Find("Characters/Heroine").transform.position));

@@ -84,6 +84,7 @@ namespace IxtaVel.Tests
 			Do("tap LytEditFurnitureExt/BtnOK", "frames 60", "tap BtnYes", "frames 90", "tap BtnYes", "frames 120");
 			Assert.Equal(rich - 200, global::UserData.GetRich());	// the second table; the chair stored
 			Do("tap BtnLargeOK", "frames 60");
+			Assert.False(Play.Shown("LytDragPanel"), "the piece's panel stayed");
 			string[] saved = Pieces(ServerLayout());
 			Assert.Contains("4@2,1", saved);
 			Assert.Contains("5@1,1", saved);
@@ -110,7 +111,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("LytEdit/BtnEditFurniture"), "entered layout edit", () => Program.Tap("BtnYes"));
 
 			// slot 1 under a name: an empty name is refused, "n1" is saved
-			Do("frames 30", "tap BtnChangeLayout", "frames 30", "tap BtnStartLayoutSave", "frames 30", "tap BtnLayout1", "frames 30", "tap BtnSaveLayout");
+			Do("frames 30", "tap BtnStartLayoutSave", "frames 30", "tap BtnLayout1", "frames 30", "tap BtnSaveLayout");
 			Play.Until(() => Play.Shown("EDITOR(Clone)"), "asked the slot's name");
 			Do("type EDITOR(Clone)", "tap BtnYes", "frames 60");
 			Assert.Empty(user.Slots);
