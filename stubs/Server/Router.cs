@@ -169,21 +169,33 @@ namespace IxtaVelServer
 			int action = BeInt(a, 0), recipe = BeInt(a, 4), nums = BeInt(a, 12), table = BeInt(a, 16);
 			int levelOld = user.Level;
 			int recipeLevel = 0, recipeLevelOld = 0;
-			// 0 notify, 1 create (cooking costs the recipe's cost in rich per serving), 2 bonus and 4
+			// 0 notify, 1 create (a cooking costs the recipe's cost once in action points, as the
+			// recipe list shows it; the money stays), 2 bonus and 4
 			// another bonus (a bonus guest costs State.BonusCost action points, the NPC_PARAMS bonus
 			// cost), 3 login.
 			if ((action == 2 || action == 4) && user.Hp >= State.BonusCost)
 			{
 				user.Hp -= State.BonusCost;
 			}
+			var cooked = action == 1 ? State.Recipe(recipe) : null;
+			if (cooked != null && user.Hp < cooked.Cost) return new Bin().U(0x4001).ToArray();	// ERROR_COOK_SHORTAGE_COST
+			// Eaten servings are paid for at their recipe's price, before a cooking puts another
+			// recipe on their serving table; eaten and thrown away ones leave their serving table.
+			var food = req.Bytes("food");
+			for (int i = 0; food != null && i < State.ServingTables; i++)
+			{
+				int eaten = BeInt(food, i * 4), thrown = BeInt(food, (State.ServingTables + i) * 4);
+				var r = State.Recipe(user.ServedRecipe[i]);
+				if (eaten > 0 && r != null) user.Rich += r.Price * eaten;
+				if (eaten > 0 && r != null) user.GainExp(State.RecipeGainExp * eaten);
+				user.Servings[i] = Math.Max(0, user.Servings[i] - Math.Max(0, eaten) - Math.Max(0, thrown));
+			}
 			if (action == 1)
 			{
 				var r = State.Recipe(recipe);
 				if (r != null)
 				{
-					int cost = r.Cost * Math.Max(1, nums);
-					if (user.Rich < cost) return new Bin().U(0x4001).ToArray();	// ERROR_COOK_SHORTAGE_COST
-					user.Rich -= cost;
+					user.Hp -= r.Cost;
 					recipeLevelOld = user.RecipeLevel(recipe);
 					user.GainRecipeExp(recipe, State.RecipeGainExp, Communicate.RecipeLevelCap);
 					recipeLevel = user.RecipeLevel(recipe);
@@ -193,17 +205,6 @@ namespace IxtaVelServer
 						user.Servings[table - 1] += Math.Max(1, nums);
 					}
 				}
-			}
-			// Eaten servings are paid for at their recipe's price; eaten and thrown away ones leave
-			// their serving table.
-			var food = req.Bytes("food");
-			for (int i = 0; food != null && i < State.ServingTables; i++)
-			{
-				int eaten = BeInt(food, i * 4), thrown = BeInt(food, (State.ServingTables + i) * 4);
-				var r = State.Recipe(user.ServedRecipe[i]);
-				if (eaten > 0 && r != null) user.Rich += r.Price * eaten;
-				if (eaten > 0 && r != null) user.GainExp(State.RecipeGainExp * eaten);
-				user.Servings[i] = Math.Max(0, user.Servings[i] - Math.Max(0, eaten) - Math.Max(0, thrown));
 			}
 			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevelOld)
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);

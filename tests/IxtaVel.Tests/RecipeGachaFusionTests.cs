@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using IxtaVelHost;
+using UnityEngine;
 using Xunit;
 
 namespace IxtaVel.Tests
@@ -16,6 +17,7 @@ namespace IxtaVel.Tests
 		const string RecipeList = "MY_RECIPE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover";
 		const string Banner = "Mover/m_prefabBannerItem(Clone)";	// #1 money gacha, #2 jewel gacha, #3 money gacha of three
 		const string Money = "HUDCamera/Root/UIRoot/Header/Status/GameMoney";
+		const string ActionPoints = "HUDCamera/Root/UIRoot/Header/Status/ActionPoint/GaugeActionPointCurrent";
 
 		readonly Play m_play = new Play();
 
@@ -83,9 +85,13 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
-		public void Touching_the_kitchen_lists_each_genre_s_recipes_in_the_sort_chosen_and_the_favourite_ones()
+		public void Touching_the_kitchen_lists_each_genre_s_recipes_in_the_sort_chosen_and_the_favourite_ones_and_cooking_one_costs_action_points()
 		{
 			Start();
+			// the serving table's servings eaten up, and no guest eating: room for another recipe
+			Play.Until(() => RestaurantManager.Instance.FloorLayout.GetFoodID(1) < 0
+				&& GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().All(c => c.FoodCurrentlyEating == null),
+				"the servings eaten", () => Program.Tap("BtnLargeOK"));
 			Play.Type(Kitchen);
 			Until("MY_RECIPE(Clone)/BtnSort", "opened the recipe list");
 			// the first tab: genre 1
@@ -103,6 +109,15 @@ namespace IxtaVel.Tests
 			Play.Type("tap MENU_TABS(Clone)/RECIPE_FAVORITE");
 			Play.Type("frames 30");
 			Assert.Equal(Names(4), Shown(RecipeList, "Name"));
+
+			// cooked: the action points fall by the cost shown, the money stays, and the servings
+			// eaten from the table before are paid at their own recipe's price
+			int points = int.Parse(Play.Shows(ActionPoints).Split('"')[1]) + int.Parse(Shown(RecipeList, "CostNum").Single());
+			long worth = Worth();
+			Play.Type("tap m_prefabItemFavoriteTab(Clone)/Base");
+			Play.Until(() => Play.Shows(ActionPoints).EndsWith("\"" + points + "\""), "taken the cooking's cost");
+			Assert.Equal(points, User.Hp);
+			Assert.Equal(worth + User.Servings[0] * IxtaVelServer.State.Recipe(4).Price, Worth());
 		}
 
 		[Fact]
