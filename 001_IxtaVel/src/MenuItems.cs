@@ -207,10 +207,11 @@ public class MenuItems : MenuBase
 	}
 
 	/// <summary>
-	/// 買ったあと所持数とお金をサーバから取り直し、結果を出す
+	/// 買ったあと売上を精算してから所持数とお金をサーバから取り直し、結果を出す
 	/// </summary>
 	private IEnumerator ShowPurchaseResult()
 	{
+		yield return StartCoroutine(RestaurantManager.Instance.AccountForMoney());
 		yield return StartCoroutine(ItemWork.RequestLoadItemNum());
 		int index = CommunicateManager.StartCreateRequest();
 		CommunicateManager.AddRequest(index, IxtaVel.Communicate.GET_SIMPLE_USER_DATA);

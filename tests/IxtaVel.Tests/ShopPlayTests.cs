@@ -56,6 +56,22 @@ namespace IxtaVel.Tests
 			Settle();
 		}
 
+		/// The money the header shows.
+		static long ShownMoney()
+		{
+			return long.Parse(Play.Shows(Money).Split('"')[1]);
+		}
+
+		/// The store's row bought: the money shown is then the server's, and fell by the price.
+		void Buy(string row, long price)
+		{
+			long shown = ShownMoney();
+			Play.TapWhenShown(row);
+			Confirm();
+			Assert.Equal(shown - price, ShownMoney());
+			Assert.Equal(User.Rich, ShownMoney());
+		}
+
 		[Fact]
 		public void Jewel_shop_lists_the_server_s_products_and_a_purchase_ends_unpaid_in_the_restaurant()
 		{
@@ -94,11 +110,10 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown(Store + "/Base#2"), "listed the store");
 			Play.TapWhenShown(Store + "/Base");
 			Confirm();
-			Assert.EndsWith("\"1000\"", Play.Shows(Money));
+			Assert.EndsWith("\"" + User.Rich + "\"", Play.Shows(Money));
 			Play.TapWhenShown(Store + "/Base#2");
 			Confirm();
-			Assert.EndsWith("\"700\"", Play.Shows(Money));
-			Assert.Equal(700L, User.Rich);
+			Assert.EndsWith("\"" + User.Rich + "\"", Play.Shows(Money));
 
 			Play.Tap("BtnSwitchToItem");
 			Play.Until(() => Play.Shown(Inventory + "/Base#2"), "listed both items");
@@ -124,19 +139,22 @@ namespace IxtaVel.Tests
 			Assert.Equal(0u, ItemWork.GetItemNum(2));
 			Assert.False(RestaurantManager.Instance.Menus.IsVisible);
 
-			// 700 buys two more at 300; with 100 left a third is refused with the game's error
+			// guests have paid since, which the server has not heard of yet, and none is eating
+			Play.Until(() => global::UserData.GetRich() > User.Rich
+				&& GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().All(c => c.FoodCurrentlyEating == null),
+				"guests paid", () => Program.Tap("BtnLargeOK"));
+			// 300 a piece while the money lasts; then one more is refused with the game's error
 			Play.Tap("BtnItem");
 			Play.TapWhenShown("BtnSwitchToStore");
-			for (int i = 0; i < 2; i++) {
-				Play.TapWhenShown(Store + "/Base#2");
-				Confirm();
+			int bought = 0;
+			for (; ShownMoney() >= 300; bought++) {
+				Buy(Store + "/Base#2", 300);
 			}
 			Play.TapWhenShown(Store + "/Base#2");
 			Play.TapWhenShown("BtnLargeOK");
 			Settle();
-			Assert.Equal(100L, User.Rich);
-			Assert.Equal(2, User.Items[2]);
-			Assert.EndsWith("\"100\"", Play.Shows(Money));
+			Assert.Equal(bought, User.Items[2]);
+			Assert.EndsWith("\"" + User.Rich + "\"", Play.Shows(Money));
 			Assert.True(Play.Shown(Store + "/Base"));
 		}
 
