@@ -106,6 +106,32 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void A_cooking_ordered_as_the_heroine_s_walk_ends_reaches_the_kitchen_serves_and_the_recipes_open_again()
+		{
+			Start();
+			var master = RestaurantManager.Instance.FloorMaster;
+			var layout = RestaurantManager.Instance.FloorLayout;
+			int rest = 0, limit;
+			Play.Until(() => layout.GetFoodID(1, out rest, out limit) > 0 && rest > 0 && !RestaurantManager.IsPaused && !master.IsCooking(),
+				"a serving of recipe 1 eaten", () => Program.Tap("BtnLargeOK"));
+			Func<int> servings = () => {
+				var table = RestaurantManager.Instance.IsoMap.GetServingTableByRecipeID(1);
+				return table == null ? 0 : table.NumServings;
+			};
+			int last = servings();
+
+			// A frame and a half of her walk (1.43 a second) onto the cell (2, 1), away from the kitchen:
+			// it ends in the second frame, in which the cooking starts (the first takes the order from the queue).
+			var end = Restaurant.FloorLayout.ToWorldPos(2, 1);
+			master.HeroineGO.GetComponent<ChefRandomWalkBehaviour>().WalkPath(new[] { end - new UnityEngine.Vector3(0.07f, 0f, 0f), end }, UnityEngine.Vector3.forward);
+			master.Order(1, layout.GetTableFromCookerInfo(layout.GetAvailableCookers()[0]), null);
+			// guests only take servings away: served is more than the fewest seen
+			Play.Until(() => (last = Math.Min(last, servings())) < servings(), "served the food");
+			Play.Until(() => !master.IsCooking(), "ended the cooking");
+			Play.Until(() => Play.Shown("MY_RECIPE(Clone)/BtnSort"), "opened the recipe list again", () => Program.Command(Kitchen));
+		}
+
+		[Fact]
 		public void Draws_cost_their_price_and_give_what_the_result_shows()
 		{
 			Start();

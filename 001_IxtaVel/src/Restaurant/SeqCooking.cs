@@ -107,6 +107,8 @@ namespace Restaurant
 			}
 			ChefRandomWalkBehaviour walker = heroine.GetComponent<ChefRandomWalkBehaviour>();
 			if (walker != null) {
+				// Destroy waits for the frame's end: disabled, it cannot play Stay over Run this frame.
+				walker.enabled = false;
 				UnityEngine.Object.Destroy(walker);
 			}
 			m_chef = heroine.GetComponent<ChefBehaviour>();
