@@ -190,20 +190,16 @@ namespace IxtaVelServer
 				if (eaten > 0 && r != null) user.GainExp(State.RecipeGainExp * eaten);
 				user.Servings[i] = Math.Max(0, user.Servings[i] - Math.Max(0, eaten) - Math.Max(0, thrown));
 			}
-			if (action == 1)
+			if (cooked != null)
 			{
-				var r = State.Recipe(recipe);
-				if (r != null)
+				user.Hp -= cooked.Cost;
+				recipeLevelOld = user.RecipeLevel(recipe);
+				user.GainRecipeExp(recipe, State.RecipeGainExp, Communicate.RecipeLevelCap);
+				recipeLevel = user.RecipeLevel(recipe);
+				if (table >= 1 && table <= State.ServingTables)
 				{
-					user.Hp -= r.Cost;
-					recipeLevelOld = user.RecipeLevel(recipe);
-					user.GainRecipeExp(recipe, State.RecipeGainExp, Communicate.RecipeLevelCap);
-					recipeLevel = user.RecipeLevel(recipe);
-					if (table >= 1 && table <= State.ServingTables)
-					{
-						user.ServedRecipe[table - 1] = recipe;
-						user.Servings[table - 1] += Math.Max(1, nums);
-					}
+					user.ServedRecipe[table - 1] = recipe;
+					user.Servings[table - 1] += Math.Max(1, nums);
 				}
 			}
 			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevelOld)
