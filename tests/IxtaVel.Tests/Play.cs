@@ -68,6 +68,18 @@ namespace IxtaVel.Tests
 			return Program.Dump(path).First();
 		}
 
+		/// The number shown by the object at the path.
+		public static long Number(string path)
+		{
+			return long.Parse(Shows(path).Split('"')[1]);
+		}
+
+		/// No guest in the Restaurant is eating a dish (one taken that is not paid for yet).
+		public static bool NoneEating()
+		{
+			return GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().All(c => c.FoodCurrentlyEating == null);
+		}
+
 		/// All that dump prints under the path (the object and what is in it).
 		public static string Dumped(string path)
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using IxtaVelHost;
-using UnityEngine;
 using Xunit;
 
 namespace IxtaVel.Tests
@@ -90,7 +89,7 @@ namespace IxtaVel.Tests
 			Start();
 			// the serving table's servings eaten up, and no guest eating: room for another recipe
 			Play.Until(() => RestaurantManager.Instance.FloorLayout.GetFoodID(1) < 0
-				&& GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().All(c => c.FoodCurrentlyEating == null),
+				&& Play.NoneEating(),
 				"the servings eaten", () => Program.Tap("BtnLargeOK"));
 			Play.Type(Kitchen);
 			Until("MY_RECIPE(Clone)/BtnSort", "opened the recipe list");
@@ -112,7 +111,7 @@ namespace IxtaVel.Tests
 
 			// cooked: the action points fall by the cost shown, the money stays, and the servings
 			// eaten from the table before are paid at their own recipe's price
-			int points = int.Parse(Play.Shows(ActionPoints).Split('"')[1]) + int.Parse(Shown(RecipeList, "CostNum").Single());
+			long points = Play.Number(ActionPoints) + int.Parse(Shown(RecipeList, "CostNum").Single());
 			long worth = Worth();
 			Play.Type("tap m_prefabItemFavoriteTab(Clone)/Base");
 			Play.Until(() => Play.Shows(ActionPoints).EndsWith("\"" + points + "\""), "taken the cooking's cost");

@@ -56,20 +56,14 @@ namespace IxtaVel.Tests
 			Settle();
 		}
 
-		/// The money the header shows.
-		static long ShownMoney()
-		{
-			return long.Parse(Play.Shows(Money).Split('"')[1]);
-		}
-
 		/// The store's row bought: the money shown is then the server's, and fell by the price.
 		void Buy(string row, long price)
 		{
-			long shown = ShownMoney();
+			long shown = Play.Number(Money);
 			Play.TapWhenShown(row);
 			Confirm();
-			Assert.Equal(shown - price, ShownMoney());
-			Assert.Equal(User.Rich, ShownMoney());
+			Assert.Equal(shown - price, Play.Number(Money));
+			Assert.Equal(User.Rich, Play.Number(Money));
 		}
 
 		[Fact]
@@ -141,13 +135,13 @@ namespace IxtaVel.Tests
 
 			// guests have paid since, which the server has not heard of yet, and none is eating
 			Play.Until(() => global::UserData.GetRich() > User.Rich
-				&& GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().All(c => c.FoodCurrentlyEating == null),
+				&& Play.NoneEating(),
 				"guests paid", () => Program.Tap("BtnLargeOK"));
 			// 300 a piece while the money lasts; then one more is refused with the game's error
 			Play.Tap("BtnItem");
 			Play.TapWhenShown("BtnSwitchToStore");
 			int bought = 0;
-			for (; ShownMoney() >= 300; bought++) {
+			for (; Play.Number(Money) >= 300; bought++) {
 				Buy(Store + "/Base#2", 300);
 			}
 			Play.TapWhenShown(Store + "/Base#2");
