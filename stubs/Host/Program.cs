@@ -95,6 +95,7 @@ namespace IxtaVelHost
 					Console.WriteLine("host: the page sends " + w[1]);
 					break;
 				case "quit":
+					Application.Quit();
 					return false;
 				default:
 					Console.WriteLine("host: ? " + line);
