@@ -45,6 +45,18 @@ namespace IxtaVel.Tests
 			Until(() => Application.loadedLevelName == "Title", "reached the title");
 		}
 
+		/// The host quit and started again on the same save folder, a new process (no user data
+		/// held but what the folder keeps): Boot up to the title.
+		public void StartAgain()
+		{
+			Player.Reset();
+			global::UserData.Initialize();
+			Stage.Manager.SharedData.Instance.TermQuestData();
+			Scenes.Register();
+			Player.LoadScene("Boot");
+			Until(() => Application.loadedLevelName == "Title", "reached the title");
+		}
+
 		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
 		public static void Until(Func<bool> done, string what, Action step = null)
 		{

@@ -59,6 +59,23 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void Quitting_keeps_the_money_the_guests_paid()
+		{
+			ToRestaurant();
+			const string money = "HUDCamera/Root/UIRoot/Header/Status/GameMoney";
+			long shown = Play.Number(money);
+			Play.Until(() => Play.Number(money) > shown && Play.NoneEating(), "guests ate and paid", () => Program.Tap("BtnLargeOK"));
+			shown = Play.Number(money);
+			Assert.False(Program.Command("quit"));
+			m_play.StartAgain();
+			// the restaurant's login asked and answered, before a new guest can pay
+			bool asked = false;
+			Play.Until(() => Application.loadedLevelName == "Restaurant" && (asked |= Play.Shown("AccessIcon(Clone)")) && !Play.Shown("AccessIcon(Clone)"),
+				"came back to the restaurant", () => Program.Tap("GameStart"));
+			Assert.Equal(shown, Play.Number(money));
+		}
+
+		[Fact]
 		public void The_back_key_asks_on_the_title_and_in_the_restaurant_and_closes_a_menu()
 		{
 			Player.LoadScene("Boot");
