@@ -193,6 +193,7 @@ namespace IxtaVelServer
 		{
 			var user = state.ByKey(req.Bytes("loginkey"));
 			if (user == null) return new Bin().U(ERROR_NO_LOGINKEY).ToArray();
+			user.RecoverHp();	// the action points come back by the clock before a request reads or spends them
 			var data = req.Bytes("data");
 			var batch = data == null ? null : Pack.Read(data) as Dictionary<object, object>;
 			if (batch == null) return new Bin().U(ERROR_ILLEGAL_PARAM).ToArray();
@@ -252,7 +253,8 @@ namespace IxtaVelServer
 				"real_birthday", 0, "money_be_purchased", 0, "wallet_type", WALLET_GOOGLE,
 				"friend_now", u.Friends.Count, "friend_max", 30, "expansion_level", u.ExpansionLevel,
 				"fever_count", 0, "employee_idol_id", 0, "employee_timer", 0,
-				"hp_auto_recovery_point", 1, "next_auto_recovery_sec", 60, "auto_recovery_interval_sec", 60,
+				"hp_auto_recovery_point", State.HpRecovery, "auto_recovery_interval_sec", State.HpInterval,
+				"next_auto_recovery_sec", u.HpFrom + State.HpInterval - (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
 				"last_eat_count", 0, "favorite_recipe_id", 0, "total_recipe_num", State.Recipes.Length,
 				"chara_hair_id", 0, "chara_head_id", 0, "chara_body_id", 0,
 				"trans_timer", 0, "trans_hair_id", 0, "trans_head_id", 0, "trans_body_id", 0, "dl_level", 0,

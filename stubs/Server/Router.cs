@@ -61,6 +61,7 @@ namespace IxtaVelServer
 			if (name == "COMMUNICATE") return Communicate.Answer(server.State, req);
 			if (name == "AUTH") return Auth(server.State, req);
 			var user = server.State.ByKey(req.Bytes("loginkey"));
+			if (user != null) user.RecoverHp();	// as Communicate.Answer does
 			switch (name)
 			{
 				case "CERT_REGISTRY_CODE":

@@ -31,6 +31,7 @@ namespace IxtaVelServer
 		public long Exp;
 		public long Rich = 1000;
 		public int Hp = State.HpMax;	// action points
+		public uint HpFrom = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();	// when (unix s) they were last below the maximum, plus the intervals given back since
 		public long Jewel, JewelFree;
 		public int ExpansionLevel = 1;
 		public byte[] Layout;			// PUT_LAYOUT_DATA
@@ -115,6 +116,16 @@ namespace IxtaVelServer
 		}
 
 		public int NextLevelExp { get { return Level * 100; } }
+
+		/// <summary>Gives back State.HpRecovery action points each State.HpInterval seconds of the clock
+		/// since HpFrom, up to the maximum; at the maximum the clock starts again from now.</summary>
+		public void RecoverHp()
+		{
+			var now = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			uint n = Hp < State.HpMax ? (now - HpFrom) / State.HpInterval : 0;
+			Hp = Math.Min(State.HpMax, Hp + (int)n * State.HpRecovery);
+			HpFrom = Hp < State.HpMax ? HpFrom + n * State.HpInterval : now;
+		}
 	}
 
 	public class State
@@ -159,6 +170,7 @@ namespace IxtaVelServer
 		public const int SlotMax = 5;
 		public const int ServingTables = 50;
 		public const int HpMax = 100;
+		public const int HpRecovery = 1, HpInterval = 60;	// action points back each interval (s) of the clock (GET_USER_DATA)
 		public const int BonusCost = 10;	// GET_NPC_PARAMS param_cost[0], NPCK_NPC_BONUS
 		public const int RecipeExpStep = 10;	// a recipe needs this much exp times its level for the next level
 		public const int RecipeGainExp = 1;	// exp a cooking gives its recipe, and an eaten serving the player (GET_RECIPE_LIST gain_exp)
