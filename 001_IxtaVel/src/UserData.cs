@@ -683,9 +683,8 @@ public static class UserData
 		}
 		uint now = TimeUtil.GetNowTime();
 		if (s_user.hp_now >= s_user.hp_max) {
-			if (s_nextAutoRecoveryTime < now) {
-				s_nextAutoRecoveryTime = now + interval;
-			}
+			// 最大値の間は止まっている: 次の回復は最大値を下回った時から 1 間隔後 (サーバーも同じに数える)
+			s_nextAutoRecoveryTime = now + interval;
 			return;
 		}
 		if (now < s_nextAutoRecoveryTime) {
