@@ -80,6 +80,7 @@ public class UIFade : MonoBehaviour
 		m_to = to;
 		m_time = 0f;
 		m_duration = sec;
+		gameObject.SetActive(sec > 0f || to > 0f);	// 塗っている間だけ出す
 		if (sec <= 0f) {
 			m_alpha = to;
 			return;
@@ -96,6 +97,7 @@ public class UIFade : MonoBehaviour
 		if (m_time >= m_duration) {
 			m_alpha = m_to;
 			m_fading = false;
+			gameObject.SetActive(IsVisible);
 		} else {
 			m_alpha = Mathf.Lerp(m_from, m_to, m_time / m_duration);
 		}

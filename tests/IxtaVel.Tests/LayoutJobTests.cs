@@ -131,6 +131,13 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("LytEdit/BtnStartLayoutSave") && !Play.Shown("BtnLargeOK"), "back in layout edit", () => Program.Tap("BtnLargeOK"));
 			Do("tap BtnStartLayoutSave", "frames 30", "tap BtnLayoutLocked2", "frames 30");
 			Play.Until(() => user.SlotsUnlocked == 2, "opened slot 2", () => { Program.Tap("BtnYes"); Program.Tap("BtnLargeOK"); });
+
+			// back in the Restaurant the save screens' guides and fade are gone
+			Play.Until(() => Play.Shown("BtnLayout2") && !Play.Shown("BtnLargeOK"), "shown slot 2 open", () => Program.Tap("BtnLargeOK"));
+			Play.TapWhenShown("LytEditLayoutSaveLoad/BtnCancel");
+			Play.TapWhenShown("LytEdit/BtnReturn");
+			Play.Until(() => Play.Shown("MainButton/BtnLayout"), "left the layout edit");
+			Assert.False(Play.Dumped("Header/UpperPanel").Contains("GuidLayout") || Play.Shown("m_prefabFade(Clone)"), "the save screens' guides stayed");
 		}
 
 		[Fact]
