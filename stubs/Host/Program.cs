@@ -125,7 +125,7 @@ namespace IxtaVelHost
 		{
 			GameObject go = Find(path);
 			if (go == null) return "no active object " + path;
-			IUIObject control = go.GetComponents<MonoBehaviour>().OfType<IUIObject>().FirstOrDefault() ?? go.GetComponent<UIButton>();
+			IUIObject control = go.GetComponents<MonoBehaviour>().OfType<IUIObject>().FirstOrDefault();
 			if (control == null) return "no control at " + path;
 			if (control is UIButton) Wire((UIButton)control);
 			POINTER_INFO ptr = new POINTER_INFO();

@@ -111,7 +111,9 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("LytEdit/BtnEditFurniture"), "entered layout edit", () => Program.Tap("BtnYes"));
 
 			// slot 1 under a name: an empty name is refused, "n1" is saved
-			Do("frames 30", "tap BtnStartLayoutSave", "frames 30", "tap BtnLayout1", "frames 30", "tap BtnSaveLayout");
+			Do("frames 30", "tap BtnStartLayoutSave", "frames 30");
+			Assert.Equal("no control at GuidLayoutSaveCurrentPanel", Program.Tap("GuidLayoutSaveCurrentPanel"));	// the screen's guide is no button
+			Do("tap BtnLayout1", "frames 30", "tap BtnSaveLayout");
 			Play.Until(() => Play.Shown("EDITOR(Clone)"), "asked the slot's name");
 			Do("type EDITOR(Clone)", "tap BtnYes", "frames 60");
 			Assert.Empty(user.Slots);

@@ -78,7 +78,7 @@ namespace IxtaVel.Tests
 
 		static void Sort(string item)
 		{
-			Play.Type("tap MY_RECIPE(Clone)/BtnSort");
+			Play.TapWhenShown("MY_RECIPE(Clone)/BtnSort");
 			Until("m_prefabSortItem(Clone)/" + item, "shown the sorts");
 			Play.Type("tap m_prefabSortItem(Clone)/" + item);
 		}
@@ -191,7 +191,7 @@ namespace IxtaVel.Tests
 
 			Play.Type(Kitchen);
 			Until("MY_RECIPE(Clone)/BtnComposition", "opened the recipe list");
-			Play.Type("tap MY_RECIPE(Clone)/BtnComposition");
+			Play.TapWhenShown("MY_RECIPE(Clone)/BtnComposition");
 			Until("COMPOSITION_PW_SELECTBASE(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/SCROLL_LIST(Clone)/Mover/m_prefabItem(Clone)/Base", "listed the bases");
 			Play.Type("tap m_prefabItem(Clone)/Base");
 			Until("COMPOSITION_PW_SELECTADD(Clone)/RecipeAdd/BtnStart", "asked for the materials");
