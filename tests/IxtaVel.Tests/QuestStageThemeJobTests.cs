@@ -107,6 +107,8 @@ namespace IxtaVel.Tests
 			Play.Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
 			long rich = Rich();
 			Play.Until(() => Play.Shown("StageResult/Success"), "the boss ate and the quest was cleared");
+			Program.Frames(2);	// its controls settled: won, it has no retry
+			Assert.DoesNotContain("BtnRetry", Play.Dumped("ChallengeQuestResultDialogView(Clone)"));
 			Assert.True(Rich() >= rich + 500);
 			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
 			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
