@@ -12,7 +12,7 @@
 //   type PATH TEXT    put TEXT into the text field at PATH
 //   back              the device's back key (Escape), seen by the next frame's Input.GetKeyDown
 //   dump [PATH]       the active objects (under PATH) with their controls and shown texts; an
-//                     object whose renderer is off, or a hidden sprite or control, is "(hidden)"
+//                     object whose renderer is off or scale zero, or a hidden sprite or control, is "(hidden)"
 //   page MESSAGE      the message the web page shown (or the next one) sends the game, e.g. ENTER_INVITECODE
 //   quit
 // PATH is an object path from its root (as dump prints it) or its unique end. An exception that the
@@ -198,7 +198,7 @@ namespace IxtaVelHost
 		static string Shown(GameObject go)
 		{
 			string s = "";
-			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden())) return s + " (hidden)";
+			if (go.GetComponents<Renderer>().Any(r => !r.enabled) || go.GetComponents<SpriteRoot>().Any(r => r.IsHidden()) || go.transform.localScale == Vector3.zero) return s + " (hidden)";
 			Camera cam = Camera.main;
 			Transform root = go.transform;
 			while (root.parent != null) root = root.parent;

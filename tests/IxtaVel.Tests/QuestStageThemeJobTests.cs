@@ -84,6 +84,8 @@ namespace IxtaVel.Tests
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
 			Play.Tap("QUESTS(Clone)/ToBossBtn");
 			Play.Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
+			// the first row, a quest not yet tried, shows its New icon alone
+			Assert.Equal(new[] { "NewIcon" }, new[] { "NewIcon", "ClearIcon", "TryingIcon" }.Where(i => !Play.Shows("Mover/m_prefabListItem(Clone)/" + i).EndsWith("(hidden)")));
 			Play.Tap("Mover/m_prefabListItem(Clone)");
 			Play.Until(() => Play.Shown("BtnApply"), "shown the quest's details");
 			Play.Tap("BtnApply");
