@@ -84,6 +84,8 @@ namespace IxtaVel.Tests
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
 			Play.Tap("QUESTS(Clone)/ToBossBtn");
 			Play.Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
+			// the first row, a quest not yet tried, shows its New icon alone
+			Assert.Equal(new[] { "NewIcon" }, new[] { "NewIcon", "ClearIcon", "TryingIcon" }.Where(i => !Play.Shows("Mover/m_prefabListItem(Clone)/" + i).EndsWith("(hidden)")));
 			Play.Tap("Mover/m_prefabListItem(Clone)");
 			Play.Until(() => Play.Shown("BtnApply"), "shown the quest's details");
 			Play.Tap("BtnApply");
@@ -107,6 +109,8 @@ namespace IxtaVel.Tests
 			Play.Until(() => GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Any(c => c.CustomerInfo.IsBoss), "the boss came");
 			long rich = Rich();
 			Play.Until(() => Play.Shown("StageResult/Success"), "the boss ate and the quest was cleared");
+			Program.Frames(2);	// its controls settled: won, it has no retry
+			Assert.DoesNotContain("BtnRetry", Play.Dumped("ChallengeQuestResultDialogView(Clone)"));
 			Assert.True(Rich() >= rich + 500);
 			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/root/DLG_BUTTON(Clone)/BtnLargeOK");
 			Play.Until(() => Play.Shown("DLG_GET_ITEM(Clone)/root/QUANTITY(Clone)"), "shown its reward");
