@@ -50,11 +50,8 @@ namespace IxtaVel.Tests
 		public void StartAgain()
 		{
 			Player.Reset();
-			global::UserData.Initialize();
-			Stage.Manager.SharedData.Instance.TermQuestData();
 			Scenes.Register();
-			Player.LoadScene("Boot");
-			Until(() => Application.loadedLevelName == "Title", "reached the title");
+			ToTitle();
 		}
 
 		/// Runs frames until the condition holds, doing the step (a tap) every second of game time.
@@ -132,16 +129,20 @@ namespace IxtaVel.Tests
 			Program.Frames(10);
 		}
 
-		/// The README's "A new player" commands up to the running Restaurant, its news closed.
-		public void ToRestaurant()
+		/// Boot up to the title as a new process has it: no user data of an earlier player (no idol
+		/// left a moment ago, their wait is in real time), no stage quest going on.
+		static void ToTitle()
 		{
-			// As a new process has them: no user data of an earlier player (no idol left a moment
-			// ago, their wait is in real time), no stage quest going on.
 			global::UserData.Initialize();
 			Stage.Manager.SharedData.Instance.TermQuestData();
 			Player.LoadScene("Boot");
 			Until(() => Application.loadedLevelName == "Title", "reached the title");
+		}
 
+		/// The README's "A new player" commands up to the running Restaurant, its news closed.
+		public void ToRestaurant()
+		{
+			ToTitle();
 			Until(() => Shown("UsrMenuSelectPlusPass(Clone)/Btn0"), "asked new or continue", () => Program.Tap("GameStart"));
 			Tap("UsrMenuSelectPlusPass(Clone)/Btn0");
 
