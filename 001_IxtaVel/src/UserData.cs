@@ -635,6 +635,7 @@ public static class UserData
 		}
 		s_user.rich_now = (uint)Math.Max(0, res.rich);
 		s_user.fever_count = (uint)Math.Max(0, res.fever);
+		s_user.level = (ushort)res.player_level;
 		SetThemeCookingEventPoint(res.event_point);
 		if (res.idol_points != null) {
 			for (int i = 0; i < res.idol_points.Length; i++) {

@@ -203,6 +203,9 @@ namespace IxtaVelServer
 					user.Servings[table - 1] += Math.Max(1, nums);
 				}
 			}
+			// A level up gives the action points back to the maximum (TXT_DLG_RECOVER_POWER); at the
+			// maximum the next request's RecoverHp starts their clock again.
+			if (user.Level != levelOld) user.Hp = State.HpMax;
 			var b = new Bin().U(OK).I(action).I(user.Hp).I((int)user.Rich).I(0).I(recipe).I(recipeLevel).I(recipeLevelOld)
 				.I(user.Level).I(levelOld).I(0).I(0).I(0).I(0).I(0).I(0);
 			for (int i = 0; i < State.ServingTables; i++) b.I(user.Servings[i]);

@@ -36,11 +36,20 @@ namespace IxtaVel.Tests
 		public void In_the_running_restaurant_a_customer_comes_eats_and_pays()
 		{
 			ToRestaurant();
+			// the server's player a serving short of the next level, half the action points spent
+			var user = m_play.Server.State.Users[0];
+			user.Exp = user.NextLevelExp - 1;
+			user.Hp = IxtaVelServer.State.HpMax / 2;
 			uint before = global::UserData.GetRich();
 			bool came = false;
 			// A dialog that comes up on its own is closed with its OK button.
 			Play.Until(() => (came |= GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>().Length > 0)
-				&& global::UserData.GetRich() > before, "a customer came and paid", () => Program.Tap("BtnLargeOK"));
+				&& global::UserData.GetRich() > before && Play.Dumped("HUDCamera/Root/UIRoot/Center").Contains("131075"),
+				"a customer came and paid, and the level up shown", () => Program.Tap("BtnLargeOK"));
+			// the header shows the level the reply gave, and the action points given back in full
+			Program.Frames(1);
+			Assert.EndsWith("\"" + user.Level + "\"", Play.Shows("Header/Status/Level/GaugeLevelNum"));
+			Assert.Equal(Play.Number("Header/Status/ActionPoint/GaugeActionPointMax"), Play.Number("Header/Status/ActionPoint/GaugeActionPointCurrent"));
 		}
 
 		[Fact]
