@@ -108,9 +108,10 @@ namespace Stage
 
 		/// <summary>
 		/// Goes on with the quest of the saved game; without saved conditions they are made anew
-		/// from the quest data, as after a start.
+		/// from the quest data, as after a start. A quest whose end is already told stays ended.
 		/// </summary>
 		public void Resume(AcceptHandler acceptHandler) {
+			if(m_state == STATE.ENDING || m_state == STATE.ENDED) { return; }
 			if(s_conds != null) {
 				m_state = STATE.BATTLE;
 				foreach(var cond in s_conds.Where(c => c.State == Manager.CondBase.STATE.ACTIVE)) {
