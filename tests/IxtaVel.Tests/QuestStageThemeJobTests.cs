@@ -77,8 +77,8 @@ namespace IxtaVel.Tests
 			Assert.True(Rich() >= rich + 200);
 		}
 
-		/// From the quest list: the boss list's first quest, applied for.
-		static void StartFirstStageQuest()
+		/// From the quest list: the boss list's first quest (or the row given), applied for.
+		static void StartFirstStageQuest(string row = "Mover/m_prefabListItem(Clone)")
 		{
 			Play.Until(() => Play.Shown("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose"), "shown the quest list",
 				() => { Program.Tap("BtnLargeOK"); Program.Tap("QuestPopDialogView/MenuQuestDetailsView(Clone)/BtnClose"); });
@@ -86,7 +86,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => Play.Shown("Mover/m_prefabListItem(Clone)"), "shown the boss list");
 			// the first row, a quest not yet tried, shows its New icon alone
 			Assert.Equal(new[] { "NewIcon" }, new[] { "NewIcon", "ClearIcon", "TryingIcon" }.Where(i => !Play.Shows("Mover/m_prefabListItem(Clone)/" + i).EndsWith("(hidden)")));
-			Play.Tap("Mover/m_prefabListItem(Clone)");
+			Play.Tap(row);
 			Play.Until(() => Play.Shown("BtnApply"), "shown the quest's details");
 			Play.Tap("BtnApply");
 		}
@@ -142,6 +142,39 @@ namespace IxtaVel.Tests
 			Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
 			Program.Frames(300);
 			Assert.False(RestaurantManager.Instance.IsBossMode);
+		}
+
+		[Fact]
+		public void A_stage_quest_whose_time_ran_out_as_its_battle_started_fails_once_and_its_retry_is_refused()
+		{
+			ToOpenRestaurant();
+			ThemeBossBeaten();
+			CloseDialogs();
+			OpenQuests();
+			// the server's log: its end notices
+			var log = new System.IO.StringWriter();
+			var stdout = Console.Out;
+			Console.SetOut(System.IO.TextWriter.Synchronized(log));
+			try
+			{
+				StartFirstStageQuest("Mover/m_prefabListItem(Clone)#2");	// the quest of 3 seconds
+				Play.Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
+				// its time runs out before the battle's start asks the quest check, which ends it
+				System.Threading.Thread.Sleep(4000);
+				Play.Until(() => Play.Shown("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry"), "shown the failure");
+				Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry");
+				Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2068\""), "refused the retry");
+				Play.Tap("BtnLargeOK");
+				Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
+				Program.Frames(300);
+			}
+			finally
+			{
+				Console.SetOut(stdout);
+			}
+			Assert.Null(Player.LastException);
+			Assert.False(Play.Shown("CustomDialogView"));
+			Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("server: communicate 0x2103"));
 		}
 
 		[Fact]
