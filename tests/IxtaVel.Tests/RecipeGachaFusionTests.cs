@@ -120,6 +120,26 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void A_cooking_that_costs_more_than_the_action_points_asks_the_butler_first_and_No_sends_nothing()
+		{
+			Start();
+			// the player has spent the action points (the server's data): the guests' payments bring them
+			User.Hp = 1;
+			Play.Until(() => RestaurantManager.Instance.FloorLayout.GetFoodID(1) < 0
+				&& Play.NoneEating() && Play.Shows(ActionPoints).EndsWith("\"1\""),
+				"the servings eaten and paid", () => Program.Tap("BtnLargeOK"));
+			Play.Type(Kitchen);
+			Play.TapWhenShown("m_prefabItemFavoriteTab(Clone)/Base");
+			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2162692\""), "told the action points are short");
+			Play.Tap("BtnNo");
+			Play.Until(() => !RestaurantManager.Instance.FloorMaster.IsCooking(), "ended the cooking");
+			Play.Type("frames 300");
+			Assert.Equal("Restaurant", UnityEngine.Application.loadedLevelName);
+			Assert.EndsWith("\"1\"", Play.Shows(ActionPoints));
+			Assert.Equal(1, User.Hp);
+		}
+
+		[Fact]
 		public void A_cooking_ordered_as_the_heroine_s_walk_ends_reaches_the_kitchen_serves_and_the_recipes_open_again()
 		{
 			Start();

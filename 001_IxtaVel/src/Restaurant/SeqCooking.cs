@@ -8,6 +8,7 @@ namespace Restaurant
 	/// ヒロインの調理: 調理台へ走らせて調理を始めると同時に調理を通知し, 応答が来たら調理を終わらせる.
 	/// 盛り付けで料理を配膳台に置き (cb_complete), 待機が終わったらランダム移動に戻して終わる.
 	/// 通知が通った時点で cb_request を呼ぶ. ヒロインや経路が無ければ通知だけして料理を置く.
+	/// 行動力が原価に足りなければ通知せず執事が尋ね (はい: アイテムを使ってから確かめ直す, いいえ: 作らずに終わる).
 	/// </summary>
 	public class SeqCooking : Sequence
 	{
@@ -23,6 +24,7 @@ namespace Restaurant
 		private enum STATE
 		{
 			START,
+			SHORT_OF_ENERGY,
 			COOKING,
 			WAIT_CHEF,
 			END,
@@ -49,6 +51,12 @@ namespace Restaurant
 			switch (m_state) {
 			case STATE.START:
 				Start();
+				break;
+			case STATE.SHORT_OF_ENERGY:
+				if (m_sub_seq != null && m_sub_seq.Update()) {
+					m_sub_seq = null;
+					Start();
+				}
 				break;
 			case STATE.COOKING:
 				if (m_sub_seq != null && m_sub_seq.Update()) {
@@ -84,6 +92,20 @@ namespace Restaurant
 			}
 
 			RecipeInfo recipe = RestaurantWork.Instance.GetRecipeInfo(m_params.recipe_id);
+			int cost = (recipe != null) ? RestaurantWork.Instance.CalcRecipeCost(recipe) : 0;
+			if (RestaurantWork.Instance.ActionPoint < cost) {
+				// 行動力が足りない (SeqBonus と同じ)
+				sound.PlaySe("SE_SYS_NG");
+				m_state = STATE.SHORT_OF_ENERGY;
+				uiController.ShowDialogYesNo(Dialog.TYPE.BUTLER_WARN, string.Format(TextResource.GetText(TextRes.TEXT_ID.TXT_ODLG_SHORT_OF_ENERGY), cost), (s, e, a) => {
+					if (e == UI_EVENT.TAP_YES) {
+						m_sub_seq = new SeqUsingItem(true);
+					} else if (e == UI_EVENT.TAP_NO) {
+						Finish();
+					}
+				});
+				return;
+			}
 			RequestData request = new RequestData(RequestData.TYPE.RESTAURANT_COOK);
 			request.SetParam(m_params.recipe_id, recipe != null ? recipe.unit : 1, m_nums, m_food_id, 0);
 			request.SetCallback(new ReqNotifyRestaurantEvent.CompCbFunc(CookCbFunc));
