@@ -134,14 +134,19 @@ namespace IxtaVel.Tests
 				Play.Tap("QUESTS(Clone)/AnchorTabMenu/m_prefabTabMenu(Clone)/root/MENU_BUTTON(Clone)/BtnClose");
 			}
 			Play.Until(() => Play.Shown("StageResult/Failure"), "shown the failure");
-			// its retry costs a jewel: with none the game's error shows and the quest is not retried
+			RetryRefused();
+			Assert.False(RestaurantManager.Instance.IsBossMode);
+		}
+
+		/// The failure's retry costs a jewel: with none the game's error shows and the quest is not retried.
+		static void RetryRefused()
+		{
 			Play.Until(() => Play.Shown("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry"), "shown the retry");
 			Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry");
 			Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2068\""), "refused the retry");
 			Play.Tap("BtnLargeOK");
 			Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
 			Program.Frames(300);
-			Assert.False(RestaurantManager.Instance.IsBossMode);
 		}
 
 		[Fact]
@@ -161,12 +166,7 @@ namespace IxtaVel.Tests
 				Play.Until(() => RestaurantManager.Instance.StageManager.CurrentQuestId == 2, "started the timed quest");
 				// its time runs out before the battle's start asks the quest check, which ends it
 				System.Threading.Thread.Sleep(4000);
-				Play.Until(() => Play.Shown("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry"), "shown the failure");
-				Play.Tap("ChallengeQuestResultDialogView(Clone)/Root/Failure/BtnRetry");
-				Play.Until(() => Play.Dumped("CustomDialogView").Contains("\"2068\""), "refused the retry");
-				Play.Tap("BtnLargeOK");
-				Play.Until(() => !RestaurantManager.Instance.IsBossMode, "the quest ended");
-				Program.Frames(300);
+				RetryRefused();
 			}
 			finally
 			{
