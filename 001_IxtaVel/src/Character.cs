@@ -538,8 +538,10 @@ public class Character : MonoBehaviour
 	public AnimationClip GetAnimationClip(Anim anim)
 	{
 		if (m_animation == null)		return null;
-		if (string.IsNullOrEmpty(m_animName))	return null;
-		return m_animation[m_animName].clip;
+		string animName = m_animName;
+		if (anim != m_anim && !animNames.TryGetValue(anim, out animName))	return null;
+		if (string.IsNullOrEmpty(animName))	return null;
+		return m_animation[animName].clip;
 	}
 
 	public void PlayAnim(Anim anim, string customAnimName = "")
