@@ -167,7 +167,7 @@ public class CharacterEffect : MonoBehaviour {
 		
 		// 3D手前になるならカメラ方向へ移動する
 		if ( m_Near ) {
-			var camPos = Camera.main.transform.localPosition;
+			var camPos = Camera.main.transform.position;
 			var camForward = Camera.main.transform.forward;
 			
 			var diff = Vector3.Dot( chara_pos - camPos, camForward );
