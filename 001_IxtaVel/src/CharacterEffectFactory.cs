@@ -291,7 +291,7 @@ public class CharacterEffectFactory : MonoBehaviour
       return null;
     }
 
-    if (!m_resource.ContainsKey(crc))
+    if (!m_resource.ContainsKey(crc) || m_resource[crc] == null)
     {
       return null;
     }
@@ -536,15 +536,23 @@ public class CharacterEffectFactory : MonoBehaviour
 
     foreach (LoadingData loadingData in m_loadingList)
     {
-      // Waits for the resource manager to finish; CRCs already registered are skipped and only
-      // marked loaded.
-      if (!m_resource.ContainsKey(loadingData.crc) && ResMgr.IsDone(loadingData.crc))
+      // Waits for the resource manager to finish; CRCs already registered are created from the
+      // stored prefab and marked loaded.
+      if (m_resource.ContainsKey(loadingData.crc))
+      {
+        if (!loadingData.reqCancel)
+        {
+          CreateEffect_(loadingData.gameObject, loadingData.crc);
+        }
+        loadingData.loaded = true;
+      }
+      else if (ResMgr.IsDone(loadingData.crc))
       {
         GameObject loaded_object = null;
         UnityEngine.Object obj = ResMgr.GetObject(loadingData.crc);
         DebugUtil.Log("Effect Prefab Name = " + (obj != null ? obj.name : "null"));
         // A cancelled load spawns nothing, but its entry is still removed below.
-        if (loadingData.reqCancel)
+        if (loadingData.reqCancel && obj == null)
         {
           // requested to cancel effect creation for this loading resource.
         }
@@ -572,14 +580,17 @@ public class CharacterEffectFactory : MonoBehaviour
               m_resource.Add(loadingData.crc, loaded_object);
               // The resource is now registered, so this call instantiates at once instead of
               // queueing again.
-              CharacterEffectFactory.CreateEffect(loadingData.gameObject, loadingData.crc);
+              if (!loadingData.reqCancel)
+              {
+                CharacterEffectFactory.CreateEffect(loadingData.gameObject, loadingData.crc);
+              }
             }
           }
         }
 
         if (loaded_object == null)
         {
-          // A failed or cancelled load is recorded as null so the CRC is not requested again.
+          // A failed load is recorded as null so the CRC is not requested again.
           m_resource.Add(loadingData.crc, loaded_object);
         }
         loadingData.loaded = true;
