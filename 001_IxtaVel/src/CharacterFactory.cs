@@ -165,12 +165,14 @@ public class CharacterFactory {
 		if ( stageData.npc_data == null ) {
 			DebugUtil.LogError( "invalid stage data" );
 		}
-		// These checks only log. A null npc_data still reaches Array.ForEach below.
-		if ( stageData.npc_data.Length != stageData.npc_data_num ) {
+		// These checks only log. A null npc_data is skipped below and leaves the pools empty.
+		else if ( stageData.npc_data.Length != stageData.npc_data_num ) {
 			DebugUtil.LogError( "invalid NPC data" );
 		}
 
-		Array.ForEach( stageData.npc_data, AddNPCModelNameCrc );
+		if ( stageData.npc_data != null ) {
+			Array.ForEach( stageData.npc_data, AddNPCModelNameCrc );
+		}
 		
 		// The stage stores the rate in ten-thousandths: 2500 becomes 0.25.
 		MaleRate = ( float )stageData.npc_male_rate / 10000.0f;
