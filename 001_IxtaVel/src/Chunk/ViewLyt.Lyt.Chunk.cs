@@ -17,7 +17,7 @@ namespace Chunk
 			MemoryStream istream = new MemoryStream ( data );
 			BinaryReader br = new BinaryReader ( istream );
 
-			while ( br.PeekChar ( ) != -1 ) {
+			while ( istream.Position < istream.Length ) {
 				uint id = br.ReadUInt32 ( );
 				int length = br.ReadInt32 ( );
 
