@@ -32,10 +32,9 @@ public partial class CommunicateManager
                             Dictionary<object, object> data = obj as Dictionary<object, object>;//その値をDictionary型に型変換してるっぽい
                             if( null == data ) {
                                 // When the value under the key is not a dictionary, this logs and
-                                // returns without invoking the callback, so the caller never
-                                // receives a result for this reply.
+                                // throws, so the reply ends as error 20 and the callback still runs.
                                 DebugUtil.LogError( "CommunicateManager: getStageQuestListHandler GET_STAGE_QUEST_LIST is null." );
-                                return;
+                                throw new InvalidCastException( "GET_STAGE_QUEST_LIST is not a dictionary." );
                             }
 
                             // Later lookups use string keys, so the keys must be converted first.
@@ -258,10 +257,10 @@ public partial class CommunicateManager
                         try {
                             Dictionary<object, object> data = obj as Dictionary<object, object>;
                             if( null == data ) {
-                                // Returns without invoking the stage data callback, so a wrong
-                                // payload type here leaves the caller with no result.
+                                // Throws so that a wrong payload type ends as error 20 and the
+                                // stage data callback still runs.
                                 DebugUtil.LogError( "CommunicateManager: getStageDataHandler GET_STAGE_DATA is null." );
-                                return;
+                                throw new InvalidCastException( "GET_STAGE_DATA is not a dictionary." );
                             }
                             data = convertDictionaryKeyToString( data );
 
@@ -480,10 +479,10 @@ public partial class CommunicateManager
                         try {
                             Dictionary<object, object> data = obj as Dictionary<object, object>;
                             if( null == data ) {
-                                // Returns without invoking the quest start callback, so a wrong
-                                // payload type here leaves the caller with no result.
+                                // Throws so that a wrong payload type ends as error 20 and the
+                                // quest start callback still runs.
                                 DebugUtil.LogError( "CommunicateManager: notifyStageQuestStartHandler NOTIFY_STAGE_QUEST_START is null." );
-                                return;
+                                throw new InvalidCastException( "NOTIFY_STAGE_QUEST_START is not a dictionary." );
                             }
                             object subobj;
                             data = convertDictionaryKeyToString( data );
