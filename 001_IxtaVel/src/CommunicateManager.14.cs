@@ -24,8 +24,8 @@ public partial class CommunicateManager
         }
         /// <summary>
         /// Reads the GET_FRIEND_ENTRY_LIST section into a FriendEntryList. The callback always
-        /// fires, except when the section is not a map or its count is over the limit. In those
-        /// cases the method returns early and the caller is never notified.
+        /// fires, except when the section is not a map. In that case the method returns early
+        /// and the caller is never notified.
         /// </summary>
         private void getFriendEntryListHandler(uint error, ResCommunicateData res)
         {
@@ -55,11 +55,15 @@ public partial class CommunicateManager
                                 ret.total_num = System.Convert.ToUInt32(value);
                             }
 							// More than 100 entries is treated as a bad parameter and rejected.
-							// The error goes onto the request, and the method returns before the
-							// callback runs.
+							// The error goes onto the request and is passed to the callback
+							// before the method returns.
 							if( ret.total_num > 100 ){
 								error = (uint)ResultCode.INVALID_CLIENT_PARAMETER_ERROR;
 								m_request.Request.SetErrorCode(error);
+								if(m_getFriendEntryListCallback != null)
+								{
+									m_getFriendEntryListCallback(error, ret);
+								}
 								return;
 							}
                             object value2;
@@ -152,11 +156,15 @@ public partial class CommunicateManager
                                 ret.total_num = System.Convert.ToUInt32(value);
                             }
 							// Pending lists are capped at 10. A larger count sets
-							// INVALID_CLIENT_PARAMETER_ERROR and returns without calling the
-							// callback.
+							// INVALID_CLIENT_PARAMETER_ERROR, reports it to the callback and
+							// returns.
 							if( ret.total_num > 10 ){
 								error = (uint)ResultCode.INVALID_CLIENT_PARAMETER_ERROR;
 								m_request.Request.SetErrorCode(error);
+								if (m_getFriendPendingListCallback != null)
+								{
+									m_getFriendPendingListCallback(error, ret);
+								}
 								return;
 							}
                             object value2;
