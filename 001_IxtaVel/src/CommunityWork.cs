@@ -188,8 +188,9 @@ public class CommunityWork
     /// </summary>
     public static void UpdatePlayerListStatus()
     {
-        // Throws if the visitor or active list has never been loaded, because this loop does not
-        // check for null.
+        // A visitor or active list that has never been loaded is skipped, the same as an empty
+        // one.
+        if (m_trackerList != null)
         foreach (Community.PlayerInfo pPlayer in m_trackerList.Values)
         {
             // Status is worked out again here because the Set methods store friend and black as
@@ -199,6 +200,7 @@ public class CommunityWork
             pPlayer.black = pPlayer.status == Community.PLAYER_STATUS.BLACK;
         }
 
+        if (m_activePlayerList != null)
         foreach (Community.PlayerInfo pPlayer in m_activePlayerList.Values)
         {
             pPlayer.status = getPlayerStatus(pPlayer.id);
