@@ -224,8 +224,8 @@ public static class CompositionWork
         if( param.base_id == 0 ) {
             return false;
         }
-        // RequestPowerup reads add_ids[0] through add_ids[3] directly, so an array shorter than 4
-        // that passes this check throws there; valid params have at most four entries, some of
+        // RequestPowerup reads add_ids[0] through add_ids[3] and sends 0 for any slot past the end
+        // of a shorter array; valid params have at most four entries, some of
         // which may be 0 for empty slots.
         if( param.add_ids == null || param.add_ids.Length > 4 ) {
             return false;
@@ -397,10 +397,10 @@ public static class CompositionWork
 
         Dictionary<string, object> dicParam = new Dictionary<string, object>();
         dicParam.Add( "base_recipe", pw_param.base_id );
-        dicParam.Add( "add_recipe00", pw_param.add_ids[ 0 ] );
-        dicParam.Add( "add_recipe01", pw_param.add_ids[ 1 ] );
-        dicParam.Add( "add_recipe02", pw_param.add_ids[ 2 ] );
-        dicParam.Add( "add_recipe03", pw_param.add_ids[ 3 ] );
+        dicParam.Add( "add_recipe00", pw_param.add_ids.Length > 0 ? pw_param.add_ids[ 0 ] : 0 );
+        dicParam.Add( "add_recipe01", pw_param.add_ids.Length > 1 ? pw_param.add_ids[ 1 ] : 0 );
+        dicParam.Add( "add_recipe02", pw_param.add_ids.Length > 2 ? pw_param.add_ids[ 2 ] : 0 );
+        dicParam.Add( "add_recipe03", pw_param.add_ids.Length > 3 ? pw_param.add_ids[ 3 ] : 0 );
 
         CommunicateManager.AddRequest( nIndex, Communicate.ACT_RECIPE_POWER_UP, dicParam );
 
