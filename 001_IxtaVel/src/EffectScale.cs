@@ -142,8 +142,9 @@ m_stateHandler = UpdateAnim;
 				
 				// The callback may start a new Play; clearing it afterwards would drop the new
 				// callback.
-				m_endCallback();
+				Action callback = m_endCallback;
 				m_endCallback = null;
+				callback();
 			}
 		}
 		
