@@ -56,10 +56,13 @@ public class FadeManager: MonoBehaviour
 				fDeltaTime = DELTA_LIMIT;
 			}
 
-			// Only alpha decides when to snap. Once the remaining alpha gap is smaller than one
+			// Every channel decides when to snap. Once each remaining gap is no larger than one
 			// step, jump to the exact target so the fade never overshoots; e.g. a 0.5 s fade from
 			// clear to black steps alpha by 2 × 0.016 = 0.032 per call.
-			if( Mathf.Abs(m_CurrentScreenOverlayColor.a-m_TargetScreenOverlayColor.a) < Mathf.Abs(m_DeltaColor.a)*fDeltaTime ) 
+			if( WithinStep(m_CurrentScreenOverlayColor.r-m_TargetScreenOverlayColor.r, m_DeltaColor.r*fDeltaTime) &&
+			    WithinStep(m_CurrentScreenOverlayColor.g-m_TargetScreenOverlayColor.g, m_DeltaColor.g*fDeltaTime) &&
+			    WithinStep(m_CurrentScreenOverlayColor.b-m_TargetScreenOverlayColor.b, m_DeltaColor.b*fDeltaTime) &&
+			    WithinStep(m_CurrentScreenOverlayColor.a-m_TargetScreenOverlayColor.a, m_DeltaColor.a*fDeltaTime) ) 
 			{//when difference is too small 
 				m_CurrentScreenOverlayColor = m_TargetScreenOverlayColor;
 				SetScreenOverlayColor( m_CurrentScreenOverlayColor);
@@ -81,6 +84,11 @@ public class FadeManager: MonoBehaviour
 		
 		//update timer
 		m_fStartTime = Time.realtimeSinceStartup;
+	}
+
+	private static bool WithinStep( float fGap, float fStep )
+	{
+		return Mathf.Abs(fGap) <= Mathf.Abs(fStep);
 	}
 
 	public void SetScreenOverlayColor( Color newScreenOverlayColor )
