@@ -177,9 +177,9 @@ public static class GachaWork
 	}
 	public static IEnumerator RequestLoadHistory(int group)
 	{
-		// History is cached until a draw resets the flag; the flag is set only on success, so a
-		// failed load is retried next time.
-		if (s_is_loaded_history) { yield break; }
+		// History is cached for the last loaded group until a draw resets the flag; the flag is set
+		// only on success, so a failed load is retried next time.
+		if (s_is_loaded_history && s_loaded_history_group == group) { yield break; }
 		int nIndex = CommunicateManager.StartCreateRequest();
 		Dictionary<string, object> dicParam = new Dictionary<string, object>();
 		dicParam.Add("group", (uint)group);
@@ -194,6 +194,7 @@ public static class GachaWork
 		}
 		else {
 			s_is_loaded_history = true;
+			s_loaded_history_group = group;
 		}
 		yield break;
 	}
@@ -203,6 +204,7 @@ public static class GachaWork
 	private static int[]								s_gacha_ids;
 	private static Gacha.Result							s_gacha_result;
 	private static bool									s_is_loaded_history;
+	private static int									s_loaded_history_group;
 	private static Gacha.Log[]							s_gacha_logs;
 	private static IxtaVel.ResDrawGachaReserve			s_gacha_reserve_res;
 	private static Dictionary<int, List<Gacha.Layout>>	s_gacha_tabs;
