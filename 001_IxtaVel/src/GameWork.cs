@@ -722,6 +722,10 @@ public class GameWork
     /// </summary>
     private static void SetFreeActionMessage(ref Dictionary<int, Dictionary<uint, List<Msg>>> messages, int idolId, Dictionary<uint, List<Msg>> msgs)
     {
+        if (messages == null)
+        {
+            messages = new Dictionary<int, Dictionary<uint, List<Msg>>>();
+        }
         messages[idolId] = msgs;
     }
 
@@ -840,9 +844,9 @@ public class GameWork
 
     public static Dictionary<uint, List<Msg>> CloneFreeActionMessages(int idolId)
     {
-        // This reads FreeActionMessages without null checks and without the lock. It throws if the
-        // table has never been created.
-        if (!Instance.FreeActionMessages.ContainsKey(idolId))
+        // This reads FreeActionMessages without the lock. It returns null if the table has never
+        // been created.
+        if (Instance.FreeActionMessages == null || !Instance.FreeActionMessages.ContainsKey(idolId))
         { 
             return null;
         }
