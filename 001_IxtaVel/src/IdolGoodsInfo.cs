@@ -370,7 +370,7 @@ public class IdolGoodsInfo : MonoBehaviour {
 	}
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		m_param = null;
 	}
 	
