@@ -66,10 +66,9 @@ namespace IxtaVel {
 							// 人数が多すぎるといけないので
 							if(m_data.total_num > 100) {
 								m_nErrorCode = 0x100;
-								return;
 							}
 							// リスト確保
-							if(m_data.total_num > 0) {
+							else if(m_data.total_num > 0) {
 								m_data.list = new ActiveUserData[m_data.total_num];
 								// Each record is fixed-size: 4 uid + 32 name + 4 time + 64 + 64
 								// comments + 3 × 2 ids = 174 bytes, so 100 users need 17400 bytes
