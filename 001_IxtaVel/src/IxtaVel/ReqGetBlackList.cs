@@ -63,10 +63,9 @@ namespace IxtaVel {
 							// 登録数が多すぎるといけないので
 							if(m_data.total_num > 100) {
 								m_nErrorCode = 0x100;
-								return;
 							}
 							// リスト確保
-							if(m_data.total_num > 0) {
+							else if(m_data.total_num > 0) {
 								m_data.list = new BlackData[m_data.total_num];
 								// Each entry is 4-byte uid plus 32-byte NUL-padded name, so 100
 								// entries need 3600 bytes after the 12-byte header.
