@@ -83,16 +83,14 @@ public class ReqGetFriendEntryList : HttpRequest
 						m_data.total_num = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
 						p += Marshal.SizeOf(m_data.total_num);
 
-						// More than 100 entries is rejected, and the early return means the
-						// callback is never invoked.
+						// More than 100 entries is rejected, and the callback receives the error.
 						if (m_data.total_num > 100)
 						{
 							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
-							return;
 						}
 
 						// With no entries, list keeps its previous contents.
-						if (m_data.total_num > 0)
+						else if (m_data.total_num > 0)
 						{
 							m_data.list = new FriendEntryData[m_data.total_num];
 
