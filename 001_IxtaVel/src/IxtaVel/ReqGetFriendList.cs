@@ -91,10 +91,14 @@ public class ReqGetFriendList : HttpRequest
 						m_data.total_num = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
 						p += Marshal.SizeOf(m_data.total_num);
 
-						// Over 100 friends is rejected and the return skips the callback.
+						// Over 100 friends is rejected and the callback reports the error.
 						if (m_data.total_num > 100)
 						{
 							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
+							if (m_comp_cb_func != null)
+							{
+								m_comp_cb_func(m_nErrorCode, m_data);
+							}
 							return;
 						}
 
