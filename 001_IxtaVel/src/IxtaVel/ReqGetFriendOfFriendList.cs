@@ -87,16 +87,14 @@ public class ReqGetFriendOfFriendList : HttpRequest
 						m_data.total_num = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
 						p += Marshal.SizeOf(m_data.total_num);
 
-						// More than 100 entries is rejected, and returning here skips the
-						// callback.
+						// More than 100 entries is rejected.
 						if (m_data.total_num > 100)
 						{
 							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
-							return;
 						}
 
 						// A count of zero leaves list as it was.
-						if (m_data.total_num > 0)
+						else if (m_data.total_num > 0)
 						{
 							m_data.list = new FriendOfFriendData[m_data.total_num];
 
