@@ -81,15 +81,14 @@ public class ReqGetFriendPendingList : HttpRequest
 						p += Marshal.SizeOf(m_data.total_num);
 
 						// The limit here is 10 entries, lower than the other friend lists;
-						// exceeding it returns without calling back.
+						// exceeding it skips parsing and reports an error through the callback.
 						if (m_data.total_num > 10)
 						{
 							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
-							return;
 						}
 
 						// With zero entries, list is not replaced.
-						if (m_data.total_num > 0)
+						else if (m_data.total_num > 0)
 						{
 							m_data.list = new FriendPendingData[m_data.total_num];
 
