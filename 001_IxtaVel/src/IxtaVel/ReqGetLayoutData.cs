@@ -91,10 +91,9 @@ namespace IxtaVel
 							
 							// alreadysalve対応
 							m_res.stage_id = 0;
-							// Optional trailing fields are read only while more than 4 bytes
-							// remain, so exactly 4 leftover bytes are skipped, not read as a stage
-							// id.
-							if( m_pResponce.Length - p > 4 ){
+							// The stage id is read when at least 4 bytes remain, so exactly 4
+							// leftover bytes are read as a stage id.
+							if( m_pResponce.Length - p >= 4 ){
 								m_res.stage_id = (uint)IPAddress.NetworkToHostOrder( BitConverter.ToInt32( m_pResponce, p ) );
 								p += 4;
 							}
