@@ -231,7 +231,7 @@ namespace IxtaVel
 						// The motion table is read after the error-code block and is optional like
 						// the effect and sound tables.
 						m_res.mot_nums = 0;
-						if (this.m_pResponce.Length > nPos)
+						if (this.m_nErrorCode == 0u && this.m_pResponce.Length > nPos)
 						{
 							this.m_res.mot_nums = System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.m_pResponce, nPos));
 							nPos += 4;
