@@ -376,6 +376,11 @@ namespace IxtaVel
 			{
 				buf_size = (uint)(m_EatList.Count * (sizeof(int) * 2) + sizeof(int));
 			}
+			uint rec_size = (uint)(m_RecommendList.Count * (sizeof(int) * 4) + sizeof(int));
+			if (buf_size < rec_size)
+			{
+				buf_size = rec_size;
+			}
 			byte[]	buf_source = new byte[buf_size];
 			uint	pos = 0;
 			uint	work = 0;
@@ -458,8 +463,7 @@ namespace IxtaVel
 			}
 
 			pos = 0;
-			// This block is 4 + 16*count bytes and is not counted in buf_size. More than 31
-			// recommend entries exceed 512 bytes.
+			// This block is 4 + 16*count bytes and is counted in buf_size.
 			buf_in = System.BitConverter.GetBytes(IPAddress.HostToNetworkOrder(m_RecommendList.Count));
 			buf_source[pos+0] = buf_in[0];
 			buf_source[pos+1] = buf_in[1];
