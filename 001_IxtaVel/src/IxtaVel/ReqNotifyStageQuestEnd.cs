@@ -166,6 +166,7 @@ namespace IxtaVel
 							// This is reset on every successful decode, so a reply without the
 							// trailing flag reads as false.
 							m_data.use_item_box = false;
+							m_data.retry_data = null;
 							m_data.reward_nums = (uint)IPAddress.NetworkToHostOrder( BitConverter.ToInt32(m_pResponce, offset));
 							offset += 4;
 							if(0 < m_data.reward_nums)
