@@ -178,6 +178,7 @@ namespace IxtaVel
 							// the conditions.
 							m_data.boss_nums = (uint)IPAddress.NetworkToHostOrder( BitConverter.ToInt32(m_pResponce, offset));
 							offset += 4;
+							m_data.boss_data = null;
 							if(0 < m_data.boss_nums)
 							{
 								m_data.boss_data = new StageBossData[m_data.boss_nums];
@@ -221,6 +222,7 @@ namespace IxtaVel
 							// Each condition takes 5 words, or 20 bytes.
 							m_data.cond_nums = (uint)IPAddress.NetworkToHostOrder( BitConverter.ToInt32(m_pResponce, offset));
 							offset += 4;
+							m_data.cond_data = null;
 							if(0 < m_data.cond_nums)
 							{
 								m_data.cond_data = new StageQuestClearCond[m_data.cond_nums];
