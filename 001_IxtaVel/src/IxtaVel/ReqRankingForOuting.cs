@@ -92,14 +92,13 @@ namespace IxtaVel
 						if(m_nErrorCode == (int)COMMON_ERROR_CODE.SUCCESS)
 						{
 							m_data.total_num = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, idx));idx += Marshal.SizeOf(m_data.total_num);
-							// Counts above 50 are rejected with INVALID_PARAMETOR. The early
-							// return still passes through the callback call that follows the try
-							// block, so the caller is notified.
+							// Counts above 50 are rejected with INVALID_PARAMETOR. The list is
+							// then left unparsed and the callback call that follows the try
+							// block still notifies the caller.
 							if (m_data.total_num > 50) {
 								m_nErrorCode = (uint)COMMON_ERROR_CODE.INVALID_PARAMETOR;
-								return;
 							}
-							if (m_data.total_num > 0) {
+							else if (m_data.total_num > 0) {
 								m_data.list = new RankingForOutingData[m_data.total_num];
 								for(int i = 0; i < (int)m_data.total_num; ++i) {
 									m_data.list[i] = new RankingForOutingData();
