@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class L2dModelConf
@@ -35,7 +36,7 @@ public class L2dModelConf
 			
 			float value = 0;
 			// A value that fails to parse is still stored, as 0.
-			if ( !float.TryParse(key_value[1], out value) ){
+			if ( !float.TryParse(key_value[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value) ){
 				DebugUtil.LogError("Parse failed: " + key_value[1]);
 			}
 			// A later line with the same key overwrites an earlier one.
