@@ -321,6 +321,7 @@ public class L2dModelController : MonoBehaviour, IScenarioWorker
 		m_lockonVelocity = new Vector2();
 		
 		var eyeFieldVerticesOrthCam = GetTouchFieldVerticesPointOnOrthoCam(L2dDefinition.TouchFieldKind.Eye);
+		if(eyeFieldVerticesOrthCam == null) return;
 		float sumX = 0, sumY = 0;
 		// Eye centre in screen pixels, as the average of the eye touch-area vertices. It is the
 		// origin for lock-on targets.
