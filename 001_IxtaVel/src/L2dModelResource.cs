@@ -32,6 +32,7 @@ public class L2dModelResource
 	private int m_handleEyeExp = -1;
 	private int m_handleMouthExp = -1;
 	private int m_handleConf = -1;
+	private Coroutine m_loadCoroutine = null;
 
 	public L2dModelResource(L2dModelController modelController)
 	{
@@ -123,7 +124,7 @@ public class L2dModelResource
 		// Loading is set only after every request was accepted, so a failed request never leaves
 		// the slot marked Loading.
 		m_state = State.Loading;
-		m_modelController.StartCoroutine(LoadModel());
+		m_loadCoroutine = m_modelController.StartCoroutine(LoadModel());
 		return true;
 	}
 
@@ -209,6 +210,10 @@ public class L2dModelResource
 	/// </summary>
 	public void Term()
 	{
+		if(m_loadCoroutine != null) {
+			m_modelController.StopCoroutine(m_loadCoroutine);
+			m_loadCoroutine = null;
+		}
 		m_model = null;
 		if(m_modelConf != null) {
 			m_modelConf.Term();

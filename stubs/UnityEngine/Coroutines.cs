@@ -82,7 +82,7 @@ namespace UnityEngine
 				if ((object)r.m_owner == owner && (method == null || r.m_method == method)) r.StopTree();
 		}
 
-		void StopTree()
+		internal void StopTree()
 		{
 			m_done = true;
 			if (m_child != null) m_child.StopTree();

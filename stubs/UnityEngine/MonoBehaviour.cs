@@ -23,6 +23,8 @@ namespace UnityEngine
 
 		public void StopCoroutine(string methodName) { Routine.Stop(this, methodName); }
 
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_routine.StopTree(); }
+
 		public void StopAllCoroutines() { Routine.Stop(this, null); }
 
 		public void Invoke(string methodName, float time) { Player.AddInvoke(this, methodName, time); }
