@@ -281,6 +281,7 @@ public class L2dMotion
         // The id is stored before the load finishes so that CheckLoad can start this motion once
         // it arrives.
         m_idleUnionId = unionId;
+        m_idleMotionId = motionId;
 
         if (m_loadedMotions.ContainsKey(unionId))
         {
@@ -662,13 +663,17 @@ public class L2dMotion
             {
                 live2d.Live2DMotion motion = AssignMotion(handle);
                 // The resource is released once parsed; the parsed motion lives on in the cache. A
-                // motion that failed to parse is still cached as null, so later requests for it
-                // hand null to the play methods.
+                // motion that failed to parse is neither cached nor played.
                 resManager.Unload(handle);
 
-                m_loadedMotions[unionId] = motion;
-
                 loadedMotionHandles.Add(unionId);
+
+                if (motion == null)
+                {
+                    continue;
+                }
+
+                m_loadedMotions[unionId] = motion;
 
                 // A motion that has finished loading plays only if it is still the latest idle or
                 // one-shot request; one replaced in the meantime is only cached.
