@@ -365,13 +365,13 @@ namespace MapSystem
 		}
 
 		public bool IsAnimationPlaying { 
-			get{ return animation.isPlaying; }
+			get{ return animation!=null && animation.isPlaying; }
 		}
 
 		public void Open()
 		{
 			// Only the first opener plays "open"; further calls just add to the count.
-			if(openedCount++ == 0){
+			if(openedCount++ == 0 && animation!=null){
 				animation.PlayQueued("open");
 			}
 		}
@@ -379,7 +379,7 @@ namespace MapSystem
 		public void Close() {
 			// "close" plays only when the last opener leaves; unmatched Close calls push the count
 			// below zero and log an error.
-			if(--openedCount == 0){
+			if(--openedCount == 0 && animation!=null){
 				animation.PlayQueued("close");
 			}
 			if(openedCount < 0){
@@ -392,7 +392,9 @@ namespace MapSystem
 		/// counted.
 		/// </summary>
 		public override void ResetAnimation(){
-			ModelFurniture.StopAnimationOnFrameZero(animation, "open");
+			if(animation!=null){
+				ModelFurniture.StopAnimationOnFrameZero(animation, "open");
+			}
 			openedCount = 0;
 		}
 
