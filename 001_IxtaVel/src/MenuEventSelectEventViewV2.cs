@@ -155,6 +155,10 @@ public class MenuEventSelectEventViewV2 : MenuEventSelectEventView
 		{
 			texture = ResourceMgr.GetObject(ETC_TITLE_TEXPATH) as Texture2D;
 		}
+		else if(m_isLimited)
+		{
+			texture = ResourceMgr.GetObject(IdolWork.GetLimitedEventTitlePath(m_idol_id)) as Texture2D;
+		}
 		else
 		{
 			texture = ResourceMgr.GetObject(IdolWork.GetStoryEventTitlePath(m_idol_id)) as Texture2D;
