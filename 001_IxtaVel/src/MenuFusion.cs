@@ -217,7 +217,7 @@ public class MenuFusion : MenuBase
 
 		if (m_curMenu != null)
 		{
-			if (called_from_stack)
+			if (!called_from_stack)
 			{
 				m_curMenu.Show(param);
 			}
