@@ -64,13 +64,13 @@ public class MenuFusionAnimationView : ViewBase
 				if (m_uiController != null) {
 					m_uiController.FadeOut(fade_out_time, UIFade.LAYER.MENU);
 				}
-				// FADING assumes a UIController; with a null one IsFading would be called on null.
+				// FADING hides once the UIController fade ends, or at once when there is none.
 				m_step = STEP.FADING;
 			}
 			break;
 
 		case STEP.FADING:
-			if (m_uiController.IsFading() == false) {
+			if (m_uiController == null || m_uiController.IsFading() == false) {
 				Hide();
 			}
 			break;
