@@ -20,6 +20,7 @@ public class MenuGachaAnimationView : ViewBase {
 	private Animation m_anim;
 	private float m_anim_timer;
 	private List<int> m_load_handles;
+	private List<GameObject> m_efts;
 	private SoundEffectPlayer m_player;
 	private UIController m_uiController;
 
@@ -60,6 +61,7 @@ public class MenuGachaAnimationView : ViewBase {
 	/// </summary>
 	private IEnumerator ShowFunc(int base_eft_id, int[] add_eft_ids) {
 		m_load_handles = new List<int>();
+		m_efts = new List<GameObject>();
 
 		if(m_player != null) {
 			m_player.PlayTrack(0);
@@ -98,21 +100,25 @@ public class MenuGachaAnimationView : ViewBase {
 
 			GameObject eft = (GameObject)Instantiate(prefab_eft);
 			GameObjectUtil.Attatch(eft, adjuster, true);
+			m_efts.Add(eft);
 			eft.animation.Play();
 
 			if(m_anim == null)
 				m_anim = eft.animation;
 		}
 
-		// m_anim stays null if no prefab loaded, so this line depends on at least one effect being
-		// created.
+		// m_anim stays null if no prefab loaded, so the view closes when no effect was created.
+		if(m_anim == null) {
+			Hide();
+			yield break;
+		}
 		m_anim_timer = m_anim.clip.length;
 		m_step = STEP.PLAY;
 	}
 
 	/// <summary>
-	/// Stops any load still running, unloads every handle taken so far, and destroys only the
-	/// object that m_anim belongs to.
+	/// Stops any load still running, unloads every handle taken so far, and destroys every
+	/// effect object that was created.
 	/// </summary>
 	public void Hide() {
 		StopAllCoroutines();
@@ -125,6 +131,12 @@ public class MenuGachaAnimationView : ViewBase {
 
 		if(m_anim != null)
 			Destroy(m_anim.gameObject);
+		if(m_efts != null) {
+			foreach(GameObject eft in m_efts) {
+				if(eft != null)
+					Destroy(eft);
+			}
+		}
 		NotifyUIEvent(UI_EVENT.CLOSE);
 	}
 }
