@@ -159,10 +159,10 @@ public class MenuGachaSelectView : ViewBase
 	{
 		// ブックマークの取得
 		m_bookmark = GameWork.Bookmark( Menu.TYPE.GACHA_SELECT ) as Bookmark;
-		// With no saved bookmark the fields keep their defaults: pos 0 and selectedTab 0, which is
-		// neither RECIPE nor IDOL, so Init falls back to the recipe panel.
+		// With no saved bookmark a new one starts at pos 0 on the recipe tab.
 		if( m_bookmark == null ) {
 			m_bookmark = new Bookmark();
+			m_bookmark.selectedTab = TAB.RECIPE;
 		}
 
 		// スクロール位置リセットの指示がが出た場合
@@ -184,9 +184,8 @@ public class MenuGachaSelectView : ViewBase
 	{
 		// テクスチャ＆マテリアルのリストを用意
 		m_newMtrlObjs = new List<GameObject>();
-		// Both lists are rebuilt on every ShowFunc, including after a tab switch, so materials and
-		// handles recorded before the switch are no longer reachable from DetachTextures or
-		// UnloadTextures.
+		// Both lists are rebuilt on every ShowFunc, including after a tab switch, so TapTab
+		// releases the materials and handles recorded before the switch first.
 		m_loadedHandles = new List<int>();
 
 		// バナーの作成
@@ -690,6 +689,8 @@ public class MenuGachaSelectView : ViewBase
 
 		// 非同期処理を中止する
 		StopAllCoroutines();
+		DetachTextures();
+		UnloadTextures();
 		m_scrollList.ClearList( true );		// スクロールリストの中身を消す
 
 		// バナーを破棄する
