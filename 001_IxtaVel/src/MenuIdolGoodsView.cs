@@ -355,11 +355,11 @@ public class MenuIdolGoodsView : MenuLayoutViewBase {
     }
 
     /// <summary>
-    /// Switching to the tab already shown does not rebuild the list. The empty-list message is
-    /// still refreshed from the last count.
+    /// Switching to the tab already shown does not rebuild the list while it still exists. The
+    /// empty-list message is still refreshed from the last count.
     /// </summary>
     void SetTab (Menu.CATEGORY tab) {
-        if (m_currentTab != tab)
+        if (m_currentTab != tab || m_helper == null)
             SetTabFunc(tab);
 
         // An empty tab shows the text-resource message instead of a blank list.
