@@ -18,6 +18,7 @@ public class MenuIdolSupportPointDetailView : ViewBase
 	protected bool m_isSetup;
 	protected List<int> m_loadHandles;
 	protected int[] m_arnIdolSupportPoint;
+	private List<GameObject> m_detailItems = new List<GameObject>();
 
 	[SerializeField]
 	protected UINumber m_totalPoint;
@@ -81,6 +82,11 @@ public class MenuIdolSupportPointDetailView : ViewBase
 				// duplicates.
 				m_list.ClearList(destroy: true);
 			}
+			foreach (GameObject detailItem in m_detailItems)
+			{
+				Object.Destroy(detailItem);
+			}
+			m_detailItems.Clear();
 			gameObject.SetActive(value: false);
 			NotifyUIEvent(UI_EVENT.CLOSE);
 		}
@@ -127,6 +133,7 @@ public class MenuIdolSupportPointDetailView : ViewBase
 			// order: cid 1 sits at 286, cid 3 at 94.
 			position.y = 286 - 96 * (idolInfo.cid - 1);
 			GameObjectUtil.Attatch(gameObject, ((Component)m_tabMenu).gameObject, true);
+			m_detailItems.Add(gameObject);
 			gameObject.gameObject.transform.localPosition = position;
 		}
 		m_list.RepositionItems();
