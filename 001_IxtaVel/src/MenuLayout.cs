@@ -291,7 +291,7 @@ public class MenuLayout : MenuBase
 					});
 			}
 		}
-		else
+		else if (!m_error)
 		{
 			m_isLoaded = true;
 			NotifyMenuEvent(Menu.EVENT.LAYOUT_READY);
