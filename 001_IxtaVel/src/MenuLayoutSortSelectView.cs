@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class MenuLayoutSortSelectView : ViewBase {
 
@@ -57,6 +58,9 @@ public class MenuLayoutSortSelectView : ViewBase {
 	
 	// 今どこのタブいるのか
 	private TYPE m_type;
+
+	// 生成済みソート項目
+	private List<GameObject> m_sortItems = new List<GameObject>();
 
 	// 現在選択中ソートタイプ
 	public SORT_TYPE SelectedSortType { get; private set; }
@@ -188,6 +192,15 @@ public class MenuLayoutSortSelectView : ViewBase {
 			};
 		}
 		
+		foreach(GameObject old in m_sortItems)
+		{
+			if(old != null)
+			{
+				Destroy(old);
+			}
+		}
+		m_sortItems.Clear();
+		
 		for(int i = 0; i < bootArray.Length; i++)
 		{
 			// 座標決める
@@ -201,6 +214,7 @@ public class MenuLayoutSortSelectView : ViewBase {
 			
 			// 装着
 			GameObjectUtil.Attatch(itemObject, m_tabMenu.gameObject,true);
+			m_sortItems.Add(itemObject);
 		}
 	}
 	
