@@ -347,6 +347,7 @@ public class MenuLayoutView : MenuLayoutViewBase
 			m_helper.Dispose();
 			m_helper = null;
 		}
+		m_currentTab = Menu.CATEGORY.NONE;
 		
 		gameObject.SetActive(false);
 
