@@ -258,7 +258,7 @@ public class MenuLoginStampView : ViewBase
 		m_showEffs = 0;
 		m_panel = GetComponentInChildren<UIPanel>();
 		m_anims = new List<Animation>();
-		m_objsInSheet = new List<GameObject>();
+		if( m_objsInSheet == null ) m_objsInSheet = new List<GameObject>();
 		// ボタンを押せるようにする
         var closebtn = transform.FindChild("Panel/BtnClose").GetComponent<MeshRenderer>();
         closebtn.enabled = true;
