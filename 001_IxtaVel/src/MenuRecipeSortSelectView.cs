@@ -45,6 +45,7 @@ public class MenuRecipeSortSelectView : ViewBase
 
 	protected TabMenu		m_tabMenu = null;
 	protected UIScrollList	m_list = null;
+	private GameObject[]	m_sortItems = null;
 
 	public SORT_TYPE SelectedSortType { get; private set; }
 
@@ -124,6 +125,15 @@ public class MenuRecipeSortSelectView : ViewBase
 		// The scroll list is switched off because the rows are placed by hand under the tab menu.
 		this.m_list.gameObject.SetActive(false);
 
+		if (this.m_sortItems != null) {
+			foreach (GameObject old in this.m_sortItems) {
+				if (old != null) {
+					Destroy(old);
+				}
+			}
+		}
+		this.m_sortItems = new GameObject[(int)SORT_TYPE.NUM];
+
 		for (int i = 0; i < (int)SORT_TYPE.NUM; ++i) {
 			Vector3 pos = new Vector3(0, 0, -0.02f);
 			// Rows go down from the list top, 74 apart (70 height plus 4 space), and 35 is taken
@@ -132,6 +142,7 @@ public class MenuRecipeSortSelectView : ViewBase
 			pos.y = this.m_listPos + this.m_listHeight / 2f - (MenuRecipeSortSelectView.ITEM_HEIGHT * i) - (ITEM_SPACE * i) - 35;
 			GameObject item = CreateItem (pos, (SORT_TYPE)i);
 			GameObjectUtil.Attatch(item, this.m_tabMenu.gameObject);
+			this.m_sortItems[i] = item;
 		}
 	}
 
