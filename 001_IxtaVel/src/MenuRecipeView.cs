@@ -847,7 +847,7 @@ public class MenuRecipeView : ViewBase {
         var knowns = recipeInfos.Values.Where(info => info.known == true);
         var unknowns = recipeInfos.Values.Where(info => info.known == false);
         var unknownsWithLevel = unknowns.Where(info => info.limit_level > UserData.GetLevel()).OrderBy(info => info.limit_level);
-        var questUnknowns = unknowns.Where(info => m_unknownRecipeToQuestNameTbl.ContainsKey(info.id));
+        var questUnknowns = unknowns.Where(info => info.limit_level <= UserData.GetLevel()).Where(info => m_unknownRecipeToQuestNameTbl.ContainsKey(info.id));
         var clearedRecipes = clearedRecipeInfos.Values.Select(info => info);
         m_itemNum = knowns.Count() + unknownsWithLevel.Count() + questUnknowns.Count() + clearedRecipes.Count();
 
