@@ -40,6 +40,8 @@ public class MenuStageQuestDetailsView : ViewBase
 	public bool					m_isLimitedClearCount = false;
 	public bool					m_isLimitedChallenge = false;
 	
+	private GameObject m_textArea = null;	// 現在表示中のテキストエリア.
+
 	private UIController m_uiController;
 	public UIController UiController
 	{
@@ -107,7 +109,12 @@ public class MenuStageQuestDetailsView : ViewBase
 						// 挑戦可能回数
 						res = m_prefabTextAreaWithButtonWithRemainTryNum;
 					}
+					if (m_textArea != null)
+					{
+						Destroy(m_textArea);
+					}
 					text_area = Instantiate( res ) as GameObject;
+					m_textArea = text_area;
 					GameObjectUtil.Attatch( text_area, anchor_textarea );
 			
 					// ボタン.
