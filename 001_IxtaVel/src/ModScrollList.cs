@@ -73,7 +73,7 @@ public class ModScrollList : ModuleBase {
 				scrollBar.transform.localPosition.z);
 
 		// This width does not include the spacing between the list and the bar.
-		Width = parameter.width + 0.5f * (parameter.width + scrollBar.height);
+		Width = parameter.width + scrollBar.height;
 		Height = parameter.height;
 
 		if (m_scrollList != null) {
