@@ -104,10 +104,11 @@ public class ModTextBoxWithMemo : ModuleBase {
         }
         set {
             if (m_spText == null) return;
-            // Null or empty text blanks the SpriteText and returns early, leaving any list item
-            // from earlier text in place.
+            // Null or empty text blanks the SpriteText, clears any list item from earlier text
+            // and returns early.
             if (string.IsNullOrEmpty(value)) {
                 m_spText.Text = string.Empty;
+                m_scrollList.ClearList(true);
                 return;
             }
             m_spText.Text = value;
