@@ -286,7 +286,9 @@ namespace NetCore
 			if( IsWorking() == true ) {
 				if( m_webreq != null ) {
 					m_webreq.Abort();
-					ChangeWorkStatus(WORK_STATUS.WORK_CANCEL);
+					if( IsWorking() == true ) {
+						ChangeWorkStatus(WORK_STATUS.WORK_CANCEL);
+					}
 					return true;
 				} else {
 					DebugUtil.Log("abort failed.... because web request not found...");
@@ -753,6 +755,7 @@ namespace NetCore
 				webres = (HttpWebResponse)E.Response;
 				if( webres != null ) {
 					m_nStatusCode = (int)webres.StatusCode;
+					webres.Close();
 				}
 				DebugUtil.LogWarning("http error! code["+m_nStatusCode+"] status["+E.Status+"] msg["+E.Message+"]");
 				if (stream != null) {
