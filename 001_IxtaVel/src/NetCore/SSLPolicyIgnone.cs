@@ -16,8 +16,8 @@ namespace NetCore
 			}
 			if(certificateProblem == -2146762487 || certificateProblem == -2146762495 ||certificateProblem == -2146762481)
 			{
-				DebugUtil.Log ("ignone ssl error:" + certificateProblem);
-				return true;
+				DebugUtil.Log ("ssl error:" + certificateProblem);
+				return false;
 			}
 			return false;
 		}
