@@ -18,6 +18,10 @@ namespace NetCore
                 DebugUtil.Log("already exec thread!");
                 return false;
             }
+            if (m_Thread != null && m_Thread.IsAlive && m_Thread != Thread.CurrentThread)
+            {
+                m_Thread.Join();
+            }
             m_bExec = true;
             m_Thread = new Thread(ThreadFunc);
             m_Thread.Start();
@@ -40,7 +44,7 @@ namespace NetCore
 
         public virtual void Join()
         {
-            if (m_bExec)
+            if (m_Thread != null && m_Thread.IsAlive)
             {
                 m_Thread.Join();
             }
@@ -89,16 +93,22 @@ namespace NetCore
         {
             if (InitThread())
             {
+                bool bExited = false;
                 while (m_bExec)
                 {
                     if (!ExecThread())
                     {
                         ExitThread();
+                        bExited = true;
                         m_bExec = false;
                         Thread.Sleep(16);
                         break;
                     }
                     Thread.Sleep(16);
+                }
+                if (!bExited)
+                {
+                    ExitThread();
                 }
             }
             else
