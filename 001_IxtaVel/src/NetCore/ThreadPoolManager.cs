@@ -73,10 +73,11 @@ namespace NetCore
                         ExitThread();
                         m_bExec = false;
                         Thread.Sleep(16);
-                        break;
+                        return;
                     }
                     Thread.Sleep(16);
                 }
+                ExitThread();
             }
             else
             {
