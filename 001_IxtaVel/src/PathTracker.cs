@@ -74,7 +74,7 @@ public class PathTracker {
             }
         } else {
             DebugUtil.LogError("delta < 0");
-            while (_current > 0) {
+            while (_current > 1) {
                 if (_proceed >= _distances[_current - 1]) break;
                 accurated = true;
                 _current--;
