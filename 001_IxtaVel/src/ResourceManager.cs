@@ -514,9 +514,9 @@ public class ResourceManager : MonoBehaviour
 	{
 		int key = crc.ToString("x8").GetHashCode();
 		
-		// Unlike the other overloads, this checks for a loaded object, so a finished load that
-		// failed still reads as not done.
-		return GetObject(key) != null;
+		// Like the other overloads, this checks the done flag, so a finished load that failed
+		// also reads as done.
+		return IsDone(key);
 	}
 
 	public bool IsError(int key)
