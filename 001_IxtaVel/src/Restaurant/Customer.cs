@@ -1714,9 +1714,12 @@ namespace Restaurant
                 guestToDoorPath = floorLayout.FindPath(
                     transform.localPosition,
                     doorToTurnWaitingPositionPath[doorToTurnWaitingPositionPath.Length - 1], true);
-                // The pathfinding is allowed to return null here. If it does, this line throws
-                // instead of returning null to the caller.
-                guestToDoorPath[0] = transform.localPosition;
+                // The pathfinding is allowed to return null here. If it does, null is returned
+                // to the caller.
+                if (guestToDoorPath != null)
+                {
+                    guestToDoorPath[0] = transform.localPosition;
+                }
             }
 
             return guestToDoorPath;
