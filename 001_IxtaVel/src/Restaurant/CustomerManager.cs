@@ -135,6 +135,9 @@ namespace Restaurant
         public GameObject CreateSittingCustomer(CustomerInfo customerInfo)
         {
             var character = Character.CreateCustomer(customerInfo);
+            if (character == null) {
+                return null;
+            }
 
             // オブジェクトの階層を作成してレイアウト座標をセット.
             var obj = character.gameObject;
@@ -226,6 +229,7 @@ namespace Restaurant
         public void PutVisitorOutFloor(CustomerBehaviour customer)
         {
             m_staying_visitor = false;
+            m_left_visitor = true;
             GameObject.Destroy(customer.gameObject);
         }
 
