@@ -46,6 +46,7 @@ namespace Restaurant
         private IEnumerator RunAt(STATE state)
         {
             Init();
+            m_complete = false;
             m_fsm.Start(state);
             while (!m_complete)
             {
