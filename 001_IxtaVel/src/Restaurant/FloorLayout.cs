@@ -1114,7 +1114,7 @@ public class FloorLayout
                         int ny = y + (int)m_rotTbl[ii].y;
 
                         // 外なら無視
-                        if (nx == -1 || ny == -1 || GetFurnitureCell(nx, ny) != null) { continue; }
+                        if (IsOutOfRange(nx, ny) || GetFurnitureCell(nx, ny) != null) { continue; }
 
                         // ドアのマスならつながっている
                         if (nx == dx && ny == dy)
