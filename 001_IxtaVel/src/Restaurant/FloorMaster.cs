@@ -1147,9 +1147,12 @@ namespace Restaurant
 			if (DebugUtil.isDebugBuild && thrownFoods.ContainsKey (serveingTableId)) {
 				DebugUtil.LogError("already contains serveingTableId:" + serveingTableId);
 			}
-			// Dictionary.Add throws if the same serving table is thrown twice before the saved
-			// data is cleared.
-			thrownFoods.Add(serveingTableId, num);
+			// Counts thrown from the same serving table are added together until the saved data
+			// is cleared.
+			if (!thrownFoods.ContainsKey(serveingTableId)) {
+				thrownFoods.Add(serveingTableId, 0);
+			}
+			thrownFoods[serveingTableId] += num;
 		}
 
 		// 好きな料理
