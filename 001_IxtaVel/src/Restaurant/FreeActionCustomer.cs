@@ -600,7 +600,7 @@ namespace Restaurant
 				var action = ActionBase.Create(scheduleMgr, c, ActInfo, cmd);
 				// Init runs AssignArgs and then OnInit. If either returns false, no action is
 				// created and the whole schedule fails.
-				if (action.Init(cmd.arg)) {
+				if (action != null && action.Init(cmd.arg)) {
 					return action;
 				} else {
 					return null;
@@ -1137,7 +1137,7 @@ namespace Restaurant
 				// Numeric values are treated as text ids for TextResource, and strings are shown
 				// as they are.
 				if (obj is int || obj is uint || obj is float || obj is double) {
-					return TextResource.GetText((uint)obj);
+					return TextResource.GetText(Convert.ToUInt32(obj));
 				} else if (obj is string) {
 					return (string)obj;
 				}
@@ -2190,7 +2190,13 @@ namespace Restaurant
 					int iPreEnter;
 					ret &= TryGetValue<int>(arg, "PreEnter", out iPreEnter, false);
 					this.preEnter = (iPreEnter != 0);
-					ret &= TryGetValue<int[]>(arg, "Ids", out this.ids, false);
+					object rawIds = null;
+					var argDic = arg as Dictionary<uint, object>;
+					if (argDic != null && argDic.TryGetValue((uint)StringCRC.Calc("Ids"), out rawIds) && rawIds is object[]) {
+						this.ids = System.Array.ConvertAll((object[])rawIds, x => Convert.ToInt32(x));
+					} else {
+						ret &= TryGetValue<int[]>(arg, "Ids", out this.ids, false);
+					}
 					ret &= TryGetValue<Dictionary<uint, object>>(arg, "FurnitureOption", out this.furnitureOption, false);
 					ret &= TryGetConvertedValue<SearchType>(arg, CrcToSearchType, "SearchType", out this.searchType, false);
 				}
