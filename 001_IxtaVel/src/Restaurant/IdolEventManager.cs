@@ -151,6 +151,9 @@ namespace Restaurant
                 if( res ) {
                     return true;
                 }
+
+                // 開始できなかったら次回に再試行
+                queue.Enqueue(info);
             }
             return false;
         }
