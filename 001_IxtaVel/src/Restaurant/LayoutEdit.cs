@@ -2043,7 +2043,7 @@ namespace Restaurant
 						DebugUtil.LogWarning("State == Dragging. force ReleaseFurniture.");
 						ReleaseFurniture();
 					}
-					if (movingFurniture.Grab(screen_pos)) {
+					if (movingFurniture != null && movingFurniture.Grab(screen_pos)) {
 						m_hold = false;
 						Sound.PlaySe("SE_KAGU_MOTU", 0.0f);
 						uiLowerPanel.LytPutHideAllButton();
