@@ -60,7 +60,14 @@ public class RoundShadow : MonoBehaviour
     if (filter.sharedMesh != null)
     {
       // Destroys the shared mesh, which also removes it from any other filter that shares it.
-      Destroy(filter.sharedMesh);
+      if (Application.isPlaying)
+      {
+        Destroy(filter.sharedMesh);
+      }
+      else
+      {
+        DestroyImmediate(filter.sharedMesh);
+      }
     }
   }
 }
