@@ -206,8 +206,9 @@ public class SatisfactionCounter : ViewBase {
     }
 
     void End() {
-        if(m_complete != null) m_complete();
-        // Cleared after the call so the complete handler runs only once per Show.
+        System.Action complete = m_complete;
+        // Cleared before the call so the complete handler runs only once per Show.
         m_complete = null;
+        if(complete != null) complete();
     }
 }
