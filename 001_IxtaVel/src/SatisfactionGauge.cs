@@ -373,6 +373,6 @@ public class SatisfactionGauge : MonoBehaviour
         Camera.main.transform.rotation;
     this.transform.localPosition = positionY * Vector3.up;
     this.transform.Translate (
-        -1f * Camera.main.transform.forward);
+        -1f * Camera.main.transform.forward, Space.World);
   }
 }

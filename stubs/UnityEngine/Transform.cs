@@ -5,6 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public enum Space
+	{
+		World,
+		Self
+	}
+
 	public class Transform : Component, IEnumerable
 	{
 		internal Transform m_parent;
@@ -54,6 +60,9 @@ namespace UnityEngine
 
 		/// Moves by the translation in local axes.
 		public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
+
+		/// Moves by the translation in local axes (Space.Self) or world axes (Space.World).
+		public void Translate(Vector3 translation, Space relativeTo) { position = position + (relativeTo == Space.World ? translation : TransformDirection(translation)); }
 
 		/// Setting the parent keeps the world position, rotation and scale, as in Unity.
 		public Transform parent
