@@ -66,7 +66,7 @@ public class ScareclowBehaviour : MonoBehaviour {
     IEnumerator Start()
     {
         // キャラクターの準備ができるまで待つ
-        if (!m_character.IsReady())
+        while (!m_character.IsReady())
         {
             yield return 0;
         }
