@@ -143,6 +143,8 @@ public class ScenarioProgramResource
             DebugUtil.LogError( string.Format("invalid ofs {0} != {1}", ofs, m_rootHeader.cmdsOfs) );
             ofs = m_rootHeader.cmdsOfs;
          }
+         m_commands.Clear();
+         m_statics.Clear();
          for (int i = 0; i < m_rootHeader.numCmds; i++)
          {
             Command command = new Command();
