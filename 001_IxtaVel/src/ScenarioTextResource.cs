@@ -93,6 +93,7 @@ public class ScenarioTextResource
 
          // エントリ
          ofs = m_rootHeader.ofsEntries;
+         m_entries.Clear();
          for (int i = 0; i < m_rootHeader.numEntries; i++)
          {
             Entry entry = new Entry();
