@@ -429,9 +429,9 @@ public class SoundPlayer : MonoBehaviour {
 		{
 			if (!bank[SE_MAX+BGM_MAX+i].isBusy && bank[SE_MAX+BGM_MAX+i].Play(label, SoundCategory.VOICE, 1.0f, 0.0f, false))
 			{
-                handle = 0x30;
+                handle = 0x30 | i;
 				nVoiceHandle = handle;
-                bank[SE_MAX+BGM_MAX].soundObj.transform.parent = this.gameObject.transform;
+                bank[SE_MAX+BGM_MAX+i].soundObj.transform.parent = this.gameObject.transform;
                 break;
 			}
 		}
