@@ -176,6 +176,7 @@ class Storage
 			return default( Type );
 		}
 		if ( typeof(Type) == typeof(string) ) {
+			if ( obj is string ) { return (Type) obj; }
 			object ret = Encoding.UTF8.GetString( (byte[])obj );
 			return (Type) ret;
 		}
