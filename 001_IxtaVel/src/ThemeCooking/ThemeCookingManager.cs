@@ -266,7 +266,7 @@ namespace ThemeCooking
 			{
 				if (m_settingData.m_arSubGenreInfos[i].IsMatchRecipe(info))
 				{
-					return m_settingData.m_arSubGenreInfos[i].m_nMagnification / 100.0f;
+					return m_settingData.m_arSubGenreInfos[i].m_nMagnification / 10000.0f;
 				}
 			}
 			return 1.0f;
@@ -279,7 +279,7 @@ namespace ThemeCooking
 			{
 				if (m_settingData.m_arSpecificRecipeInfos[i].m_nRecipeId == info.id)
 				{
-					return m_settingData.m_arSpecificRecipeInfos[i].m_nMagnification / 100.0f;
+					return m_settingData.m_arSpecificRecipeInfos[i].m_nMagnification / 10000.0f;
 				}
 			}
 			return 1.0f;
@@ -454,6 +454,7 @@ namespace ThemeCooking
 				{
 				default:
 					DebugUtil.LogError("Invalid reward type: " + rewardData.m_eRewardType);
+					CheckReward(uBossId, rewardDatas);
 					break;
 				case THEME_COOKING_REWARD_TYPE.THEME_COOKING_REWARD_ITEM:
 					RestaurantManager.Instance.UIController.ShowDialogGetItem(rewardData.m_uId, (int)rewardData.m_uNum, handler, rewardDatas);
@@ -474,6 +475,7 @@ namespace ThemeCooking
 					break;
 				case THEME_COOKING_REWARD_TYPE.THEME_COOKING_REWARD_RECORD:
 					DebugUtil.LogWarning("Not support reward type: " + rewardData.m_eRewardType);
+					CheckReward(uBossId, rewardDatas);
 					break;
 				case THEME_COOKING_REWARD_TYPE.THEME_COOKING_REWARD_BGM:
 					RestaurantWork.Instance.BGMListUpdateFlag = true;
@@ -485,6 +487,7 @@ namespace ThemeCooking
 					break;
 				case THEME_COOKING_REWARD_TYPE.THEME_COOKING_REWARD_EVENT:
 					DebugUtil.LogWarning("Not support reward type: " + rewardData.m_eRewardType);
+					CheckReward(uBossId, rewardDatas);
 					break;
 				case THEME_COOKING_REWARD_TYPE.THEME_COOKING_REWARD_YELL:
 					string yellText = TextResource.GetText(2359297u);
