@@ -1022,10 +1022,14 @@ public class TitleMain : UnitPlaneController
         switch(ui_event){
         case UI_EVENT.TAP_OK:
             bool retry = (bool)arg;
-            // リトライの場合は再度エントリーリクエストを送るので、ここでは戻らない.
+            // リトライの場合は現在の読み込みステップを再度行うので、ここでは戻らない.
             if (!retry)
             {
                 returnToTop();
+            }
+            else
+            {
+                m_eStep = STEP.DATALOAD;
             }
             break;
         }
@@ -1187,6 +1191,7 @@ public class TitleMain : UnitPlaneController
 				yield return StartCoroutine (RequestPutLayoutData (asset.bytes));
 
 				if (HttpRequestManager.IsError ()) {
+					HttpRequestManager.ClearError ();
 					ShowErrorDialog (error, true);
 					yield break;
 				}
