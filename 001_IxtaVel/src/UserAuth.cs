@@ -47,7 +47,7 @@ internal class UserAuth
     {
         m_uiCtlr = GameObject.Find("HUDCamera/Root").GetComponent<UIController>();
         m_Sound = GameObject.Find("SoundPlayer").GetComponent<SoundPlayer>();
-        m_enable_invite = false;
+        m_enable_invite = enable_invite;
         // Network callbacks only enqueue messages, and the Wait methods dequeue them during
         // Update. The synchronized wrapper lets enqueue and dequeue happen on different threads.
         m_msgQueue = Queue.Synchronized(new Queue());
