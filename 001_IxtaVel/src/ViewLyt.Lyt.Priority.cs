@@ -79,8 +79,8 @@ class BinaryHeap<T> where T : IComparable
 			return false;
 		}
 
-		foreach ( var child in _items ) {
-			if ( item.Equals ( child ) ) {
+		for ( int i = 0; i < Count; i++ ) {
+			if ( item.Equals ( _items[i] ) ) {
 				return true;
 			}
 		}
