@@ -339,13 +339,13 @@ namespace ViewLyt
 									case KEY.BORDER_LEFT:
 									case KEY.BORDER_BOTTOM:
 									case KEY.BORDER_RIGHT:
-										// float.Parse and int.Parse use the current culture's
+										// float.Parse and int.Parse use the invariant culture's
 										// number format.
-										value = float.Parse ( reader.Value );
+										value = float.Parse ( reader.Value, System.Globalization.CultureInfo.InvariantCulture );
 										break;
 
 									case KEY.NUMBER:
-										value = int.Parse ( reader.Value );
+										value = int.Parse ( reader.Value, System.Globalization.CultureInfo.InvariantCulture );
 										break;
 
 									case KEY.MULTILINE:
@@ -538,9 +538,10 @@ namespace ViewLyt
 			void ConvertAttrs ( Dictionary<object,object> attrs )
 			{
 				// color
-				if ( attrs.ContainsKey ( (int)KEY.COLOR ) ) {
+				foreach ( KEY color_key in new KEY[] { KEY.COLOR, KEY.BAR_COLOR } ) {
+				if ( attrs.ContainsKey ( (int)color_key ) ) {
 					// Strings arrive as raw bytes and are decoded as UTF-8.
-					byte[] colorstr = attrs[(int)KEY.COLOR] as byte[];
+					byte[] colorstr = attrs[(int)color_key] as byte[];
 
 					if ( colorstr != null ) {
 						UnityEngine.Color color = UnityEngine.Color.white;
@@ -553,8 +554,9 @@ namespace ViewLyt
 
 						// On failure TryParseColor has reset color to default, so that value is
 						// what gets stored.
-						attrs[(int)KEY.COLOR] = color;
+						attrs[(int)color_key] = color;
 					}
+				}
 				}
 
 				KEY[] str_keys = new KEY[] { KEY.TEXT, KEY.SRC, KEY.SE };
