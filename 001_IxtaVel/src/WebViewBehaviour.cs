@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class WebViewBehaviour : MonoBehaviour 
 {
@@ -125,10 +126,10 @@ public class WebViewBehaviour : MonoBehaviour
 								if ( !bSEPlayed )
 								{
 									string file			= messageParams[ index + 1 ];
-									// float.Parse uses the current culture and throws on text it
+									// float.Parse uses the invariant culture and throws on text it
 									// cannot read. That exception ends this poll call before the
 									// rest of the queued messages are handled.
-									float vol 			= float.Parse( messageParams[ index + 2 ] );
+									float vol 			= float.Parse( messageParams[ index + 2 ], CultureInfo.InvariantCulture );
 									m_Sound.PlaySe( file , vol);
 									bSEPlayed			= true;
 								}
@@ -149,7 +150,7 @@ public class WebViewBehaviour : MonoBehaviour
 								if ( !bBGMPlayed )
 								{
 									string file			= messageParams[ index + 1 ];
-									float fade 			= float.Parse( messageParams[ index + 2 ] );
+									float fade 			= float.Parse( messageParams[ index + 2 ], CultureInfo.InvariantCulture );
 									m_Sound.PlayBgm( file , fade , true );
 									bBGMPlayed			= true;
 								}
@@ -193,7 +194,7 @@ public class WebViewBehaviour : MonoBehaviour
 								if ( !bEnvPlayed )
 								{
 									string file			= messageParams[ index + 1 ];
-									float fade 			= float.Parse( messageParams[ index + 2 ] );
+									float fade 			= float.Parse( messageParams[ index + 2 ], CultureInfo.InvariantCulture );
 									m_Sound.PlayEnv( file , fade );
 									bEnvPlayed			= true;
 								}
@@ -213,7 +214,7 @@ public class WebViewBehaviour : MonoBehaviour
 							{
 								if ( !bBGMStopped )
 								{
-									float fade			= float.Parse( messageParams[ index + 1 ] );
+									float fade			= float.Parse( messageParams[ index + 1 ], CultureInfo.InvariantCulture );
 									m_Sound.StopBgm( fade );
 									bBGMStopped = true;
 								}
@@ -247,7 +248,7 @@ public class WebViewBehaviour : MonoBehaviour
 							{
 								if ( !bEnvStopped )
 								{
-									float fade			= float.Parse( messageParams[ index + 1 ] );
+									float fade			= float.Parse( messageParams[ index + 1 ], CultureInfo.InvariantCulture );
 									m_Sound.StopEnv( fade );
 									bEnvStopped			= true;
 								}
@@ -265,7 +266,7 @@ public class WebViewBehaviour : MonoBehaviour
 						{
 							if ( index + 1 < messageParams.Length )
 							{
-								float value = float.Parse( messageParams[ index + 1 ] );
+								float value = float.Parse( messageParams[ index + 1 ], CultureInfo.InvariantCulture );
 								m_Sound.SetBgmVolume( value );
 								index += 2;
 							}
@@ -280,7 +281,7 @@ public class WebViewBehaviour : MonoBehaviour
 						{
 							if ( index + 1 < messageParams.Length )
 							{
-								float value = float.Parse( messageParams[ index + 1 ] );
+								float value = float.Parse( messageParams[ index + 1 ], CultureInfo.InvariantCulture );
 								m_Sound.SetEnvVolume( value );
 								index += 2;
 							}
@@ -295,7 +296,7 @@ public class WebViewBehaviour : MonoBehaviour
 						{
 							if ( index + 1 < messageParams.Length )
 							{
-								float value = float.Parse( messageParams[ index + 1 ] );
+								float value = float.Parse( messageParams[ index + 1 ], CultureInfo.InvariantCulture );
 								m_Sound.SetVoiceVolume( value );
 								index += 2;
 							}
