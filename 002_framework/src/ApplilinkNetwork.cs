@@ -169,6 +169,7 @@ public class ApplilinkNetwork : MonoBehaviour
 			SetBusy( Flags.OPEN_RECOMMEND_LIST, false );
 			SetBusy( Flags.OPEN_RECOMMEND_AD_SCREEN, false );
 			SetBusy( Flags.OPEN_RECOMMEND_AD_AREA, false );
+			SetBusy( Flags.OPEN_INTERSTITIAL, false );
 		}
 	}
 	
