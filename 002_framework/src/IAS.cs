@@ -171,7 +171,7 @@ public static class IAS {
             return false;
         }
         m_errorString = string.Empty;
-        return libsd.IsPlaying(ctlCh);
+        return libsd.GetStatus(ctlCh) == IAS.PAUSE;
     }
 
     public static float GetVolume(int ctlCh) {
