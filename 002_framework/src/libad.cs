@@ -262,7 +262,8 @@ public static class libad {
 			return;
 		}
 
-		JNI.CallObjectMethod(m_libadJavaClass, m_ptrUpdate);
+		IntPtr ptr = JNI.CallObjectMethod(m_libadJavaClass, m_ptrUpdate);
+		JNI.DeleteLocalRef(ptr);
 	}
 	
 	//-------------------------------------------------
@@ -575,6 +576,7 @@ public static class libad {
 		IntPtr uStr = JNI.GetStringUTFChars( ptr, 0 );
 		string aStr = Marshal.PtrToStringAnsi( uStr );
 		JNI.ReleaseStringUTFChars( ptr, uStr );
+		JNI.DeleteLocalRef( ptr );
 
 		return( aStr );
 	}
