@@ -112,7 +112,7 @@ public static class libsd
 		// Group 0 is skipped, so it is never ducked. A group is attenuated only while some active
 		// port carries a lower duck priority than the group's own; otherwise it recovers to full
 		// (127).
-		for(int grp=_nGroup-1; grp>0; grp--){											// each group(0:no duck)
+		for(int grp=m_nSndGroup-1; grp>0; grp--){										// each group(0:no duck)
 			if(actMinPrio < m_sndGroup[grp].getDuckPrio()){
 				m_sndGroup[grp].setDuckVol(m_sndGroup[grp].getDuckRatio(), _duckingInTime);		// attenuation
 			}else{
@@ -438,7 +438,29 @@ public static class libsd
 
 	public static string UpdateSoundList(byte[] SoundList)
 	{
+		string[] names = new string[_nVoice];
+		if(m_portInf != null){
+			for(int port=_nVoice-1; port>=0; port--){
+				int idxSnd = m_portInf[port].getIdxSndItem();
+				names[port] = (idxSnd >= 0) ? m_sndItem[idxSnd].getSndName() : null;
+			}
+		}
+
 		analyzeSoundList(SoundList);
+
+		if(m_portInf != null){
+			for(int port=_nVoice-1; port>=0; port--){
+				if(names[port] == null){
+					continue;
+				}
+				int idxSnd = getSndName2Index(names[port]);
+				if(idxSnd < 0){
+					portStop(port);
+				}else{
+					m_portInf[port].setIdxSndItem(idxSnd);
+				}
+			}
+		}
 
 		return string.Empty;
 	}
