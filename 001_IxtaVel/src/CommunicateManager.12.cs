@@ -687,10 +687,14 @@ public partial class CommunicateManager {
 							if(t.TryGetValue("total_num", out os)) {
 								friendList.total_num = Convert.ToUInt32(os);
 							}
-							// More than 100 friends sets error code 256 on the request and stops
-							// parsing at this point.
+							// More than 100 friends sets error code 256 on the request, stops
+							// parsing at this point and passes the error to the callback.
 							if(friendList.total_num > 100) {
-								m_request.Request.SetErrorCode(256u);
+								error = 256u;
+								m_request.Request.SetErrorCode(error);
+								if(m_getFriendListCallback != null) {
+									m_getFriendListCallback(error, friendList);
+								}
 								return;
 							}
 
@@ -797,9 +801,13 @@ public partial class CommunicateManager {
 								blackList.total_num = Convert.ToUInt32(os);
 							}
 							// Same cap as the friend list: over 100 entries sets error code 256 on
-							// the request and stops parsing.
+							// the request, stops parsing and passes the error to the callback.
 							if(blackList.total_num > 100) {
-								m_request.Request.SetErrorCode(256u);
+								error = 256u;
+								m_request.Request.SetErrorCode(error);
+								if(m_getBlackListCallback != null) {
+									m_getBlackListCallback(error, blackList);
+								}
 								return;
 							}
 
