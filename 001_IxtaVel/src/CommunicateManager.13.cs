@@ -73,10 +73,13 @@ public partial class CommunicateManager
 							if( cFootprintList.total_num > NetworkDefine.FOOTPRINT_MAX_NUM )
 							{
 								// responseに適当なエラーを入れる.
-								m_request.Request.SetErrorCode(NetworkUtil.EC_COMMUNICATE_OVERFLOW_MAX);
-								// This return also skips the callback. The overflow error code is
-								// set only on the request object, and the local error stays
-								// Success.
+								error = NetworkUtil.EC_COMMUNICATE_OVERFLOW_MAX;
+								m_request.Request.SetErrorCode(error);
+								// The overflow error goes to the callback here, and parsing stops.
+								if(m_getFootprintListCallback != null)
+								{
+									m_getFootprintListCallback(error, cFootprintList);
+								}
 								return;
 							}
 
@@ -190,8 +193,8 @@ public partial class CommunicateManager
 			if(m_getFootprintListCallback != null)
 			{
 				// The error passed here may have been rewritten above to EC_COMMUNICATE_ERROR or
-				// EC_USER_DATA_NOT_FOUND. The overflow and wrong-type paths return before reaching
-				// this point.
+				// EC_USER_DATA_NOT_FOUND. The wrong-type path returns before reaching this point,
+				// and the overflow path calls back itself.
 				m_getFootprintListCallback(error, cFootprintList);
 			}
 		}
@@ -252,9 +255,13 @@ public partial class CommunicateManager
 							if( cActiveUserList.total_num > NetworkDefine.ACTIVE_USER_MAX_NUM )
 							{
 								// responseに適当なエラーを入れる.
-								m_request.Request.SetErrorCode(NetworkUtil.EC_COMMUNICATE_OVERFLOW_MAX);
-								// This path sets the overflow code on the request only and returns
-								// without calling the callback.
+								error = NetworkUtil.EC_COMMUNICATE_OVERFLOW_MAX;
+								m_request.Request.SetErrorCode(error);
+								// The overflow error goes to the callback here, and parsing stops.
+								if(m_getActiveUserListCallback != null)
+								{
+									m_getActiveUserListCallback(error, cActiveUserList);
+								}
 								return;
 							}
 
@@ -742,8 +749,11 @@ public partial class CommunicateManager
 								// responseに適当なエラーを入れて終了.
 								error = NetworkUtil.EC_COMMUNICATE_OVERFLOW_MAX;
 								m_request.Request.SetErrorCode(error);
-								// Although the local error is set here, the return skips the
-								// callback, so the overflow code reaches only the request object.
+								// The overflow error goes to the callback here, and parsing stops.
+								if(m_getFriendOfFriendListCallback != null)
+								{
+									m_getFriendOfFriendListCallback(error, cFriendOfFriendList);
+								}
 								return;
 							}
 
