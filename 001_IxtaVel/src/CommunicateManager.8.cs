@@ -522,7 +522,7 @@ public partial class CommunicateManager
 	
 		/// <summary>
 		/// Parses the outing ranking reply and passes it to m_getRankingForOutingListCallback. As
-		/// in the quest handler, the early returns below skip the callback.
+		/// in the quest handler, the early return below skips the callback.
 		/// </summary>
 		void getRankingForOutingListHandler( uint error, IxtaVel.ResCommunicateData res )
 		{
@@ -557,12 +557,11 @@ public partial class CommunicateManager
 							}
 							
 							// More than 100 entries is treated as invalid: error 256 is set on the
-							// request and the method returns without calling the callback. The
-							// local error value stays 0.
+							// request, the list is left unparsed and the callback gets the error.
 							if( list.total_num > 100 )
 							{
-								m_request.Request.SetErrorCode (256u);
-								return;
+								error = 256u;
+								m_request.Request.SetErrorCode (error);
 							}
 							else if( list.total_num > 0 )
 							{
