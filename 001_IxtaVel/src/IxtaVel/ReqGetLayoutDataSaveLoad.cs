@@ -125,7 +125,7 @@ namespace IxtaVel{
 									m_res.layoutData[i].stage_id = 0;
 									// Stage id and action data are optional trailers; a slot
 									// without them keeps stage_id 0 and an empty action list.
-									if(m_pResponce.Length - br_p > 4){
+									if(m_pResponce.Length - br_p >= 4){
 										m_res.layoutData[i].stage_id = (uint)IPAddress.NetworkToHostOrder( BitConverter.ToInt32( m_pResponce, br_p ) );
 										br_p += sizeof(int);
 									}
