@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Scene driver for the web TV page: waits for the background, fades in, opens the web view, relays
@@ -222,9 +223,9 @@ public class IdolTVMain : MonoBehaviour
 							if (!saySe)
 							{
 								string voice = splitarray[i + 1];
-								// float.Parse follows the device culture and throws on malformed
+								// float.Parse reads the invariant culture and throws on malformed
 								// input, which aborts the rest of this poll.
-								float interval = float.Parse(splitarray[i + 2]);
+								float interval = float.Parse(splitarray[i + 2], CultureInfo.InvariantCulture);
 								m_Sound.PlaySe(voice, interval);					
 								saySe = true;
 							}				
@@ -242,7 +243,7 @@ public class IdolTVMain : MonoBehaviour
 							if (!sayBgm)
 							{
 								string voice = splitarray[i + 1];
-								float interval = float.Parse(splitarray[i + 2]);
+								float interval = float.Parse(splitarray[i + 2], CultureInfo.InvariantCulture);
 								m_Sound.PlayBgm(voice, interval, true);					
 								sayBgm = true;
 							}				
@@ -279,7 +280,7 @@ public class IdolTVMain : MonoBehaviour
 							if (!sayEnv)
 							{
 								string env = splitarray[i + 1];
-								float interval = float.Parse(splitarray[i + 2]);
+								float interval = float.Parse(splitarray[i + 2], CultureInfo.InvariantCulture);
 								m_Sound.PlayEnv(env, interval);					
 								sayEnv = true;
 							}				
@@ -296,7 +297,7 @@ public class IdolTVMain : MonoBehaviour
 						{
 							if (!sayBgmStop)
 							{
-								float interval = float.Parse(splitarray[i + 1]);
+								float interval = float.Parse(splitarray[i + 1], CultureInfo.InvariantCulture);
 								m_Sound.StopBgm(interval);					
 								sayBgmStop = true;
 							}				
@@ -322,7 +323,7 @@ public class IdolTVMain : MonoBehaviour
 						{
 							if (!sayEnvStop)
 							{
-								float interval = float.Parse(splitarray[i + 1]);
+								float interval = float.Parse(splitarray[i + 1], CultureInfo.InvariantCulture);
 								m_Sound.StopEnv(interval);					
 								sayEnvStop = true;
 							}				
@@ -337,7 +338,7 @@ public class IdolTVMain : MonoBehaviour
 					case "BGMVOLUME_HREF":
 						if ((i + 1) < splitarray.Length)
 						{
-							float vol = float.Parse(splitarray[i + 1]);
+							float vol = float.Parse(splitarray[i + 1], CultureInfo.InvariantCulture);
 							m_Sound.SetBgmVolume(vol);					
 							i += 2;
 						}
@@ -350,7 +351,7 @@ public class IdolTVMain : MonoBehaviour
 					case "ENVVOLUME_HREF":
 						if ((i + 1) < splitarray.Length)
 						{
-							float vol = float.Parse(splitarray[i + 1]);
+							float vol = float.Parse(splitarray[i + 1], CultureInfo.InvariantCulture);
 							m_Sound.SetEnvVolume(vol);					
 							i += 2;
 						}
@@ -363,7 +364,7 @@ public class IdolTVMain : MonoBehaviour
 					case "VOICEVOLUME_HREF":
 						if ((i + 1) < splitarray.Length)
 						{
-							float vol = float.Parse(splitarray[i + 1]);
+							float vol = float.Parse(splitarray[i + 1], CultureInfo.InvariantCulture);
 							m_Sound.SetVoiceVolume(vol);					
 							i += 2;
 						}
