@@ -416,6 +416,7 @@ public class MenuRecipeViewWithSort : MenuRecipeView
         // 現在のジャンルかつ未取得かつクエスト受注中のレシピのコレクション
         var unknownWithQuest = (from info in unknownRecipeList
                                 where m_unknownRecipeToQuestNameTbl.ContainsKey(info.id) // このレシピがクエスト報酬として表示されている
+                                where !unknownWithLimitLevel.Contains(info) // 次のレベルで解放されるレシピとして表示済みでない
                                 select info).ToList();
 
         // 対象リストの件数
