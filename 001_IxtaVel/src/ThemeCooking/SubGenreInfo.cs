@@ -5,7 +5,7 @@ namespace ThemeCooking
 	/// </summary>
 	public class SubGenreInfo
 	{
-		public int		m_nMagnification;	// 倍率(100 = 1倍)
+		public int		m_nMagnification;	// 倍率(10000 = 1倍)
 
 		public int SubGenre { get; set; }
 
