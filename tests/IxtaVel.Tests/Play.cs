@@ -19,7 +19,7 @@ namespace IxtaVel.Tests
 
 		public Play(IxtaVelServer.Program server = null)
 		{
-			Player.Reset();
+			Reset();
 			Server = server ?? LocalServer.Start();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data);
 			Scenes.Register();
@@ -27,18 +27,28 @@ namespace IxtaVel.Tests
 
 		public void Dispose()
 		{
-			Player.Reset();
+			Reset();
 			Server.Stop();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", null);
 			try { Directory.Delete(m_data, true); } catch (IOException) { }
 			try { Directory.Delete(m_data + "-new", true); } catch (IOException) { }
 		}
 
+		/// Player.Reset once the game's one request queue is idle: a reply's handler runs on its
+		/// request's thread, and one that finds its scene gone throws there and holds the queue, so the
+		/// next scene's requests would wait behind it.
+		static void Reset()
+		{
+			for (var clock = System.Diagnostics.Stopwatch.StartNew(); HttpRequestManager.IsBusy() && clock.Elapsed.TotalSeconds < 10; )
+				System.Threading.Thread.Sleep(10);
+			Player.Reset();
+		}
+
 		/// The host quit and started again against the same server on a new save folder (another
 		/// device): Boot up to the title.
 		public void StartOnNewDevice()
 		{
-			Player.Reset();
+			Reset();
 			Environment.SetEnvironmentVariable("IXTAVEL_DATA_DIR", m_data + "-new");
 			Scenes.Register();
 			Player.LoadScene("Boot");
@@ -49,7 +59,7 @@ namespace IxtaVel.Tests
 		/// held but what the folder keeps): Boot up to the title.
 		public void StartAgain()
 		{
-			Player.Reset();
+			Reset();
 			Scenes.Register();
 			ToTitle();
 		}
