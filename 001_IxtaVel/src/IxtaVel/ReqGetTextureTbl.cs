@@ -228,8 +228,8 @@ namespace IxtaVel
 							}
 						}
 
-						// The motion table is read after the error-code block and is optional like
-						// the effect and sound tables.
+						// The motion table is read after the error-code block, also only on success,
+						// and is optional like the effect and sound tables.
 						m_res.mot_nums = 0;
 						if (this.m_nErrorCode == 0u && this.m_pResponce.Length > nPos)
 						{
