@@ -77,8 +77,8 @@ public class MenuRecipeViewWithSort : MenuRecipeView
     {
         // FindChild returns null for a missing child, and .gameObject would then throw. These
         // child names must match the prefab.
-        GameObject obj1 = this.transform.FindChild("BtnComposition").gameObject;
-        GameObject obj2 = this.transform.FindChild("ExpComposition").gameObject;
+        GameObject btnComposition = this.transform.FindChild("BtnComposition").gameObject;
+        GameObject expComposition = this.transform.FindChild("ExpComposition").gameObject;
 
         PackedSprite sortButton = this.transform.FindChild("BtnSort").gameObject.GetComponent<PackedSprite>();
         // The sort button's animation is set for every type, even those that hide the button. It
@@ -88,26 +88,26 @@ public class MenuRecipeViewWithSort : MenuRecipeView
         switch (m_type)
         {
             case MenuRecipeView.TYPE.MINE:
-                obj1.gameObject.SetActive(true);
-                obj2.gameObject.SetActive(false);
+                btnComposition.gameObject.SetActive(true);
+                expComposition.gameObject.SetActive(false);
 
                 sortButton.gameObject.SetActive(true);
                 break;
             case MenuRecipeView.TYPE.OTHERS:
-                obj1.gameObject.SetActive(false);
-                obj2.gameObject.SetActive(false);
+                btnComposition.gameObject.SetActive(false);
+                expComposition.gameObject.SetActive(false);
 
                 sortButton.gameObject.SetActive(false);
                 break;
             case MenuRecipeView.TYPE.COMPOSITION:
-                obj1.gameObject.SetActive(false);
-                obj2.gameObject.SetActive(true);
+                btnComposition.gameObject.SetActive(false);
+                expComposition.gameObject.SetActive(true);
 
                 sortButton.gameObject.SetActive(false);
                 break;
             case MenuRecipeView.TYPE.QUEST:
-                obj1.gameObject.SetActive(false);
-                obj2.gameObject.SetActive(false);
+                btnComposition.gameObject.SetActive(false);
+                expComposition.gameObject.SetActive(false);
 
                 sortButton.gameObject.SetActive(false);
                 break;
