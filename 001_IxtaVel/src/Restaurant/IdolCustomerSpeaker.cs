@@ -376,26 +376,26 @@ namespace Restaurant
 		{
 			this.recipeInfo = recipeInfo;
 			int idolID = customer.IdolID;
-			bool flag = false;
-			bool flag2 = false;
+			bool liked = false;
+			bool disliked = false;
 			if (recipeInfo.IsFavoriteByIdol(idolID))
 			{
-				flag = true;
+				liked = true;
 			}
 			else if (recipeInfo.IsLikedByIdol(idolID))
 			{
-				flag = true;
+				liked = true;
 			}
 			else if (recipeInfo.IsDislikedByIdol(idolID))
 			{
-				flag2 = true;
+				disliked = true;
 			}
 			else if (recipeInfo.IsAbhorByIdol(idolID))
 			{
-				flag2 = true;
+				disliked = true;
 			}
-			this.m_liked_food = flag;
-			this.m_disliked_food = flag2;
+			this.m_liked_food = liked;
+			this.m_disliked_food = disliked;
 		}
 
 		protected override int GetMessageID(CustomerSpeakID id, object param)
@@ -475,10 +475,10 @@ namespace Restaurant
 					return MessageID.NewYear;
 				}
 			}
-			int restaurantStatus = RestaurantManager.Instance.GetRestaurantStatus(RestaurantManager.RestaurantStatusType.AvailableSeatsCount);
-			int restaurantStatus2 = RestaurantManager.Instance.GetRestaurantStatus(RestaurantManager.RestaurantStatusType.UsedSeatsCount);
+			int availableSeats = RestaurantManager.Instance.GetRestaurantStatus(RestaurantManager.RestaurantStatusType.AvailableSeatsCount);
+			int usedSeats = RestaurantManager.Instance.GetRestaurantStatus(RestaurantManager.RestaurantStatusType.UsedSeatsCount);
 			// Uses >= so that an over-full count still reads as having no vacancy.
-			if (restaurantStatus2 >= restaurantStatus)
+			if (usedSeats >= availableSeats)
 			{
 				return IdolCustomerSpeaker.GetRandomVariationMessage(MessageID.GreetingNoVacancy, 3);
 			}
@@ -512,7 +512,7 @@ namespace Restaurant
 			// Integer division: with 12 seats the threshold is 2, so "empty" means fewer than 2
 			// seats used. With fewer than 5 seats the threshold is 0, and this branch can never be
 			// taken.
-			if (restaurantStatus2 < restaurantStatus / 5)
+			if (usedSeats < availableSeats / 5)
 			{
 				return IdolCustomerSpeaker.GetRandomVariationMessage(MessageID.GreetingEmpty, 3);
 			}
