@@ -252,14 +252,14 @@ public class MenuQuestView : ViewBase
 			predicate = (Quest.QuestData q) => { return (q.status == Quest.Status.Complete); };
 			break;
 		}
-		IEnumerable<Quest.QuestData> list2 = QuestWork.GetQuestList(predicate);
-		if (list2 == null) {
+		IEnumerable<Quest.QuestData> quests = QuestWork.GetQuestList(predicate);
+		if (quests == null) {
 			return;
 		}
 		// Sorted by id so the order stays stable whatever order GetQuestList returns.
-		list2 = list2.OrderBy(q => q.id);
-		m_itemNum = list2.Count();
-		foreach (Quest.QuestData q in list2) {
+		quests = quests.OrderBy(q => q.id);
+		m_itemNum = quests.Count();
+		foreach (Quest.QuestData q in quests) {
 			// Each row is added at 156 tall, not at ITEM_H.
 			m_helper.DelayAddItem(q, ITEM_W, 156f);
 		}
