@@ -1677,10 +1677,10 @@ public class RestaurantWork
 
 		if(res.tbl.TryGetValue((uint)IxtaVel.Parse.JALRATRAParse.TYPE_NAME.SYSTEM_INFO_TENSION,out retObj) ) {
 			// アイドルの親密度情報
-			var dic2 = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
-			if(dic2!=null) 
+			var dicTension = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
+			if(dicTension!=null) 
 			{
-				foreach(KeyValuePair<System.Object,System.Object> pairTen in dic2)
+				foreach(KeyValuePair<System.Object,System.Object> pairTen in dicTension)
 				{
 					uint id = ObjectUtil.ToUInt(pairTen.Key);
 					uint val = ObjectUtil.ToUInt(pairTen.Value);
@@ -1706,16 +1706,16 @@ public class RestaurantWork
 
 		if(res.tbl.TryGetValue((uint)IxtaVel.Parse.JALRATRAParse.TYPE_NAME.SYSTEM_INFO_RATE,out retObj) ) {
 			// レア度交換情報
-			var dic3 = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
-			if(dic3!=null) 
+			var dicRate = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
+			if(dicRate!=null) 
 			{
 				// パラメータ
-				foreach(KeyValuePair<System.Object,System.Object> pairTen in dic3)
+				foreach(KeyValuePair<System.Object,System.Object> pairRate in dicRate)
 				{
 					// Each exchange entry is [rate, cost] and must have at least two elements.
-					object[] valArr = pairTen.Value as object[];
+					object[] valArr = pairRate.Value as object[];
 
-					int   type = ObjectUtil.ToInt(pairTen.Key);
+					int   type = ObjectUtil.ToInt(pairRate.Key);
 					m_rarityExchangeTable[type] = new uint[2];
 					m_rarityExchangeTable[type][0] = ObjectUtil.ToUInt(valArr[0]);
 					m_rarityExchangeTable[type][1] = ObjectUtil.ToUInt(valArr[1]);
@@ -1733,9 +1733,9 @@ public class RestaurantWork
 
 		if(res.tbl.TryGetValue((uint)IxtaVel.Parse.JALRATRAParse.TYPE_NAME.SYSTEM_INFO_ENTER_TEXT,out retObj)) {
 			// アイドル入店合図
-			var dic4 = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
-			if(dic4!=null) {
-                foreach (KeyValuePair<System.Object, System.Object> pairIdol in dic4)
+			var dicEntry = retObj as System.Collections.Generic.Dictionary<System.Object,System.Object>;
+			if(dicEntry!=null) {
+                foreach (KeyValuePair<System.Object, System.Object> pairIdol in dicEntry)
                 {
                     var idol = ObjectUtil.ToInt(pairIdol.Key);
                     m_idolEntryTable[idol] = new List<uint[]>();// アイドル分のリストを初期化
@@ -1746,16 +1746,16 @@ public class RestaurantWork
                         var retArr = data as object[];
                         // Each entry-signal row holds four values, copied in order. The field
                         // comment above names them.
-                        var val2 = new uint[4];
-                        val2[0] = ObjectUtil.ToUInt(retArr[0]);
+                        var entry = new uint[4];
+                        entry[0] = ObjectUtil.ToUInt(retArr[0]);
 
-                        val2[1] = ObjectUtil.ToUInt(retArr[1]);
+                        entry[1] = ObjectUtil.ToUInt(retArr[1]);
 
-                        val2[2] = ObjectUtil.ToUInt(retArr[2]);
+                        entry[2] = ObjectUtil.ToUInt(retArr[2]);
 
-                        val2[3] = ObjectUtil.ToUInt(retArr[3]);
+                        entry[3] = ObjectUtil.ToUInt(retArr[3]);
 
-                        m_idolEntryTable[idol].Add(val2);
+                        m_idolEntryTable[idol].Add(entry);
                     }
                 }
 			}
