@@ -776,21 +776,21 @@ public class RestaurantWork
                 Condition.Data condData = new Condition.Data();
                 if (data[i] is System.Object[])
                 {
-                    System.Object[] l2 = (System.Object[])data[i];
-                    for (int j = 0; j < l2.Length; j++)
+                    System.Object[] condFields = (System.Object[])data[i];
+                    for (int j = 0; j < condFields.Length; j++)
                     {
                         switch (j)
                         {
                         case 0:
-                            condData.key = ObjectValueUIntCast(l2[j]);
+                            condData.key = ObjectValueUIntCast(condFields[j]);
                             break;
 
                         case 1:
-                            condData.quest_id = ObjectValueIntCast(l2[j]);
+                            condData.quest_id = ObjectValueIntCast(condFields[j]);
                             break;
 
                         case 2:
-                            condData.num = ObjectValueUIntCast(l2[j]);
+                            condData.num = ObjectValueUIntCast(condFields[j]);
                             break;
 
                         case 3:
@@ -798,33 +798,33 @@ public class RestaurantWork
                             // must come before the parameter list and must not be smaller than the
                             // number of parameters.
                             condData.parameter = new Condition.Parameter[condData.num];
-                            if (l2[j] is System.Object[])
+                            if (condFields[j] is System.Object[])
                             {
-                                System.Object[] l3 = (System.Object[])l2[j];
-                                for (int k = 0; k < l3.Length; k++)
+                                System.Object[] paramList = (System.Object[])condFields[j];
+                                for (int k = 0; k < paramList.Length; k++)
                                 {
-                                    if (l3[k] is System.Object[])
+                                    if (paramList[k] is System.Object[])
                                     {
                                         Condition.Parameter param = new Condition.Parameter();
-                                        System.Object[] l4 = (System.Object[])l3[k];
-                                        for (int l = 0; l < l4.Length; l++)
+                                        System.Object[] paramFields = (System.Object[])paramList[k];
+                                        for (int l = 0; l < paramFields.Length; l++)
                                         {
                                             switch (l)
                                             {
                                             case 0:
-                                                param.cid = ObjectValueUIntCast(l4[l]);
+                                                param.cid = ObjectValueUIntCast(paramFields[l]);
                                                 break;
                                             case 1:
-                                                param.param1 = ObjectValueUIntCast(l4[l]);
+                                                param.param1 = ObjectValueUIntCast(paramFields[l]);
                                                 break;
                                             case 2:
-                                                param.param2 = ObjectValueUIntCast(l4[l]);
+                                                param.param2 = ObjectValueUIntCast(paramFields[l]);
                                                 break;
                                             case 3:
-                                                param.param3 = ObjectValueUIntCast(l4[l]);
+                                                param.param3 = ObjectValueUIntCast(paramFields[l]);
                                                 break;
                                             case 4:
-                                                param.progress = ObjectValueBoolCast(l4[l]);
+                                                param.progress = ObjectValueBoolCast(paramFields[l]);
                                                 break;
                                             default:
                                                 break;
@@ -838,7 +838,7 @@ public class RestaurantWork
                             break;
 
                         case 4:
-                            condData.completed = ObjectValueBoolCast(l2[j]);
+                            condData.completed = ObjectValueBoolCast(condFields[j]);
                             break;
 
                         default:
