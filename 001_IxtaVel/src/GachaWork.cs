@@ -430,7 +430,7 @@ public static class GachaWork
 		result.recipe_ids = rewards.ToArray();
 
 		///.. reward list in giftbox.
-		var rewards2 = new List<Gacha.Reward>();
+		var giftboxRewards = new List<Gacha.Reward>();
 		object[] recipe_in_giftbox = GetValue<object[]>(res.tbl, 1);
 		if (recipe_in_giftbox != null)
 		{
@@ -444,10 +444,10 @@ public static class GachaWork
 				reward.rare = (Restaurant.RECIPE_RARELITY)(int)reward_data[3];
 				reward.new_flag = (int)reward_data[4];
 				reward.effect_id = (int)reward_data[5];
-				rewards2.Add(reward);
+				giftboxRewards.Add(reward);
 			}
 		}
-		result.recipe_ids_in_giftbox = rewards2.ToArray();
+		result.recipe_ids_in_giftbox = giftboxRewards.ToArray();
 		result.se_tbl_id = (int)eft_result[4];
 		result.eft_heroine_id = (int)eft_result[5];
 
