@@ -567,16 +567,16 @@ namespace ThemeCooking
 					uint deliCal = (uint)Mathf.FloorToInt(RestaurantWork.Instance.CalcRecipeDeliciousnessByLevel(recipeInfo, nRecipeLevel));
 					// Deliciousness 101 with unit 2 gives 25.25. At 1.0x that rounds half up to
 					// 25. At 15000 it becomes 37.875, which is rounded up to 38.
-					float stp1 = deliCal / 2.0f / recipeInfo.unit;
-					float stp2 = (float)Math.Round(stp1, 3);
+					float basePoint = deliCal / 2.0f / recipeInfo.unit;
+					float roundedPoint = (float)Math.Round(basePoint, 3);
 					if (mag == 10000)
 					{
-						point = (uint)(stp2 + 0.5f);
+						point = (uint)(roundedPoint + 0.5f);
 					}
 					else
 					{
-						float stp3 = stp2 * mag / 10000;
-						point = (uint)Math.Ceiling(stp3);
+						float scaledPoint = roundedPoint * mag / 10000;
+						point = (uint)Math.Ceiling(scaledPoint);
 					}
 				}
 			}
