@@ -127,7 +127,7 @@ namespace IxtaVel
 					{
 						int num = 0;
 						// Holds the raw colour flag byte of each entry.
-						int num2 = 0;
+						int colorFlag = 0;
 						// A single NUL char, used to strip the zero padding from fixed-width text
 						// fields.
 						char[] array = new char[1];
@@ -157,10 +157,10 @@ namespace IxtaVel
 									// decodes as a replacement character.
 									this.m_res.infos[i].message = System.Text.Encoding.UTF8.GetString(this.m_pResponce, num, 192).TrimEnd(array);
 									num += 192;
-									num2 = (int)this.m_pResponce[num++];
+									colorFlag = this.m_pResponce[num++];
 									// Only a flag byte of exactly 1 turns colour on; any other
 									// value means off.
-									if (num2 == 1)
+									if (colorFlag == 1)
 									{
 										this.m_res.infos[i].color = true;
 									}
