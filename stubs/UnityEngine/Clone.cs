@@ -22,8 +22,7 @@ namespace UnityEngine
 			Component comp = original as Component;
 			if ((object)go == null && (object)comp == null)
 			{
-				Object copy = original.CloneAsset();
-				return copy;
+				return original.CloneAsset();
 			}
 			GameObject src = (object)go != null ? go : comp.m_gameObject;
 			Clone c = new Clone();
