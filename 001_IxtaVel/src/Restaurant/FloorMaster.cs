@@ -1674,17 +1674,17 @@ namespace Restaurant
 			}
 
 			foreach (var customer in dishesForIdols) {
-				bool served1 = false;
+				bool reported = false;
 				// An idol meal already in m_idol_meal has been reported locally, so it keeps its
 				// points. Only dishes missing from that list have their idol points taken back
 				// off.
 				foreach (var idol_meal in m_local_save_work.m_idol_meal) {
 					if (idol_meal.idol_id == customer.IdolID && idol_meal.recipe_id == customer.FoodCurrentlyEating.Recipe.id) {
-						served1 = true;
+						reported = true;
 						break;
 					}
 				}
-				if (!served1) {
+				if (!reported) {
 					int idol_point = ThemeCookingManager.Instance.CalcIdolPoint(customer.FoodCurrentlyEating.Recipe, customer.IdolID);
 					idolPoints[customer.IdolID - 1] -= idol_point;
 				}
