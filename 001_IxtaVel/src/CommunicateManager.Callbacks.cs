@@ -6,9 +6,9 @@ using System.Collections.Generic;
 public partial class CommunicateManager
 {
     /// <summary>
-    /// Completion callbacks of the remaining requests, beside the ones in CommunicateManager.15.cs.
-    /// As there, error is 0 on success; the second argument is the parsed reply, if the request
-    /// has one.
+    /// Completion callbacks of the remaining requests, beside the ones in
+    /// CommunicateManager.DelegatesAndDispatch.cs. As there, error is 0 on success; the second
+    /// argument is the parsed reply, if the request has one.
     /// </summary>
     public delegate void GetIdolTextSettingBySupportPointCallback(uint error, ref List<Idol.IdolTextSettingBySupportPoint> list);
     public delegate void GetItemShopProductListCallback(uint error, IxtaVel.ItemShopProductList list);

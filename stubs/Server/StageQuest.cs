@@ -1,7 +1,8 @@
 // Part of the stand-in for the game's server (see Program.cs): the stages and the stage (challenge)
 // quests with their bosses (GET_STAGE_QUEST_LIST, GET_STAGE_DATA, NOTIFY_STAGE_QUEST_START/END,
 // RESERVE_STAGE_QUEST_START and the stage_quest part of CHECK_QUEST), each reply in the shape its
-// reader in the client reads (CommunicateManager.8/10/11.cs). Master data is ids and numbers.
+// reader in the client reads (CommunicateManager.CheckQuestAndRecipe.cs, .StageQuest.cs,
+// .StageQuestEndAndSystemData.cs). Master data is ids and numbers.
 using System;
 using System.Collections.Generic;
 using System.Linq;

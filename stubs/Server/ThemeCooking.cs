@@ -1,8 +1,8 @@
 // Part of the stand-in for the game's server (see Program.cs): the theme cooking event (0x2600 its
 // settings, 0x2601 its info layout, 0x2602 a boss defeated, 0x2603 a boss entered), each reply in
-// the shape its reader in CommunicateManager.12.cs reads. A new user is entered in it until its boss
-// is beaten (GET_USER_DATA is_entry_theme_cooking; while entered, the client hides the stage
-// quests). Master data is ids and numbers.
+// the shape its reader in CommunicateManager.ThemeCookingAndFriendList.cs reads. A new user is
+// entered in it until its boss is beaten (GET_USER_DATA is_entry_theme_cooking; while entered, the
+// client hides the stage quests). Master data is ids and numbers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
