@@ -1,6 +1,6 @@
 // Stands in for the game's server, which is not part of this project: a plain HttpListener on
 // http://127.0.0.1:PORT/ that answers the client's requests in the shapes that the client's own
-// parsers read (IxtaVel/dm51.cs, IxtaVel/Req*.cs, CommunicateManager*.cs). It keeps each user's
+// parsers read (IxtaVel/Req*.cs, CommunicateManager*.cs). It keeps each user's
 // data in memory only. Start: mono stubs/Server/bin/Debug/net48/Server.exe PORT
 using System;
 using System.Collections.Generic;

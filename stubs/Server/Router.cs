@@ -1,5 +1,5 @@
 // Part of the stand-in for the game's server (see Program.cs): the ENTRY reply with its URL table,
-// and the direct binary requests (IxtaVel/dm51.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
+// and the direct binary requests (IxtaVel/ReqEntry.cs, ReqAuth.cs, ReqCertRegistryCode.cs,
 // ReqChangeProfileData.cs, ReqGetOthersUserData.cs, ReqNotifyRestaurantEvent.cs, ReqPurchase*.cs, ReqGetJewelShopProductList.cs,
 // ReqEndSkinship.cs), each in the byte layout its CompCallback reads.
 using System;
@@ -121,7 +121,7 @@ namespace IxtaVelServer
 		// answers as agreed (UserData.SetAgreementVersion), and shows the terms again while it has none.
 		public const uint TermsVersion = 1;
 
-		/// <summary>dm51.cs: error, record count, records (id, 128-byte URL), agreement_version,
+		/// <summary>ReqEntry.cs: error, record count, records (id, 128-byte URL), agreement_version,
 		/// enable_invite, flags, openurl_version.</summary>
 		static byte[] Entry(Program server)
 		{
