@@ -171,7 +171,7 @@ public static class IAS {
             return false;
         }
         m_errorString = string.Empty;
-        return libsd.GetStatus(ctlCh) == IAS.PAUSE;
+        return libsd.IsPausing(ctlCh);
     }
 
     public static float GetVolume(int ctlCh) {
