@@ -129,8 +129,6 @@ public class MenuGachaAnimationView : ViewBase {
 			}
 		}
 
-		if(m_anim != null)
-			Destroy(m_anim.gameObject);
 		if(m_efts != null) {
 			foreach(GameObject eft in m_efts) {
 				if(eft != null)
