@@ -1100,8 +1100,19 @@ namespace Restaurant
 					}
 				}
 				// Convert.ChangeType throws when the stored value cannot be converted. The null
-				// check that follows catches only conversions to reference types.
-				value = (T)Convert.ChangeType(dic[ukey], typeof(T));
+				// check that follows catches only conversions to reference types. An array arrives
+				// from the unpacker as object[] and is converted item by item.
+				object[] items = dic[ukey] as object[];
+				if (items != null && typeof(T).IsArray) {
+					Type itemType = typeof(T).GetElementType();
+					Array array = Array.CreateInstance(itemType, items.Length);
+					for (int i = 0; i < items.Length; i++) {
+						array.SetValue(Convert.ChangeType(items[i], itemType), i);
+					}
+					value = (T)(object)array;
+				} else {
+					value = (T)Convert.ChangeType(dic[ukey], typeof(T));
+				}
 				if (value == null) {
 					DebugUtil.LogError(string.Format("[{0}] is invalid value type: {1}", key, dic[ukey].GetType()));
 					return false;
@@ -2190,13 +2201,7 @@ namespace Restaurant
 					int iPreEnter;
 					ret &= TryGetValue<int>(arg, "PreEnter", out iPreEnter, false);
 					this.preEnter = (iPreEnter != 0);
-					object rawIds = null;
-					var argDic = arg as Dictionary<uint, object>;
-					if (argDic != null && argDic.TryGetValue((uint)StringCRC.Calc("Ids"), out rawIds) && rawIds is object[]) {
-						this.ids = System.Array.ConvertAll((object[])rawIds, x => Convert.ToInt32(x));
-					} else {
-						ret &= TryGetValue<int[]>(arg, "Ids", out this.ids, false);
-					}
+					ret &= TryGetValue<int[]>(arg, "Ids", out this.ids, false);
 					ret &= TryGetValue<Dictionary<uint, object>>(arg, "FurnitureOption", out this.furnitureOption, false);
 					ret &= TryGetConvertedValue<SearchType>(arg, CrcToSearchType, "SearchType", out this.searchType, false);
 				}
