@@ -91,20 +91,15 @@ public class ReqGetFootprintList : HttpRequest
 						m_data.total_num = (uint) IPAddress.NetworkToHostOrder(BitConverter.ToInt32(m_pResponce, p));
 						p += Marshal.SizeOf(m_data.total_num);
 
-						// More than 100 entries is treated as an error; the caller is notified
-						// with the error code before returning.
+						// More than 100 entries is treated as an error, which the callback after
+						// the parse reports.
 						if (m_data.total_num > 100)
 						{
 							m_nErrorCode = (uint)SERVER_ERR.UNKNOWN_COMMAND;
-							if (m_comp_cb_func != null)
-							{
-								m_comp_cb_func(m_nErrorCode, m_data);
-							}
-							return;
 						}
 
 						// A zero count leaves list unchanged from any earlier reply.
-						if (m_data.total_num > 0)
+						else if (m_data.total_num > 0)
 						{
 							m_data.list = new FootprintData[m_data.total_num];
 
