@@ -59,7 +59,7 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		/// Moves by the translation in local axes.
-		public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
+		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
 		/// Moves by the translation in local axes (Space.Self) or world axes (Space.World).
 		public void Translate(Vector3 translation, Space relativeTo) { position = position + (relativeTo == Space.World ? translation : TransformDirection(translation)); }
