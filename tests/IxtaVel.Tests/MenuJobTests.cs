@@ -104,7 +104,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => !Play.Shown("OPTION(Clone)"), "closed the options");
 
 			// the player quits; the next start reads the saved options
-			Player.Reset();
+			Play.Reset();
 			Assert.True(global::UserData.Load());
 			Assert.False(global::UserData.GetVibrate());
 			Assert.Equal(255, global::UserData.GetMessageSpeed());
@@ -171,7 +171,7 @@ namespace IxtaVel.Tests
 			Play.Until(() => !ApplilinkNetwork.IsBusy() && !Play.Shown("MenuManager/MenuRecommend"), "closed the offer wall and its menu");
 
 			// the terms agreed are kept for the next start
-			Player.Reset();
+			Play.Reset();
 			Assert.True(global::UserData.Load());
 			Assert.True(global::UserData.IsAgreeToTerm());
 		}

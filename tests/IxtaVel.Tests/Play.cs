@@ -37,7 +37,7 @@ namespace IxtaVel.Tests
 		/// Player.Reset once the game's one request queue is idle: a reply's handler runs on its
 		/// request's thread, and one that finds its scene gone throws there and holds the queue, so the
 		/// next scene's requests would wait behind it.
-		static void Reset()
+		public static void Reset()
 		{
 			for (var clock = System.Diagnostics.Stopwatch.StartNew(); HttpRequestManager.IsBusy() && clock.Elapsed.TotalSeconds < 10; )
 				System.Threading.Thread.Sleep(10);
