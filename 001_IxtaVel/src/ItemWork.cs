@@ -248,11 +248,9 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemReserveCallback(UseFiniteItemReserveCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
-		// Set after AddRequest, so this assumes the callback cannot run before this method
-		// returns.
+		// Cleared before AddRequest: the callback runs on the request's thread and may come first.
 		Reserved = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
@@ -278,9 +276,8 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemReserveForResetStageQuestTryCountCallback(UseFiniteItemReserveForResetStageQuestTryCountCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
 		Reserved = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
@@ -310,9 +307,8 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemConfirmCallback(UseFiniteItemConfirmCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
 		Comfirmed = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
@@ -343,9 +339,8 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, new CommunicateManager.UseFiniteItemConfirmForResetStageQuestTryCountCallback(UseFiniteItemConfirmForResetStageQuestTryCountCbFunc) );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
 		Comfirmed = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
@@ -375,9 +370,8 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, ExchangeItemShopProductReserveCbFunc );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
 		Reserved = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
@@ -405,9 +399,8 @@ public static class ItemWork
 		CommunicateManager.SetCallback( nIndex, ExchangeItemShopProductConfirmCbFunc );
 		RequestData req = CommunicateManager.FinishCreateRequest( nIndex, false );
 		HttpRequestManager.ClearError();
-		HttpRequestManager.AddRequest( req );
-		
 		Comfirmed = false;
+		HttpRequestManager.AddRequest( req );
 		
 		return;
 	}
