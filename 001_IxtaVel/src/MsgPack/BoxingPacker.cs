@@ -141,6 +141,8 @@ namespace MsgPack
                 writer.Write(str);
                 return;
             }
+
+            throw new NotSupportedException();
         }
 
         public object Unpack(Stream strm)
