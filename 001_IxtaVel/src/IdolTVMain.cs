@@ -72,12 +72,9 @@ public class IdolTVMain : MonoBehaviour
 			break;
 		case STEP.IDLE:
 			// Webから閉じるが来てあがるまでは、本体の同時終了を許さない
-			if (!m_isClosed)
-			{
-				// Once a close command has been seen, polling stops here; the close itself is
-				// carried out at the top of pollMessage on the same call.
-				pollMessage();
-			}
+			// A close command seen on one poll is carried out at the top of pollMessage on the
+			// next one.
+			pollMessage();
 			break;
 		case STEP.FADE_OUT:
 			if (!Fade.IsFading())
