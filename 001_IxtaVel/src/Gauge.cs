@@ -523,14 +523,14 @@ public class Gauge : MonoBehaviour {
 		// This relies on the enum order NONE < LEVEL0 < ... < LEVEL4.
 		bool need_effect = (rep > m_reputation);
 		m_reputation = rep;
+		if(m_spReputaiton == null)
+			m_spReputaiton = m_uiPanelReputation.transform.FindChild("Icon").GetComponent<PackedSprite>();
+
 		if(need_anim == false || m_isVisible == true)
 		{
 			SetReputationTexture(rep);
 			return;
 		}
-
-		if(m_spReputaiton == null)
-			m_spReputaiton = m_uiPanelReputation.transform.FindChild("Icon").GetComponent<PackedSprite>();
 
 		StartCoroutine(ReverseAnim(ReputationAnimMaxTime, m_uiPanelReputation.transform, delegate{
 				SetReputationTexture(rep);
