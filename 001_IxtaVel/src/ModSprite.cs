@@ -22,11 +22,11 @@ public class ModSprite : ModuleBase {
 	public override void Init(System.Object param) {
 		Param param_ = param as Param;
 
-		// Loading finishes in later frames, so Width and Height come from the param and not from
-		// the texture.
-		StartCoroutine(LoadAndAttach(param_.tex_id));
-
+		// The size is set before the load starts, since a texture already loaded is attached at
+		// once; Width and Height come from the param and not from the texture.
 		m_tex_size = new UnityEngine.Vector2(param_.width, param_.height);
+
+		StartCoroutine(LoadAndAttach(param_.tex_id));
 
 		Width = m_tex_size.x;
 		Height = m_tex_size.y;
