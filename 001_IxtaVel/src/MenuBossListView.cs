@@ -330,8 +330,7 @@ public class MenuBossListView : ViewBase
 			IEnumerable<Stage.StageQuestInfo> exec_flg 				= questList.Where ( info => info.exec_flg == true);
 			// The four groups are added in this order, so in-progress quests come first, then
 			// unplayed quests with order_cnt 0, then unplayed quests with a nonzero order_cnt,
-			// then cleared ones. A quest that is not in progress, has a nonzero clear_cnt and an
-			// order_cnt of 0 matches none of the filters and is not listed.
+			// then cleared ones, whatever their order_cnt.
 			IEnumerable<Stage.StageQuestInfo> canAdvance_Unplayed 	= questList.Where ( info => info.exec_flg == false)
 																			.Where ( info => info.clear_cnt == 0)
 																			.Where ( info => info.order_cnt == 0);
@@ -341,8 +340,7 @@ public class MenuBossListView : ViewBase
 																			.Where ( info => info.order_cnt != 0);
 			
 			IEnumerable<Stage.StageQuestInfo> played 				= questList.Where ( info => info.exec_flg == false)
-																			.Where ( info => info.clear_cnt != 0)
-																			.Where ( info => info.order_cnt != 0);
+																			.Where ( info => info.clear_cnt != 0);
 			
 			// プレイ中クエストを上位に表示
 			Action<IEnumerable<Stage.StageQuestInfo>> addItemToHelper = (infos) => {
