@@ -102,6 +102,38 @@ namespace IxtaVel.Tests
 			Assert.Equal(rich - 100, global::UserData.GetRich());
 		}
 
+		/// From the Restaurant, layout edit: the table moved beside the cell in front of the door (3, 0)
+		/// and a chair to its inner side, a chair bought onto it (the only seat, where a guest comes
+		/// in) and, when the line is closed, one for its last free side; saved, back in the Restaurant.
+		void SeatInFrontOfTheDoor(bool lineClosed)
+		{
+			m_play.ToRestaurant();
+			ToFurnitureEdit();
+			Do("drag " + Cell(4, 3) + " " + Cell(4, 0) + " 60", "frames 70", "drag " + Cell(3, 3) + " " + Cell(3, 1) + " 60", "frames 70");
+			if (lineClosed) Place("LAYOUT_CHAIR", 1, 2, 0);
+			Place("LAYOUT_CHAIR", 1, 3, 0);
+			Do("tap LytEditFurnitureExt/BtnOK", "frames 60", "tap BtnYes", "frames 90", "tap BtnYes", "frames 120", "tap BtnLargeOK", "frames 60",
+				"tap LytEdit/BtnReturn", "frames 60");
+			Assert.Contains("5@3,0", Pieces(ServerLayout()));
+		}
+
+		static Restaurant.Customer[] Guests()
+		{
+			return GameObject.Find("Characters").GetComponentsInChildren<Restaurant.Customer>();
+		}
+
+		[Fact]
+		public void An_idol_who_sat_in_front_of_the_door_leaves_the_seat_to_the_guests_after_her()
+		{
+			SeatInFrontOfTheDoor(false);
+			// an idol comes in onto the seat, waits in line beside it, sits and goes out
+			bool came = false, sat = false;
+			Play.Until(() => (came |= Guests().OfType<Restaurant.FreeActionCustomer>().Any())
+				&& (sat |= Guests().OfType<Restaurant.FreeActionCustomer>().Any(c => c.IsSitting)) && Guests().Length == 0,
+				"an idol came, sat and went", () => Program.Tap("BtnLargeOK"));
+			Play.Until(() => Guests().Any(c => c.IsSitting), "a guest sat down after the idol", () => Program.Tap("BtnLargeOK"));
+		}
+
 		[Fact]
 		public void A_layout_saved_into_a_slot_under_a_name_loads_back_and_a_locked_slot_opens()
 		{

@@ -2549,7 +2549,9 @@ namespace Restaurant
 				int dstCellX, dstCellY;
 				FloorLayout.ToCellPos(out dstCellX, out dstCellY, src);
 				if (srcCellX == dstCellX && srcCellY == dstCellY) {
-					ReqEnd(ActResult.Succeed);
+					#region フリーアクション
+					c._tracker = new PathTracker(new[] { src }, c._character.transform.forward);
+					#endregion フリーアクション
 				} else {
 					// The path is searched from the door to the guest and then reversed to walk
 					// out.
