@@ -135,6 +135,17 @@ namespace IxtaVel.Tests
 		}
 
 		[Fact]
+		public void An_idol_with_no_place_to_wait_in_line_leaves_the_seat_to_the_guests_after_her()
+		{
+			SeatInFrontOfTheDoor(true);
+			// an idol comes in onto the seat, finds none to walk to nor a place in line and goes out
+			bool came = false;
+			Play.Until(() => (came |= Guests().OfType<Restaurant.FreeActionCustomer>().Any()) && Guests().Length == 0, "an idol came and went",
+				() => Program.Tap("BtnLargeOK"));
+			Play.Until(() => Guests().Any(c => c.IsSitting), "a guest sat down after the idol", () => Program.Tap("BtnLargeOK"));
+		}
+
+		[Fact]
 		public void A_layout_saved_into_a_slot_under_a_name_loads_back_and_a_locked_slot_opens()
 		{
 			m_play.ToRestaurant();

@@ -2632,14 +2632,15 @@ namespace Restaurant
 				bool isAnyVacant = (seats.Count() > 0);
 
 				// A seat is taken directly only if nobody is waiting for a turn. Otherwise a
-				// Continuous walker joins the turn queue, provided the door has seats.
+				// Continuous walker joins the turn queue, provided the door has seats and a place
+				// in line can be reached.
 				if (!c.manager.TurnWaitingCustomers.Any() && isAnyVacant) {
 					ReserveSeat(seats);
 					this.step = Step.Move;
 				} else if (continuous && c.floorMaster.SeatExists(c.Door)) {
-					c.manager.EnqueueTurnWaitingCustomer(c);
 					Vector3[] path = c.ComputePathToTurnWaitingPosition();
 					if (path != null) {
+						c.manager.EnqueueTurnWaitingCustomer(c);
 						c.turnWaitingPosition = Customer.WorldToMap(path[path.Length - 1]);
 						#region フリーアクション
 						c._tracker = new PathTracker(path, c._character.transform.forward);
